@@ -1,0 +1,45 @@
+using Ixtarex.Engine;
+using System.Globalization;
+using Ixtarex.Util;
+using Easing;
+using Ixtarex.Engine.Math;
+
+using Ixtarex.ThirdParty.Behaviac;
+using Ixtarex.ThirdParty.Behaviac.Design;
+
+namespace Ixtarex.Sequences
+{
+    /// <summary>
+    /// Block holding min and max distances as strings, parsed to floats once in the constructor.
+    /// </summary>
+    [SequenceBlock("Test Position In Min Max From Spot", "Behaviour Tree/Actions/Positions")]
+    public class TestMyPositionInMinMaxFromSpot : BT_ActionBlock
+    {
+        [BlockProperty] public string MinDist { get; set; }
+        [BlockProperty] public string MaxDist { get; set; }
+
+        [BlockProperty] public string MyPosition { get; set; }
+        [BlockProperty] public string OtherPosition { get; set; }
+        
+        private float minDist;
+        private float maxDist;
+
+        public TestMyPositionInMinMaxFromSpot()
+        {
+
+            DefaultName = "Pos in min max";
+            shortDescription = "POS OK";
+
+            MinDist = "3";
+            MaxDist = "5";
+
+            MyPosition = "Me!";
+            OtherPosition = "OtherPosition";
+
+            // Parsed with the invariant culture so "3" and "5" read the same on any locale; later
+            // changes to the strings are not reparsed here.
+            maxDist = float.Parse(MaxDist, CultureInfo.InvariantCulture);
+            minDist = float.Parse(MinDist, CultureInfo.InvariantCulture);
+        }
+    }    
+}
