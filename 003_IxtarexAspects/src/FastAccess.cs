@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -131,7 +132,7 @@ namespace Ixtarex.Aspects
 						// MethodInfo, which is shared by every caller for that type.
 						lock (fastAccessAttribute)
 						{
-							// The arguments are the string key and an int 0. They must match the
+							// The arguments are the token key and an int 0. They must match the
 							// generated method's parameters, or Invoke throws.
 							return (int)fastAccessAttribute.Invoke(null, new object[] { GetFastTokenKey(info.MemberInfo), 0 });
 						}
@@ -166,9 +167,10 @@ namespace Ixtarex.Aspects
 		/// <returns></returns>
 		private static MethodInfo GetFastTokenMethodInternal(Type type)
 		{
-			// Looks up a non-public static method with an explicit-interface-style name, declared
-			// directly on the type. Returns null when it is absent, and that null is also cached.
-			return type.GetMethod("Ixtarex.Aspects.IFastAccess.GetFastToken", BindingFlags.Static | BindingFlags.DeclaredOnly | BindingFlags.NonPublic);
+			// Looks up the generated static (FastTokenKey, int) token method declared directly on
+			// the type, whatever name the weaver gave it. Returns null when it is absent, and that
+			// null is also cached.
+			return type.GetMethods(BindingFlags.Static | BindingFlags.DeclaredOnly | BindingFlags.NonPublic).FirstOrDefault(m => m.ReturnType == typeof(int) && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(new[] { typeof(FastTokenKey), typeof(int) }));
 		}
 	}
 

@@ -9,7 +9,7 @@ namespace Ixtarex.Engine
 			TrackedGameObject = gameObject; 
 		}
 		
-		public GameObject TrackedGameObject { get; }
+		public GameObject TrackedGameObject { get; set; }
 		
 		
 		public  bool HasChanged { get

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Ixtarex.Engine;
+using Ixtarex.Engine.Input;
+
+namespace Game.Host
+{
+    /// <summary>
+    /// The program's start: creates the application and its World as the engine would, loads the
+    /// first level, runs frames, and reads typed lines that stand in for the player's UI and input
+    /// devices.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var world = Start();
+            Console.WriteLine("ready: tick [n] | key <key> down|up | call <native> [args...] | quit");
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!Execute(world, line, Console.Out))
+                    break;
+            }
+            world.Dispose();
+            return 0;
+        }
+
+        /// <summary>Creates the World, loads the first level and runs its first frame.</summary>
+        public static World Start()
+        {
+            Levels.Register();
+            var world = new World();
+            GameApplication.Instance.Worlds.Add(world);
+            world.LoadLevelFromFile(Levels.Menu, CancellationToken.None);
+            world.Update();
+            return world;
+        }
+
+        /// <summary>Runs one typed line; false when the line ends the program.</summary>
+        public static bool Execute(World world, string line, TextWriter output)
+        {
+            var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return true;
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "tick":
+                    var frames = words.Length > 1 ? int.Parse(words[1]) : 1;
+                    for (var i = 0; i < frames; i++)
+                        world.Update();
+                    output.WriteLine("time: " + world.TotalTime);
+                    break;
+                case "key":
+                    Key(words, output);
+                    break;
+                default:
+                    output.WriteLine("unknown line: " + line);
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>key &lt;key&gt; down|up: a keyboard key, or a gamepad button.</summary>
+        private static void Key(string[] words, TextWriter output)
+        {
+            Keyboard.Key key;
+            Gamepad.InputSource button;
+            var down = words.Length > 2 && words[2] == "down";
+            if (words.Length < 3 || (words[2] != "down" && words[2] != "up"))
+                output.WriteLine("usage: key <key> down|up");
+            else if (Enum.TryParse(words[1], true, out key))
+                InputManager.Keyboard.SetKey(key, down);
+            else if (Enum.TryParse(words[1], true, out button))
+                GamepadEvents.SetButton(button, down);
+            else
+                output.WriteLine("unknown key: " + words[1]);
+        }
+    }
+}
