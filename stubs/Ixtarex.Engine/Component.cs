@@ -29,7 +29,7 @@ namespace Ixtarex.Engine
     /// component is enabled on an active object, OnUpdate and OnPostUpdate each frame, OnStop when it
     /// is disabled, and OnDestroy when its object is destroyed.
     /// </summary>
-    public abstract class Component : IFastAccess
+    public abstract partial class Component : IFastAccess
     {
         private bool enabled = true;
 

@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace Ixtarex.Engine
 {
-    public class GameApplication
+    public partial class GameApplication
     {
         /// <summary>The number of mip levels of the environment maps.</summary>
         public static int EnvMipmap = 8;

@@ -8,7 +8,7 @@ using Ixtarex.Util;
 
 namespace Ixtarex.Engine
 {
-    public class GameObject : IRoutedEventNode
+    public partial class GameObject : IRoutedEventNode
     {
         private readonly List<GameObject> children = new List<GameObject>();
         private readonly List<Component> components = new List<Component>();

@@ -1,0 +1,5 @@
+using Xunit;
+
+// The engine's input manager and application are process-wide, as in the engine: tests run one
+// at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
