@@ -40,7 +40,7 @@ namespace Ixtarex.Util
 
         public static RiffWriter FromFile(string fileName)
         {
-            var stream = File.OpenWrite(fileName);
+            var stream = File.Create(fileName);
             return new RiffWriter(stream);
         }
 
