@@ -34,6 +34,7 @@ namespace Game.Host
             Levels.Register();
             var world = new World();
             GameApplication.Instance.Worlds.Add(world);
+            world.SceneComponents.AddComponent<UIComponent>();
             world.LoadLevelFromFile(Levels.Menu, CancellationToken.None);
             world.Update();
             return world;
@@ -58,11 +59,29 @@ namespace Game.Host
                 case "key":
                     Key(words, output);
                     break;
+                case "call":
+                    Call(world, words, output);
+                    break;
                 default:
                     output.WriteLine("unknown line: " + line);
                     break;
             }
             return true;
+        }
+
+        /// <summary>call &lt;native&gt; [args...]: a native function the game registered on the UI.</summary>
+        private static void Call(World world, string[] words, TextWriter output)
+        {
+            try
+            {
+                var result = world.GetGlobalComponent<UIComponent>().CallNativeFunction(words[1], words.Skip(2).ToArray());
+                if (result != null)
+                    output.WriteLine("result: " + UIComponent.Format(result));
+            }
+            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                output.WriteLine(words.Length < 2 ? "usage: call <native> [args...]" : e.Message);
+            }
         }
 
         /// <summary>key &lt;key&gt; down|up: a keyboard key, or a gamepad button.</summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Ixtarex.Engine;
 
 using Ixtarex.Engine.TableLoader;
-using Ixtarex.Engine.Database;
+using static Ixtarex.Engine.Database;
 using Ixtarex.Util;
 
 namespace Game

@@ -3,7 +3,7 @@ namespace Game
     using System.Collections.Generic;
     using System.Linq;
     using Ixtarex.Engine;
-    using Ixtarex.Engine.Database;
+    using static Ixtarex.Engine.Database;
     using Ixtarex.Engine.TableLoader;
 
     public class BlackMarketLeague : GenericElement<string>

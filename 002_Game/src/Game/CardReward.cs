@@ -54,7 +54,8 @@ namespace Game
                 var cardDropRate = int.Parse(Subtype, CultureInfo.InvariantCulture);
                 var ret = new List<RewardItem>();
                 var cardsInventory = world.GetMetaGame().GetComponent<CardsInventoryComponent>();
-                for (int i = 0; i < GetRandomQuantity(); i++)
+                var quantity = GetRandomQuantity();
+                for (int i = 0; i < quantity; i++)
                 {
                     var cardLeague = cardsInventory.GetRandomTiers(cardDropRate);
                     if (cardLeague > 0)

@@ -1,4 +1,4 @@
-using Ixtarex.Engine.Database;
+using static Ixtarex.Engine.Database;
 using Ixtarex.Engine.TableLoader;
 
 namespace Game

@@ -1,5 +1,5 @@
 using Ixtarex.Engine;
-using Ixtarex.Engine.Database;
+using static Ixtarex.Engine.Database;
 using Ixtarex.Engine.TableLoader;
 
 namespace Game

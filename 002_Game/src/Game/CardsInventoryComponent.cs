@@ -105,9 +105,9 @@ namespace Game
             cardsSpecs = GetTable<CardsDataSpecsCollection>(CardsSpecsTableName);
             cardsSpecs.ForEach(specs =>
             {
-                var table = Database.Tables[specs.UpgradeTableName];
                 if (specs.UpgradeTableName != null)
                 {
+                    var table = Database.Tables[specs.UpgradeTableName];
                     var collection = GetTable<CardsUpgradesCollection>(specs.UpgradeTableName);
                     collection.FillWithDataTable(table);
                     upgradesCollections[specs.Id] = collection;
@@ -273,6 +273,7 @@ namespace Game
             {
                 var shortCard = profile.GetCard(cardId);
                 shortCard.Level += 1;                
+                profile.SoftCurrency -= card.NextUpgrade.Cost;
                 return true;
             }
             return false;

@@ -1,4 +1,5 @@
 using Ixtarex.Engine;
+using Ixtarex.Engine.TableLoader;
 using System;
 using System.Linq;
 
@@ -23,5 +24,5 @@ namespace Game
 
     }
 
-    public class CarouselInfos : TableLoader.GenericListTable<CarouselInfo> { }
+    public class CarouselInfos : GenericListTable<CarouselInfo> { }
 }

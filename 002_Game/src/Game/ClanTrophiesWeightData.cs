@@ -24,15 +24,14 @@ namespace Game
     public class ClanTrophiesWeightDataCollection : CaseInsensitiveTable<ClanTrophiesWeightData>
     {
         /// <summary>
-        /// Returns the first row, in table order, whose minimum rank is not above the rank, without
-        /// checking the maximum rank; the order of the rows therefore decides the result. Returns
-        /// null when no row matches.
+        /// Returns the first row, in table order, whose rank band holds the rank. Returns null when
+        /// no row matches.
         /// </summary>
         public ClanTrophiesWeightData GetDataFromRank(int rank) 
         {
             foreach(var pair in Table)
             {
-                if (rank >= pair.Value.MinRank)
+                if (rank >= pair.Value.MinRank && rank <= pair.Value.MaxRank)
                 {
                     return pair.Value;
                 }

@@ -9,7 +9,7 @@ namespace Game
     /// Reward that unlocks one kill-signature customization; Subtype picks the kind (Avatar, Sound
     /// or Background) and Subtype2 names the item.
     /// </summary>
-    class KillSignatureRewarditem : RewardItem, TrackableItem
+    class KillSignatureRewardItem : RewardItem, TrackableItem
     {
         public GameTrackingComponent.ItemName TrackingId
         {
@@ -23,9 +23,9 @@ namespace Game
             }
         }
 
-        public KillSignatureRewarditem() { }
+        public KillSignatureRewardItem() { }
 
-        public KillSignatureRewarditem(int quantity, DatabaseReward reward, TrackingSource source) : base(quantity, reward, source) { }
+        public KillSignatureRewardItem(int quantity, DatabaseReward reward, TrackingSource source) : base(quantity, reward, source) { }
 
         #region RewardItem implementation
         public override void Claim(Ixtarex.Engine.World world, PlayerProfileComponent profile)

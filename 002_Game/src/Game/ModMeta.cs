@@ -1,11 +1,12 @@
 using Ixtarex.Engine;
+using Ixtarex.Engine.TableLoader;
 
 namespace Game
 {
     /// <summary>
     /// Per-player instance of a mod, linking static data to a merc slot.
     /// </summary>
-    public class ModMeta : TableLoader.GenericElement<string>
+    public class ModMeta : GenericElement<string>
     {
         public ModMetaData Data { get; set; }
         public string MercId { get; set; }

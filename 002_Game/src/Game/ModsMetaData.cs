@@ -1,4 +1,5 @@
 using Ixtarex.Engine;
+using Ixtarex.Engine.TableLoader;
 using Ixtarex.Util;
 using System;
 using System.Collections.Generic;
@@ -6,7 +7,7 @@ using System.Linq;
 
 namespace Game
 {
-    public class ModMetaData : WeaponMetaStatsDataHolder, TableLoader.GenericElement<string>
+    public class ModMetaData : WeaponMetaStatsDataHolder, GenericElement<string>
     {
         public enum Category
         {
@@ -54,7 +55,7 @@ namespace Game
 
     }
 
-    public class ModsMetaDataCollection : TableLoader.CaseInsensitiveTable<ModMetaData>
+    public class ModsMetaDataCollection : CaseInsensitiveTable<ModMetaData>
     {
         /// <summary>
         /// Returns the first entry whose Rarity matches exactly. The comparison is case-sensitive,
@@ -75,7 +76,7 @@ namespace Game
         }
     }
 
-    public class ModsMetaDataSpecs : TableLoader.GenericElement<string>
+    public class ModsMetaDataSpecs : GenericElement<string>
     {
         /// <summary>
         /// Rows are keyed by subcategory name, so each subcategory needs its own row.
@@ -113,7 +114,7 @@ namespace Game
         }
     }
 
-    public class ModsMetaDataSpecsCollection : TableLoader.CaseInsensitiveTable<ModsMetaDataSpecs>
+    public class ModsMetaDataSpecsCollection : CaseInsensitiveTable<ModsMetaDataSpecs>
     {
         /// <summary>
         /// Results follow table order. Duplicates are possible only if two rows share a

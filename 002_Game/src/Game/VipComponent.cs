@@ -54,6 +54,7 @@ namespace Game
 			base.OnStart();
 
 			UI = this.World.GetUI();
+			UI?.OverrideNativeFunction("GetOneTimeRewards", new Action<string>(GetOneTimeRewards));
 			this.profile = this.GameObject.GetComponent<PlayerProfileComponent>();
 			this.rewardComp = World.LevelComponents.GetChildByName("Rewards")?.GetComponent<RewardComponent>();
 		}
@@ -80,6 +81,7 @@ namespace Game
 		protected override void OnTableRefreshed()
 		{
 			base.OnTableRefreshed();
+			vipLevelsInfos = GetTable<VipLevelCollection>(VipLevelsTableName);
 		}
 
 		#endregion

@@ -2,7 +2,7 @@ namespace Game
 {
 	using System.Linq;
 	using Ixtarex.Engine;
-	using Ixtarex.Engine.Database;
+	using static Ixtarex.Engine.Database;
 	using Ixtarex.Engine.TableLoader;
 	using Ixtarex.Util;
 

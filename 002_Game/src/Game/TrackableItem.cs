@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// A reward whose item the game's tracking names.
+    /// </summary>
+    public interface TrackableItem
+    {
+        GameTrackingComponent.ItemName TrackingId { get; }
+    }
+}
