@@ -20,6 +20,7 @@ namespace Game.Host
         private static void BuildMenu(World world)
         {
             world.LevelComponents.AddComponent<GameInputManagerComponent>();
+            Online.BuildScene(world);
         }
     }
 }

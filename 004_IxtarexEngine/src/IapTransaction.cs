@@ -2,6 +2,7 @@ using Ixtarex.OnlinePlatform;
 using Ixtarex.Util;
 using Newtonsoft.Json.Linq;
 using System.Linq;
+using TransactionResult = Ixtarex.NicePlaySDK.NativeIAP.TransactionState;
 
 namespace Ixtarex.Engine
 {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using Ixtarex.Util;
 using Ixtarex.OnlinePlatform;
+using Ixtarex.Templates;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -181,7 +182,7 @@ namespace Ixtarex.Engine
 
             if (World.IsServer())
 			{
-				var crmComponent = GetComponent<CRMComponent>();
+				var crmComponent = World.CRM?.GetUserComponent<CRMComponent>(this.FedId);
 				
 				if (crmComponent != null)
 				{

@@ -618,7 +618,7 @@ namespace Ixtarex.NicePlaySDK
                     {
                         // The listener is attached before this call so that a callback raised
                         // during the call is not missed.
-                        NativeIAP.buyProduct(this.InstanceID, reqId, productPtr, "serverId", body, OnIAPBuyProductCompletedDelegate, OnIAPBuyProductFailedDelegate);
+                        NativeIAP.buyProduct(this.InstanceID, reqId, productPtr, ServerID, body, OnIAPBuyProductCompletedDelegate, OnIAPBuyProductFailedDelegate);
 
                         // WithCancellation lets ct end the wait even if the native side never
                         // answers.

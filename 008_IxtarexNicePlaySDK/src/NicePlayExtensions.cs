@@ -18,7 +18,6 @@ namespace Ixtarex.NicePlaySDK
         public static NicePlayComponent GetNicePlayComponent(this World world)
         {
             // Returns null on servers or when the SDK is disabled, so callers must null-check.
-            // While Enabled returns false, this always returns null.
             if (!world.Is9sPlay())
             {
                 return null;

@@ -16,9 +16,8 @@ namespace Ixtarex.NicePlaySDK
         {
             get 
             {
-                // Hard-coded false, so Is9sPlay is false everywhere and OnInitialize never boots
-                // the native plugin.
-                return false;
+                // The SDK counts as enabled where its native library answers.
+                return NativeNicePlayContext.IsAvailable;
             }
         }
 

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Game.Host;
+using Ixtarex.Engine;
+using Ixtarex.NicePlaySDK;
+using Ixtarex.OnlinePlatform;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OnlineTests
+    {
+        /// <summary>The native popup view's stand-in: the player taps a link of the popup on screen.</summary>
+        [DllImport("nativeengine")]
+        private static extern void PopUpsComponent_Redirect_stub(IntPtr self, string redirection);
+
+        private static CRMComponent.TriggeredAction Popup(string campaign, string popupId)
+        {
+            var action = new CRMComponent.TriggeredAction { Action = new PointCutAction { Id = campaign, Type = "popup", PopupId = popupId, Priority = 1 } };
+            action.Condition.Conditions.Add(new CRMComponent.Condition { LValueName = "level", Op = ">=", RValueStr = "3" });
+            return action;
+        }
+
+        private static List<string> Watch(PopUpsComponent popups)
+        {
+            var events = new List<string>();
+            popups.PopupShown += (s, animated) => events.Add("shown");
+            popups.PopupClosed += (s, animated) => events.Add("closed");
+            popups.PopupWillNotShow += (s, e) => events.Add("will not show");
+            popups.PopupRedirection += (s, destination) => events.Add("redirect " + destination);
+            return events;
+        }
+
+        [Fact]
+        public void CrmPopupActionIsShownOnTheClientAndItsCallbacksRaiseEvents()
+        {
+            var world = Program.Start();
+            try
+            {
+                var crm = world.CRM.GetUserComponent<CRMComponent>();
+                var popups = world.CRM.GetUserComponent<PopUpsComponent>();
+                var events = Watch(popups);
+                var welcome = Popup("campaign-1", "welcome");
+                var offer = Popup("campaign-2", "offer");
+
+                crm.TriggerPointcut("main_menu", welcome, offer);
+                Assert.True(SpinWait.SpinUntil(() => events.Count == 1, 5000));
+                Assert.True(popups.isWelcomeScreenShow);
+                Assert.True(welcome.Handled);
+                Assert.False(offer.Handled);
+
+                PopUpsComponent_Redirect_stub(((INativeReference)popups).Self, "store");
+                popups.ClosePopUp();
+                crm.TriggerPointcut("main_menu", offer);
+                Assert.True(SpinWait.SpinUntil(() => events.Count == 4, 5000));
+                Assert.Equal(new[] { "shown", "redirect store", "closed", "shown" }, events);
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+
+        [Fact]
+        public void PopupThatWillNotShowLetsFullscreenPopupsShowAgain()
+        {
+            var world = Program.Start();
+            try
+            {
+                var crm = world.CRM.GetUserComponent<CRMComponent>();
+                var events = Watch(world.CRM.GetUserComponent<PopUpsComponent>());
+
+                crm.TriggerPointcut("main_menu", Popup("campaign-3", ""));
+                Assert.True(SpinWait.SpinUntil(() => events.Count == 1, 5000));
+                crm.TriggerPointcut("main_menu", Popup("campaign-4", "offer"));
+                Assert.True(SpinWait.SpinUntil(() => events.Count == 2, 5000));
+                Assert.Equal(new[] { "will not show", "shown" }, events);
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+
+        [Fact]
+        public void PopupsStopListeningToTheCrmWhenStopped()
+        {
+            var world = Program.Start();
+            try
+            {
+                var crm = world.CRM.GetUserComponent<CRMComponent>();
+                var popups = world.CRM.GetUserComponent<PopUpsComponent>();
+                var events = Watch(popups);
+                popups.Enabled = false;
+
+                var action = Popup("campaign-5", "welcome");
+                crm.TriggerPointcut("main_menu", action);
+                Assert.Empty(events);
+                Assert.True(action.Handled);
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+
+        private static string Transaction(string item)
+        {
+            return @"{ ""transaction_id"": ""t-1"", ""transaction_state"": 3, ""transaction_time"": ""2020-01-01"", ""error"": 0,
+                ""error_message"": """", ""error_string"": """", ""payment_state"": 1, ""process_count"": 1, ""restore"": false,
+                ""seconds_before_transaction"": 2, ""timestamp"": ""1577836800"", ""billing_name"": ""apple"", ""billing_type"": ""iap"",
+                ""billing"": { ""name"": ""apple"" }, ""item"": " + item + " }";
+        }
+
+        [Fact]
+        public void StoreTransactionGivesItsBasicPurchaseInfo()
+        {
+            var bundle = new IapTransaction(Transaction(@"{ ""type"": ""bundle"", ""bundle_items"": [ { ""item"": ""HardCurrency"", ""quantity"": 250, ""replaced_quantity"": 200 }, { ""item"": ""SoftCurrency"", ""quantity"": 9 } ] }"));
+            var info = bundle.GetBasicPurchaseInfo();
+
+            Assert.True(bundle.Valid);
+            Assert.Equal(NativeIAP.TransactionState.Purchased, bundle.TransactionState);
+            Assert.Equal(250, info.Amount);
+            Assert.Equal("HardCurrency", info.ItemType);
+            Assert.True(bundle.Item.BundleItems[0].HasPromo);
+            Assert.False(bundle.Item.BundleItems[1].HasPromo);
+
+            info = new IapTransaction(Transaction(@"{ ""type"": ""SoftCurrency"", ""quantity"": 5000 }")).GetBasicPurchaseInfo();
+            Assert.Equal(5000, info.Amount);
+            Assert.Equal("SoftCurrency", info.ItemType);
+        }
+
+        [Fact]
+        public void TransactionWithoutIdOrItemGivesUnknownPurchase()
+        {
+            var noId = new IapTransaction(@"{ ""item"": { ""type"": ""SoftCurrency"", ""quantity"": 5 } }");
+            Assert.False(noId.Valid);
+            Assert.Null(noId.Item);
+
+            var emptyBundle = new IapTransaction(Transaction(@"{ ""type"": ""bundleable"", ""quantity"": 3 }")).GetBasicPurchaseInfo();
+            Assert.Equal(0, emptyBundle.Amount);
+            Assert.Equal("Unknown", emptyBundle.ItemType);
+        }
+
+        [Fact]
+        public async Task OnlineServicesComeFromTheSessionAndAnswerThroughTheBackEnd()
+        {
+            var world = Program.Start();
+            try
+            {
+                var session = world.Authentication.Session;
+                Assert.Equal("pandora", (string)OnlineService.Discovery);
+                Assert.Contains(OnlineService.Authentication, OnlineService.FedServices);
+                Assert.DoesNotContain(OnlineService.GamePortal, OnlineService.FedServices);
+
+                var crmService = session.GetService<CrmService>();
+                Assert.Same(world.CRM, crmService.GetCRM());
+                Assert.Same(crmService.GetCRM((Credential)"friend:1"), crmService.GetCRM((Credential)"friend:1"));
+                Assert.NotSame(crmService.GetCRM(), crmService.GetCRM((Credential)"friend:1"));
+
+                var board = session.GetService<LeaderboardService>().GetLeaderboard("kills");
+                Assert.Equal("kills", board.Name);
+                Assert.Equal(Leaderboard.LeaderboardSort.Descending, board.Sort);
+                Assert.Equal("push", session.GetService<MessagingService>().GetMessaging("push").Transport);
+
+                var answer = await session.GetService<GamePortalService>().SendRequest("news", new RequestParameters { ["lang"] = "en" }, CancellationToken.None);
+                Assert.Equal("news", (string)answer.Token["request"]);
+                Assert.Equal("en", (string)answer.Token["parameters"]["lang"]);
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task RequestTheBackEndRefusesThrowsOnlineRequestFailed()
+        {
+            var world = Program.Start();
+            try
+            {
+                var session = world.Authentication.Session;
+                var forged = await Assert.ThrowsAsync<OnlineRequestFailedException>(() => session.JsonRequest(GamePortalApi.SendRequest(session, "news", "forged", null), CancellationToken.None));
+                Assert.Equal(HttpStatusCode.Unauthorized, forged.StatusCode);
+                var unknown = await Assert.ThrowsAsync<OnlineRequestFailedException>(() => session.JsonRequest(new FedRequestMessage(OnlineService.Social, HttpMethod.Get, "events"), CancellationToken.None));
+                Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task CrmUserComponentIsGivenOnceTheUserEntityHasIt()
+        {
+            var world = Program.Start();
+            try
+            {
+                var pending = world.CRM.GetUserComponentAsync<CRMComponent>("friend:1", CancellationToken.None);
+                using (var cancel = new CancellationTokenSource())
+                {
+                    var cancelled = world.CRM.GetUserComponentAsync<AdsComponent>("friend:1", cancel.Token);
+                    var crm = world.SceneComponents.AddGameObject("CRM friend:1").AddComponent<CRMComponent>();
+                    crm.FedId = "friend:1";
+                    Assert.False(pending.IsCompleted);
+
+                    world.Update();
+                    Assert.Same(crm, await pending);
+                    cancel.Cancel();
+                    await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cancelled);
+                }
+            }
+            finally
+            {
+                world.Dispose();
+            }
+        }
+    }
+}
