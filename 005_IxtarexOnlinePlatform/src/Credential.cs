@@ -1,28 +1,31 @@
 namespace Ixtarex.OnlinePlatform
 {
     /// <summary>
-    /// A player's federated id. Two credentials are equal when their text is.
+    /// Names a user of the online platform (a federated id). Credential.Me stands for the user the
+    /// session is signed in as. Two credentials are equal when their text is.
     /// </summary>
     public struct Credential
     {
-        string value;
+        private readonly string id;
 
-        public Credential(string value)
+        private Credential(string id)
         {
-            this.value = value;
+            this.id = id;
         }
 
-        static public explicit operator Credential(string value)
+        public static readonly Credential Me = new Credential("me");
+
+        public static explicit operator Credential(string id)
         {
-            return new Credential(value);
+            return new Credential(id);
         }
 
-        static public bool operator ==(Credential a, Credential b)
+        public static bool operator ==(Credential a, Credential b)
         {
-            return a.value == b.value;
+            return a.id == b.id;
         }
 
-        static public bool operator !=(Credential a, Credential b)
+        public static bool operator !=(Credential a, Credential b)
         {
             return !(a == b);
         }
@@ -34,12 +37,12 @@ namespace Ixtarex.OnlinePlatform
 
         public override int GetHashCode()
         {
-            return value != null ? value.GetHashCode() : 0;
+            return id != null ? id.GetHashCode() : 0;
         }
 
         public override string ToString()
         {
-            return value;
+            return id ?? "";
         }
     }
 }

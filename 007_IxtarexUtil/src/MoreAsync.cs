@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Ixtarex.Util
@@ -8,11 +10,16 @@ namespace Ixtarex.Util
     public static class MoreAsync
     {
         /// <summary>
-        /// Lets a task run without awaiting it; a fault is logged instead of being lost.
+        /// Lets a task run without awaiting it. Its failure is logged; a cancellation is not a
+        /// failure.
         /// </summary>
         public static void FireAndForgetTask(this Task task)
         {
-            task.ContinueWith(t => Log.Error(t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
+            task.ContinueWith(t =>
+            {
+                if (!(t.Exception.InnerException is OperationCanceledException))
+                    Log.Error("Fire-and-forget task failed", null, null, t.Exception.InnerException);
+            }, TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>
@@ -21,6 +28,29 @@ namespace Ixtarex.Util
         public static void FireAndForget(this Task task)
         {
             FireAndForgetTask(task);
+        }
+
+        /// <summary>
+        /// Waits for the task or for ct, whichever comes first. On cancellation it throws
+        /// OperationCanceledException when throwOnCancellation is set, else gives default(T); the task
+        /// itself keeps running.
+        /// </summary>
+        public static async Task<T> WithCancellation<T>(this Task<T> task, bool throwOnCancellation, CancellationToken ct)
+        {
+            if (!task.IsCompleted)
+            {
+                var cancelled = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                using (ct.Register(() => cancelled.TrySetResult(true)))
+                {
+                    if (await Task.WhenAny(task, cancelled.Task) != task)
+                    {
+                        if (throwOnCancellation)
+                            throw new OperationCanceledException(ct);
+                        return default(T);
+                    }
+                }
+            }
+            return await task;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Ixtarex.Engine
         /// <summary>Sends an event, or a callback's answer, to the UI.</summary>
         public void DispatchEvent(string eventName, object args = null)
         {
-            Log.Writer?.Invoke("ui: " + eventName + (args != null ? " " + Format(args) : ""));
+            Ixtarex.Log.Writer?.Invoke("ui: " + eventName + (args != null ? " " + Format(args) : ""));
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Ixtarex.Engine
             }
             catch (TargetInvocationException e)
             {
-                Log.Error(name + ": " + e.InnerException.Message, null, null, e.InnerException);
+                Ixtarex.Log.Error(name + ": " + e.InnerException.Message, null, null, e.InnerException);
                 return null;
             }
         }
