@@ -2,7 +2,7 @@ namespace Game
 {
 	[global::Ixtarex.Sequences.ScriptableAttribute()]
 	[global::Ixtarex.Engine.ComponentAttribute("Game Specific/Character/Character", false)]
-	public partial class CharacterComponent : global::Ixtarex.Engine.Component, global::WeaponComponent.ICurrentWeapon, global::Ixtarex.Aspects.IFastAccess
+	public partial class CharacterComponent : global::Ixtarex.Engine.Component, global::Game.WeaponComponent.ICurrentWeapon, global::Ixtarex.Aspects.IFastAccess
 	{
 		/// <summary>
 		/// Returns reflection token for fast components access.

@@ -37,7 +37,7 @@ namespace Game
 		public async Task InvokeAsync(PointOfViewConfig config, CancellationToken ct)
 		{
 			// Iterates a snapshot so handlers may add or remove callbacks during invocation.
-			foreach (var handler in invocationList.ToArray(invocationList.Count))
+			foreach (var handler in invocationList.ToArray())
 			{
 				await handler(config, ct);
 				// Checks cancellation between handlers; later handlers are skipped and the caller

@@ -30,9 +30,9 @@ namespace Game
     /// </summary>
     public abstract class WeaponCollisionsProtectionComponent : Component
     {
-        public static readonly RoutedEvent<WeaponCollisionsProtectionSpawnedEventArgs> WeaponCollisionsProtectionSpawnedEvent = new RoutedEvent<WeaponCollisionsProtectionSpawnedEventArgs>(RoutingStrategy.DirectRouting);
+        public static readonly RoutedEvent<WeaponCollisionsProtectionSpawnedEventArgs> WeaponCollisionsProtectionSpawnedEvent = new RoutedEvent<WeaponCollisionsProtectionSpawnedEventArgs>(RoutingStrategy.Direct);
 
-        public static readonly RoutedEvent<WeaponCollisionsProtectectionUnspawnedEventArgs> WeaponCollisionsProtectionUnspawnedEvent = new RoutedEvent<WeaponCollisionsProtectectionUnspawnedEventArgs>(RoutingStrategy.DirectRouting);
+        public static readonly RoutedEvent<WeaponCollisionsProtectectionUnspawnedEventArgs> WeaponCollisionsProtectionUnspawnedEvent = new RoutedEvent<WeaponCollisionsProtectectionUnspawnedEventArgs>(RoutingStrategy.Direct);
 
         public abstract bool CanCollideWith(WeaponComponent weapon);
 

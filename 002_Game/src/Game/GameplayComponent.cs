@@ -1,0 +1,90 @@
+using System.Linq;
+using Ixtarex.Engine;
+
+namespace Game
+{
+	public enum MatchType
+	{
+		None,
+		TeamDeathMatch,
+		ControlPoint,
+		Uphold,
+		Survivor
+	}
+
+	public enum GameMode
+	{
+		None,
+		PVP,
+		PVE,
+		AsyncPVP
+	}
+
+	/// <summary>
+	/// The level's match rules: which match is played, and, on the master, each player's
+	/// character made from CharacterTemplate at a starting spawn point, and brought back there
+	/// after its respawn delay while it may respawn.
+	/// </summary>
+	[Component("Game Specific/Gameplay/Gameplay")]
+	public class GameplayComponent : Component
+	{
+		public MatchType CurrentMatchType { get; set; }
+		public GameMode GameMode { get; set; }
+
+		/// <summary>
+		/// The template of the players' characters.
+		/// </summary>
+		public string CharacterTemplate { get; set; }
+
+		public override void OnUpdate()
+		{
+			base.OnUpdate();
+			if (!Authority.IsMaster(World))
+				return;
+			foreach (var player in World.EnumerateActiveComponents<PlayerComponent>().Where(x => x.CurrentCharacter == null))
+				SpawnCharacter(player);
+			foreach (var character in World.EnumerateActiveComponents<CharacterComponent>().Where(x => x.IsDead && x.CanRespawn && x.RespawnCount != 0 && World.TotalTime >= x.readyToSpawnTime))
+			{
+				var spawnPoint = FindSpawnPoint();
+				if (spawnPoint != null)
+					character.Respawn(spawnPoint.GameObject.WorldPosition, Facing(spawnPoint));
+			}
+		}
+
+		private void SpawnCharacter(PlayerComponent player)
+		{
+			var spawnPoint = FindSpawnPoint();
+			if (spawnPoint == null || string.IsNullOrEmpty(CharacterTemplate))
+				return;
+			var character = World.Root.AddGameObjectFromFile(CharacterTemplate, null, spawnPoint.GameObject.WorldPosition).GetComponent<CharacterComponent>();
+			if (character == null)
+				return;
+			character.HorizontalRotation = Facing(spawnPoint);
+			character.Player = player;
+		}
+
+		/// <summary>
+		/// The first starting spawn point with no living character on it, else the first one.
+		/// </summary>
+		private StartingSpawnPointComponent FindSpawnPoint()
+		{
+			var spawnPoints = World.EnumerateActiveComponents<StartingSpawnPointComponent>().ToList();
+			var living = World.EnumerateActiveComponents<CharacterComponent>().Where(x => !x.IsDead).ToList();
+			return spawnPoints.FirstOrDefault(p => living.All(c => c.GameObject.WorldPosition.DistanceSq(p.GameObject.WorldPosition) > 1f)) ?? spawnPoints.FirstOrDefault();
+		}
+
+		private static Angle Facing(StartingSpawnPointComponent spawnPoint)
+		{
+			var front = spawnPoint.GameObject.Front;
+			return Angle.FromRadians(GameMath.Atan2(front.X, front.Z));
+		}
+	}
+
+	public static class GameplaySceneExtentions
+	{
+		public static GameplayComponent GetGameplay(this World world)
+		{
+			return world.LevelComponents.GetComponent<GameplayComponent>();
+		}
+	}
+}

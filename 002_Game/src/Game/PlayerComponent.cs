@@ -1,0 +1,51 @@
+using System;
+using Ixtarex.Engine;
+
+namespace Game
+{
+	/// <summary>
+	/// One player of the match (the local one, another peer, or an AI's default player): its
+	/// squad, its cards and the character it currently plays.
+	/// </summary>
+	[Component("Game Specific/Player/Player")]
+	public class PlayerComponent : Component
+	{
+		private CharacterComponent currentCharacter;
+
+		public event EventHandler<CharacterComponent> CharacterRegisteredEvent;
+		public event EventHandler<CharacterComponent> CharacterUnregisteredEvent;
+		public event EventHandler<PlayerComponent> PlayerConnectionSetEvent;
+		public event Action PlayerDisconnected;
+
+		public SquadMemberComponent SquadMember => GetComponent<SquadMemberComponent>();
+
+		/// <summary>
+		/// The object under which the player's cards are made.
+		/// </summary>
+		public GameObject CardContainer => GameObject.GetChildByName("CardContainer", false) ?? GameObject.AddGameObject("CardContainer");
+
+		/// <summary>
+		/// Set by the character whose Player this is; registering and unregistering are announced.
+		/// </summary>
+		public CharacterComponent CurrentCharacter
+		{
+			get { return currentCharacter; }
+			internal set
+			{
+				var previous = currentCharacter;
+				if (!NotifySet(ref currentCharacter, value))
+					return;
+				if (previous != null)
+					CharacterUnregisteredEvent?.Invoke(this, previous);
+				if (value != null)
+					CharacterRegisteredEvent?.Invoke(this, value);
+			}
+		}
+
+		public override void OnStop()
+		{
+			base.OnStop();
+			PlayerDisconnected?.Invoke();
+		}
+	}
+}
