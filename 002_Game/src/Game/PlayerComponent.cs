@@ -20,6 +20,12 @@ namespace Game
 		public SquadMemberComponent SquadMember => GetComponent<SquadMemberComponent>();
 
 		/// <summary>
+		/// The player's profile: the one on the player's object, else, for the local player, the
+		/// World's profile; null for a player whose profile this peer does not hold.
+		/// </summary>
+		public PlayerProfileComponent Profile => GetComponent<PlayerProfileComponent>() ?? (World.LevelComponents.GetComponent<MultiplayerComponent>()?.MyPlayer == this ? World.GetProfileComponent() : null);
+
+		/// <summary>
 		/// The object under which the player's cards are made.
 		/// </summary>
 		public GameObject CardContainer => GameObject.GetChildByName("CardContainer", false) ?? GameObject.AddGameObject("CardContainer");
