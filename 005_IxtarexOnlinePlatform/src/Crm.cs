@@ -48,6 +48,11 @@ namespace Ixtarex.OnlinePlatform
             return GetUserComponentAsync<T>(OwnFedId, ct);
         }
 
+        public Task<T> GetUserComponentAsync<T>(Credential fedId, CancellationToken ct) where T : class
+        {
+            return GetUserComponentAsync<T>(fedId.ToString(), ct);
+        }
+
         /// <summary>
         /// The user's component of type T, once the user entity has it.
         /// </summary>

@@ -17,5 +17,12 @@ namespace Game
         }
 
         public string Id { get; set; }
+
+        /// <summary>
+        /// What the completion counts, and the count that completes it.
+        /// </summary>
+        public MainTracker TrackerMain { get; set; }
+        public string TrackerAlt { get; set; }
+        public int Parameter { get; set; }
     }
 }

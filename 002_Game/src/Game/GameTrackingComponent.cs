@@ -23,5 +23,13 @@ namespace Game
         public enum ItemName
         {
         }
+
+        /// <summary>
+        /// What the tracking records of a live event: its id and revision.
+        /// </summary>
+        public static object GetTleInfo(TimeLimitedEvent tle)
+        {
+            return new { id = tle.Id, revision = tle.Revision };
+        }
     }
 }

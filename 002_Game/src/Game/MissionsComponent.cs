@@ -101,6 +101,7 @@ namespace Game
                 {
                     arguments.Add("gameMode", operation.GameMode.ToInt());
                 }
+                UI?.DispatchEvent("DISPLAY_LOADING", arguments);
             }
         }
 

@@ -19,9 +19,9 @@ namespace Game
             }
         }
         /// <summary>
-        /// Left at 0 by the constructors that take no points argument.
+        /// OPERATION_NOT_PROCESSED by the constructors that take no points argument.
         /// </summary>
-        public int Points { get; set; }
+        public int Points { get; set; } = GameTimeLimitedEventsComponent.OPERATION_NOT_PROCESSED;
 
         public OperationData()
         {

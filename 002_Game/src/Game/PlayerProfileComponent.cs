@@ -13,9 +13,8 @@ namespace Game
     /// </summary>
     [Component("Game Specific/MetaGame/Player Profile")]
     [KeepInHeadlessMode]
-    public class PlayerProfileComponent : Component
+    public partial class PlayerProfileComponent : ProfileComponent
     {
-        public Credential FedId { get; set; }
         public string PlayerName { get; set; }
         public int PlayerLevel { get; set; } = 1;
         public int PlayerXP { get; set; }

@@ -1,4 +1,6 @@
+using System.Linq;
 using Ixtarex.Engine;
+using Ixtarex.OnlinePlatform;
 
 namespace Game
 {
@@ -23,6 +25,14 @@ namespace Game
         public static PlayerProfileComponent GetProfileComponent(this World world, RemoteSource source = null)
         {
             return world.GetGlobalComponent<PlayerProfileComponent>();
+        }
+
+        /// <summary>
+        /// The profile of the player with that FedId, or null when the world holds none.
+        /// </summary>
+        public static PlayerProfileComponent GetProfileComponent(this World world, Credential fedId)
+        {
+            return world.Root.AllComponents.OfType<PlayerProfileComponent>().FirstOrDefault(x => x.FedId == fedId);
         }
     }
 }

@@ -39,6 +39,14 @@ namespace Game
         }
 
         /// <summary>
+        /// A copy of the item, to claim without changing the item itself.
+        /// </summary>
+        public RewardItem Clone()
+        {
+            return (RewardItem)MemberwiseClone();
+        }
+
+        /// <summary>
         /// Gives the reward to the player. The base item gives nothing.
         /// </summary>
         public virtual void Claim(World world, PlayerProfileComponent profile)

@@ -86,7 +86,7 @@ namespace Game
 
                     if (allMilestoneClaimable)
                     {
-                        e.Profile.TLContractData.IsFinished = false;
+                        e.Profile.TLContractData.IsFinished = true;
                         OnTLCCompleted?.Invoke(this, e.Profile);
                     }
                 }
@@ -660,6 +660,7 @@ namespace Game
 
             // The milestone is marked claimed only after all its rewards are granted.
             ms.Claimed = true;
+            result.Result = RequestResultEnum.NO_ERROR;
 
             return result;
         }

@@ -3,12 +3,13 @@
 // by name, and writes each event the game dispatches to the UI as one line "ui: <event> <args>".
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 
 namespace Ixtarex.Engine
 {
-    public class UIComponent : Component
+    public partial class UIComponent : Component
     {
         private readonly Dictionary<string, Delegate> nativeFunctions = new Dictionary<string, Delegate>();
 
@@ -31,7 +32,8 @@ namespace Ixtarex.Engine
 
         /// <summary>
         /// Calls a registered native function as the UI would, each text argument converted to the
-        /// parameter's type. A function that throws is logged as an error and answers null.
+        /// parameter's type; trailing arguments left out come as undefined (null, or zero). A
+        /// function that throws is logged as an error and answers null.
         /// </summary>
         public object CallNativeFunction(string name, params string[] args)
         {
@@ -39,9 +41,9 @@ namespace Ixtarex.Engine
             if (!nativeFunctions.TryGetValue(name, out function))
                 throw new ArgumentException("No native function '" + name + "' is registered", nameof(name));
             var parameters = function.Method.GetParameters();
-            if (args.Length != parameters.Length)
+            if (args.Length > parameters.Length)
                 throw new ArgumentException(name + " takes " + parameters.Length + " arguments", nameof(args));
-            var values = new object[args.Length];
+            var values = parameters.Select(x => x.ParameterType.IsValueType ? Activator.CreateInstance(x.ParameterType) : null).ToArray();
             for (var i = 0; i < args.Length; i++)
             {
                 var type = parameters[i].ParameterType;
