@@ -14,6 +14,7 @@ namespace Game.Host
         public static void Register()
         {
             World.LevelBuilders[Menu] = BuildMenu;
+            Match.Register();
         }
 
         /// <summary>The first level: the menu.</summary>

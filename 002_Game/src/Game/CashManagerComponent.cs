@@ -24,11 +24,23 @@ namespace Game
         public override void OnStart()
         {
             characterCache = World.GetCharacterCache();
+            characterCache.CharacterDeathEvent += OnCharacterDeath;
         }
 
         public override void OnStop()
         {
+            characterCache.CharacterDeathEvent -= OnCharacterDeath;
             characterCache = null;
+        }
+
+        /// <summary>
+        /// The killed character's kill reward goes to its killer's cash; a suicide earns nothing.
+        /// </summary>
+        private void OnCharacterDeath(object sender, CharacterDeathEventArgs e)
+        {
+            var reward = e.Character.GetComponent<CashRewardComponent>();
+            if (reward != null && e.Killer != e.Character.Player && e.Killer.GetComponent<CashComponent>() != null)
+                ProcessTransaction(this, new CashManagerEvent(e.Killer, reward.KillCashReward, CashManagerEvent.CashChangeReason.Kill, null));
         }
 #endregion
 

@@ -1,0 +1,78 @@
+using Ixtarex.Engine;
+
+namespace Game.Host
+{
+    /// <summary>
+    /// The match level and the templates a match makes, built in code as the engine would build
+    /// them from their files: the level's components, its starting spawn points, the local player,
+    /// and the character and weapon templates.
+    /// </summary>
+    public static class Match
+    {
+        public const string Level = "Levels/Match/Match.level";
+        public const string CharacterTemplate = "Templates/Characters/Character.tx";
+        public const string SmgTemplate = "Templates/Weapons/SMG.tx";
+        public const string RifleTemplate = "Templates/Weapons/Rifle.tx";
+
+        public static void Register()
+        {
+            World.LevelBuilders[Level] = Build;
+            GameObject.TemplateBuilders[CharacterTemplate] = BuildCharacter;
+            GameObject.TemplateBuilders[SmgTemplate] = BuildWeapon;
+            GameObject.TemplateBuilders[RifleTemplate] = BuildWeapon;
+        }
+
+        private static void Build(World world)
+        {
+            var level = world.LevelComponents;
+            var multiplayer = level.AddComponent<MultiplayerComponent>();
+            var gameplay = level.AddComponent<GameplayComponent>();
+            gameplay.CurrentMatchType = MatchType.TeamDeathMatch;
+            gameplay.GameMode = GameMode.PVP;
+            gameplay.CharacterTemplate = CharacterTemplate;
+            level.AddComponent<CharacterCacheComponent>();
+            level.AddComponent<CashManagerComponent>();
+            level.AddComponent<AnnouncerComponent>();
+            level.AddComponent<WeaponCollisionsProtectionCache>();
+            level.AddComponent<GameInputManagerComponent>();
+
+            world.Root.AddGameObject("SpawnPoint1").AddComponent<StartingSpawnPointComponent>();
+            world.Root.AddGameObject("SpawnPoint2").AddComponent<StartingSpawnPointComponent>().GameObject.WorldPosition = new Vector3(6, 0, 0);
+
+            var player = world.Root.AddGameObject("LocalPlayer");
+            multiplayer.MyPlayer = player.AddComponent<PlayerComponent>();
+            player.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
+            player.AddComponent<CashComponent>();
+        }
+
+        /// <summary>
+        /// A character: the character with the components it looks up, its merc, the cash its
+        /// killer earns, and its body's collider.
+        /// </summary>
+        private static void BuildCharacter(GameObject go)
+        {
+            go.AddComponent<HealthComponent>();
+            go.AddComponent<HealthRegenComponent>();
+            go.AddComponent<CharacterInputComponent>();
+            go.AddComponent<CharacterControllerComponent>();
+            go.AddComponent<CharacterAnimatorComponent>();
+            go.AddComponent<CharacterRigComponent>();
+            go.AddComponent<SquadMemberComponent>();
+            go.AddComponent<MercIdentifierComponent>().Id = 12;
+            var reward = go.AddComponent<CashRewardComponent>();
+            reward.KillCashReward = 100;
+            reward.AssistCashReward = 50;
+            go.AddComponent<CharacterComponent>();
+            var body = go.AddGameObject("Body");
+            body.LocalPosition = new Vector3(0, 0.9f, 0);
+            body.AddComponent<PhysicsObjectComponent>().Mask = CollisionMask.Character | CollisionMask.Component;
+            body.GetComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(0.4f, 0.9f, 0.4f);
+        }
+
+        private static void BuildWeapon(GameObject go)
+        {
+            go.AddComponent<WeaponComponent>();
+            go.AddGameObject("Firepoint").LocalPosition = new Vector3(0, 1.5f, 0.6f);
+        }
+    }
+}

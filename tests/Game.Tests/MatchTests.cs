@@ -1,0 +1,269 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Game.Host;
+using Ixtarex.Aspects;
+using Ixtarex.Engine;
+using Ixtarex.Util;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The character and match core, run in the start's match level.
+    /// </summary>
+    public class MatchTests : IDisposable
+    {
+        private readonly World world;
+        private readonly PlayerComponent player;
+
+        public MatchTests()
+        {
+            world = Program.Start();
+            world.LoadLevelFromFile(Match.Level, CancellationToken.None);
+            Program.Execute(world, "tick 2", Console.Out);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
+        }
+
+        public void Dispose()
+        {
+            world.Dispose();
+        }
+
+        private CharacterComponent Character => player.CurrentCharacter;
+
+        /// <summary>A second character, of another team, spawned from the same template.</summary>
+        private CharacterComponent SpawnEnemy(Vector3 position)
+        {
+            var enemyPlayer = world.Root.AddGameObject("Enemy");
+            enemyPlayer.AddComponent<PlayerComponent>();
+            enemyPlayer.AddComponent<SquadMemberComponent>().SquadName = "TeamB";
+            enemyPlayer.AddComponent<CashComponent>();
+            Program.Execute(world, "tick 2", Console.Out);
+            var enemy = enemyPlayer.GetComponent<PlayerComponent>().CurrentCharacter;
+            enemy.Respawn(position, Angle.Zero);
+            return enemy;
+        }
+
+        private static Damage Bullet(PlayerComponent inflictor, float amount, Damage.Type type = Damage.Type.Bullet)
+        {
+            return new Damage(inflictor, null, amount, type, Vector3.Zero, Vector3.Front, BodyPart.Body, -1);
+        }
+
+        [Fact]
+        public void PlayerCharacterSpawnsAtStartingSpawnPointAndIsCached()
+        {
+            var spawnPoint = world.Root.GetChildByName("SpawnPoint1").GetComponent<StartingSpawnPointComponent>();
+            Assert.NotNull(Character);
+            Assert.Equal(spawnPoint.GameObject.WorldPosition, Character.GameObject.WorldPosition);
+            Assert.Same(Character.GameObject, world.LevelComponents.GetComponent<MultiplayerComponent>().MyCharacter);
+            Assert.Contains(world.GetCharacterCache().Characters, x => x.Character == Character);
+            Assert.True(Character.IsSpawned && Character.IsOwner && !Character.IsDead);
+            Assert.Equal("TeamA", Character.SquadName);
+        }
+
+        [Fact]
+        public void DamageKillsRaisesDeathAndRespawns()
+        {
+            var enemy = SpawnEnemy(new Vector3(3, 0, 0));
+            CharacterDeathEventArgs death = null;
+            world.AddHandler(CharacterComponent.CharacterDeathEvent, (object s, CharacterDeathEventArgs e) => death = e);
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 30));
+            Assert.Equal(70, Character.HealthAmount);
+
+            Character.Health.AddDamageOverride(new DefenseDomeDamageOverride());
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 30, Damage.Type.Fire));
+            Assert.Equal(70, Character.HealthAmount);
+
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 100));
+            Assert.True(Character.IsDead);
+            Assert.Same(enemy.Player, death.Killer);
+
+            Character.RespawnCount = 1;
+            Program.Execute(world, "tick 100", Console.Out);
+            Assert.False(Character.IsDead);
+            Assert.Equal(100, Character.HealthAmount);
+            Assert.Equal(0, Character.RespawnCount);
+
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 100));
+            Program.Execute(world, "tick 100", Console.Out);
+            Assert.True(Character.IsDead);
+        }
+
+        [Fact]
+        public void FriendlyFireAndDeathOverrides()
+        {
+            var mate = SpawnEnemy(new Vector3(3, 0, 0));
+            mate.Player.SquadMember.SquadName = "TeamA";
+            mate.SquadMember.SquadName = "TeamA";
+            Character.Health.ApplyDamage(Bullet(mate.Player, 50));
+            Assert.Equal(100, Character.HealthAmount);
+
+            var keepHalf = new KeepHalf();
+            Character.Health.AddDeathOverride(keepHalf);
+            Character.Health.ApplyDamage(Bullet(null, 500));
+            Assert.Equal(50, Character.HealthAmount);
+            Character.Health.RemoveDeathOverride(keepHalf);
+            Character.Health.ApplyDamage(Bullet(null, 500));
+            Assert.False(Character.Health.Alive);
+            Character.Health.Heal(new Healing(null, 10, Healing.Type.Pistol));
+            Assert.Equal(0, Character.HealthAmount);
+        }
+
+        private class KeepHalf : IDeathOverride
+        {
+            public Healing OverrideDeath(HealthComponent health, Damage damage, Healing healing)
+            {
+                return new Healing(health.GameObject, health.Max / 2, Healing.Type.LastStand);
+            }
+        }
+
+        [Fact]
+        public void WeaponShootsTheCharacterInFrontAndReloads()
+        {
+            var enemy = SpawnEnemy(new Vector3(0, 0, 5));
+            var weapon = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
+            weapon.DamageMin = weapon.DamageMax = 10;
+            weapon.MagazineSize = weapon.Ammo = 3;
+            Character.WantToFire = true;
+            Program.Execute(world, "tick 30", Console.Out);
+            Assert.Equal(new object[] { 3, 0, 70f }, new object[] { weapon.ShotCount, weapon.Ammo, enemy.HealthAmount });
+
+            Character.WantToFire = false;
+            Character.WantToReload = true;
+            Program.Execute(world, "tick 70", Console.Out);
+            Assert.Equal(3, weapon.Ammo);
+            Assert.False(weapon.Reload());
+        }
+
+        [Fact]
+        public void PointOfViewGivesTheMercsDefaultWeapon()
+        {
+            PointOfViewChangedArgs changed = null;
+            var applied = 0;
+            Character.PointOfViewChangedEvent += (s, e) => changed = e;
+            Character.ApplySetPointOfViewEvent.Add((config, ct) => { applied++; return System.Threading.Tasks.Task.CompletedTask; });
+            Assert.True(Character.SetPointOfView(new PointOfViewConfig(PointOfView.ThirdPerson), true, CancellationToken.None).Result);
+            Assert.Equal(Match.SmgTemplate, Character.CurrentWeapon.GameObject.Template.SourceName);
+            Assert.Equal(PointOfView.FirstPerson, Character.CurrentWeapon.PointOfView);
+            Assert.Equal(PointOfView.FirstPerson, changed.PointOfView);
+            Assert.Equal(1, applied);
+        }
+
+        [Fact]
+        public void PointOfViewAnswersFalseWithoutPlayerMercOrProfile()
+        {
+            var character = Character;
+            character.GetComponent<MercIdentifierComponent>().Id = 99;
+            Assert.False(character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, CancellationToken.None).Result);
+            character.GetComponent<MercIdentifierComponent>().Id = 12;
+            character.Player = null;
+            Assert.False(character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, CancellationToken.None).Result);
+            Assert.Null(character.CurrentWeapon);
+        }
+
+        [Fact]
+        public void CharacterFastAccessReadsMembers()
+        {
+            var type = typeof(CharacterComponent);
+            var health = FastAccess.GetFastToken(type, type.GetField("health", BindingFlags.Instance | BindingFlags.NonPublic));
+            var id = FastAccess.GetFastToken(type, type.GetProperty("CharacterID"));
+            Assert.Equal(new[] { 45, 128 }, new[] { health, id });
+            Assert.Same(Character.Health, ((IFastAccess)Character).GetFastValue(health));
+            Assert.Equal(Character.CharacterID, ((IFastAccess)Character).GetFastValue(id));
+            Assert.Throws<FastAccessException>(() => ((IFastAccess)Character).GetFastValue(273, 0));
+        }
+
+        [Fact]
+        public void CashTransactionsAndKillReward()
+        {
+            var cashManager = world.LevelComponents.GetComponent<CashManagerComponent>();
+            var cash = player.GetComponent<CashComponent>();
+            Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, 40, CashManagerEvent.CashChangeReason.Capture, null)));
+            Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -50, CashManagerEvent.CashChangeReason.CardUsed, null)));
+            Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -30, CashManagerEvent.CashChangeReason.CardUsed, null)));
+            Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(null, 10, CashManagerEvent.CashChangeReason.Kill, null)));
+            Assert.Equal(new[] { 10, 40 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+
+            var enemy = SpawnEnemy(new Vector3(3, 0, 0));
+            enemy.Health.ApplyDamage(Bullet(player, 200));
+            Assert.Equal(110, cash.CashAmount);
+            Character.Health.ApplyDamage(Bullet(null, 200));
+            Assert.Equal(110, cash.CashAmount);
+
+            cashManager.ResetPlayerCash();
+            Assert.Equal(new[] { 0, 140 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+        }
+
+        [Fact]
+        public void WeaponPropertyModifierAppliesToWeaponStats()
+        {
+            var damage = PropertyReference.FromName(typeof(WeaponComponent), "DamageMax");
+            var magazine = PropertyReference.FromName(typeof(WeaponComponent), "MagazineSize");
+            var percent = new WeaponPropertyModifier("DamageMax", "0.1", WeaponPropertyModifier.ModifyAction.Percentage);
+            Assert.True(percent.CanApplyTo(damage));
+            Assert.False(percent.CanApplyTo(PropertyReference.FromName(typeof(WeaponComponent), "FireBlanks")));
+            object total = 100f;
+            percent.Apply(damage, 100f, ref total);
+            percent.Apply(damage, 100f, ref total);
+            Assert.Equal(121f, (float)total, 3);
+            object size = 30;
+            new WeaponPropertyModifier("MagazineSize", 5, WeaponPropertyModifier.ModifyAction.Absolute).Apply(magazine, 30, ref size);
+            new WeaponPropertyModifier("MagazineSize", "0.5", WeaponPropertyModifier.ModifyAction.Percentage).Apply(magazine, 30, ref size);
+            Assert.Equal(53, size);
+            new WeaponPropertyModifier("MagazineSize", "x", WeaponPropertyModifier.ModifyAction.Replace).Apply(magazine, 30, ref size);
+            Assert.Equal(53, size);
+            new WeaponPropertyModifier("MagazineSize", "12", WeaponPropertyModifier.ModifyAction.Replace).Apply(magazine, 30, ref size);
+            Assert.Equal(12, size);
+        }
+
+        private class RifleOnly : WeaponCollisionsProtectionComponent
+        {
+            public override bool CanCollideWith(WeaponComponent weapon) => weapon.GameObject.Template?.SourceName == Match.RifleTemplate;
+        }
+
+        [Fact]
+        public void WeaponCollisionsProtectionFiltersColliders()
+        {
+            var cache = world.LevelComponents.GetComponent<WeaponCollisionsProtectionCache>();
+            var wall = world.Root.AddGameObject("Wall");
+            var wallCollider = wall.AddGameObject("Brick").AddComponent<PhysicsObjectComponent>();
+            var open = world.Root.AddGameObject("Open").AddComponent<PhysicsObjectComponent>();
+            var protection = wall.AddComponent(new RifleOnly());
+            world.Update();
+            var smg = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, false);
+            var rifle = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.RifleTemplate }, false);
+            Assert.Equal(new[] { false, true, true }, new[] { cache.CanCollideWith(wallCollider, smg), cache.CanCollideWith(wallCollider, rifle), cache.CanCollideWith(open, smg) });
+            wall.RemoveComponent(protection);
+            Assert.True(cache.CanCollideWith(wallCollider, smg));
+        }
+
+        [Fact]
+        public void MatchResultFindsPlayerByFedId()
+        {
+            var result = new TeamDeathMatchResult();
+            var other = SpawnEnemy(Vector3.Zero).Player;
+            result.PlayerMatchResults.Add(new PlayerMatchResult { Player = other });
+            result.PlayerMatchResults.Add(new PlayerMatchResult { Player = player });
+            Assert.Same(player, result.FindResult(world.GetProfileComponent()).Player);
+            Assert.Null(result.FindResult(null));
+            result.PlayerMatchResults.RemoveAt(1);
+            Assert.Null(result.FindResult(world.GetProfileComponent()));
+        }
+
+        [Fact]
+        public void SetPointOfViewEventRunsCallbacksInOrderOnce()
+        {
+            var calls = "";
+            var evt = new SetPointOfViewEvent();
+            Func<PointOfViewConfig, CancellationToken, System.Threading.Tasks.Task> first = (c, ct) => { calls += "1"; return System.Threading.Tasks.Task.CompletedTask; };
+            evt.Add(first);
+            evt.Add((c, ct) => { calls += "2"; evt.Remove(first); return System.Threading.Tasks.Task.CompletedTask; });
+            Assert.Throws<InvalidOperationException>(() => evt.Add(first));
+            evt.InvokeAsync(new PointOfViewConfig(PointOfView.FirstPerson), CancellationToken.None).Wait();
+            evt.InvokeAsync(new PointOfViewConfig(PointOfView.FirstPerson), CancellationToken.None).Wait();
+            Assert.Equal("122", calls);
+        }
+    }
+}
