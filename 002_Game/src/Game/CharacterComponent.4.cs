@@ -131,7 +131,7 @@ namespace Game
 		private Component visComp;
 		private Component debugComp;
 		private bool forceFire;
-		private Component mercsComponent;
+		private MercsComponent mercsComponent;
 		private MultiplayerComponent multiplayer;
 		private bool isTaggable = true;
 		public event EventHandler CharacterTagAvailabilityChanged;
@@ -477,6 +477,7 @@ namespace Game
 			aim = GetComponent<IWeaponAim>();
 			multiplayer = World.LevelComponents.GetComponent<MultiplayerComponent>();
 			characterCache = World.GetCharacterCache();
+			mercsComponent = World.GetMetaGame()?.GetComponent<MercsComponent>();
 			csm = new CharacterStateMachine();
 			postSwapTimer = new SceneTimer(World);
 			temporaryUnzoomTimer = new SceneTimer(World);
