@@ -22,6 +22,7 @@ namespace Game.Host
         {
             world.LevelComponents.AddComponent<GameInputManagerComponent>();
             MetaGame.Build(world);
+            LiveEvents.Build(world);
             Online.BuildScene(world);
         }
     }
