@@ -25,9 +25,10 @@ namespace Ixtarex.Engine
     }
 
     /// <summary>
-    /// A behaviour attached to a GameObject. The World calls OnCreate once, then OnStart while the
-    /// component is enabled on an active object, OnUpdate and OnPostUpdate each frame, OnStop when it
-    /// is disabled, and OnDestroy when its object is destroyed.
+    /// A behaviour attached to a GameObject. The World calls OnCreate once, then OnStart once the
+    /// component is enabled on an active object, OnUpdate and OnPostUpdate each frame while it is
+    /// enabled, OnStop when its object is disabled, and OnDestroy when its object is destroyed.
+    /// Disabling the component itself only pauses its updates.
     /// </summary>
     public abstract partial class Component : IFastAccess
     {
@@ -49,8 +50,6 @@ namespace Ixtarex.Engine
                 if (enabled == value)
                     return;
                 enabled = value;
-                if (!value)
-                    Stop();
                 OnPropertyChanged(nameof(Enabled));
             }
         }
@@ -83,6 +82,7 @@ namespace Ixtarex.Engine
                 return false;
             field = value;
             OnPropertyChanged(propertyName);
+            PropertyChanged?.Invoke(this, propertyName);
             return true;
         }
 
@@ -92,6 +92,8 @@ namespace Ixtarex.Engine
                 return;
             IsCreated = true;
             OnCreate();
+            if (IsActive)
+                OnActivate();
         }
 
         internal void Start()

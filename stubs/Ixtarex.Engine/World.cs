@@ -81,8 +81,11 @@ namespace Ixtarex.Engine
             var all = Root.AllComponentsOfSubtree();
             foreach (var component in all.Where(x => !x.IsCreated && !x.IsDestroyed))
                 component.Create();
-            foreach (var component in all.Where(x => !x.IsStarted && x.IsActive && !x.IsDestroyed))
+            var starting = all.Where(x => !x.IsStarted && x.IsActive && !x.IsDestroyed).ToList();
+            foreach (var component in starting)
                 component.Start();
+            foreach (var component in starting.Where(x => x.IsStarted))
+                component.OnPostStart();
             foreach (var component in all.Where(x => x.IsStarted && x.IsActive))
                 component.OnUpdate();
             foreach (var component in all.Where(x => x.IsStarted && x.IsActive))

@@ -96,7 +96,7 @@ namespace Game.Tests
                 var crm = world.CRM.GetUserComponent<CRMComponent>();
                 var popups = world.CRM.GetUserComponent<PopUpsComponent>();
                 var events = Watch(popups);
-                popups.Enabled = false;
+                popups.GameObject.RemoveComponent(popups);
 
                 var action = Popup("campaign-5", "welcome");
                 crm.TriggerPointcut("main_menu", action);

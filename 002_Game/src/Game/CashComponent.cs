@@ -39,6 +39,15 @@ namespace Game
             }
         }
 
+        /// <summary>
+        /// The elixir (the match cash) the player gets to: adding to it adds cash.
+        /// </summary>
+        public int TargetElixirAmount
+        {
+            get { return CashAmount; }
+            set { CashAmount = value; }
+        }
+
         [SyncReliable]
         public int TotalCashObtained
         {

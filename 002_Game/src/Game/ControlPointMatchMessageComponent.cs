@@ -1,5 +1,5 @@
 using Ixtarex.Engine;
-using static Game.TeamGame;
+using Game.TeamGame;
 
 namespace Game
 {

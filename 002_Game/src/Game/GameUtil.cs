@@ -5,7 +5,7 @@ namespace Game
 	/// <summary>
 	/// Shared helpers of the match.
 	/// </summary>
-	public static class GameUtil
+	public static partial class GameUtil
 	{
 		/// <summary>
 		/// The level object that holds the abilities' effects.

@@ -26,7 +26,7 @@ namespace Game
 	/// after its respawn delay while it may respawn.
 	/// </summary>
 	[Component("Game Specific/Gameplay/Gameplay")]
-	public class GameplayComponent : Component
+	public partial class GameplayComponent : Component
 	{
 		public MatchType CurrentMatchType { get; set; }
 		public GameMode GameMode { get; set; }

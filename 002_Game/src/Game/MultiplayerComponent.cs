@@ -9,7 +9,7 @@ namespace Game
 	/// connection) and its character.
 	/// </summary>
 	[Component("Game Specific/Multiplayer/Multiplayer")]
-	public class MultiplayerComponent : Component
+	public partial class MultiplayerComponent : Component
 	{
 		public PlayerComponent MyPlayer { get; set; }
 

@@ -8,7 +8,7 @@ namespace Game
 	/// squad, its cards and the character it currently plays.
 	/// </summary>
 	[Component("Game Specific/Player/Player")]
-	public class PlayerComponent : Component
+	public partial class PlayerComponent : Component
 	{
 		private CharacterComponent currentCharacter;
 

@@ -1,3 +1,4 @@
+using Ixtarex.Engine;
 using Ixtarex.Sequences;
 using Ixtarex.Util;
 using Game.Scripting;

@@ -198,7 +198,7 @@ namespace Game
                         String equiv = listResult[idx].Key;
                         String star = replacements[equiv];                        
                         var valsTpls = this.starToTpl[star];
-                        int idxCost = rnd.Next(0, valsTpls.Count-1);
+                        int idxCost = rnd.Next(0, valsTpls.Count);
                         String newTpl = valsTpls[idxCost];
                         totalCost -= this.dicoTemplaceCost[equiv].cost;
                         totalCost += this.dicoTemplaceCost[newTpl].cost;
@@ -224,7 +224,7 @@ namespace Game
                             var valsCost_valsTpls = this.maxCostStar[currStar];
                             int maxCost = valsCost_valsTpls.Key;
                             var valsTpls = valsCost_valsTpls.Value;
-                            int idxCost = rnd.Next(0, valsTpls.Count - 1);
+                            int idxCost = rnd.Next(0, valsTpls.Count);
                             String newTpl = valsTpls[idxCost];
                             totalCost -= this.dicoTemplaceCost[currTemplate].cost;
                             totalCost += this.dicoTemplaceCost[newTpl].cost;
@@ -267,7 +267,7 @@ namespace Game
                     {
                         SpawnInfo costTpl;
                         if (!this.dicoTemplaceCost.TryGetValue(s_i.Key, out costTpl))
-                            Log.Warning("TEMPLATE NOT DEFINED IN SPAWNING COST : " + s_i.Key);
+                            Ixtarex.Engine.Log.Warning("TEMPLATE NOT DEFINED IN SPAWNING COST : " + s_i.Key);
                         else itemCost = costTpl.cost;
                     }
                     else
@@ -870,8 +870,8 @@ namespace Game
 							{
 								// Per-wave thresholds are copied into the component-level
 								// properties that OnDeath reads.
-								this.RemainingBotsBeforeNextWave_absolute = this.rounds[iRound_present].waves[iWave_present].remainingBotsBeforeNextWave_absolute;
-								this.WeaponHandicap = rounds[iRound_present].waves[iWave_present].weaponHandicap;
+								this.RemainingBotsBeforeNextWave_absolute = this.rounds[iRound_toSpawn].waves[iWave_toSpawn].remainingBotsBeforeNextWave_absolute;
+								this.WeaponHandicap = rounds[iRound_toSpawn].waves[iWave_toSpawn].weaponHandicap;
 								String id = rounds[iRound_toSpawn].waves[iWave_toSpawn].constraintsResult[iSoldierInWave_toSpawn];
 								SpawnInfo spawnInfo = this.dico_IdEquipedSoldier_SpawnInfo[id];
 
@@ -1022,7 +1022,7 @@ namespace Game
 				if (d2 >= spawnDistanceToPlayer_Min2 && d2 <= spawnDistanceToPlayer_Max2)
 					goodCandidates.Add(sp);
 			}
-			int idx = rnd.Next(0, goodCandidates.Count - 1);
+			int idx = rnd.Next(0, goodCandidates.Count);
 			return goodCandidates[idx];
 		}
 		
@@ -1256,7 +1256,7 @@ namespace Game
 					}
                     else
                     {
-						Log.Error("Undefined wave constraints : " + constraints);
+						Log.Error("Undefined wave constraints : " + waveType);
 						return false;
                     }
 

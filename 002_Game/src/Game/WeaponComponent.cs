@@ -67,7 +67,7 @@ namespace Game
 	/// the magazine empties and Reload refills it after ReloadDuration.
 	/// </summary>
 	[Component("Game Specific/Weapon/Weapon")]
-	public class WeaponComponent : Component
+	public partial class WeaponComponent : Component
 	{
 		/// <summary>
 		/// Something that holds a weapon in hand.

@@ -64,12 +64,12 @@ namespace Game
         #region IsInsideZone
         /// <summary>
         /// Inside means from 0.5 below to 2 above the zone origin in height, and strictly within
-        /// the radius; at radius 5, a point 5 units away is outside.
+        /// the radius across the ground; at radius 5, a point 5 units away is outside.
         /// </summary>
         public override bool IsInsideZone(Vector3 position)
         {
             var heightDif = position.Y - GameObject.WorldPosition.Y;
-            return heightDif < 2 && heightDif > -0.5f && position.DistanceSq(GameObject.WorldPosition) < radiusSquare;
+            return heightDif < 2 && heightDif > -0.5f && position.Distance2DSq(GameObject.WorldPosition) < radiusSquare;
         }
         #endregion
 

@@ -1,6 +1,7 @@
 // Stand-in for the Ixtarex engine's Database (not the engine's source): the game's tables, read
 // from the CSV files of 002_Game/data (copied next to the program as data/). One file is one
 // table: its name is the file name, its first line the field names, an empty cell reads null.
+// As in a spreadsheet, a cell holding a whole number reads as an int, another number as a double.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,7 +19,7 @@ namespace Ixtarex.Engine
         /// </summary>
         public class Table
         {
-            public Table(string name, List<string> fields, List<object[]> rows)
+            public Table(string name, string[] fields, List<object[]> rows)
             {
                 Name = name;
                 Fields = fields;
@@ -26,13 +27,13 @@ namespace Ixtarex.Engine
             }
 
             public string Name { get; private set; }
-            public List<string> Fields { get; private set; }
+            public string[] Fields { get; private set; }
             public List<object[]> Rows { get; private set; }
 
             /// <summary>The index of a field, or -1 when the table has no such field.</summary>
             public int GetFieldIndex(string field)
             {
-                return Fields.IndexOf(field);
+                return Array.IndexOf(Fields, field);
             }
         }
 
@@ -44,14 +45,25 @@ namespace Ixtarex.Engine
             foreach (var path in Directory.GetFiles(folder, "*.csv"))
             {
                 var lines = File.ReadAllLines(path).Where(x => x.Trim().Length > 0).ToList();
-                var fields = lines[0].Split(',').Select(x => x.Trim()).ToList();
+                var fields = lines[0].Split(',').Select(x => x.Trim()).ToArray();
                 var rows = lines.Skip(1)
-                    .Select(line => line.Split(',').Select(x => x.Trim()).Select(x => x.Length == 0 ? null : (object)x).ToArray())
-                    .Select(cells => cells.Length < fields.Count ? cells.Concat(new object[fields.Count - cells.Length]).ToArray() : cells)
+                    .Select(line => line.Split(',').Select(x => x.Trim()).Select(x => x.Length == 0 ? null : Cell(x)).ToArray())
+                    .Select(cells => cells.Length < fields.Length ? cells.Concat(new object[fields.Length - cells.Length]).ToArray() : cells)
                     .ToList();
                 var name = Path.GetFileNameWithoutExtension(path);
                 Tables[name] = new Table(name, fields, rows);
             }
+        }
+
+        private static object Cell(string text)
+        {
+            int whole;
+            double number;
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
+                return whole;
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                return number;
+            return text;
         }
 
         /// <summary>The game's database, read once from the data folder next to the program.</summary>

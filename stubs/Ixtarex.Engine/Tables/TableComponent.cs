@@ -30,7 +30,7 @@ namespace Ixtarex.Engine
     }
 
     /// <summary>A table component whose table names are set as its properties.</summary>
-    public class PropertyTableComponent : TableComponent
+    public partial class PropertyTableComponent : TableComponent
     {
     }
 }

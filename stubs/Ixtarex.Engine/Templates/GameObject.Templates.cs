@@ -1,6 +1,7 @@
 // Stand-in for the Ixtarex engine's template instancing (not the engine's source): no template
 // file is read. The start registers in code, under each template path, what the template holds
-// (TemplateBuilders); instancing makes a child object and lets that builder fill it. A template
+// (TemplateBuilders); instancing makes a child object, lets that builder fill it and creates its
+// components (OnCreate), which start with the next frame. A template
 // that nothing registers (art: meshes, VFX) gives an empty object and one log line.
 using System;
 using System.Collections.Generic;
@@ -47,6 +48,8 @@ namespace Ixtarex.Engine
                 go.WorldPosition = position.Value;
             if (rotation.HasValue)
                 go.WorldRotation = rotation.Value;
+            foreach (var component in go.AllComponentsOfSubtree())
+                component.Create();
             if ((createOptions & CreateOptions.AutostartComponents) != 0 && go.Active)
             {
                 foreach (var component in go.AllComponentsOfSubtree())
