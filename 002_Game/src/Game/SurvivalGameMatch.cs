@@ -22,7 +22,7 @@ namespace Game
 		public override void OnPostStart()
 		{
 			base.OnPostStart();
-			waveSystem = World.EnumerateActiveComponents<WaveSystemComponent>().FirstOrDefault();
+			waveSystem = World.GetGlobalComponent<WaveSystemComponent>();
 			if (waveSystem == null)
 				return;
 			waveSystem.RoundEndedEvent += OnRoundEnded;

@@ -11,7 +11,7 @@ namespace Game
 		/// </summary>
 		public void UpdateDamageMultiplier()
 		{
-			var waveSystem = World.EnumerateActiveComponents<WaveSystemComponent>().FirstOrDefault();
+			var waveSystem = World.GetGlobalComponent<WaveSystemComponent>();
 			DamageMultiplier.BaseValue = waveSystem != null ? waveSystem.WeaponHandicap : 1f;
 		}
 	}
