@@ -4,18 +4,6 @@ using System;
 
 namespace Ixtarex.Engine
 {
-    /// <summary>Shows a block or component property in the editor only while the named bool member is true.</summary>
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
-    public class VisibleIfAttribute : Attribute
-    {
-        public VisibleIfAttribute(string memberName)
-        {
-            MemberName = memberName;
-        }
-
-        public string MemberName { get; private set; }
-    }
-
     /// <summary>A property the editor draws as a radius around the object.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class RadiusAttribute : Attribute
