@@ -49,7 +49,7 @@ namespace Ixtarex.Engine
         public Quaternion WorldRotation
         {
             get { return Parent == null ? LocalRotation : Parent.WorldRotation * LocalRotation; }
-            set { LocalRotation = Parent == null ? value : Parent.WorldRotation.Inverse * value; }
+            set { LocalRotation = Parent == null ? value : Parent.WorldRotation.Inverse() * value; }
         }
 
         public Vector3 Front { get { return WorldRotation * Vector3.Front; } }
@@ -57,7 +57,7 @@ namespace Ixtarex.Engine
         public Vector3 Up { get { return WorldRotation * Vector3.Up; } }
 
         public Vector3 ObjectToWorld(Vector3 point) { return WorldPosition + WorldRotation * point; }
-        public Vector3 WorldToObject(Vector3 point) { return WorldRotation.Inverse * (point - WorldPosition); }
+        public Vector3 WorldToObject(Vector3 point) { return WorldRotation.Inverse() * (point - WorldPosition); }
 
         // Hierarchy
 

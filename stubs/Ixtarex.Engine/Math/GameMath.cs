@@ -43,6 +43,33 @@ namespace Ixtarex.Engine
             velocity = (velocity - omega * temp) * exp;
             return target + (change + temp) * exp;
         }
+
+        /// <summary>
+        /// SmoothDamp for a 2D value, its change limited to maxSpeed per second.
+        /// </summary>
+        public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 velocity, Time smoothTime, Time deltaTime, float maxSpeed)
+        {
+            var maxChange = maxSpeed * smoothTime.Seconds;
+            var change = current - target;
+            if (change.Length > maxChange)
+                target = current - change * (maxChange / change.Length);
+            var x = SmoothDamp(current.X, target.X, ref velocity.X, smoothTime.Seconds, deltaTime.Seconds);
+            var y = SmoothDamp(current.Y, target.Y, ref velocity.Y, smoothTime.Seconds, deltaTime.Seconds);
+            return new Vector2(x, y);
+        }
+
+        /// <summary>The mean of the values; zero for none.</summary>
+        public static Vector2 Average(this System.Collections.Generic.IEnumerable<Vector2> values)
+        {
+            var sum = Vector2.Zero;
+            var count = 0;
+            foreach (var value in values)
+            {
+                sum += value;
+                count++;
+            }
+            return count == 0 ? sum : sum / count;
+        }
     }
 }
 

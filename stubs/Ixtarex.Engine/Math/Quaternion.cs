@@ -97,7 +97,7 @@ namespace Ixtarex.Engine
             return length > 0 ? new Quaternion(X / length, Y / length, Z / length, W / length) : Identity;
         }
 
-        public Quaternion Inverse { get { return new Quaternion(-X, -Y, -Z, W); } }
+        public Quaternion Inverse() { return new Quaternion(-X, -Y, -Z, W); }
 
         public static float Dot(Quaternion a, Quaternion b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W; }
 
