@@ -324,12 +324,12 @@ namespace Game
             }
         }
         /// <summary>
-        /// Expects a dictionary with float "x" and "y" entries. Other shapes throw.
+        /// Expects a dictionary with numeric "x" and "y" entries. Other shapes throw.
         /// </summary>
         private Vector2 HudValueToVector2(object val)
         {
             var obj = val as Dictionary<string, object>;
-            return new Vector2((float)obj["x"], (float)obj["y"]);
+            return new Vector2(Convert.ToSingle(obj["x"]), Convert.ToSingle(obj["y"]));
         }
 
         /// <summary>
@@ -598,15 +598,15 @@ namespace Game
                 if (rotationFadeOut.Length < 0.001f) rotationFadeOut = Vector2.Zero;
             }
 
-            // Two or more deltas give a momentum from their last difference. Otherwise no ease-out
-            // happens and only the reset wait starts.
+            // Two or more deltas give a momentum from their last difference, which moves on from
+            // the averaged value above. Otherwise no ease-out happens and only the reset wait
+            // starts.
             if (lastRotationValues.Count > 1)
             {
                 rotationFadingOut = true;
                 int lastIndex = (lastRotationValues.Count - 1);
                 rotationFadeOutMovement = lastRotationValues.ElementAt(lastIndex) - lastRotationValues.ElementAt(lastIndex - 1);
                 rotationFadeOutMovement *= RotationFadeOutSpeed;
-                rotationFadeOut = lastRotationValues.LastOrDefault();
             }
             else
             {
@@ -697,6 +697,7 @@ namespace Game
             if (!slideDelta.IsNaN)
             {
                 IsSliding = true;
+                slidingFadingOut = false;
                 slideBuffer.Enqueue(slideDelta);
             }
         }
@@ -725,11 +726,14 @@ namespace Game
 
                 menuCameraComp.SlideCratesList(objectStartSlidePosition, objectBGStartSlidePosition,
                     slideDelta, objectMaxSlideX, Vector2.Zero, 1.0f);
+                // The last step is where the slide's ease-out starts on release.
+                slideFadeOut = slideDelta;
             }
         }
         private void StopSlide()
         {
             IsSliding = false;
+            slidingFadingOut = true;
             isObjectJustPickedUp = true;
         }
 

@@ -52,6 +52,17 @@ namespace Game
         /// </summary>
         public int CurrentLotteryStage { get; private set; } = 0;
 
+        /// <summary>
+        /// The stages the menu camera animations ask <see cref="DisplayLotteryStage"/> for: Start
+        /// resets the lottery, Spin shows the crate's wheel, Print the printer.
+        /// </summary>
+        public enum LotteryStage
+        {
+            Start = 0,
+            Spin = 1,
+            Print = 2,
+        }
+
 
         private List<string> printerStatesList = new List<string>();
 
@@ -250,6 +261,7 @@ namespace Game
             UI = this.World.GetUI();
             if (UI != null)
             {
+                UI.OverrideNativeFunction("PrinterNextState", (Action)NativePrinterNextState, true, false);
 
                 GameObject mainMenuGO = this.World.GetMainMenu();
                 if (mainMenuGO != null)
@@ -729,30 +741,31 @@ namespace Game
             return null;
         }
 
+        private bool isItemLoaded(List<string> carouselData)
+        {
+            if (carouselData[0] == "MercPortrait")
+                return menu3DLoader.IsMercPortraitLoaded(carouselData[1]);
+            else if (carouselData[0].Contains("Currency"))
+                return menu3DLoader.IsCurrencyLoaded(carouselData[1]);
+            else if (carouselData[0] == "Weapon" || carouselData[0] == "WeaponCamo")
+                return menu3DLoader.IsWeaponLoaded(carouselData[1]);
+            else if (carouselData[0] == "MercSkin")
+                return menu3DLoader.IsMercSkinLoaded(carouselData[1]);
+            return true;
+        }
+
         private void displayItemStep(string callback, string currentState, List<object> displayedObjects, ref int currentIndex, string refCamera)
         {
             List<string> carouselData = null;
-            // This loops until a supported item is found. If the carousel is empty or holds only
-            // unsupported types, it never ends and the frame hangs.
-            while (carouselData == null)
+            // Unsupported items, and items whose low-poly model is not loaded yet, are skipped.
+            // Each entry is tried at most once, so an empty carousel, or one with nothing to show,
+            // shows nothing.
+            for (int tries = 0; tries <= displayedObjects.Count && (carouselData == null || !isItemLoaded(carouselData)); tries++)
             {
                 carouselData = getNextItemLowPoly(displayedObjects, ref currentIndex);
             }
-
-            // Items whose low-poly model is not loaded yet are skipped. If none of that type ever
-            // loads, the inner loop never ends.
-            if (carouselData[0] == "MercPortrait")
-                while (!menu3DLoader.IsMercPortraitLoaded(carouselData[1]))
-                    carouselData = getNextItemLowPoly(displayedObjects, ref currentIndex);
-            else if (carouselData[0].Contains("Currency"))
-                while (!menu3DLoader.IsCurrencyLoaded(carouselData[1]))
-                    carouselData = getNextItemLowPoly(displayedObjects, ref currentIndex);
-            else if (carouselData[0] == "Weapon" || carouselData[0] == "WeaponCamo")
-                while (!menu3DLoader.IsWeaponLoaded(carouselData[1]))
-                    carouselData = getNextItemLowPoly(displayedObjects, ref currentIndex);
-            else if (carouselData[0] == "MercSkin")
-                while (!menu3DLoader.IsMercSkinLoaded(carouselData[1]))
-                    carouselData = getNextItemLowPoly(displayedObjects, ref currentIndex);
+            if (carouselData == null || !isItemLoaded(carouselData))
+                return;
 
             var objectType = carouselData[0];
 
@@ -828,7 +841,7 @@ namespace Game
                     extraArg.Rotation = MercModelLocalRotation;
 
                     var mercId = (string)el.GetType().GetProperty("mercId").GetValue(el, null);
-                    menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", RewardContainerGameObject, extraArg);
+                    menu3DLoader.LoadMercSkinModelAsync("", mercs?.GetBuiltMerc(mercId, this.profile), "1", RewardContainerGameObject, extraArg);
                 }
                 else if (rewardType == "WeaponCamo")
                 {
@@ -928,14 +941,15 @@ namespace Game
                     string mercId = mp.GetMercId(this.profile);
 
                     var highEndExtraArg = new ExtraLoadArgs(this.MercModelLocalScale, this.MercModelLocalPosition, this.MercModelLocalRotation, null, false, false, true, false, true, null);
-                    this.menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", this.RewardContainerGameObject, highEndExtraArg);
+                    Merc merc = mercs?.GetBuiltMerc(mercId, this.profile);
+                    this.menu3DLoader.LoadMercSkinModelAsync("", merc, "1", this.RewardContainerGameObject, highEndExtraArg);
 
                     if (preloadLowPoly)
                     {
                         lowEndExtraArg.Scale = this.MercModelLocalScale;
                         lowEndExtraArg.Position = this.MercModelLocalPosition;
                         lowEndExtraArg.Rotation = this.MercModelLocalRotation;
-                        menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", this.RewardContainerGameObject, lowEndExtraArg);
+                        menu3DLoader.LoadMercSkinModelAsync("", merc, "1", this.RewardContainerGameObject, lowEndExtraArg);
                     }
                 }
             }
@@ -1227,10 +1241,7 @@ namespace Game
 
                     case "PrintHardCurrency":
                         var hardCurrencies = lotteryResultRewards.Where(r => r is HardCurrencyRewardItem);
-                        // Hard currency rewards are queued under the "PrintSoftCurrency" state
-                        // name. ChangeCurrentPrinterState only checks that a state contains
-                        // "Print", so both names lead to the same reward display.
-                        printerStatesList.AddRange(Enumerable.Repeat("PrintSoftCurrency", hardCurrencies.Count()));
+                        printerStatesList.AddRange(Enumerable.Repeat("PrintHardCurrency", hardCurrencies.Count()));
                         orderedList.AddRange(hardCurrencies);
                         break;
 

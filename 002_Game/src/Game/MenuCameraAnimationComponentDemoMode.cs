@@ -55,7 +55,9 @@ namespace Game
         public override void OnStart()
         {
             base.OnStart();
-            
+
+            UI = World.GetUI();
+            UI?.OverrideNativeFunction("BackFromCrateOpening", (Action<string>)NativeBackFromCrateOpening, true, false);
             var scene = World.GetMainMenu();
             mainMenu = scene?.GetComponent<MainMenuComponent>();
             menuCameraComp = scene?.GetComponent<MenuCamerasComponent>();
@@ -65,6 +67,12 @@ namespace Game
             lotteryVFXAnimator = lotteryCompDemoMode?.RewardContainerGameObject.AllComponents.OfType<LotteryVFXAnimatorComponent>().FirstOrDefault();
             weaponInventory = World.GetMetaGame().GetComponent<WeaponsInventoryComponent>();
             menuVO = World.GetMetaGame().GetComponent<MenuVOComponent>();
+        }
+
+        public override void OnStop()
+        {
+            base.OnStop();
+            UI?.RemoveNativeFunctionOverride("BackFromCrateOpening");
         }
 
         public override void OnUpdate()
