@@ -20,6 +20,8 @@ namespace Game.Host
         private static void BuildMenu(World world)
         {
             world.LevelComponents.AddComponent<GameInputManagerComponent>();
+            MetaGame.Build(world);
+            Online.BuildScene(world);
         }
     }
 }
