@@ -15,6 +15,17 @@ namespace Game
         /// </summary>
         [ColumnName("Carousel")]
         public string CarouselTableName { get; set; }
+
+        /// <summary>
+        /// The crate's row in the crate rarities table.
+        /// </summary>
+        public string Rarity { get; set; }
+
+        /// <summary>
+        /// The reward table (Item, Min, Max) the crate's content is drawn from.
+        /// </summary>
+        [ColumnName("Rewards")]
+        public string RewardsTableName { get; set; }
     }
 
     public class CratesSpecsCollection : CaseInsensitiveTable<CrateSpecs>

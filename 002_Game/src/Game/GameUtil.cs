@@ -22,5 +22,21 @@ namespace Game
 		{
 			return world.LevelComponents.GetChildByName("WeaponVfx", false) ?? world.LevelComponents.AddGameObject("WeaponVfx");
 		}
+
+		/// <summary>
+		/// A curve through the keys (xs[i], ys[i]), eased between keys.
+		/// </summary>
+		public static Curve CreateCurve(float[] xs, float[] ys)
+		{
+			return new Curve(xs, ys, true);
+		}
+
+		/// <summary>
+		/// A curve through the keys (xs[i], ys[i]), straight between keys.
+		/// </summary>
+		public static Curve CreateLinearCurve(float[] xs, float[] ys)
+		{
+			return new Curve(xs, ys, false);
+		}
 	}
 }

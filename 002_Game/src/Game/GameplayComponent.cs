@@ -86,5 +86,13 @@ namespace Game
 		{
 			return world.LevelComponents.GetComponent<GameplayComponent>();
 		}
+
+		/// <summary>
+		/// The level's input manager, where devices are added.
+		/// </summary>
+		public static GameInputManagerComponent GetGameInputManager(this World world)
+		{
+			return world.GetGlobalComponent<GameInputManagerComponent>();
+		}
 	}
 }

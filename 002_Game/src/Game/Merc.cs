@@ -28,6 +28,11 @@ namespace Game
             public string EquippedWeapon { get; set; } = "";
             public string EquippedCamo { get; set; }
             public List<string> Weapons { get; set; } = new List<string>();
+            /// <summary>
+            /// The camos won for the merc's weapon, and the merc's skins won.
+            /// </summary>
+            public List<string> Camos { get; set; } = new List<string>();
+            public List<string> Skins { get; set; } = new List<string>();
 
             /// <summary>
             /// The slot of each equipped mod, by mod id.

@@ -75,5 +75,26 @@ namespace Game
             merc.Currency = World.GetMetaGame()?.GetComponent<CurrenciesComponent>()?.Currencies?[merc.Specs.PortraitId];
             return merc;
         }
+
+        /// <summary>
+        /// A merc as the UI shows it in a detail view; null for an unknown merc.
+        /// </summary>
+        public Dictionary<string, object> GetMercDetailObject(string mercId, PlayerProfileComponent profile)
+        {
+            var merc = GetBuiltMerc(mercId, profile);
+            if (merc == null)
+                return null;
+            return new Dictionary<string, object>
+            {
+                { "id", merc.Id },
+                { "locId", merc.Specs.LocId },
+                { "img", merc.Specs.Menu2DModel },
+                { "level", merc.Level },
+                { "xp", merc.Xp },
+                { "xpProgression", merc.XpProgression },
+                { "locked", merc.Locked && !merc.IsInTrial },
+                { "weapon", merc.WeaponId },
+            };
+        }
     }
 }

@@ -14,5 +14,14 @@ namespace Game
         {
             return world.GetGlobalComponent<UIComponent>();
         }
+
+        /// <summary>
+        /// The main menu's object (its stages, cameras, 3D loader and animations), or null out of
+        /// the menu.
+        /// </summary>
+        public static GameObject GetMainMenu(this World world)
+        {
+            return world.GetGlobalComponent<MainMenuComponent>()?.GameObject;
+        }
     }
 }

@@ -21,5 +21,22 @@ namespace Ixtarex.Engine
         public static readonly Color32 Green = new Color32(0, 255, 0);
         public static readonly Color32 Blue = new Color32(0, 0, 255);
         public static readonly Color32 Silver = new Color32(192, 192, 192);
+
+        /// <summary>A colour written "#RRGGBB" or "#RRGGBBAA".</summary>
+        public static Color32 ParseHex(string hex)
+        {
+            var digits = hex.TrimStart('#');
+            var value = System.Convert.ToUInt32(digits, 16);
+            if (digits.Length == 6)
+                value = (value << 8) | 0xFF;
+            else if (digits.Length != 8)
+                throw new System.FormatException("'" + hex + "' is no #RRGGBB colour");
+            return new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
+        }
+
+        public override string ToString()
+        {
+            return "#" + R.ToString("X2") + G.ToString("X2") + B.ToString("X2") + (A != 255 ? A.ToString("X2") : "");
+        }
     }
 }
