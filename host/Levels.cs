@@ -21,6 +21,7 @@ namespace Game.Host
         {
             world.LevelComponents.AddComponent<GameInputManagerComponent>();
             MetaGame.Build(world);
+            MainMenu.Build(world);
             Online.BuildScene(world);
         }
     }

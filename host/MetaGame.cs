@@ -30,7 +30,11 @@ namespace Game.Host
             cards.CardsStatsTableName = "CardsStats";
             metaGame.AddComponent<MercsComponent>().MercsSpecsTableName = "Mercs";
             metaGame.AddComponent<MercWeaponComponent>().MercWeaponsTableName = "MercWeapons";
-            metaGame.AddComponent<CratesInventoryComponent>().CratesSpecsTableName = "Crates";
+            var crates = metaGame.AddComponent<CratesInventoryComponent>();
+            crates.CratesSpecsTableName = "Crates";
+            crates.CratesRarityTableName = "CratesRarity";
+            metaGame.AddComponent<WeaponsInventoryComponent>();
+            metaGame.AddComponent<MenuVOComponent>();
 
             var profileObject = metaGame.AddGameObject("Profile");
             var profile = profileObject.AddComponent<PlayerProfileComponent>();

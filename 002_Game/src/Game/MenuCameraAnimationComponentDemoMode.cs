@@ -130,12 +130,12 @@ namespace Game
 
             var anim = animationQueue[0];
             var delay = animationDelay[0];
+            // The entry is removed before its delegate runs, so a delegate that clears the queue
+            // and queues a new sequence keeps that sequence whole.
+            UnqueueAnimation(0);
             // The delegate receives the delay it was queued with, so computeEndAnimationTimer can
             // subtract the time already spent waiting from the running end time.
             anim.AnimationDelegate(anim.ParameterDelegate, delay, anim.EndOfAnimationHandler);
-            // The entry is removed after its delegate runs. A delegate that calls ClearAllQueue
-            // leaves both lists empty, and this removal then does nothing.
-            UnqueueAnimation(0);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for the Ixtarex engine's materials (not the engine's source): nothing is drawn. A mesh
 // or sprite holds materials whose parameters keep the values the game sets; each change writes
-// one log line ("material: <object> <parameter>=<value>").
+// one log line ("material: <object> <parameter>=<value>"), a number as it reads to one decimal.
 using System.Collections.Generic;
 
 namespace Ixtarex.Engine
@@ -47,15 +47,19 @@ namespace Ixtarex.Engine
                 Name = name;
             }
 
+            private string shown;
+
             public string Name { get; private set; }
             public object Value { get; private set; }
 
             public void SetValue(object value)
             {
-                if (Equals(Value, value))
-                    return;
                 Value = value;
-                Log.Info("material: " + material.Name + " " + Name + "=" + (value is float ? ((float)value).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : value));
+                var text = value is float ? ((float)value).ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) : value?.ToString();
+                if (text == shown)
+                    return;
+                shown = text;
+                Log.Info("material: " + material.Name + " " + Name + "=" + text);
             }
         }
     }

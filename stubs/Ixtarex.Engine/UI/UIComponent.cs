@@ -31,7 +31,8 @@ namespace Ixtarex.Engine
 
         /// <summary>
         /// Calls a registered native function as the UI would, each text argument converted to the
-        /// parameter's type. A function that throws is logged as an error and answers null.
+        /// parameter's type (a JSON object for an object parameter comes as the UI passes it: a
+        /// dictionary). A function that throws is logged as an error and answers null.
         /// </summary>
         public object CallNativeFunction(string name, params string[] args)
         {
@@ -46,7 +47,7 @@ namespace Ixtarex.Engine
             {
                 var type = parameters[i].ParameterType;
                 if (type == typeof(object))
-                    values[i] = args[i];
+                    values[i] = args[i].StartsWith("{") ? JsonConvert.DeserializeObject<Dictionary<string, object>>(args[i]) : args[i];
                 else if (!Database.TryConvert(type, args[i], ref values[i]))
                     throw new ArgumentException("'" + args[i] + "' is no " + type.Name, nameof(args));
             }

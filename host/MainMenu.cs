@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Ixtarex.Engine;
+
+namespace Game.Host
+{
+    /// <summary>
+    /// The main menu's objects, built in code as the engine would build them from the menu level:
+    /// the main menu object with its cameras, 3D loader, background manager, animations and HUD;
+    /// its stages (weapon, mercs, crates with a crate model per crate of the crates table,
+    /// background, lottery printer); and the merc models' base skin templates.
+    /// </summary>
+    public static class MainMenu
+    {
+        public static void Build(World world)
+        {
+            var database = Database.Current;
+            foreach (var merc in database.GetTable<MercSpecsCollection>("Mercs"))
+            {
+                // Every merc has its base skin, "1": a rigged model that the menu animates.
+                GameObject.TemplateBuilders["Templates/Mercs/" + merc.Id + "/Skin_1.tx"] = BuildMercModel;
+                GameObject.TemplateBuilders["Templates/Mercs/" + merc.Id + "/Skin_1_LowPoly.tx"] = BuildMercModel;
+            }
+
+            var menu = world.LevelComponents.AddGameObject("MainMenu");
+            var mainMenu = menu.AddComponent<MainMenuComponent>();
+            menu.AddComponent<MenuCamerasComponent>();
+            menu.AddComponent<Menu3DLoaderComponent>();
+            menu.AddComponent<MenuBackgroundManagerComponent>();
+            menu.AddComponent<MenuCameraAnimationComponentDemoMode>();
+            // The HUD menu is internal to the game: it is made by its name, as the engine makes a
+            // level's components.
+            menu.AddComponent((Component)Activator.CreateInstance(typeof(MainMenuComponent).Assembly.GetType("Game.HudMenuComponent"), true));
+
+            var cameras = menu.AddGameObject("Cameras");
+            foreach (var name in new[] { "MercCamera", "MercCameraZoomSwipeRightEnd", "WeaponCamera", "CratesCamera", "VoidCamera", "CrateOpeningCamera", "WeaponBeautyShot" })
+                cameras.AddGameObject(name).AddComponent<CameraComponent>();
+            // The attachment camera turns around its pivot.
+            cameras.AddGameObject("AttachmentPivot").AddGameObject("AttachmentCamera").AddComponent<CameraComponent>();
+
+            mainMenu.WeaponStageGameObject = menu.AddGameObject("WeaponStage");
+            mainMenu.WeaponStageGameObject.AddGameObject("WeaponRotationTarget").AddComponent<MeshComponent>();
+            mainMenu.MercsStageGameObject = menu.AddGameObject("MercsStage");
+            mainMenu.MercsStageGameObject.AddGameObject("MercRotationTarget").AddComponent<MeshComponent>();
+
+            mainMenu.CratesStageGameObject = menu.AddGameObject("CratesStage");
+            mainMenu.CratesStageGameObject.AddGameObject("Vfx").AddComponent<AssetsCratesVfxComponent>();
+            var crates = mainMenu.CratesStageGameObject.AddGameObject("Crate");
+            crates.AddComponent<FadeComponent>();
+            foreach (var crate in database.GetTable<CratesSpecsCollection>("Crates"))
+            {
+                var go = crates.AddGameObject(crate.Id);
+                go.AddComponent<CrateAnimatorComponent>();
+                var model = go.AddGameObject("CrateModel");
+                model.AddComponent<AnimatorComponent>();
+                model.AddComponent<MeshComponent>();
+            }
+            var reveal = mainMenu.CratesStageGameObject.AddGameObject("Chest_reveal").AddComponent<EmbeddedAnimatorComponent>();
+            reveal.Clips.Add(new KeyValuePair<string, float>("reveal", 3000f));
+
+            mainMenu.BackgroundStageGameObject = menu.AddGameObject("Background");
+            foreach (var name in new[] { "Picture", "Smoke", "LotteryBG" })
+            {
+                var sprite = mainMenu.BackgroundStageGameObject.AddGameObject(name);
+                sprite.AddComponent<SpriteComponent>();
+                if (name != "LotteryBG")
+                    sprite.AddComponent<FadeComponent>();
+            }
+            mainMenu.BackgroundStageGameObject.AddGameObject("Vfx").AddComponent<AssetsBackgroundVfxComponent>();
+
+            mainMenu.LotteryStageGameObject = menu.AddGameObject("LotteryStage");
+            var lottery = mainMenu.LotteryStageGameObject.AddComponent<LotteryComponentDemoMode>();
+            mainMenu.LotteryStageGameObject.AddComponent<LotteryTintManagerComponent>();
+            mainMenu.LotteryStageGameObject.AddComponent<LotteryExposureBloomManagerComponent>();
+            lottery.BackgroundStageGameObject = mainMenu.BackgroundStageGameObject;
+            var wheelTarget = mainMenu.LotteryStageGameObject.AddGameObject("WheelTarget");
+            var wheel = wheelTarget.AddGameObject("LotteryPrintingWheel");
+            wheel.AddComponent<LotteryWheelAnimatorComponent>();
+            wheel.AddComponent<AnimatorComponent>();
+            wheel.AddComponent<MeshComponent>();
+            wheelTarget.AddGameObject("LotteryAnimatedCamera").AddComponent<CameraComponent>();
+            lottery.RewardContainerGameObject = mainMenu.LotteryStageGameObject.AddGameObject("RewardContainer");
+            var printVfx = lottery.RewardContainerGameObject.AddGameObject("LotteryPrintVFX");
+            printVfx.AddComponent<LotteryVFXAnimatorComponent>();
+            printVfx.AddGameObject("CharacterBase").AddComponent<MeshComponent>();
+        }
+
+        private static void BuildMercModel(GameObject model)
+        {
+            model.AddComponent<MeshComponent>();
+            model.AddComponent<AnimatorComponent>();
+            model.AddComponent<CharacterMenuAnimatorComponent>();
+            model.AddGameObject("b_hipRoot");
+        }
+    }
+}
