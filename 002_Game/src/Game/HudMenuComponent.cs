@@ -598,15 +598,15 @@ namespace Game
                 if (rotationFadeOut.Length < 0.001f) rotationFadeOut = Vector2.Zero;
             }
 
-            // Two or more deltas give a momentum from their last difference, which moves on from
-            // the averaged value above. Otherwise no ease-out happens and only the reset wait
-            // starts.
+            // Two or more deltas give a momentum from their last difference. Otherwise no ease-out
+            // happens and only the reset wait starts.
             if (lastRotationValues.Count > 1)
             {
                 rotationFadingOut = true;
                 int lastIndex = (lastRotationValues.Count - 1);
                 rotationFadeOutMovement = lastRotationValues.ElementAt(lastIndex) - lastRotationValues.ElementAt(lastIndex - 1);
                 rotationFadeOutMovement *= RotationFadeOutSpeed;
+                rotationFadeOut = lastRotationValues.LastOrDefault();
             }
             else
             {

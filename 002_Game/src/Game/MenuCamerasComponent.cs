@@ -7,7 +7,7 @@ namespace Game
     /// <summary>
     /// The main menu's cameras, by their object's name: cuts and timed moves between them, the
     /// view's blur, the drag rotation of the shown model (or of the camera's pivot when no model is
-    /// given) within limits, smooth rotations, and the slide of the crates list. Each callback given
+    /// given) within limits, smooth rotations, and the slide of the crates list step by step. Each callback given
     /// is sent to the UI when its move or blur is done (at once for a cut).
     /// </summary>
     [KeepInHeadlessMode(false)]
@@ -198,18 +198,18 @@ namespace Game
         }
 
         /// <summary>
-        /// Turns target (the camera's pivot when null) by a drag delta: speed degrees a screen
-        /// width, X around the vertical axis and Y around the horizontal one. The angles from
-        /// startOrientation stay within maxRotationX / maxRotationY (NaN: no limit).
+        /// Turns target (the camera's pivot when null) from startOrientation by a drag (delta: how
+        /// far the drag has gone since it began, in screen widths): speed degrees a width, X around
+        /// the vertical axis and Y around the horizontal one, within maxRotationX / maxRotationY
+        /// (NaN: no limit).
         /// </summary>
         public void RotateObject(GameObject target, Quaternion startOrientation, Vector2 delta, Vector2 maxRotationX, Vector2 maxRotationY, float speed)
         {
             var go = target ?? World.MainCamera?.GameObject.Parent;
             if (go == null)
                 return;
-            var angles = (startOrientation.Inverse() * go.LocalRotation).ToEulerDeg();
-            var yaw = Limit(angles.Y + delta.X * speed, maxRotationX);
-            var pitch = Limit(angles.X + delta.Y * speed, maxRotationY);
+            var yaw = Limit(delta.X * speed, maxRotationX);
+            var pitch = Limit(delta.Y * speed, maxRotationY);
             go.LocalRotation = startOrientation * Quaternion.FromEulerDeg(pitch, yaw, 0f);
         }
 
