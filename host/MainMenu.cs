@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Ixtarex.Engine;
 
@@ -28,9 +27,7 @@ namespace Game.Host
             menu.AddComponent<Menu3DLoaderComponent>();
             menu.AddComponent<MenuBackgroundManagerComponent>();
             menu.AddComponent<MenuCameraAnimationComponentDemoMode>();
-            // The HUD menu is internal to the game: it is made by its name, as the engine makes a
-            // level's components.
-            menu.AddComponent((Component)Activator.CreateInstance(typeof(MainMenuComponent).Assembly.GetType("Game.HudMenuComponent"), true));
+            menu.AddComponent<HudMenuComponent>();
 
             var cameras = menu.AddGameObject("Cameras");
             foreach (var name in new[] { "MercCamera", "MercCameraZoomSwipeRightEnd", "WeaponCamera", "CratesCamera", "VoidCamera", "CrateOpeningCamera", "WeaponBeautyShot" })
