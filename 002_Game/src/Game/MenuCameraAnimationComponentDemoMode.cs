@@ -55,7 +55,9 @@ namespace Game
         public override void OnStart()
         {
             base.OnStart();
-            
+
+            UI = World.GetUI();
+            UI?.OverrideNativeFunction("BackFromCrateOpening", (Action<string>)NativeBackFromCrateOpening, true, false);
             var scene = World.GetMainMenu();
             mainMenu = scene?.GetComponent<MainMenuComponent>();
             menuCameraComp = scene?.GetComponent<MenuCamerasComponent>();
@@ -65,6 +67,12 @@ namespace Game
             lotteryVFXAnimator = lotteryCompDemoMode?.RewardContainerGameObject.AllComponents.OfType<LotteryVFXAnimatorComponent>().FirstOrDefault();
             weaponInventory = World.GetMetaGame().GetComponent<WeaponsInventoryComponent>();
             menuVO = World.GetMetaGame().GetComponent<MenuVOComponent>();
+        }
+
+        public override void OnStop()
+        {
+            base.OnStop();
+            UI?.RemoveNativeFunctionOverride("BackFromCrateOpening");
         }
 
         public override void OnUpdate()
@@ -122,12 +130,12 @@ namespace Game
 
             var anim = animationQueue[0];
             var delay = animationDelay[0];
+            // The entry is removed before its delegate runs, so a delegate that clears the queue
+            // and queues a new sequence keeps that sequence whole.
+            UnqueueAnimation(0);
             // The delegate receives the delay it was queued with, so computeEndAnimationTimer can
             // subtract the time already spent waiting from the running end time.
             anim.AnimationDelegate(anim.ParameterDelegate, delay, anim.EndOfAnimationHandler);
-            // The entry is removed after its delegate runs. A delegate that calls ClearAllQueue
-            // leaves both lists empty, and this removal then does nothing.
-            UnqueueAnimation(0);
         }
 
         /// <summary>
