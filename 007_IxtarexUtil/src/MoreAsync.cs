@@ -31,6 +31,15 @@ namespace Ixtarex.Util
         }
 
         /// <summary>
+        /// Cancels the source's token and puts a new source in its place.
+        /// </summary>
+        public static void CancelAndRenew(ref CancellationTokenSource source)
+        {
+            source?.Cancel();
+            source = new CancellationTokenSource();
+        }
+
+        /// <summary>
         /// Waits for the task or for ct, whichever comes first. On cancellation it throws
         /// OperationCanceledException when throwOnCancellation is set, else gives default(T); the task
         /// itself keeps running.

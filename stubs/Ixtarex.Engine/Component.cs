@@ -83,6 +83,7 @@ namespace Ixtarex.Engine
                 return false;
             field = value;
             OnPropertyChanged(propertyName);
+            PropertyChanged?.Invoke(this, propertyName);
             return true;
         }
 

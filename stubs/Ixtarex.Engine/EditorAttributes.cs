@@ -45,4 +45,30 @@ namespace Ixtarex.Engine
 
         public bool Keep { get; private set; }
     }
+
+    /// <summary>A member the editor shows and the level file sets.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public class FieldAttribute : Attribute
+    {
+    }
+
+    /// <summary>A string member the editor fills with a file path (a template…), from a filter.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public class FileNameAttribute : Attribute
+    {
+        public FileNameAttribute(string description = "All", string filter = "*.*")
+        {
+            Description = description;
+            Filter = filter;
+        }
+
+        public string Description { get; private set; }
+        public string Filter { get; private set; }
+    }
+
+    /// <summary>A string member the editor fills with a sound name.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public class SoundAttribute : Attribute
+    {
+    }
 }

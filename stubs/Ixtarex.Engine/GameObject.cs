@@ -23,7 +23,23 @@ namespace Ixtarex.Engine
 
         public World World { get; private set; }
         public string Name { get; set; }
-        public GameObject Parent { get; private set; }
+        private GameObject parent;
+
+        /// <summary>Setting it moves the object under another parent (null: out of the tree).</summary>
+        public GameObject Parent
+        {
+            get { return parent; }
+            set
+            {
+                if (value != null)
+                    value.AddChild(this);
+                else
+                {
+                    parent?.children.Remove(this);
+                    parent = null;
+                }
+            }
+        }
         public bool IsDestroyed { get; private set; }
 
         IRoutedEventNode IRoutedEventNode.Parent { get { return (IRoutedEventNode)Parent ?? World; } }
@@ -105,8 +121,8 @@ namespace Ixtarex.Engine
 
         public void AddChild(GameObject child)
         {
-            child.Parent?.children.Remove(child);
-            child.Parent = this;
+            child.parent?.children.Remove(child);
+            child.parent = this;
             children.Add(child);
         }
 

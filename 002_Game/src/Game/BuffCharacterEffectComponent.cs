@@ -1,7 +1,6 @@
 using Ixtarex.Aspects;
 using Ixtarex.Engine;
 using Ixtarex.Sequences;
-using Ixtarex.Util.Json;
 
 namespace Game
 {

@@ -73,7 +73,7 @@ namespace Game
 		private bool isInvincible;
 		private bool isCloaked;
 		private CharacterRigComponent rig;
-		private Component meshHelper;
+		private CharacterMeshHelperComponent meshHelper;
 		private HealthComponent health;
 		private IWeaponAim aim;
 		public Component TagComponent { get; set; }
@@ -373,7 +373,7 @@ namespace Game
 		public SquadMemberComponent SquadMember => GetComponent<SquadMemberComponent>() ?? player?.SquadMember;
 		internal MercIdentifierComponent MercComponent => GetComponent<MercIdentifierComponent>();
 		public CharacterRigComponent CharacterRig => rig;
-		public Component MeshHelper => meshHelper;
+		public CharacterMeshHelperComponent MeshHelper => meshHelper;
 		public IWeaponAim Aim => aim;
 		public CharacterControllerComponent Controller => controller;
 		public HealthComponent Health => health;
@@ -471,6 +471,7 @@ namespace Game
 			base.OnCreate();
 			health = GetComponent<HealthComponent>();
 			rig = GetComponent<CharacterRigComponent>();
+			meshHelper = GetComponent<CharacterMeshHelperComponent>();
 			input = GetComponent<CharacterInputComponent>();
 			filteredInput = input;
 			controller = GetComponent<CharacterControllerComponent>();

@@ -11,5 +11,18 @@ namespace Game
 		private CharacterComponent character;
 
 		public CharacterComponent Character => character ?? (character = GameObject.ParentsAndSelf.Select(x => x.GetComponent<CharacterComponent>()).FirstOrDefault(x => x != null));
+
+		/// <summary>
+		/// Whether the ability's evolution (its upgraded form) is on; its effects change with it.
+		/// </summary>
+		public bool EvolutionActivated { get; set; }
+
+		/// <summary>
+		/// Whether the character is using the enhancement now.
+		/// </summary>
+		public virtual bool IsInUse()
+		{
+			return false;
+		}
 	}
 }

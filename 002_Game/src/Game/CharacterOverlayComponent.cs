@@ -1,6 +1,5 @@
 using Ixtarex.Aspects;
 using Ixtarex.Engine;
-using Ixtarex.Util.Json;
 
 namespace Game
 {

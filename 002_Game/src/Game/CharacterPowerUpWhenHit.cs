@@ -2,7 +2,6 @@ using Ixtarex.Aspects;
 using Ixtarex.Engine;
 using Ixtarex.Engine.Math;
 using Ixtarex.Sequences;
-using Ixtarex.Util.Json;
 using System.Collections.Generic;
 
 namespace Game

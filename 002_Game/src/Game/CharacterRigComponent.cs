@@ -14,5 +14,14 @@ namespace Game
 		public Vector3 TorsoPosition => Bone("Torso")?.WorldPosition ?? GameObject.WorldPosition + Vector3.Up * 1.3f;
 		public Vector3 TorsoFront => Bone("Torso")?.Front ?? GameObject.Front;
 		public Vector3 PelvisUp => Bone("Pelvis")?.Up ?? GameObject.Up;
+		public GameObject Torso => Bone("Torso") ?? GameObject;
+
+		/// <summary>
+		/// Puts the object under the rig's root, where it follows the character.
+		/// </summary>
+		public void AttachGameObjectToRoot(GameObject go)
+		{
+			go.Parent = GameObject;
+		}
 	}
 }

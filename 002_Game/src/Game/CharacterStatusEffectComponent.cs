@@ -18,7 +18,7 @@ namespace Game
     /// until that load finishes. It also raises EffectFullyLoadedEvent once loading ends and
     /// EffectEndedEvent when the effect finishes.
     /// </summary>
-    public class CharacterStatusEffectComponent : Component
+    public class CharacterStatusEffectComponent : Ixtarex.Engine.Component
     {
         #region Properties -----------------------------------------------------------------------------------------------
         public enum StatusEffectVfxType

@@ -9,7 +9,7 @@ namespace Game
     /// Bridges a plain external EventHandler to the owning status effect. It forwards this proxy's
     /// configured EventType and the vfx entry it was loaded with.
     /// </summary>
-    public class CharacterStatusEffectEventProxyComponent : Component
+    public class CharacterStatusEffectEventProxyComponent : Ixtarex.Engine.Component
     {
         public enum CharacterStatusEffectEventType
         {

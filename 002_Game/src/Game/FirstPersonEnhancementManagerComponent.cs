@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Ixtarex.Engine;
 using Ixtarex.Util;
 using Ixtarex.Templates;
@@ -21,6 +23,77 @@ namespace Game
         public EnterPointOfViewArgs(PointOfView perspective)
         {
             PointOfView = perspective;
+        }
+    }
+
+    /// <summary>
+    /// Gives the first-person character's enhancements their first-person side. While the
+    /// character that the first-person manager follows is seen in first person, each of its
+    /// active enhancements with a FirstPersonCompanionTemplate gets that template's objects under
+    /// this object: their companions are set up with the enhancement and started, then stopped and
+    /// removed when the enhancement stops, the view leaves first person or another character is
+    /// followed.
+    /// </summary>
+    [KeepInHeadlessMode(false)]
+    [Component("Game Specific/Character/First Person/First Person Enhancement Manager", false)]
+    public class FirstPersonEnhancementManagerComponent : Component
+    {
+        private readonly Dictionary<CharacterEnhancement, GameObject> companions = new Dictionary<CharacterEnhancement, GameObject>();
+        private FirstPersonManagerComponent firstPersonManager;
+        private CharacterComponent character;
+
+        public override void OnStart()
+        {
+            base.OnStart();
+            firstPersonManager = GetComponent<FirstPersonManagerComponent>();
+            firstPersonManager.FirstPersonCharacterChangedEvent += OnFirstPersonCharacterChanged;
+            character = firstPersonManager.CharacterFollowed;
+        }
+
+        public override void OnStop()
+        {
+            base.OnStop();
+            firstPersonManager.FirstPersonCharacterChangedEvent -= OnFirstPersonCharacterChanged;
+            foreach (var enhancement in companions.Keys.ToList())
+                StopCompanion(enhancement);
+        }
+
+        public override void OnUpdate()
+        {
+            base.OnUpdate();
+            var enhancements = character != null && character.PointOfView == PointOfView.FirstPerson
+                ? (character.GetComponent<EnhancementManagerComponent>()?.ActiveEnhancements ?? Enumerable.Empty<CharacterEnhancement>())
+                    .Where(x => x.Started && !string.IsNullOrEmpty((x as IFirstPersonCharacterEnhancementCompanionProvider)?.FirstPersonCompanionTemplate)).ToList()
+                : new List<CharacterEnhancement>();
+            foreach (var enhancement in companions.Keys.Except(enhancements).ToList())
+                StopCompanion(enhancement);
+            foreach (var enhancement in enhancements.Except(companions.Keys).ToList())
+                StartCompanion(enhancement);
+        }
+
+        private void OnFirstPersonCharacterChanged(object sender, CameraFollowChangedEventArgs e)
+        {
+            character = e.CharacterFollowed;
+        }
+
+        private void StartCompanion(CharacterEnhancement enhancement)
+        {
+            var companionObject = GameObject.AddGameObjectFromFile(((IFirstPersonCharacterEnhancementCompanionProvider)enhancement).FirstPersonCompanionTemplate);
+            companions[enhancement] = companionObject;
+            foreach (var companion in companionObject.AllComponents.OfType<IFirstPersonCharacterEnhancementCompanion>())
+            {
+                companion.Setup(enhancement);
+                companion.StartEnhancing(this);
+            }
+        }
+
+        private void StopCompanion(CharacterEnhancement enhancement)
+        {
+            var companionObject = companions[enhancement];
+            companions.Remove(enhancement);
+            foreach (var companion in companionObject.AllComponents.OfType<IFirstPersonCharacterEnhancementCompanion>())
+                companion.StopEnhancing();
+            companionObject.Destroy();
         }
     }
 

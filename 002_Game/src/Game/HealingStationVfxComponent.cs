@@ -339,9 +339,7 @@ namespace Game
                 ownedByAbilityComponent.Ability = null;
             }
 
-            // After this, OnPostUpdate stops moving the smoke and DisplaySmokeVfxAsync would find
-            // no smoke instance.
-            this.smokeVfx = null;
+            // The smoke instance is kept, so the next activation displays it again.
             this.smokeVfxTriggerEnded = false;
         }
 

@@ -12,7 +12,7 @@ namespace Game
         protected override void Apply()
         {
             GameObject.RenderLayers = character.PointOfView == PointOfView.FirstPerson ? "FirstPerson" : "FirstPerson + 1";
-            vfx.ApplyToMeshes(rig.CharacterAndWeaponMeshes);
+            vfx.ApplyToMeshes(meshHelper.ActiveCharacterAndWeaponMeshes);
         }
     }
 }

@@ -84,7 +84,8 @@ namespace Game
         }
         public void RemoveTraces()
         {
-            foreach(var trace in traces)
+            // Over a copy: each destroyed trace removes itself from traces.
+            foreach(var trace in traces.ToArray())
             {
                 trace.GameObject.Destroy();
             }

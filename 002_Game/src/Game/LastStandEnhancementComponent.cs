@@ -165,8 +165,8 @@ namespace Game
 						lastStandReviveState.IsActive = false;
 						break;
 					case LastStandState.Revive:
-						// The timer is stopped here but is read for ReviveDuration in OnUpdate.
-						lastStandTimer.Stop();
+						// The timer restarts here, so OnUpdate counts ReviveDuration from the revive.
+						lastStandTimer.Start();
 
 						if (ReviveEvent != null)
 						{
@@ -332,7 +332,7 @@ namespace Game
 			Reset();
 		}
 
-		[Remote(RemoteAttribute.Permission.SERVER, RemoteAttribute.Permission.SERVER, true)]
+		[Remote(RemoteAttribute.Permission.Server, RemoteAttribute.Permission.Server, true)]
 
 		public void Forfeit()
 		{

@@ -1,4 +1,5 @@
 using Ixtarex.Aspects;
+using Ixtarex.Engine;
 using Ixtarex.Util;
 
 namespace Game

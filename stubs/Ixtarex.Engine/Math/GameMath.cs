@@ -28,6 +28,15 @@ namespace Ixtarex.Engine
         public static int RoundInt(float value) { return (int)System.Math.Round(value); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 
+        /// <summary>SmoothDamp for each axis of a 3D value.</summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, Time smoothTime, Time deltaTime)
+        {
+            var x = SmoothDamp(current.X, target.X, ref velocity.X, smoothTime.Seconds, deltaTime.Seconds);
+            var y = SmoothDamp(current.Y, target.Y, ref velocity.Y, smoothTime.Seconds, deltaTime.Seconds);
+            var z = SmoothDamp(current.Z, target.Z, ref velocity.Z, smoothTime.Seconds, deltaTime.Seconds);
+            return new Vector3(x, y, z);
+        }
+
         /// <summary>
         /// Moves current towards target like a critically damped spring that reaches it in about
         /// smoothTime; velocity carries the spring's speed from one call to the next.

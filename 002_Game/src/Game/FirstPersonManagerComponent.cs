@@ -1,0 +1,43 @@
+using System;
+using Ixtarex.Engine;
+using Ixtarex.Util;
+
+namespace Game
+{
+	/// <summary>
+	/// Carries the character the first-person view now follows; null when it follows none.
+	/// </summary>
+	public class CameraFollowChangedEventArgs : EventArgs
+	{
+		public readonly CharacterComponent CharacterFollowed;
+
+		public CameraFollowChangedEventArgs(CharacterComponent characterFollowed)
+		{
+			CharacterFollowed = characterFollowed;
+		}
+	}
+
+	/// <summary>
+	/// The local player's first-person view: it follows the local player's current character,
+	/// shows it in first person and tells when the followed character changes.
+	/// </summary>
+	[KeepInHeadlessMode(false)]
+	[Component("Game Specific/Character/First Person/First Person Manager", false)]
+	public class FirstPersonManagerComponent : Component
+	{
+		public event EventHandler<CameraFollowChangedEventArgs> FirstPersonCharacterChangedEvent;
+
+		public CharacterComponent CharacterFollowed { get; private set; }
+
+		public override void OnUpdate()
+		{
+			base.OnUpdate();
+			var character = World.LevelComponents.GetComponent<MultiplayerComponent>()?.MyPlayer?.CurrentCharacter;
+			if (character == CharacterFollowed)
+				return;
+			CharacterFollowed = character;
+			character?.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, World.LevelCancellationToken).FireAndForgetTask();
+			FirstPersonCharacterChangedEvent?.Invoke(this, new CameraFollowChangedEventArgs(character));
+		}
+	}
+}

@@ -1,0 +1,117 @@
+// Stand-in for the Ixtarex engine's VFX animator (not the engine's source): nothing is drawn. The
+// effect plays from OnStart; TriggerEnd plays its ending for EndDuration, then the effect ends:
+// AnimationEndedEvent, and its object (or its parent) is destroyed, or disabled when it is kept.
+// Each request writes one log line ("vfx: <object> ...").
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Ixtarex.Engine
+{
+    public class VfxAnimatorComponent : Component
+    {
+        /// <summary>The playing time of the effect, in seconds.</summary>
+        public class Playback
+        {
+            public float Time { get; set; }
+        }
+
+        /// <summary>
+        /// Sets one parameter of the effect's materials whose name passes the filter.
+        /// </summary>
+        public class MaterialParameterSetter
+        {
+            public MaterialParameterSetter(string parameterName, Func<string, bool> materialFilter, Action<IMaterialParameter> setter)
+            {
+                ParameterName = parameterName;
+                MaterialFilter = materialFilter;
+                Setter = setter;
+            }
+
+            public string ParameterName { get; private set; }
+            public Func<string, bool> MaterialFilter { get; private set; }
+            public Action<IMaterialParameter> Setter { get; private set; }
+        }
+
+        private bool ending;
+        private float endStart;
+        private List<MeshComponent> meshes = new List<MeshComponent>();
+
+        public Playback Animator { get; } = new Playback();
+        public bool DestroyGOOnEnd { get; set; } = true;
+        public bool DestroyParentOnEnd { get; set; }
+        public bool SkipStart { get; set; }
+        public Time EndDuration { get; set; }
+
+        public event Action<VfxAnimatorComponent> StoppedEvent;
+        public event EventHandler AnimationEndedEvent;
+
+        /// <summary>The meshes the effect is drawn on.</summary>
+        public IEnumerable<MeshComponent> Meshes { get { return meshes; } }
+
+        /// <summary>Rewinds the effect so that it plays again from its start.</summary>
+        public void Initialize()
+        {
+            Animator.Time = 0f;
+            ending = false;
+        }
+
+        public void TriggerEnd()
+        {
+            if (ending)
+                return;
+            ending = true;
+            endStart = Animator.Time;
+            Log.Info("vfx: " + GameObject?.Name + " end");
+        }
+
+        public void ApplyToMeshes(IEnumerable<MeshComponent> meshes)
+        {
+            this.meshes = meshes.ToList();
+            Log.Info("vfx: " + GameObject?.Name + " on " + string.Join(", ", this.meshes.Select(x => x.GameObject.Name)));
+        }
+
+        public void ApplyParameters(IEnumerable<MaterialParameterSetter> setters)
+        {
+            var materials = GameObject.AllComponents.OfType<IMaterialProvider>().SelectMany(x => x.Materials).ToList();
+            foreach (var setter in setters)
+            {
+                foreach (var material in materials.Where(x => setter.MaterialFilter(x.Name)))
+                    setter.Setter(material.GetParameter(setter.ParameterName));
+            }
+        }
+
+        public override void OnStart()
+        {
+            base.OnStart();
+            Log.Info("vfx: " + GameObject.Name + (SkipStart ? " (no start)" : ""));
+        }
+
+        public override void OnUpdate()
+        {
+            base.OnUpdate();
+            Animator.Time += World.DeltaTime.Seconds;
+            if (!ending || Animator.Time - endStart < EndDuration.Seconds)
+                return;
+            ending = false;
+            AnimationEndedEvent?.Invoke(this, EventArgs.Empty);
+            if (DestroyParentOnEnd && GameObject.Parent != null)
+                GameObject.Parent.Destroy();
+            else if (DestroyGOOnEnd)
+                GameObject.Destroy();
+            else
+                GameObject.Enabled = false;
+        }
+
+        public override void OnStop()
+        {
+            base.OnStop();
+            if (meshes.Count > 0)
+            {
+                Log.Info("vfx: " + GameObject.Name + " off " + string.Join(", ", meshes.Select(x => x.GameObject.Name)));
+                meshes.Clear();
+            }
+            StoppedEvent?.Invoke(this);
+        }
+    }
+}
