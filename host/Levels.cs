@@ -15,6 +15,7 @@ namespace Game.Host
         {
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
+            Enhancements.Register();
         }
 
         /// <summary>The first level: the menu.</summary>

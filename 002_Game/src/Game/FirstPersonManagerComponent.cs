@@ -1,6 +1,5 @@
 using System;
 using Ixtarex.Engine;
-using Ixtarex.Util;
 
 namespace Game
 {
@@ -18,8 +17,8 @@ namespace Game
 	}
 
 	/// <summary>
-	/// The local player's first-person view: it follows the local player's current character,
-	/// shows it in first person and tells when the followed character changes.
+	/// The local player's first-person view: it follows the local player's current character once
+	/// spawned, and tells when the followed character changes.
 	/// </summary>
 	[KeepInHeadlessMode(false)]
 	[Component("Game Specific/Character/First Person/First Person Manager", false)]
@@ -33,10 +32,10 @@ namespace Game
 		{
 			base.OnUpdate();
 			var character = World.LevelComponents.GetComponent<MultiplayerComponent>()?.MyPlayer?.CurrentCharacter;
-			if (character == CharacterFollowed)
+			// A character is followed once it has spawned.
+			if (character == CharacterFollowed || (character != null && !character.IsSpawned))
 				return;
 			CharacterFollowed = character;
-			character?.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, World.LevelCancellationToken).FireAndForgetTask();
 			FirstPersonCharacterChangedEvent?.Invoke(this, new CameraFollowChangedEventArgs(character));
 		}
 	}
