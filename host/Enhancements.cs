@@ -72,7 +72,7 @@ namespace Game.Host
             templates[ReviveEffect] = go => StatusEffect(go, "Revive", ReviveSkin);
             templates[ReviveSkin] = go =>
             {
-                go.AddComponent<VfxAnimatorComponent>();
+                go.AddComponent<VfxAnimatorComponent>().Duration = Time.FromSeconds(1);
                 go.AddComponent<LastStandReviveVfxComponent>();
                 go.AddGameObject("_torso_sparks").AddComponent<MeshComponent>();
                 go.AddGameObject("_root_glow").AddComponent<MeshComponent>();

@@ -16,8 +16,6 @@ namespace Game
 		private readonly Dictionary<CharacterStatusEffectComponent.StatusEffectVfxType, CharacterStatusEffectComponent> shownEffects = new Dictionary<CharacterStatusEffectComponent.StatusEffectVfxType, CharacterStatusEffectComponent>();
 		private int lastId;
 
-		public IEnumerable<CharacterStatusEffectComponent> StatusEffects => effects.Values.ToList();
-
 		/// <summary>
 		/// Adds the status effect of the template; an invalid handle when the template holds none.
 		/// </summary>

@@ -43,6 +43,21 @@ namespace Game
 		public override void OnUpdate()
 		{
 			base.OnUpdate();
+			UpdateUse();
+		}
+
+		public override void OnPostUpdate()
+		{
+			base.OnPostUpdate();
+			UpdateUse();
+		}
+
+		/// <summary>
+		/// Looked at before and after each frame's updates, so a use that ends between two frames
+		/// is seen.
+		/// </summary>
+		private void UpdateUse()
+		{
 			var inUse = IsInUse();
 			if (wasInUse && !inUse)
 				lastUseEndTime = World.TotalTime;

@@ -59,7 +59,6 @@ namespace Game
 			// Detaches right away, because fading after the view is gone would leave the animation
 			// on the animator.
 			RemoveCameraAnimation(false);
-			isLastStandActive = false;
 		}
 
 		private void OnLastStandChangedEvent()

@@ -37,13 +37,13 @@ namespace Ixtarex.Engine
         {
             animations.Add(animation);
             animation.Start();
-            Log.Info("camera animation: " + GameObject?.Name + " add " + animation.GetType().Name);
+            Ixtarex.Log.Info("camera animation: " + GameObject?.Name + " add " + animation.GetType().Name);
         }
 
         public void RemoveAnimation(CameraAnimation animation)
         {
             if (animations.Remove(animation))
-                Log.Info("camera animation: " + GameObject?.Name + " remove " + animation.GetType().Name);
+                Ixtarex.Log.Info("camera animation: " + GameObject?.Name + " remove " + animation.GetType().Name);
         }
 
         public override void OnUpdate()

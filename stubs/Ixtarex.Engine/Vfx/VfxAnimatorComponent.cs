@@ -1,5 +1,6 @@
 // Stand-in for the Ixtarex engine's VFX animator (not the engine's source): nothing is drawn. The
-// effect plays from OnStart; TriggerEnd plays its ending for EndDuration, then the effect ends:
+// effect plays from OnStart; TriggerEnd (or, for an effect with a Duration, the end of that
+// Duration) plays its ending for EndDuration, then the effect ends:
 // AnimationEndedEvent, and its object (or its parent) is destroyed, or disabled when it is kept.
 // Each request writes one log line ("vfx: <object> ...").
 using System;
@@ -43,6 +44,9 @@ namespace Ixtarex.Engine
         public bool SkipStart { get; set; }
         public Time EndDuration { get; set; }
 
+        /// <summary>How long the effect plays before it ends by itself; zero: until TriggerEnd.</summary>
+        public Time Duration { get; set; }
+
         public event Action<VfxAnimatorComponent> StoppedEvent;
         public event EventHandler AnimationEndedEvent;
 
@@ -62,13 +66,13 @@ namespace Ixtarex.Engine
                 return;
             ending = true;
             endStart = Animator.Time;
-            Log.Info("vfx: " + GameObject?.Name + " end");
+            Ixtarex.Log.Info("vfx: " + GameObject?.Name + " end");
         }
 
         public void ApplyToMeshes(IEnumerable<MeshComponent> meshes)
         {
             this.meshes = meshes.ToList();
-            Log.Info("vfx: " + GameObject?.Name + " on " + string.Join(", ", this.meshes.Select(x => x.GameObject.Name)));
+            Ixtarex.Log.Info("vfx: " + GameObject?.Name + " on " + string.Join(", ", this.meshes.Select(x => x.GameObject.Name)));
         }
 
         public void ApplyParameters(IEnumerable<MaterialParameterSetter> setters)
@@ -84,13 +88,15 @@ namespace Ixtarex.Engine
         public override void OnStart()
         {
             base.OnStart();
-            Log.Info("vfx: " + GameObject.Name + (SkipStart ? " (no start)" : ""));
+            Ixtarex.Log.Info("vfx: " + GameObject.Name + (SkipStart ? " (no start)" : ""));
         }
 
         public override void OnUpdate()
         {
             base.OnUpdate();
             Animator.Time += World.DeltaTime.Seconds;
+            if (!ending && Duration > Time.Zero && Animator.Time >= Duration.Seconds)
+                TriggerEnd();
             if (!ending || Animator.Time - endStart < EndDuration.Seconds)
                 return;
             ending = false;
@@ -108,7 +114,7 @@ namespace Ixtarex.Engine
             base.OnStop();
             if (meshes.Count > 0)
             {
-                Log.Info("vfx: " + GameObject.Name + " off " + string.Join(", ", meshes.Select(x => x.GameObject.Name)));
+                Ixtarex.Log.Info("vfx: " + GameObject.Name + " off " + string.Join(", ", meshes.Select(x => x.GameObject.Name)));
                 meshes.Clear();
             }
             StoppedEvent?.Invoke(this);

@@ -1,0 +1,362 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Game.Host;
+using Ixtarex.Engine;
+using Ixtarex.Util;
+using Xunit;
+using LastStandState = Game.LastStandEnhancementComponent.LastStandState;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Enhancements and character effects, run in the start's match level.
+    /// </summary>
+    public class EnhancementsTests : IDisposable
+    {
+        private readonly List<string> log = new List<string>();
+        private readonly World world;
+        private readonly PlayerComponent player;
+
+        public EnhancementsTests()
+        {
+            Log.Writer = log.Add;
+            world = Program.Start();
+            world.LoadLevelFromFile(Match.Level, CancellationToken.None);
+            Tick(2);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
+        }
+
+        public void Dispose()
+        {
+            world.Dispose();
+            Log.Writer = Console.WriteLine;
+        }
+
+        private CharacterComponent Character => player.CurrentCharacter;
+
+        private GameObject FirstPerson => world.Root.GetChildByName("FirstPerson", false);
+
+        private void Tick(int frames)
+        {
+            Program.Execute(world, "tick " + frames, new StringWriter());
+        }
+
+        /// <summary>Gives the character the enhancement of the template.</summary>
+        private T Equip<T>(string template, CharacterComponent character = null) where T : Component
+        {
+            var enhancement = (character ?? Character).GameObject.AddGameObjectFromFile(template).GetComponent<T>();
+            Tick(1);
+            return enhancement;
+        }
+
+        private void EnterFirstPerson()
+        {
+            Character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), true, CancellationToken.None).Wait();
+            Tick(1);
+        }
+
+        private CharacterComponent SpawnCharacter(string squad, Vector3 position)
+        {
+            var other = world.Root.AddGameObject("Player" + squad);
+            other.AddComponent<PlayerComponent>();
+            other.AddComponent<SquadMemberComponent>().SquadName = squad;
+            other.AddComponent<CashComponent>();
+            Tick(2);
+            var character = other.GetComponent<PlayerComponent>().CurrentCharacter;
+            character.Respawn(position, Angle.Zero);
+            return character;
+        }
+
+        private static Damage Bullet(PlayerComponent inflictor, float amount, BodyPart bodyPart = BodyPart.Body)
+        {
+            return new Damage(inflictor, null, amount, Damage.Type.Bullet, Vector3.Zero, Vector3.Front, bodyPart, -1);
+        }
+
+        private int Count(string line)
+        {
+            return log.Count(x => x == "info: " + line);
+        }
+
+        [Fact]
+        public void LastStandDownsTheCharacterAndItsOwnKillRevivesIt()
+        {
+            var lastStand = Equip<LastStandEnhancementComponent>(Enhancements.LastStand);
+            EnterFirstPerson();
+            var enemy = SpawnCharacter("TeamB", new Vector3(3, 0, 0));
+
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
+            Assert.Equal(LastStandState.Falling, lastStand.State);
+            Assert.Equal(50, Character.HealthAmount);
+            Tick(31);
+            Assert.Equal(LastStandState.LastStand, lastStand.State);
+            Assert.True(Character.GetComponent<CharacterAnimatorComponent>().Animation.IsLastStanding);
+            Assert.Equal(new[] { -12f, 70f }, new[] { Character.LookElevationRange.Min, Character.LookElevationRange.Max });
+            Assert.Equal(0.25f, Character.RotateSpeedMultiplier.Value);
+            Tick(180);
+            Assert.Equal(50, Character.HealthAmount);
+            Assert.True(FirstPerson.GetComponent<CameraAnimatorComponent>().Offset.Y < -0.7f);
+            Assert.Contains("ui: UpdateLastStand 15", log);
+            Assert.Contains("ui: UpdateLastStand 9", log);
+            Assert.Contains("info: sound snapshot: push LastStand", log);
+            Assert.Contains("info: vfx: LastStandVfx", log);
+
+            enemy.Health.ApplyDamage(Bullet(player, 200));
+            Assert.Equal(LastStandState.Revive, lastStand.State);
+            Assert.Equal(100, Character.HealthAmount);
+            Assert.Contains("info: sound: LastStandRevive1P at " + Character.GameObject.WorldPosition, log);
+            Tick(15);
+            Assert.Equal(LastStandState.Revive, lastStand.State);
+            Tick(16);
+            Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
+            Assert.False(Character.GetComponent<CharacterAnimatorComponent>().Animation.IsLastStanding);
+            Assert.Equal(1f, Character.RotateSpeedMultiplier.Value);
+            Assert.Contains("info: sound snapshot: pop LastStand", log);
+            Assert.Contains("info: vfx: Revive on Body, SMG", log);
+            Assert.Contains("info: material: _torso_sparks UV0_PShape_Pos=(0, 1.3, 0.25)", log);
+            Tick(60);
+            Assert.Contains("info: camera animation: FirstPerson remove LastStandCameraAnimaton", log);
+            Assert.Contains("info: vfx: Revive off Body, SMG", log);
+        }
+
+        [Fact]
+        public void LastStandEndsInDeathOnTimeoutOrForfeitAndNotForHeadshots()
+        {
+            var lastStand = Equip<LastStandEnhancementComponent>(Enhancements.LastStand);
+            var enemy = SpawnCharacter("TeamB", new Vector3(3, 0, 0));
+            CharacterDeathEventArgs death = null;
+            world.AddHandler(CharacterComponent.CharacterDeathEvent, (object s, CharacterDeathEventArgs e) => death = e);
+
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 30));
+            Assert.Equal(50, Character.HealthAmount);
+            Tick(30 + 15 * 30 + 2);
+            Assert.True(Character.IsDead);
+            Assert.Same(enemy.Player, death.Killer);
+            Assert.Equal(LastStandState.LastStandUsed, lastStand.State);
+            Assert.Contains("info: sound: LastStandDeath at " + Character.GameObject.WorldPosition, log);
+
+            Character.Respawn(Vector3.Zero, Angle.Zero);
+            Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
+            Tick(31);
+            lastStand.Forfeit();
+            Assert.True(Character.IsDead);
+
+            Character.Respawn(Vector3.Zero, Angle.Zero);
+            Character.Health.ApplyDamage(Bullet(enemy.Player, 150, BodyPart.Head));
+            Assert.True(Character.IsDead);
+            Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
+        }
+
+        [Fact]
+        public void HunterBoostsAndLeavesFadingTracesOfEnemiesUntilItsDurationEnds()
+        {
+            var hunter = Equip<HunterEnhancementComponent>(Enhancements.Hunter);
+            EnterFirstPerson();
+            var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
+            var mate = SpawnCharacter("TeamA", new Vector3(-5, 0, 0));
+            Func<int> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().Count();
+
+            Character.WantToUseEquipment = true;
+            Tick(3);
+            Character.WantToUseEquipment = false;
+            Assert.True(hunter.IsInUse());
+            Assert.Equal(1.25f, Character.LocoSpeedMultiplier.Value);
+            Assert.Contains("info: sound: HunterActivation on Hunter", log);
+            Assert.Contains("info: vfx: Hunting", log);
+            Assert.NotNull(enemy.GetComponent<HunterTracedEnemy>());
+            Assert.Null(mate.GetComponent<HunterTracedEnemy>());
+            Assert.Equal(1, traces());
+
+            enemy.GameObject.WorldPosition = new Vector3(6.5f, 0, 0);
+            Tick(1);
+            Assert.Equal(2, traces());
+            Tick(5 * 30 + 5);
+            Assert.Equal(0, traces());
+            Tick(19 * 30);
+            enemy.GameObject.WorldPosition = new Vector3(8, 0, 0);
+            Tick(1);
+            Assert.Equal(1, traces());
+
+            Tick(30);
+            Assert.False(hunter.IsInUse());
+            Assert.Equal(1f, Character.LocoSpeedMultiplier.Value);
+            Assert.Null(enemy.GetComponent<HunterTracedEnemy>());
+            Assert.Equal(0, traces());
+            Assert.Contains("info: vfx: Hunting end", log);
+        }
+
+        [Fact]
+        public void HackingEndsTheHuntAndTheHunterWaitsForItsCooldown()
+        {
+            var hunter = Equip<HunterEnhancementComponent>(Enhancements.Hunter);
+            Character.WantToUseEquipment = true;
+            Tick(2);
+            Assert.True(hunter.IsInUse());
+
+            hunter.IsHacked = true;
+            Tick(2);
+            Assert.False(hunter.IsInUse());
+            Assert.Equal(1f, Character.LocoSpeedMultiplier.Value);
+            hunter.IsHacked = false;
+            Tick(19 * 30);
+            Assert.False(hunter.IsInUse());
+            Tick(32);
+            Assert.True(hunter.IsInUse());
+        }
+
+        [Fact]
+        public void FirstPersonCompanionFollowsPointOfViewAndItsEnhancement()
+        {
+            var bufferSwap = Equip<BufferSwapEnhancementComponent>(Enhancements.BufferSwap);
+            Func<FirstPersonBufferSwapVfxComponent> companion = () => FirstPerson.AllComponents.OfType<FirstPersonBufferSwapVfxComponent>().SingleOrDefault();
+            Assert.Null(companion());
+            EnterFirstPerson();
+            Assert.Same(Character, companion().EnhancedCharacter);
+            var weapon = Character.CurrentWeapon;
+
+            Character.WantToUseEquipment = true;
+            Tick(2);
+            Character.WantToUseEquipment = false;
+            Assert.Same(bufferSwap.SpecialWeapon, Character.CurrentWeapon);
+            Assert.Single(bufferSwap.SpecialWeapon.GameObject.Children, x => x.Name == "BufferSwapGun");
+            Character.Health.ApplyDamage(Bullet(null, 20));
+            Character.Health.Heal(new Healing(null, 10, Healing.Type.Pistol));
+            Character.Health.Heal(new Healing(null, 10, Healing.Type.Station));
+            Assert.Single(world.GetAbilitiesVfxObject().Children, x => x.Name == "HealthBonus");
+            Tick(8 * 30);
+            Assert.Same(weapon, Character.CurrentWeapon);
+            Assert.Null(bufferSwap.SpecialWeapon);
+
+            Character.PointOfView = PointOfView.ThirdPerson;
+            Tick(1);
+            Assert.Null(companion());
+            Character.PointOfView = PointOfView.FirstPerson;
+            Tick(1);
+            Assert.NotNull(companion());
+            bufferSwap.GameObject.Enabled = false;
+            Tick(2);
+            Assert.Null(companion());
+        }
+
+        [Fact]
+        public void PulseTagsEnemiesWithTheirMarkerAndMakesTheFirstPersonMeshesGlow()
+        {
+            var pulse = Equip<AugmentedRealityComponent>(Enhancements.AugmentedReality);
+            EnterFirstPerson();
+            var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
+            var tagged = FirstPerson.GetComponent<FirstPersonPulseDaggerTaggedComponent>();
+            var events = new List<string>();
+            tagged.CharacterTaggedEvent += x => events.Add("tagged " + x.GameObject.Name);
+            tagged.CharacterUntaggedEvent += x => events.Add("untagged " + x.GameObject.Name);
+
+            Character.WantToUseEquipment = true;
+            Tick(2);
+            Character.WantToUseEquipment = false;
+            Assert.Equal(1, enemy.PulseDaggerTagCount);
+            Assert.Equal(new[] { "tagged Character" }, events);
+            Assert.Contains("info: vfx: Overlay on Body", log);
+            Assert.Contains("info: material: Body EmissiveIntensity=1", log);
+            Assert.Contains("info: material: SMG EmissiveIntensity=1", log);
+
+            Tick(7 * 30);
+            Assert.Equal(0, enemy.PulseDaggerTagCount);
+            Assert.Equal(new[] { "tagged Character", "untagged Character" }, events);
+            Tick(2);
+            Assert.Contains("info: material: Body EmissiveIntensity=0", log);
+            Assert.Empty(enemy.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>());
+            Assert.Contains("info: vfx: Overlay off Body", log);
+        }
+
+        [Fact]
+        public void StatusEffectsShowByPriorityAndRestartOnTheirEvent()
+        {
+            var effects = Character.GetComponent<CharacterEffectManagerComponent>();
+            Func<string, CharacterStatusEffectComponent> effect = id => Character.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>().SingleOrDefault(x => x.EffectId == id);
+            Func<string, GameObject> vfx = id => effect(id).VfxList[0].VfxGo;
+
+            var tag = effects.AddCharacterStatusEffect(Enhancements.PulseDaggerTagEffect, false);
+            Tick(1);
+            Assert.True(vfx("PulseDaggerTag").Enabled);
+            var revive = effects.AddCharacterStatusEffect(Enhancements.ReviveEffect, false);
+            Tick(1);
+            Assert.True(vfx("Revive").Enabled);
+            Assert.False(vfx("PulseDaggerTag").Enabled);
+
+            effects.RemoveCharacterStatusEffect(revive, false);
+            Tick(2);
+            Assert.Null(effect("Revive"));
+            Assert.True(vfx("PulseDaggerTag").Enabled);
+
+            EventHandler hit = null;
+            effect("PulseDaggerTag").RegisterExternalEvent("Tagged", ref hit);
+            var animator = vfx("PulseDaggerTag").GetComponent<VfxAnimatorComponent>();
+            Assert.True(animator.Animator.Time > 0);
+            hit(this, EventArgs.Empty);
+            Assert.Equal(0f, animator.Animator.Time);
+
+            effects.RemoveCharacterStatusEffect(tag, true);
+            Tick(1);
+            Assert.Null(effect("PulseDaggerTag"));
+            Assert.False(effects.AddCharacterStatusEffect("Templates/Unknown.tx", false).Valid);
+        }
+
+        [Fact]
+        public void BuffGivesASquadmateItsMultipliersAndSkinUntilItEnds()
+        {
+            var mate = SpawnCharacter("TeamA", new Vector3(2, 0, 0));
+            var enemy = SpawnCharacter("TeamB", new Vector3(4, 0, 0));
+            foreach (var target in new[] { mate, enemy })
+            {
+                target.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
+                var buff = target.GameObject.AddGameObjectFromFile(Enhancements.Buff).GetComponent<BuffCharacterComponent>();
+                buff.Initialize(new DamageOverTimeComponent.InitializationParameters { Inflictor = player, Duration = Time.FromSeconds(2) }, target.Health);
+            }
+            Tick(2);
+            Assert.Equal(new[] { 5f, 5f, 100f }, new float[] { mate.LocoSpeedMultiplier, mate.RotateSpeedMultiplier, mate.CurrentWeapon.DamageMultiplier });
+            Assert.Equal(new[] { 1f, 1f, 1f }, new float[] { enemy.LocoSpeedMultiplier, enemy.RotateSpeedMultiplier, enemy.CurrentWeapon.DamageMultiplier });
+            Assert.Contains("info: vfx: Buff on Body", log);
+
+            Tick(60);
+            Assert.Equal(new[] { 1f, 1f, 1f }, new float[] { mate.LocoSpeedMultiplier, mate.RotateSpeedMultiplier, mate.CurrentWeapon.DamageMultiplier });
+            Assert.Equal(2, Count("vfx: Buff off Body"));
+        }
+
+        [Fact]
+        public void HealingStationShowsItsEffectsEachTimeItIsUsedAndDestroyed()
+        {
+            var station = world.Root.GetChildByName("HealingStation", false);
+            Character.Health.ApplyDamage(Bullet(null, 50));
+            for (var use = 1; use <= 2; use++)
+            {
+                station.Enabled = true;
+                Tick(31);
+                Assert.Equal(use, Count("template: Templates/Vfx/Abilities/HealingStationExplosion.tx"));
+                Assert.Equal(use, Count("vfx: HealingStationSmoke"));
+                station.GetComponent<HealthComponent>().ApplyDamage(Bullet(null, 500));
+                Assert.False(station.Enabled);
+                Assert.Contains("info: vfx: HealingStationSmoke end", log);
+                Tick(40);
+                Assert.Equal(use, Count("vfx: HealingStationDestruction"));
+            }
+            Assert.True(Character.HealthAmount > 50);
+            Assert.DoesNotContain(log, x => x.StartsWith("error"));
+        }
+
+        [Fact]
+        public void TeslaTetherShotPlaysTheFirstOrThirdPersonSound()
+        {
+            var tether = Equip<TeslaTetherEnhancementComponent>(Enhancements.TeslaTether);
+            Character.WantToUseEquipment = true;
+            Tick(1);
+            Assert.Contains("info: sound: TeslaTetherShot1P on TeslaTether", log);
+            Character.HasAI = true;
+            Tick(3 * 30 + 1);
+            Assert.Contains("info: sound: TeslaTetherShot3P on TeslaTether", log);
+            Assert.True(tether.IsInUse());
+        }
+    }
+}
