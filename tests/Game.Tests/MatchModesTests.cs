@@ -87,7 +87,7 @@ namespace Game.Tests
             Assert.Contains("info: material: terminal01_baseaura MainTint=rgba(0, 3, 7, 2)", log);
             Assert.Contains("info: [EmbeddedAnimatorComponent] animation: terminal_activation clip terminal_idle_inactive_to_idle_active", log);
             Assert.Contains("info: material: zone_floor MainTint=rgba(0.1, 0.55, 0.85, 0.5)", log);
-            Assert.Contains("info: [VfxAnimatorComponent] vfx: ZoneCaptured", log);
+            Assert.Contains("info: vfx: ZoneCaptured", log);
             Assert.Contains("ui: DISPLAY_OBJECTIVE {\"message\":\"HUD.TeamCapturedZone\"}", log);
             Assert.Same(Zone("A"), ((ControlPointMatchComponent)world.GetGameplay().CurrentMatch).CurrentCaptureZone);
         }
@@ -262,6 +262,8 @@ namespace Game.Tests
             Assert.Equal(1, newWaves[0].Wave);
             Assert.NotEmpty(waves.AliveCharacters);
             Assert.All(waves.AliveCharacters, x => Assert.Equal(0.75f, x.CurrentWeapon.DamageMultiplier.BaseValue));
+            // All the preloaded grunts are in use: the second wave recycles the dead ones.
+            Assert.Contains(first, x => x.GameObject.IsDestroyed);
 
             waves.AliveCharacters.ToList().ForEach(x => Kill(x, player));
             Tick(1);
