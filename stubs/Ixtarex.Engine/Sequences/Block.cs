@@ -113,7 +113,7 @@ namespace Ixtarex.Sequences
         public object FlowResult { get; set; }
     }
 
-    public abstract class Block
+    public abstract partial class Block
     {
         private readonly List<Connection> connections = new List<Connection>();
 

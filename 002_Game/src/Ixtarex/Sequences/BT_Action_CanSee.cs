@@ -47,7 +47,7 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowFailed);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
 
             // Only the observer "Me" (or "me") is handled; any other value of A leaves the result
             // as failed.
@@ -63,7 +63,7 @@ namespace Ixtarex.Sequences
                     // Visibility is tested from this object's own world position to the first
                     // remembered location of B.
                     if (CharacterComponent.CanSee(BB.GameObject.WorldPosition, pos, BB.World, true))
-                        SetResult(result, BehaviorTreeFlowResult.BehaviorFlowSuccess);
+                        SetResult(result, BehaviorTreeFlowResult.Success);
                 }
             }
         }

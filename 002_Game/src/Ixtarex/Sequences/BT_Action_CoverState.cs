@@ -97,7 +97,7 @@ namespace Ixtarex.Sequences
 		{
 			// Failure is set first so every early return below reports failure unless a later step
 			// sets success.
-			SetResult(result, Base.Result.Failure);
+			SetResult(result, BehaviorTreeFlowResult.Failure);
 
 			if (coverEnvComp == null)
 				return;
@@ -115,7 +115,7 @@ namespace Ixtarex.Sequences
 
 			k_timer.Add(AddTimer);
 
-			SetResult(result, Base.Result.Success);
+			SetResult(result, BehaviorTreeFlowResult.Success);
 
 		}
 
@@ -311,7 +311,7 @@ namespace Ixtarex.Sequences
 		}
 		private void setCoverTouchState(CoverEnvironmentComponent.Cover coverNearDestination, RunResult result)
 		{
-			SetResult(result, Base.Result.Success);
+			SetResult(result, BehaviorTreeFlowResult.Success);
 			coverComp.SuggestedCover = coverNearDestination;
 			// Cover state "2" means touching the cover; "1" is approaching and "0" is none.
 			BB_soldier.AddKnowledge(CoverComponent.BB_Key_CoverState, ref soldier_BB_Key_CoverState_kn, "2");
@@ -319,14 +319,14 @@ namespace Ixtarex.Sequences
 		}
 		private void setCoverSlowdownState(CoverEnvironmentComponent.Cover coverNearDestination, RunResult result)
 		{
-			SetResult(result, Base.Result.Success);
+			SetResult(result, BehaviorTreeFlowResult.Success);
 			coverComp.SuggestedCover = coverNearDestination;
 			BB_soldier.AddKnowledge(CoverComponent.BB_Key_CoverState, ref soldier_BB_Key_CoverState_kn, "1");
 			BB_soldier.AddKnowledge(CoverComponent.BB_Key_RequestCoverLookAt, ref soldier_BB_Key_RequestCoverLookAt_kn, coverNearDestination.LookAt);
 		}
 		private void unsetCoverState(RunResult result)
 		{
-			SetResult(result, Base.Result.Failure);
+			SetResult(result, BehaviorTreeFlowResult.Failure);
 			coverComp.SuggestedCover = null;
 			// Clearing the state leaves the last look-at position on the blackboard.
 			BB_soldier.AddKnowledge(CoverComponent.BB_Key_CoverState, ref soldier_BB_Key_CoverState_kn, "0");

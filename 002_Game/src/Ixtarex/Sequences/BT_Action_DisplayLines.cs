@@ -89,7 +89,7 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.RUNNING);            
+            SetResult(result, BehaviorTreeFlowResult.Running);            
         }        
 
         private void showDebug(List<Vector3> displayList)

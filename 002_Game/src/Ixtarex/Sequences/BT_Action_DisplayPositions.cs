@@ -96,13 +96,13 @@ namespace Ixtarex.Sequences
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
             // Always reports RUNNING unless debug is off or there is no blackboard.
-            SetResult(result, BehaviorTreeFlowResult.RUNNING);
+            SetResult(result, BehaviorTreeFlowResult.Running);
 
             if (!ShowDebug) return;
 
             if (BB == null)
             {
-                SetResult(result, BehaviorTreeFlowResult.FAILURE);
+                SetResult(result, BehaviorTreeFlowResult.Failure);
                 return;
             }
 

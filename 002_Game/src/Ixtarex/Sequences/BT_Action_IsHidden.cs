@@ -37,7 +37,7 @@ namespace Ixtarex.Sequences
         {
             // Failure is the default, so a missing blackboard or nobody in sight both end in
             // FAILURE.
-            SetResult(result, BehaviorTreeFlowResult.FAILURE);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
 
             if (BB == null)
             {
@@ -53,7 +53,7 @@ namespace Ixtarex.Sequences
                 // Excludes itself, then relies on the character's own CanSee test.
                 if (charComp.GameObject != gameObject && character.CanSee(charComp))
                 {
-                    SetResult(result, BehaviorTreeFlowResult.SUCCESS);
+                    SetResult(result, BehaviorTreeFlowResult.Success);
                     addHunterToSeenByList(charComp.GameObject.Name, charComp.GameObject.WorldPosition);
                 }
             }

@@ -97,7 +97,7 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowFailed);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
 
             SequenceComponent comp = context.GetScriptOwner() as SequenceComponent;
             // The result stays failed when the owner, its game object or its blackboard is
@@ -134,7 +134,7 @@ namespace Ixtarex.Sequences
             BB.AddKnowledge(OutputKey, ref OutputKey_kn, nearest.WorldPosition, 5.0f);
             storeThisObjectAsVisited(nearest.Name);
 
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowSuccess);
+            SetResult(result, BehaviorTreeFlowResult.Success);
         }
     }
 }

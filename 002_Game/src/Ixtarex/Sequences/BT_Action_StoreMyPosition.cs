@@ -39,7 +39,7 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowFailed);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
 
             if (BB == null) return;
 
@@ -47,7 +47,7 @@ namespace Ixtarex.Sequences
             // the final argument.
             BB.AddKnowledge(Key, ref Key_kn, gameObject.WorldPosition, -1.0f);
 
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowSuccess);
+            SetResult(result, BehaviorTreeFlowResult.Success);
             // Debug drawing runs only after the position has been stored and success set.
             if (ShowDebug)
                 this.showDebug();
