@@ -15,7 +15,7 @@ using Ixtarex.Util;
 namespace Game
 {
     [Component("AI/Navigation/Attached Covers", false)]
-    public class AttachedCoversComponent : Component
+    public class AttachedCoversComponent : Ixtarex.Engine.Component
     {
         /// <summary>
         /// Shield Cover : activable/désactivable avec le bouclier en main
@@ -64,8 +64,9 @@ namespace Game
             // Get component refs
             coverEnv = World.Root.AllActiveComponents.OfType<CoverEnvironmentComponent>().First();
             navMesh = World.Root.AllActiveComponents.OfType<NavMeshComponent>().First();
-            // The blackboard is taken from the parent object, not from this object.
-            BB = GameObject.Parent.GetComponent<BlackBoardComponent>();
+            // The blackboard is the bearer's own: these covers sit on the bearer's object, as the
+            // squadmates' cover search and the shield covers' owner expect.
+            BB = GameObject.GetComponent<BlackBoardComponent>();
 
             // Define local covers
             CoverEnvironmentComponent.CoverBehindShield shieldCoverLeft = new CoverEnvironmentComponent.CoverBehindShield(Vector3.Zero, Vector3.Zero, true, true, true, coverEnv, GameObject);

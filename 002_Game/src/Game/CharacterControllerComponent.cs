@@ -7,7 +7,7 @@ namespace Game
 	/// sprint speed times the character's speed multipliers.
 	/// </summary>
 	[Component("Game Specific/Character/Character Controller")]
-	public class CharacterControllerComponent : Component
+	public partial class CharacterControllerComponent : Component
 	{
 		private CharacterComponent character;
 		private CharacterInputComponent input;

@@ -357,7 +357,7 @@ namespace Game
 
         private void savePresentState()
         {
-            lastLowCover = presentCover.IsLowCover;
+            lastLowCover = charComp.IsCrouching;
             lastLeanBack = charComp.LeanBack;
             lastLeftCover = presentCover.IsLeftCover;
         }

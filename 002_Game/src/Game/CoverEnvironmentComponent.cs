@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Ixtarex.Templates;
 using Ixtarex.Util;
 using System.IO;
-using BT_Debug;
+using static Game.BT_Debug;
 using System.Linq;
 using System.Diagnostics;
 
@@ -1221,7 +1221,6 @@ return hash;
         public void BakeCovers()
         {
             Bake();
-            buildCoverDictionaries();
         }
 
         /// <summary>
@@ -1316,6 +1315,7 @@ return hash;
             filterListDistMin( allCoverSpots, FilterMinDistance_Between2LowCovers, false );
 
             
+            buildCoverDictionaries();
             saveBakedData();
 
             GameBakeUtils.SwitchToOriginal( currentRes );

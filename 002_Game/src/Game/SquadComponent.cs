@@ -6,7 +6,7 @@ namespace Game
 	/// A squad's commander object: the members whose SquadName matches belong to it.
 	/// </summary>
 	[Component("Game Specific/AI/Squad")]
-	public class SquadComponent : Component
+	public partial class SquadComponent : Component
 	{
 		public string SquadName { get; set; }
 	}

@@ -48,7 +48,7 @@ namespace Ixtarex.Engine
             var yaw = (float)System.Math.Atan2(front.X, front.Z);
             var pitch = (float)System.Math.Asin(GameMath.Clamp(-front.Y, -1f, 1f));
             var unrolled = FromAngleAxis(yaw, Vector3.Up) * FromAngleAxis(pitch, Vector3.Right);
-            var roll = Vector3.AngleAroundAxis(unrolled * Vector3.Up, up, front);
+            var roll = Vector3.AngleAroundAxis(unrolled * Vector3.Up, up, front).Radians;
             return new Vector3(pitch * GameMath.RadToDeg, yaw * GameMath.RadToDeg, roll * GameMath.RadToDeg);
         }
 

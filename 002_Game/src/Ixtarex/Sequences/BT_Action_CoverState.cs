@@ -351,7 +351,7 @@ namespace Ixtarex.Sequences
 				// Preferences are computed from the first candidate's location and facing only,
 				// then used to rank all candidates.
 				coverEnvComp.GetUpDownLeftRightCoverPreferenceFromTarget(firstLocation, firstLookAt, targetPos, out var bestUpDown, out var bestLeftRight);
-				coverEnvComp.BestCoverFromPreferences(coverIndices, bestUpDown, bestLeftRight, out var index);
+				coverEnvComp.BestCoverFromPreferences(coverIndices.Select(i => coverList[i]).ToList(), bestUpDown, bestLeftRight, out var index);
 				coverComp.UpDownPreference = bestUpDown;
 				coverComp.LeftRightPreference = bestLeftRight;
 

@@ -43,8 +43,8 @@ namespace Ixtarex.Sequences
             // well.
             Color_ = 0;
 
-            // Radius is resolved through the blackboard in showDebug. If no FloatKnowledge is
-            // found under it, no circle is drawn.
+            // Radius is a literal or a blackboard key, resolved in showDebug. If it names no
+            // FloatKnowledge, no circle is drawn.
             Radius = "0.5";
 
         }
@@ -157,12 +157,12 @@ namespace Ixtarex.Sequences
 
         private void showDebug(List<Vector3> displayList)
         {
-            if (!this.BB.TryToExtractKnowledge<Game.BlackBoardComponent.FloatKnowledge>(this.Radius, ref this.Radius_kn))
+            float rad;
+            if (!this.BB.TryToExtractFloat(this.Radius, ref this.Radius_kn, out rad))
             {
                 return;
             }
 
-            float rad = Radius_kn.Value;
             Vector3 perp = Vector3.One * rad / 2.0f;
 
             for (int i = 0; i < displayList.Count; i++)

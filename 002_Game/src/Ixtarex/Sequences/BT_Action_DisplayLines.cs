@@ -9,7 +9,8 @@ using static Game.BlackBoardComponent;
 namespace Ixtarex.Sequences
 {
     /// <summary>
-    /// Debug block for lines between positions; Run only reports RUNNING and draws nothing.
+    /// Debug block that draws, under a named debug display, a line from the start position to
+    /// each of the end positions. Like its sibling display positions, it reports Running.
     /// </summary>
     [SequenceBlock("display lines", "Behaviour Tree/Actions/Debug")]
     class BT_Action_DisplayLines : BT_ActionBlock
@@ -87,14 +88,43 @@ namespace Ixtarex.Sequences
             debugComp = BB.bt_debug;
         }
 
+        DatedKnowledge StartPosition_kn = null;
+        DatedKnowledge EndPositions_kn = null;
+
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.Running);            
-        }        
+            SetResult(result, BehaviorTreeFlowResult.Running);
+
+            if (!ShowDebug || debugComp == null)
+                return;
+
+            Vector3 start;
+            if (!BB.TryToExtractPosition(StartPosition, ref StartPosition_kn, out start, true) || !BB.TryToExtractKnowledge(EndPositions, ref EndPositions_kn, true))
+                return;
+
+            // The start comes first, then every end position (one for a single position).
+            var displayList = new List<Vector3> { start };
+            if (EndPositions_kn is IListLocalizable)
+            {
+                var ends = EndPositions_kn as IListLocalizable;
+                for (var i = 0; i < ends.getCount(); ++i)
+                    displayList.Add(ends.Location(i));
+            }
+            else if (EndPositions_kn is ILocalizable)
+                displayList.Add((EndPositions_kn as ILocalizable).Location);
+
+            showDebug(displayList);
+        }
 
         private void showDebug(List<Vector3> displayList)
         {
-     
-        }        
+            debugComp.Remove(DisplayKey);
+            bool created;
+            var debug = debugComp.getElement(DisplayKey, true, out created);
+
+            var height = Vector3.Up * AddHeight;
+            for (var i = 1; i < displayList.Count; ++i)
+                debug.Lines.Add(new BT_Debug.DebugLine(displayList[0] + height, displayList[i] + height, myColor));
+        }
     }
 }

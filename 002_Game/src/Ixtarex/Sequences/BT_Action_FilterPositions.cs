@@ -92,6 +92,65 @@ namespace Ixtarex.Sequences
 			BB = gameObject.GetComponent<BlackBoardComponent>();
 			debugComp = gameObject.GetComponent<BT_Debug>();
         }
+
+		BlackBoardComponent.DatedKnowledge InputPositions_kn = null;
+		BlackBoardComponent.ListPositionsKnowledge FilteredPositions_kn = null;
+		BlackBoardComponent.DatedKnowledge DistanceFromPoint_Center_kn = null;
+		BlackBoardComponent.FloatKnowledge DistanceFromPoint_Radius_kn = null;
+		BlackBoardComponent.DatedKnowledge InFrontOf_Position_kn = null;
+		BlackBoardComponent.DatedKnowledge InFrontOf_V_Start_kn = null;
+		BlackBoardComponent.DatedKnowledge InFrontOf_V_End_kn = null;
+
+		/// <summary>
+		/// Writes the input positions that pass the filter under FilteredPositions: those within
+		/// the radius of the centre (or beyond it, unless InsideRadius), or those in front of
+		/// InFrontOf_Position along the direction from V_Start to V_End. Fails when an input is
+		/// missing.
+		/// </summary>
+		public override void Run(Connection input, IScriptContext context, RunResult result)
+		{
+			SetResult(result, BehaviorTreeFlowResult.Failure);
+
+			if (BB == null || !BB.TryToExtractKnowledge(InputPositions, ref InputPositions_kn, true) || !(InputPositions_kn is BlackBoardComponent.IListLocalizable))
+				return;
+			var inputCast = (BlackBoardComponent.IListLocalizable)InputPositions_kn;
+
+			Vector3 center = Vector3.Zero, direction = Vector3.Zero, start, end;
+			float radius = 0f;
+			if (filterType == FilterType.DistanceFromPoint)
+			{
+				if (!BB.TryToExtractPosition(DistanceFromPoint_Center, ref DistanceFromPoint_Center_kn, out center, true)
+					|| !BB.TryToExtractFloat(DistanceFromPoint_Radius, ref DistanceFromPoint_Radius_kn, out radius))
+					return;
+			}
+			else
+			{
+				if (!BB.TryToExtractPosition(InFrontOf_Position, ref InFrontOf_Position_kn, out center, true)
+					|| !BB.TryToExtractPosition(InFrontOf_V_Start, ref InFrontOf_V_Start_kn, out start, true)
+					|| !BB.TryToExtractPosition(InFrontOf_V_End, ref InFrontOf_V_End_kn, out end, true))
+					return;
+				direction = end - start;
+			}
+
+			List<int> listPositionsOK = new List<int>();
+			for (int i = 0; i < inputCast.getCount(); i++)
+			{
+				Vector3 position = inputCast.Location(i);
+				bool ok = filterType == FilterType.DistanceFromPoint
+					? (position.DistanceSq(center) <= radius * radius) == DistanceFromPoint_InsideRadius
+					: (position - center).Dot(direction) > 0f;
+				if (ok)
+					listPositionsOK.Add(i);
+			}
+
+			BB.TryToExtractOrCreateKnowledge(FilteredPositions, ref FilteredPositions_kn);
+			FilteredPositions_kn.Positions.Clear();
+			FilteredPositions_kn.Positions.AddRange(listPositionsOK.Select(i => inputCast.Location(i)));
+
+			if (ShowDebug)
+				showDebug(inputCast, listPositionsOK);
+			SetResult(result, BehaviorTreeFlowResult.Success);
+		}
 		
 		void showDebug(BlackBoardComponent.IListLocalizable inputCast, List<int> listPositionsOK)
 		{

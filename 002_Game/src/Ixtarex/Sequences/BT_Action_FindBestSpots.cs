@@ -196,10 +196,50 @@ namespace Ixtarex.Sequences
             return hiddenSpots.Count > 0;
         }
 
+        /// <summary>
+        /// How many hidden spots are confirmed and written, nearest first.
+        /// </summary>
+        private const int maxNbConfirmedSpots = 5;
+
+        private BlackBoardComponent.DatedKnowledge SeenByList_kn = null;
+        private BlackBoardComponent.ListPositionsKnowledge OutputDestinationName_kn = null;
+
+        /// <summary>
+        /// The graph's standing spots that no hunter's eyes reach, nearest to myPosition first,
+        /// confirmed from both sides and written under OutputDestinationName. False when there is
+        /// no hunter list or no such spot.
+        /// </summary>
         private bool findHiddenSpots(Vector3 myPosition)
         {
             bool ret = false;
 
+            if (!BB.TryToExtractKnowledge(SeenByList, ref SeenByList_kn, true) || !(SeenByList_kn is BlackBoardComponent.IListLocalizable))
+                return ret;
+
+            var hunters = (BlackBoardComponent.IListLocalizable)SeenByList_kn;
+            var huntersPositions = new List<Vector3>();
+            var seen = new HashSet<int>();
+            for (int i = 0; i < hunters.getCount(); ++i)
+            {
+                huntersPositions.Add(hunters.Location(i));
+                visComp.VisibleBy(CharacterComponent.HeadPosition(hunters.Location(i)), out var visibleIndices, out var lastTileQueried);
+                seen.UnionWith(visibleIndices);
+            }
+            if (ShowDebug)
+                showDebug(huntersPositions);
+
+            bestSpots = Enumerable.Range(0, visComp.Count)
+                .Where(i => !visComp.IsCrouchIndex(i) && !seen.Contains(i))
+                .Select(i => visComp.PositionFromIndex(i))
+                .OrderBy(p => p.DistanceSq(myPosition))
+                .ToList();
+            ret = confirmHiddenSpots(huntersPositions, ref bestSpots, maxNbConfirmedSpots);
+            if (bestSpots.Count > maxNbConfirmedSpots)
+                bestSpots.RemoveRange(maxNbConfirmedSpots, bestSpots.Count - maxNbConfirmedSpots);
+
+            BB.TryToExtractOrCreateKnowledge(OutputDestinationName, ref OutputDestinationName_kn);
+            OutputDestinationName_kn.Positions.Clear();
+            OutputDestinationName_kn.Positions.AddRange(bestSpots);
             return ret;
         }
 

@@ -178,9 +178,68 @@ namespace Ixtarex.Sequences
             return hiddenSpots.Count > 0;
         }
 
+        /// <summary>
+        /// How many hidden spots are confirmed and written, nearest first.
+        /// </summary>
+        private const int maxNbConfirmedSpots = 5;
+
+        private Game.BlackBoardComponent.DatedKnowledge SeenByList_kn = null;
+        private Game.BlackBoardComponent.ListPositionsKnowledge OutputDestinationName_kn = null;
+        private List<Vector3> huntersPositions = new List<Vector3>();
+
+        /// <summary>
+        /// The graph's spots (crouching ones with OnlyLowCover, else standing ones) that no
+        /// hunter's eyes reach, nearest to myPosition first, confirmed from both sides and written
+        /// under OutputDestinationName. False when there is no hunter list or no such spot.
+        /// </summary>
         private bool findHiddenSpots(Vector3 myPosition)
         {
-            return false;
+            hiddenSpots_vector3.Clear();
+            hiddenSpots_indices.Clear();
+            huntersPositions.Clear();
+            if (!BB.TryToExtractKnowledge(SeenByList, ref SeenByList_kn, true) || !(SeenByList_kn is Game.BlackBoardComponent.IListLocalizable))
+                return false;
+
+            var hunters = (Game.BlackBoardComponent.IListLocalizable)SeenByList_kn;
+            var seen = new HashSet<int>();
+            for (int i = 0; i < hunters.getCount(); i++)
+            {
+                huntersPositions.Add(hunters.Location(i));
+                visComp.VisibleBy(Game.CharacterComponent.HeadPosition(hunters.Location(i)), out var visibleIndices, out var lastTileQueried);
+                seen.UnionWith(visibleIndices);
+            }
+
+            var candidates = Enumerable.Range(0, visComp.Count)
+                .Where(i => visComp.IsCrouchIndex(i) == OnlyLowCover && !seen.Contains(i))
+                .OrderBy(i => visComp.PositionFromIndex(i).DistanceSq(myPosition))
+                .ToList();
+            var candidatePositions = candidates.Select(i => visComp.PositionFromIndex(i)).ToList();
+            hiddenSpots_vector3.AddRange(candidatePositions);
+            confirmHiddenSpots(huntersPositions, ref hiddenSpots_vector3, maxNbConfirmedSpots);
+            if (hiddenSpots_vector3.Count > maxNbConfirmedSpots)
+                hiddenSpots_vector3.RemoveRange(maxNbConfirmedSpots, hiddenSpots_vector3.Count - maxNbConfirmedSpots);
+            hiddenSpots_indices.AddRange(hiddenSpots_vector3.Select(p => candidates[candidatePositions.IndexOf(p)]));
+
+            BB.TryToExtractOrCreateKnowledge(OutputDestinationName, ref OutputDestinationName_kn);
+            OutputDestinationName_kn.Positions.Clear();
+            OutputDestinationName_kn.Positions.AddRange(hiddenSpots_vector3);
+            return hiddenSpots_vector3.Count > 0;
+        }
+
+        /// <summary>
+        /// Running until hidden spots are found, then Success.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Running);
+            if (BB == null || visComp == null)
+                return;
+
+            if (findHiddenSpots(gameObject.WorldPosition))
+                SetResult(result, BehaviorTreeFlowResult.Success);
+
+            if (ShowDebug)
+                showDebug(huntersPositions);
         }
 
         public override void Init(IScriptContext context)

@@ -2,6 +2,7 @@ using System.Linq;
 
 using Ixtarex.Engine;
 using Ixtarex.Engine.ScriptInspect;
+using Ixtarex.Util;
 using Ixtarex.Sequences;
 
 namespace Ixtarex.Sequences

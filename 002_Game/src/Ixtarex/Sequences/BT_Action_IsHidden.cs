@@ -3,7 +3,8 @@ using Ixtarex.Engine;
 namespace Ixtarex.Sequences
 {
     /// <summary>
-    /// Behaviour tree block that succeeds if this character can see any other active character.
+    /// Behaviour tree block that succeeds if no other active character can see this character.
+    /// Those that can are listed as positions under "SeenByList".
     /// </summary>
     [SequenceBlock("Is Hidden ?", "Behaviour Tree/Actions/Visibility")]
         class BT_Action_IsHidden : BT_ActionBlock
@@ -19,8 +20,11 @@ namespace Ixtarex.Sequences
             DefaultName = "Is Hidden";
             shortDescription = "HID?";
         }
+        private Game.BlackBoardComponent.ListPositionsKnowledge SeenByList_kn = null;
+
         private void addHunterToSeenByList(string name, Vector3 hunterPosition)
         {
+            SeenByList_kn.Positions.Add(hunterPosition);
         }
 
         public override void Init(IScriptContext context)
@@ -35,8 +39,8 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            // Failure is the default, so a missing blackboard or nobody in sight both end in
-            // FAILURE.
+            // A missing blackboard ends in Failure; otherwise the character is hidden until
+            // someone is found who sees it.
             SetResult(result, BehaviorTreeFlowResult.Failure);
 
             if (BB == null)
@@ -44,16 +48,19 @@ namespace Ixtarex.Sequences
                 return;
             }
 
+            SetResult(result, BehaviorTreeFlowResult.Success);
+            BB.TryToExtractOrCreateKnowledge("SeenByList", ref SeenByList_kn);
+            SeenByList_kn.Positions.Clear();
+
             // - estimer la position des players
             Vector3 myPosition = gameObject.WorldPosition + (Vector3.Up * Game.CharacterComponent.CharacterHeight());
-            // Every visible character is processed, not just the first. SUCCESS is set again for
-            // each one.
+            // Every character that sees this one is listed, not just the first.
             foreach (Game.CharacterComponent charComp in world.EnumerateActiveComponents<Game.CharacterComponent>())
             {
-                // Excludes itself, then relies on the character's own CanSee test.
-                if (charComp.GameObject != gameObject && character.CanSee(charComp))
+                // Excludes itself, then relies on the other character's CanSee test.
+                if (charComp.GameObject != gameObject && charComp.CanSee(character))
                 {
-                    SetResult(result, BehaviorTreeFlowResult.Success);
+                    SetResult(result, BehaviorTreeFlowResult.Failure);
                     addHunterToSeenByList(charComp.GameObject.Name, charComp.GameObject.WorldPosition);
                 }
             }

@@ -57,5 +57,33 @@ namespace Ixtarex.Sequences
             GameObject gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private Game.BlackBoardComponent.ListPositionsKnowledge InputList_kn = null;
+        private Game.BlackBoardComponent.FloatKnowledge InputIndexBegin_kn = null;
+        private Game.BlackBoardComponent.FloatKnowledge InputIndexEnd_kn = null;
+
+        /// <summary>
+        /// Removes the elements from InputIndexBegin to InputIndexEnd, both included (literals or
+        /// keys; -1 is the last index). Fails when the list or an index cannot be read, or the
+        /// range lies outside the list.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            float begin_f, end_f;
+            if (BB == null || !BB.TryToExtractKnowledge(InputList, ref InputList_kn)
+                || !BB.TryToExtractFloat(InputIndexBegin, ref InputIndexBegin_kn, out begin_f) || !BB.TryToExtractFloat(InputIndexEnd, ref InputIndexEnd_kn, out end_f))
+                return;
+
+            int count = InputList_kn.Positions.Count;
+            int begin = (int)begin_f < 0 ? count - 1 : (int)begin_f;
+            int end = (int)end_f < 0 ? count - 1 : (int)end_f;
+            if (begin < 0 || end >= count || begin > end)
+                return;
+
+            InputList_kn.Positions.RemoveRange(begin, end - begin + 1);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

@@ -42,6 +42,28 @@ namespace Ixtarex.Sequences
 			// Init expects the script owner to be a SequenceComponent on a GameObject.
 			BB = gameObject.GetComponent<BlackBoardComponent>();
 		}
+
+        BlackBoardComponent.ListPositionsKnowledge InputList_A_kn = null;
+        BlackBoardComponent.ListPositionsKnowledge InputList_B_kn = null;
+        BlackBoardComponent.ListPositionsKnowledge OutputList_kn = null;
+
+        /// <summary>
+        /// Writes the positions of A that B also holds, in A's order. Fails when a list is
+        /// missing.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(InputList_A, ref InputList_A_kn) || !BB.TryToExtractKnowledge(InputList_B, ref InputList_B_kn))
+                return;
+
+            List<Vector3> intersection = InputList_A_kn.Positions.FindAll(x => InputList_B_kn.Positions.Contains(x));
+            BB.TryToExtractOrCreateKnowledge(OutputList, ref OutputList_kn);
+            OutputList_kn.Positions.Clear();
+            OutputList_kn.Positions.AddRange(intersection);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 		
     }
 }

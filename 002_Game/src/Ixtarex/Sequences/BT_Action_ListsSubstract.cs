@@ -59,5 +59,30 @@ namespace Ixtarex.Sequences
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private Game.BlackBoardComponent.ListPositionsKnowledge InputList_A_kn = null;
+        private Game.BlackBoardComponent.ListPositionsKnowledge InputList_B_kn = null;
+        private Game.BlackBoardComponent.ListPositionsKnowledge OutputList_kn = null;
+
+        /// <summary>
+        /// Writes the positions of A that B does not hold, in A's order. Fails when a list is
+        /// missing, or, with FailsIfNoIntersection, when nothing was taken away.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(InputList_A, ref InputList_A_kn) || !BB.TryToExtractKnowledge(InputList_B, ref InputList_B_kn))
+                return;
+
+            var difference = InputList_A_kn.Positions.FindAll(x => !InputList_B_kn.Positions.Contains(x));
+            if (FailsIfNoIntersection && difference.Count == InputList_A_kn.Positions.Count)
+                return;
+
+            BB.TryToExtractOrCreateKnowledge(OutputList, ref OutputList_kn);
+            OutputList_kn.Positions.Clear();
+            OutputList_kn.Positions.AddRange(difference);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

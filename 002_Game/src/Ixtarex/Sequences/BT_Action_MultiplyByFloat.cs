@@ -55,10 +55,27 @@ namespace Ixtarex.Sequences
             BB = gameObject.GetComponent<BlackBoardComponent>();
         }
 
+        private BlackBoardComponent.FloatKnowledge Input_kn = null;
+        private BlackBoardComponent.FloatKnowledge Multiplier_kn = null;
+        private BlackBoardComponent.FloatKnowledge Output_kn = null;
+
+        /// <summary>
+        /// Writes Input × Multiplier under Output; each may be a literal or a blackboard key. Fails
+        /// when either cannot be read.
+        /// </summary>
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            // This block only ever reports Running, never Success.
-            SetResult(result, BehaviorTreeFlowResult.Running);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null)
+                return;
+
+            float input_f, multiplier_f;
+            if (!BB.TryToExtractFloat(Input, ref Input_kn, out input_f) || !BB.TryToExtractFloat(Multiplier, ref Multiplier_kn, out multiplier_f))
+                return;
+
+            BB.AddKnowledge(Output, ref Output_kn, input_f * multiplier_f, -1f);
+            SetResult(result, BehaviorTreeFlowResult.Success);
         }
 
 

@@ -36,5 +36,18 @@ namespace Ixtarex.Sequences
             // reference is thrown.
             BB = gameObj.GetComponent<BlackBoardComponent>();
         }
+
+        private DatedKnowledge AvailableSoldiers_kn = null;
+
+        /// <summary>
+        /// Succeeds when the blackboard names soldiers to send orders to under AvailableSoldiers.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB != null && BB.TryToExtractKnowledge(AvailableSoldiers, ref AvailableSoldiers_kn) && (!(AvailableSoldiers_kn is ICountable) || ((ICountable)AvailableSoldiers_kn).getCount() > 0))
+                SetResult(result, BehaviorTreeFlowResult.Success);
+        }
     }
 }

@@ -53,5 +53,31 @@ namespace Ixtarex.Sequences
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private System.Random random = new System.Random();
+        private Game.BlackBoardComponent.ListPositionsKnowledge InputList_kn = null;
+        private Game.BlackBoardComponent.PositionKnowledge OutputElement_kn = null;
+
+        /// <summary>
+        /// Writes the element at ElementIndex (a random one for -1) under OutputElement; with no
+        /// OutputElement it only checks the element exists. Fails on a missing list or an index
+        /// outside it.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(InputList, ref InputList_kn))
+                return;
+
+            int count = InputList_kn.Positions.Count;
+            int index = ElementIndex == -1 && count > 0 ? random.Next(count) : ElementIndex;
+            if (index < 0 || index >= count)
+                return;
+
+            if (!string.IsNullOrEmpty(OutputElement))
+                BB.AddKnowledge(OutputElement, ref OutputElement_kn, InputList_kn.Positions[index], -1f);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

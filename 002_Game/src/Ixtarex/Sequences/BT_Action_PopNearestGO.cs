@@ -48,5 +48,47 @@ namespace Ixtarex.Sequences
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private Game.BlackBoardComponent.DatedKnowledge InputPosition_kn = null;
+        private Game.BlackBoardComponent.DictionaryKnowledge InputGameObjectsList_kn = null;
+        private Game.BlackBoardComponent.GameObjectKnowledge OuputNearest_kn = null;
+
+        /// <summary>
+        /// Takes the object nearest to InputPosition out of the list of objects and writes it
+        /// under OuputNearest. Fails when an input is missing or the list holds no object.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            Vector3 position;
+            if (BB == null || !BB.TryToExtractPosition(InputPosition, ref InputPosition_kn, out position, true)
+                || !BB.TryToExtractKnowledge(InputGameObjectsList, ref InputGameObjectsList_kn))
+                return;
+
+            string nearestKey = null;
+            GameObject nearest = null;
+            float minDist = float.MaxValue;
+            foreach (var entry in InputGameObjectsList_kn.Entries)
+            {
+                var objectKnowledge = entry.Value as Game.BlackBoardComponent.GameObjectKnowledge;
+                if (objectKnowledge == null || objectKnowledge.Value == null)
+                    continue;
+                float dist = position.DistanceSq(objectKnowledge.Value.WorldPosition);
+                if (dist < minDist)
+                {
+                    minDist = dist;
+                    nearest = objectKnowledge.Value;
+                    nearestKey = entry.Key;
+                }
+            }
+            if (nearest == null)
+                return;
+
+            InputGameObjectsList_kn.Entries.Remove(nearestKey);
+            BB.TryToExtractOrCreateKnowledge(OuputNearest, ref OuputNearest_kn);
+            OuputNearest_kn.Set(nearest, -1f, world);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

@@ -153,6 +153,7 @@ namespace Ixtarex.Sequences
             float finalSpeed;
             // The result only reports AdaptSpeed's verdict. The speed below is still applied or
             // written even when it returned false, in which case it is 0 for a negative slope.
+            // Far from the target (speedOut of 1 or more) a moving character keeps a speed of 1.
             if (AdaptSpeed(this.BB.CharacterInput, this.BB.CharacterController, slope_f, distRemain, minSpeed, out finalSpeed))
                 SetResult(result, BehaviorTreeFlowResult.Success);
             else 
@@ -244,6 +245,11 @@ namespace Ixtarex.Sequences
                 {
                     retVal = false;
                 } 
+                else
+                {
+                    // Still far from the target: no slow-down yet.
+                    finalSpeed = 1.0f;
+                }
             }
             else if (slope == 0) // constant speed to approch target : remaining distance = approaching speed
             {

@@ -42,5 +42,30 @@ namespace Ixtarex.Sequences
 			gameObject = m_SeqComp.GetGameObject() as GameObject;
 			BB = gameObject.GetComponent<BlackBoardComponent>();
         }
+
+        BlackBoardComponent.ListPositionsKnowledge ListToShuffle_kn = null;
+
+        /// <summary>
+        /// Shuffles the first NFirstElements of the list in place (all of it for -1); the rest
+        /// keeps its order. Fails when the list is missing.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(ListToShuffle, ref ListToShuffle_kn))
+                return;
+
+            var positions = ListToShuffle_kn.Positions;
+            int n = NFirstElements < 0 ? positions.Count : GameMath.Min(NFirstElements, positions.Count);
+            for (int i = n - 1; i > 0; --i)
+            {
+                int j = rnd.Next(i + 1);
+                var swap = positions[i];
+                positions[i] = positions[j];
+                positions[j] = swap;
+            }
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
     }
 }

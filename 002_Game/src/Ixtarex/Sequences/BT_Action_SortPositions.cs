@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 using Ixtarex.Engine;
 namespace Ixtarex.Sequences
 {
@@ -86,6 +90,64 @@ namespace Ixtarex.Sequences
             World world = secComp.World;
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
+        }
+
+        private Game.BlackBoardComponent.DatedKnowledge CenterPosition_kn = null;
+        private Game.BlackBoardComponent.DatedKnowledge InputList_kn = null;
+        private Game.BlackBoardComponent.ListPositionsKnowledge OutputPositions_kn = null;
+        private Game.BlackBoardComponent.ListScoredPositionKnowledge OutputScored_kn = null;
+
+        /// <summary>
+        /// Writes the input list sorted under OutputList: by distance to CenterPosition, by weight
+        /// (a scored list), or by weight descending then distance ascending. Ascending false
+        /// reverses the first two. A scored list stays scored. Fails when an input is missing, or
+        /// weights are asked of a list without them.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            Vector3 center;
+            if (BB == null || !BB.TryToExtractKnowledge(InputList, ref InputList_kn) || !(InputList_kn is Game.BlackBoardComponent.IListLocalizable)
+                || !BB.TryToExtractPosition(CenterPosition, ref CenterPosition_kn, out center, true))
+                return;
+
+            var list = (Game.BlackBoardComponent.IListLocalizable)InputList_kn;
+            var scored = InputList_kn as Game.BlackBoardComponent.ListScoredPositionKnowledge;
+            if (scored == null && iSortBy != iENUM_SortBy_Distance)
+                return;
+
+            var order = new List<int>();
+            for (int i = 0; i < list.getCount(); ++i)
+                order.Add(i);
+
+            Func<int, float> distance = i => list.Location(i).DistanceSq(center);
+            Func<int, float> weight = i => scored.Score(i);
+            IOrderedEnumerable<int> sorted;
+            if (iSortBy == iENUM_SortBy_Distance)
+                sorted = Ascending ? order.OrderBy(distance) : order.OrderByDescending(distance);
+            else if (iSortBy == iENUM_SortBy_Weight)
+                sorted = Ascending ? order.OrderBy(weight) : order.OrderByDescending(weight);
+            else
+                sorted = order.OrderByDescending(weight).ThenBy(distance);
+
+            var positions = sorted.Select(i => list.Location(i)).ToList();
+            if (scored != null)
+            {
+                var scores = sorted.Select(weight).ToList();
+                BB.TryToExtractOrCreateKnowledge(OutputList, ref OutputScored_kn);
+                OutputScored_kn.Positions.Clear();
+                OutputScored_kn.Positions.AddRange(positions);
+                OutputScored_kn.Scores.Clear();
+                OutputScored_kn.Scores.AddRange(scores);
+            }
+            else
+            {
+                BB.TryToExtractOrCreateKnowledge(OutputList, ref OutputPositions_kn);
+                OutputPositions_kn.Positions.Clear();
+                OutputPositions_kn.Positions.AddRange(positions);
+            }
+            SetResult(result, BehaviorTreeFlowResult.Success);
         }
 	}
 }

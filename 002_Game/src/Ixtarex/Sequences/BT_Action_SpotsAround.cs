@@ -50,5 +50,33 @@ namespace Ixtarex.Sequences
             // none.
             visComp = world.Root.AllComponents.OfType<VisibilityGraphComponent>().FirstOrDefault();
         }
+
+        private Game.BlackBoardComponent.ListPositionsKnowledge OutputPositions_kn = null;
+
+        /// <summary>
+        /// Writes under OutputPositions the standing spots of the visibility graph within
+        /// DistanceMax of InputPosition (on the ground plane). Fails when an input or the graph is
+        /// missing.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            Vector3 center;
+            float distanceMax;
+            if (BB == null || visComp == null || !BB.TryToExtractPosition(InputPosition, ref InputPosition_kn, out center, true)
+                || !BB.TryToExtractFloat(DistanceMax, ref DistanceMax_kn, out distanceMax))
+                return;
+
+            BB.TryToExtractOrCreateKnowledge(OutputPositions, ref OutputPositions_kn);
+            OutputPositions_kn.Positions.Clear();
+            for (int i = 0; i < visComp.Count; ++i)
+            {
+                Vector3 spot = visComp.PositionFromIndex(i);
+                if (!visComp.IsCrouchIndex(i) && spot.Distance2DSq(center) <= distanceMax * distanceMax)
+                    OutputPositions_kn.Positions.Add(spot);
+            }
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

@@ -55,5 +55,28 @@ namespace Ixtarex.Sequences
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private Game.BlackBoardComponent.ListPositionsKnowledge List_kn = null;
+        private Game.BlackBoardComponent.PositionKnowledge Output_kn = null;
+
+        /// <summary>
+        /// Writes a random element among the first NbFirstElements (all of them for -1) under
+        /// Output. Fails when the list is missing or empty.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(List, ref List_kn))
+                return;
+
+            int count = List_kn.Positions.Count;
+            int n = NbFirstElements < 0 ? count : GameMath.Min(NbFirstElements, count);
+            if (n <= 0)
+                return;
+
+            BB.AddKnowledge(Output, ref Output_kn, List_kn.Positions[random.Next(n)], -1f);
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

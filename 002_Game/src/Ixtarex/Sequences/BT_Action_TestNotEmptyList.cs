@@ -40,5 +40,22 @@ namespace Ixtarex.Sequences
             gameObject = secComp.GetGameObject() as GameObject;
             BB = gameObject.GetComponent<Game.BlackBoardComponent>();
         }
+
+        private Game.BlackBoardComponent.DatedKnowledge Key_kn = null;
+
+        /// <summary>
+        /// Succeeds when the list under Key holds at least one element; a missing blackboard, key
+        /// or list fails.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null)
+                return;
+
+            if (BB.TryToExtractKnowledge(Key, ref Key_kn, true) && Key_kn is Game.BlackBoardComponent.ICountable && ((Game.BlackBoardComponent.ICountable)Key_kn).getCount() > 0)
+                SetResult(result, BehaviorTreeFlowResult.Success);
+        }
 	}
 }

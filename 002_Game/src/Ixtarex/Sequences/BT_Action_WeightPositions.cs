@@ -1,6 +1,7 @@
 using Ixtarex.Engine;
 using Game;
 using System.Xml.Serialization;
+using System.Globalization;
 
 namespace Ixtarex.Sequences
 {
@@ -47,9 +48,49 @@ namespace Ixtarex.Sequences
             // The threshold is stored as text for the editor, so "3.0" is parsed into
             // distanceThreshold_FL.
             DistanceThreshold = "3.0";
-            distanceThreshold_FL = float.Parse(DistanceThreshold);
+            distanceThreshold_FL = float.Parse(DistanceThreshold, CultureInfo.InvariantCulture);
         }
         
+        #endregion
+
+        #region IO
+        BlackBoardComponent BB;
+        BlackBoardComponent.DatedKnowledge InputDestinations_kn = null;
+        BlackBoardComponent.ListScoredPositionKnowledge OutputDestinations_kn = null;
+
+        public override void Init(IScriptContext context)
+        {
+            base.Init(context);
+
+            SequenceComponent secComp = context.GetScriptOwner() as SequenceComponent;
+            GameObject gameObject = secComp.GetGameObject() as GameObject;
+            BB = gameObject.GetComponent<BlackBoardComponent>();
+        }
+
+        /// <summary>
+        /// Scores each destination by its nearness to the character, 1 / (1 + distance), so the
+        /// nearest scores highest; destinations nearer than the distance threshold, already
+        /// reached, score 0. Fails when the destinations are missing.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null || !BB.TryToExtractKnowledge(InputDestinations, ref InputDestinations_kn, true) || !(InputDestinations_kn is BlackBoardComponent.IListLocalizable))
+                return;
+
+            var destinations = (BlackBoardComponent.IListLocalizable)InputDestinations_kn;
+            BB.TryToExtractOrCreateKnowledge(OutputDestinations, ref OutputDestinations_kn);
+            OutputDestinations_kn.Positions.Clear();
+            OutputDestinations_kn.Scores.Clear();
+            for (int i = 0; i < destinations.getCount(); ++i)
+            {
+                float distance = destinations.Location(i).Distance(BB.CharacterPosition);
+                OutputDestinations_kn.Positions.Add(destinations.Location(i));
+                OutputDestinations_kn.Scores.Add(distance < distanceThreshold_FL ? 0f : 1f / (1f + distance));
+            }
+            SetResult(result, BehaviorTreeFlowResult.Success);
+        }
         #endregion
     }
 }

@@ -41,5 +41,40 @@ namespace Ixtarex.Sequences
             maxDist = float.Parse(MaxDist, CultureInfo.InvariantCulture);
             minDist = float.Parse(MinDist, CultureInfo.InvariantCulture);
         }
+
+        private Game.BlackBoardComponent BB;
+        private Game.BlackBoardComponent.DatedKnowledge MyPosition_kn = null;
+        private Game.BlackBoardComponent.DatedKnowledge OtherPosition_kn = null;
+
+        public override void Init(IScriptContext context)
+        {
+            base.Init(context);
+            SequenceComponent secComp = context.GetScriptOwner() as SequenceComponent;
+            GameObject gameObject = secComp.GetGameObject() as GameObject;
+            BB = gameObject.GetComponent<Game.BlackBoardComponent>();
+        }
+
+        /// <summary>
+        /// Succeeds when the distance from MyPosition ("Me!" is this character's own position) to
+        /// OtherPosition lies between the min and max distances, both included.
+        /// </summary>
+        public override void Run(Connection input, IScriptContext context, RunResult result)
+        {
+            SetResult(result, BehaviorTreeFlowResult.Failure);
+
+            if (BB == null)
+                return;
+
+            Vector3 myPosition = BB.CharacterPosition;
+            Vector3 otherPosition;
+            if (MyPosition != "Me!" && !BB.TryToExtractPosition(MyPosition, ref MyPosition_kn, out myPosition, true))
+                return;
+            if (!BB.TryToExtractPosition(OtherPosition, ref OtherPosition_kn, out otherPosition, true))
+                return;
+
+            float distance = myPosition.Distance(otherPosition);
+            if (distance >= minDist && distance <= maxDist)
+                SetResult(result, BehaviorTreeFlowResult.Success);
+        }
     }    
 }

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Ixtarex.Engine
+{
+    /// <summary>
+    /// Spots over the level's walkable ground, one per TileSize square at a standing and at a
+    /// crouching eye height (spot 2 × tile, then 2 × tile + 1), and which spots can be seen from a
+    /// position.
+    /// </summary>
+    [Component("AI/Visibility Graph", false)]
+    public class VisibilityGraphComponent : Component
+    {
+        public static readonly float HeightStandUp = 1.7f;
+        public static readonly float HeightCrouch = 1.0f;
+
+        public float TileSize { get; set; } = 2f;
+
+        private NavMeshComponent navMesh;
+        private int tilesX, tilesZ;
+
+        private NavMeshComponent NavMesh
+        {
+            get
+            {
+                if (navMesh == null)
+                {
+                    navMesh = World.Root.AllComponents.OfType<NavMeshComponent>().FirstOrDefault();
+                    if (navMesh != null)
+                    {
+                        tilesX = (int)System.Math.Ceiling((navMesh.Max.X - navMesh.Min.X) / TileSize);
+                        tilesZ = (int)System.Math.Ceiling((navMesh.Max.Z - navMesh.Min.Z) / TileSize);
+                    }
+                }
+                return navMesh;
+            }
+        }
+
+        /// <summary>
+        /// How many spots there are.
+        /// </summary>
+        public int Count => NavMesh == null ? 0 : tilesX * tilesZ * 2;
+
+        public bool IsCrouchIndex(int index)
+        {
+            return index % 2 == 1;
+        }
+
+        public Vector3 PositionFromIndex(int index)
+        {
+            int tile = index / 2;
+            Vector3 ground = NavMesh.Min + new Vector3((tile % tilesX + 0.5f) * TileSize, 0f, (tile / tilesX + 0.5f) * TileSize);
+            return ground + Vector3.Up * (IsCrouchIndex(index) ? HeightCrouch : HeightStandUp);
+        }
+
+        /// <summary>
+        /// The standing spot of the tile under position; false off the ground.
+        /// </summary>
+        public bool IndexFromPosition(Vector3 position, out int index)
+        {
+            index = -1;
+            if (NavMesh == null || !navMesh.IsOverNavMesh(position, -1f))
+                return false;
+            int x = GameMath.Clamp((int)((position.X - navMesh.Min.X) / TileSize), 0, tilesX - 1);
+            int z = GameMath.Clamp((int)((position.Z - navMesh.Min.Z) / TileSize), 0, tilesZ - 1);
+            index = (z * tilesX + x) * 2;
+            return true;
+        }
+
+        /// <summary>
+        /// The spots that a line of sight reaches from position, and the tile under it (-1 off the
+        /// ground).
+        /// </summary>
+        public void VisibleBy(Vector3 position, out List<int> visibleIndices, out int lastTileQueried)
+        {
+            visibleIndices = new List<int>();
+            int index;
+            lastTileQueried = IndexFromPosition(position, out index) ? index / 2 : -1;
+            for (int i = 0; i < Count; ++i)
+            {
+                if (!World.CollideAnyWithLine(new Line3(position, PositionFromIndex(i)), CollisionMask.VisibilityLineOfSight))
+                    visibleIndices.Add(i);
+            }
+        }
+    }
+}
