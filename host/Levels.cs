@@ -15,6 +15,7 @@ namespace Game.Host
         {
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
+            AI.Register();
         }
 
         /// <summary>The first level: the menu.</summary>

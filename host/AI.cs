@@ -1,0 +1,75 @@
+using System;
+using Ixtarex.Engine;
+using Ixtarex.Sequences;
+
+namespace Game.Host
+{
+    /// <summary>
+    /// The match level's AI, built in code as the engine would build it from the level's file: the
+    /// walkable ground, its visibility graph, a low wall and a high wall with the parkour baker and
+    /// the cover environment that bake their covers, and squad TeamB (its commander and two AI
+    /// soldiers made from the character template, each running its behaviour tree).
+    /// </summary>
+    public static class AI
+    {
+        public const string Squad = "TeamB";
+
+        public static void Register()
+        {
+            Action<World> buildMatch = World.LevelBuilders[Match.Level];
+            World.LevelBuilders[Match.Level] = world => { buildMatch(world); Build(world); };
+        }
+
+        private static void Build(World world)
+        {
+            var environment = world.Root.AddGameObject("Environment");
+            var navMesh = environment.AddComponent<NavMeshComponent>();
+            navMesh.Min = new Vector3(-15, 0, -15);
+            navMesh.Max = new Vector3(15, 0, 15);
+            environment.AddComponent<VisibilityGraphComponent>();
+            environment.AddComponent<ParkourBakerComponent>();
+            var covers = environment.AddComponent<CoverEnvironmentComponent>();
+            covers.UseStaticCovers = true;
+            covers.UseDynamicCovers = true;
+            AddWall(world, "LowWall", new Vector3(0, 0.5f, -5), new Vector3(2, 0.5f, 0.25f));
+            AddWall(world, "HighWall", new Vector3(-8, 1, -8), new Vector3(0.25f, 1, 2));
+
+            var commander = world.Root.AddGameObject("Squad" + Squad);
+            commander.AddComponent<SquadComponent>().SquadName = Squad;
+            commander.AddComponent<BlackBoardComponent>();
+            commander.AddComponent<TacticalPositioningComponent>();
+
+            AddSoldier(world, "Soldier1", new Vector3(0, 0, -9));
+            AddSoldier(world, "Soldier2", new Vector3(3, 0, -9));
+        }
+
+        private static void AddWall(World world, string name, Vector3 center, Vector3 halfExtents)
+        {
+            var wall = world.Root.AddGameObject(name);
+            wall.WorldPosition = center;
+            wall.AddComponent<PhysicsObjectComponent>().HalfExtents = halfExtents;
+        }
+
+        /// <summary>
+        /// An AI soldier facing the players' side; its tree notes where it stands, then takes
+        /// cover against the enemies it knows of.
+        /// </summary>
+        private static void AddSoldier(World world, string name, Vector3 position)
+        {
+            var soldier = world.Root.AddGameObjectFromFile(Match.CharacterTemplate, name, position);
+            var character = soldier.GetComponent<CharacterComponent>();
+            character.HasAI = true;
+            soldier.GetComponent<SquadMemberComponent>().SquadName = Squad;
+            soldier.AddComponent<BlackBoardComponent>();
+            soldier.AddComponent<AwarenessComponent>();
+            soldier.AddComponent<AimComponent>();
+            soldier.AddComponent<CoverComponent>();
+            soldier.AddComponent<EnhancementManagerComponent>();
+            soldier.AddComponent<BT_Debug>();
+            soldier.AddComponent<BT_Root>();
+            soldier.AddComponent<SequenceComponent>().Root = SequenceBlocks.Create("Sequence").Add(
+                SequenceBlocks.Create("Store my position", "Key", "MyPosition"),
+                SequenceBlocks.Create("Cover State", "Path", "Path"));
+        }
+    }
+}
