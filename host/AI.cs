@@ -64,6 +64,7 @@ namespace Game.Host
             soldier.AddComponent<AwarenessComponent>();
             soldier.AddComponent<AimComponent>();
             soldier.AddComponent<CoverComponent>();
+            soldier.AddComponent<AttachedCoversComponent>();
             soldier.AddComponent<EnhancementManagerComponent>();
             soldier.AddComponent<BT_Debug>();
             soldier.AddComponent<BT_Root>();

@@ -6,8 +6,8 @@ namespace Game
 {
 	/// <summary>
 	/// What an AI character perceives: each frame, the enemies it sees go to its blackboard (and to
-	/// its squad commander's) as recently visible targets, forgotten MemoryDuration seconds after
-	/// they were last seen. It also tells whether the character can shoot at a position.
+	/// its squad commander's) as recently visible targets, by character id, forgotten
+	/// MemoryDuration seconds after they were last seen. It also tells whether the character can shoot at a position.
 	/// </summary>
 	[Component("Game Specific/AI/Awareness", false)]
 	public class AwarenessComponent : Component
@@ -55,11 +55,12 @@ namespace Game
 
 		private void see(BlackBoardComponent.DictionaryKnowledge targets, CharacterComponent other)
 		{
+			string key = other.CharacterID.ToString();
 			BlackBoardComponent.DatedKnowledge known;
-			if (!targets.Entries.TryGetValue(other.GameObject.Name, out known) || !(known is BlackBoardComponent.ObservableCharacterInfosKnowledge))
+			if (!targets.Entries.TryGetValue(key, out known))
 			{
 				known = new BlackBoardComponent.ObservableCharacterInfosKnowledge { Observation = other };
-				targets.Entries[other.GameObject.Name] = known;
+				targets.Entries[key] = known;
 			}
 			known.Stamp(MemoryDuration, World);
 			known.ComputeLocation();

@@ -18,9 +18,18 @@ namespace Ixtarex.Sequences
     public class SequenceComponent : Component, IScriptContext
     {
         private bool started;
+        private Block root;
 
-        /// <summary>The tree's root block.</summary>
-        public Block Root { get; set; }
+        /// <summary>The tree's root block. A new tree starts over: the old blocks stop.</summary>
+        public Block Root
+        {
+            get { return root; }
+            set
+            {
+                stopBlocks();
+                root = value;
+            }
+        }
 
         /// <summary>The root's result in the last frame.</summary>
         public object LastResult { get; private set; }
@@ -69,6 +78,11 @@ namespace Ixtarex.Sequences
         public override void OnStop()
         {
             base.OnStop();
+            stopBlocks();
+        }
+
+        private void stopBlocks()
+        {
             if (!started)
                 return;
             started = false;

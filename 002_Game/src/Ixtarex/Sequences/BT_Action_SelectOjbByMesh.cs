@@ -53,18 +53,26 @@ namespace Ixtarex.Sequences
             VisitedObjListName = "VisitedObjects";
         }
 
+        /// <summary>
+        /// The names of the objects already picked, kept on the blackboard under
+        /// VisitedObjListName.
+        /// </summary>
+        private DictionaryKnowledge VisitedObjListName_kn = null;
+
         void clearObjects(World world, GameObject character, BlackBoardComponent BB)
         {
+            BB.RemoveKnowledge(VisitedObjListName);
         }
 
         void storeThisObjectAsVisited(string name)
         {
-
+            BB.TryToExtractOrCreateKnowledge(VisitedObjListName, ref VisitedObjListName_kn);
+            VisitedObjListName_kn.Entries[name] = new StringKnowledge { Value = name };
         }
 
         bool objectAlreadyVisited(string name)
         {
-            return false;
+            return BB.TryToExtractKnowledge(VisitedObjListName, ref VisitedObjListName_kn) && VisitedObjListName_kn.Entries.ContainsKey(name);
         }
 
         GameObject findNearestObject(World world, GameObject character, BlackBoardComponent BB)
