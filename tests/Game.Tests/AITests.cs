@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Game.Host;
@@ -45,14 +46,25 @@ namespace Game.Tests
 
         private static Block Block(string name, params object[] properties) => SequenceBlocks.Create(name, properties);
 
-        /// <summary>Runs the tree on soldier 1 for one frame; the root's result.</summary>
-        private object Run(Block tree)
+        /// <summary>Runs the tree on the soldier for one frame; the root's result.</summary>
+        private object Run(Block tree, int soldier = 1)
         {
-            var sequence = Soldier().GetComponent<SequenceComponent>();
+            var sequence = Soldier(soldier).GetComponent<SequenceComponent>();
             sequence.Root = tree;
             Program.Execute(world, "tick", Console.Out);
             return sequence.LastResult;
         }
+
+        private CoverEnvironmentComponent Covers => world.Root.GetChildByName("Environment").GetComponent<CoverEnvironmentComponent>();
+
+        /// <summary>Bakes the level's covers, as the editor's verb does, and loads the level again.</summary>
+        private void BakeCovers()
+        {
+            Covers.BakeCovers();
+            LoadMatch();
+        }
+
+        private string CoverState(int soldier = 1) => Get<StringKnowledge>(CoverComponent.BB_Key_CoverState, soldier).Value;
 
         private void Set(string key, Vector3 position)
         {
@@ -215,7 +227,11 @@ namespace Game.Tests
 
             // Soldier 1 stands at (0, 0, -9): the destination at (0, 0, -8) is reached already.
             Set("Destinations", V(0, -8), V(0, -4), V(0, -1));
-            Assert.Equal(Success, Run(Block("Weight Position", "InputDestinations", "Destinations")));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var weight = Block("Weight Position", "InputDestinations", "Destinations");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(Success, Run(weight));
             Assert.Equal(new[] { 0f, 1f / 6f, 1f / 9f }, Get<ListScoredPositionKnowledge>("WeightedDestinations").Scores);
             Assert.Equal(Success, Run(Block("Positions sorting", "InputList", "WeightedDestinations", "CenterPosition", "Center", "SortBy", 1, "Ascending", false)));
             Assert.Equal(V(0, -4), Get<ListScoredPositionKnowledge>("OutputList").Location(0));
@@ -261,6 +277,182 @@ namespace Game.Tests
             Assert.Same(Soldier(2), Get<GameObjectKnowledge>("Nearest").Value);
             Assert.Equal(new[] { Player.GameObject.Name }, objects.Entries.Keys);
             Assert.Equal(Failure, Run(Block("Pop nearest GO", "InputPosition", "Here", "InputGameObjectsList", "Unknown")));
+        }
+
+        [Fact]
+        public void SeenEnemiesAreForgottenAfterTheMemoryDuration()
+        {
+            var key = Player.CharacterID.ToString();
+            var commander = world.Root.GetChildByName("Squad" + AI.Squad).GetComponent<BlackBoardComponent>();
+            Player.GameObject.WorldPosition = V(-12, -8);
+            Program.Execute(world, "tick 140", Console.Out);
+            Assert.Contains(key, Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries.Keys);
+            Program.Execute(world, "tick 20", Console.Out);
+            Assert.Empty(Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries);
+            DictionaryKnowledge squadTargets = null;
+            Assert.True(commander.TryToExtractKnowledge(BlackBoardComponent.Key_VisibleTargets_Recent, ref squadTargets));
+            Assert.Empty(squadTargets.Entries);
+        }
+
+        [Fact]
+        public void SetSpeedFromDistanceSlowsTheSoldierNearItsTargetAndStopsItThere()
+        {
+            Soldier().WorldPosition = V(5, -9);
+            Set("Target", V(5, -4));
+            var input = Soldier().GetComponent<CharacterInputComponent>().Writer;
+            input.Forward = 1;
+            var tree = Block("Sequence").Add(
+                Block("Store my position", "Key", "MyPosition"),
+                Block("Set speed according distance", "DistanceEnd", "0", "A", "MyPosition", "B", "Target", "Slope", "-0.5"));
+            Assert.Equal(Success, Run(tree));
+            Program.Execute(world, "tick 10", Console.Out);
+            Assert.Equal(1f, input.Forward, 3);
+            Assert.InRange(Soldier().WorldPosition.Z, -7.8f, -7.2f);
+
+            Program.Execute(world, "tick 30", Console.Out);
+            var distance = V(5, -4).Distance(Soldier().WorldPosition);
+            Assert.InRange(distance, 0.2f, 2f);
+            Assert.Equal(distance / 2f, input.Forward, 1);
+
+            Program.Execute(world, "tick 60", Console.Out);
+            Assert.Equal(0f, input.Forward);
+            Assert.True(V(5, -4).Distance(Soldier().WorldPosition) < 0.25f);
+            Assert.Equal(Vector3.Zero, Soldier().GetComponent<CharacterControllerComponent>().Velocity);
+        }
+
+        [Fact]
+        public void AttackTokensAreSharedInASurvivorMatch()
+        {
+            world.Root.GetChildByName("Squad" + AI.Squad).GetComponent<SquadComponent>().AttackTokenCount = 1;
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 2));
+
+            world.GetGameplay().CurrentMatchType = MatchType.Survivor;
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Failure, Run(Block("Request Attack Token"), 2));
+            Assert.Equal(Success, Run(Block("Release Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 2));
+
+            Soldier().GetComponent<SquadMemberComponent>().SquadName = "Alone";
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+        }
+
+        [Fact]
+        public void TheSoldierTakesTheCoverItPicksAgainstTheEnemy()
+        {
+            BakeCovers();
+            Soldier().WorldPosition = V(0, -7);
+            Set("Path", V(0, -7), V(0, -5.8f));
+            Program.Execute(world, "tick 2", Console.Out);
+            var cover = Soldier().GetComponent<CoverComponent>();
+            Assert.Equal("1", CoverState());
+            Assert.Equal(V(0, -5.75f), cover.PresentCover.Location);
+            Assert.True(cover.PresentCover.IsLowCover);
+
+            Program.Execute(world, "tick 30", Console.Out);
+            Assert.Equal("2", CoverState());
+            Assert.True(Soldier().WorldPosition.Distance(new Vector3(0.1f, 0, -5.45f)) < 0.06f);
+            Assert.True(Soldier().GetComponent<CharacterComponent>().CoverConfirmed && Soldier().GetComponent<CharacterComponent>().IsCrouching);
+            Assert.IsType<CoverComponent.CoverAimRayProvider>(Soldier().GetComponent<AimComponent>().AimRayProvider);
+
+            // A path that comes back to the cover only after a detour: too far to be in cover.
+            Set("Path", Soldier().WorldPosition, V(5, -12), V(0, -5.8f));
+            Program.Execute(world, "tick 2", Console.Out);
+            Assert.Equal("0", CoverState());
+            Assert.Null(cover.PresentCover);
+            Assert.False(Soldier().GetComponent<CharacterComponent>().CoverConfirmed);
+        }
+
+        [Fact]
+        public void ASquadmatesRaisedShieldIsACover()
+        {
+            var bearer = Soldier(2);
+            var shield = bearer.AddComponent<EnergyShieldComponent>();
+            Program.Execute(world, "tick 2", Console.Out);
+            Assert.Empty(bearer.GetComponent<AttachedCoversComponent>().ActiveCovers);
+            shield.SpecialWeaponActive = true;
+            Assert.True(BB(2).ShieldActive);
+            Assert.Equal(2, bearer.GetComponent<AttachedCoversComponent>().ActiveCovers.Count);
+
+            // The bearer stands at (3, 0, -9) facing the players: its covers lie 1.3 behind it.
+            Soldier().WorldPosition = V(3, -12);
+            Set("Path", V(3, -12), V(3, -10.4f));
+            Program.Execute(world, "tick 30", Console.Out);
+            var cover = Soldier().GetComponent<CoverComponent>();
+            Assert.Equal("2", CoverState());
+            var shieldCover = Assert.IsType<CoverEnvironmentComponent.CoverBehindShield>(cover.PresentCover);
+            Assert.Same(bearer, shieldCover.Owner);
+            Assert.Equal(cover.LeftRightPreference == CoverEnvironmentComponent.LeftRightPreference_t.Left, shieldCover.IsLeftCover);
+            Assert.True(Soldier().WorldPosition.Distance(V(3, -10)) < 0.2f);
+        }
+
+        [Fact]
+        public void BakedCoversAreSavedLoadedAndQueried()
+        {
+            Covers.BakeCovers();
+            var baked = Covers.allCoverSpots.ToList();
+            // Behind the low wall on both sides, looking over it; beside the high wall's corners.
+            Assert.Contains(baked, x => x.Location == V(0, -5.75f) && x.IsLowCover && !x.IsSideCover && x.LookAt.Z > x.Location.Z);
+            Assert.Contains(baked, x => x.Location == V(0, -4.25f) && x.IsLowCover && !x.IsSideCover && x.LookAt.Z < x.Location.Z);
+            Assert.Contains(baked, x => x.IsSideCover && x.IsLowCover && x.Location.X > -3);
+            Assert.Contains(baked, x => x.IsSideCover && !x.IsLowCover && x.Location.X < -7);
+            Assert.DoesNotContain(baked, x => x.IsSideCover && !x.IsLowCover && x.Location.X > -3);
+
+            LoadMatch();
+            Assert.Equal(baked.Select(x => x.Location), Covers.allCoverSpots.Select(x => x.Location));
+            Assert.True(Covers.NearestCover(new Vector3(0.2f, 0, -5.8f), Covers.RadiusTouchCoverSpot, out List<CoverEnvironmentComponent.Cover> near));
+            Assert.Equal(V(0, -5.75f), Assert.Single(near).Location);
+            Assert.False(Covers.NearestCover(V(10, 10), Covers.RadiusTouchCoverSpot, out near));
+
+            var corner = Covers.allCoverSpots.Where(x => x.Location.X < -7).ToList();
+            Covers.BestCoverFromPreferences(corner, CoverEnvironmentComponent.UpDownPreference_t.Down, CoverEnvironmentComponent.LeftRightPreference_t.NoMatter, out var index);
+            Assert.True(corner[index].IsLowCover);
+            Covers.BestCoverFromPreferences(corner, CoverEnvironmentComponent.UpDownPreference_t.Up, CoverEnvironmentComponent.LeftRightPreference_t.NoMatter, out index);
+            Assert.False(corner[index].IsLowCover);
+        }
+
+        [Fact]
+        public void DisplayBlocksDrawWhenShowDebugIsOn()
+        {
+            Set("Positions", V(1, 1), V(2, 2));
+            Set("Start", V(0, 0));
+            ListScoredPositionKnowledge scored = null;
+            BB().TryToExtractOrCreateKnowledge("Scored", ref scored);
+            scored.Positions.AddRange(new[] { V(1, 1), V(2, 2), V(3, 3) });
+            scored.Scores.AddRange(new[] { 0f, 1f, 2f });
+            var lines = new List<string>();
+            var writer = Ixtarex.Log.Writer;
+            Ixtarex.Log.Writer = lines.Add;
+            try
+            {
+                Func<string, int> drawn = x => lines.Count(l => l.Contains("draw " + x));
+                Run(Block("display circles 2"));
+                Assert.Equal(0, drawn("circle"));
+                Run(Block("display circles 2", "ShowDebug", true));
+                Assert.Equal(2, drawn("circle"));
+                lines.Clear();
+                Assert.Equal(Success, Run(Block("display positions 2", "ShowDebug", true)));
+                Assert.Equal(2, drawn("box"));
+                lines.Clear();
+                Assert.Equal(Success, Run(Block("display scored positions", "Positions", "Scored", "ShowDebug", true)));
+                Assert.Equal(3, drawn("box"));
+                Assert.Equal(3, lines.Distinct().Count());
+
+                Run(Block("Sequence").Add(Block("display positions", "ShowDebug", true), Block("display lines", "StartPosition", "Start", "EndPositions", "Positions", "ShowDebug", true)));
+                lines.Clear();
+                Program.Execute(world, "tick", Console.Out);
+                Assert.Equal(2, drawn("box"));
+                Assert.Equal(0, drawn("line"));
+                Run(Block("display lines", "StartPosition", "Start", "EndPositions", "Positions", "ShowDebug", true));
+                lines.Clear();
+                Program.Execute(world, "tick", Console.Out);
+                Assert.Equal(2, drawn("line"));
+            }
+            finally
+            {
+                Ixtarex.Log.Writer = writer;
+            }
         }
     }
 }

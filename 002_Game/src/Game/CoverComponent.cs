@@ -357,7 +357,7 @@ namespace Game
 
         private void savePresentState()
         {
-            lastLowCover = charComp.IsCrouching;
+            lastLowCover = presentCover.IsLowCover;
             lastLeanBack = charComp.LeanBack;
             lastLeftCover = presentCover.IsLeftCover;
         }
