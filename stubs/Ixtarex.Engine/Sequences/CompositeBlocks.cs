@@ -1,0 +1,34 @@
+// Stand-in for the Ixtarex engine's behaviour-tree composites (not the engine's source): the
+// sequence, which runs the children linked to its output in order.
+namespace Ixtarex.Sequences
+{
+    /// <summary>
+    /// Runs its children in order while they succeed; its result is the first child's result that
+    /// is not Success, or Success.
+    /// </summary>
+    [SequenceBlock("Sequence", "Behaviour Tree/Composite")]
+    public class SequenceCompositeBlock : FlowBlock
+    {
+        public SequenceCompositeBlock()
+        {
+            InConnection = AddFlowInput("in");
+            OutConnection = AddFlowOutput("out");
+        }
+
+        public override RunResult Run(Connection input, IScriptContext context)
+        {
+            object flowResult = BehaviorTreeFlowResult.Success;
+            foreach (var target in OutConnection.Links)
+            {
+                flowResult = SequenceRunner.Execute(target.Block, target, context);
+                if (!BehaviorTreeFlowResult.Success.Equals(flowResult))
+                    break;
+            }
+            return new RunResult(OutConnection, activate: false, run: false, flowResult: flowResult);
+        }
+
+        public Connection InConnection { get; private set; }
+
+        public Connection OutConnection { get; private set; }
+    }
+}
