@@ -16,6 +16,7 @@ namespace Game.Host
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
             Enhancements.Register();
+            AI.Register();
             MatchModes.Register();
         }
 

@@ -101,8 +101,8 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// Survival: the wave system with its rounds table, two spawn areas hidden from the
-        /// player's spawn point behind a wall, and the ground and visibility spots it spawns on.
+        /// Survival: the wave system with its rounds table, and two spawn areas hidden from the
+        /// player's spawn point behind a wall, on the match level's ground and visibility spots.
         /// </summary>
         private static void BuildSurvival(World world)
         {
@@ -111,11 +111,6 @@ namespace Game.Host
             player.AddComponent<PlayerMatchEventManager>();
             player.AddComponent<PlayerMatchEventRewardManager>();
             player.AddComponent<PlayerMatchStatsComponent>();
-            var ground = world.LevelComponents.AddComponent<NavMeshComponent>();
-            ground.Min = new Vector3(-10, 0, -10);
-            ground.Max = new Vector3(10, 0, 10);
-            world.LevelComponents.AddComponent<VisibilityGraphComponent>();
-
             var wall = world.Root.AddGameObject("Wall");
             wall.WorldPosition = new Vector3(0, 1.5f, 4);
             wall.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(10, 1.5f, 0.25f);

@@ -25,6 +25,9 @@ namespace Game.Tests
             Log.Writer = log.Add;
             world = Program.Start();
             world.LoadLevelFromFile(Match.Level, CancellationToken.None);
+            // The level's AI soldiers stay out of these tests, which place their own enemies.
+            foreach (var soldier in new[] { "Soldier1", "Soldier2" })
+                world.Root.GetChildByName(soldier, false).Destroy();
             Tick(2);
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
         }

@@ -53,18 +53,26 @@ namespace Ixtarex.Sequences
             VisitedObjListName = "VisitedObjects";
         }
 
+        /// <summary>
+        /// The names of the objects already picked, kept on the blackboard under
+        /// VisitedObjListName.
+        /// </summary>
+        private DictionaryKnowledge VisitedObjListName_kn = null;
+
         void clearObjects(World world, GameObject character, BlackBoardComponent BB)
         {
+            BB.RemoveKnowledge(VisitedObjListName);
         }
 
         void storeThisObjectAsVisited(string name)
         {
-
+            BB.TryToExtractOrCreateKnowledge(VisitedObjListName, ref VisitedObjListName_kn);
+            VisitedObjListName_kn.Entries[name] = new StringKnowledge { Value = name };
         }
 
         bool objectAlreadyVisited(string name)
         {
-            return false;
+            return BB.TryToExtractKnowledge(VisitedObjListName, ref VisitedObjListName_kn) && VisitedObjListName_kn.Entries.ContainsKey(name);
         }
 
         GameObject findNearestObject(World world, GameObject character, BlackBoardComponent BB)
@@ -97,7 +105,7 @@ namespace Ixtarex.Sequences
 
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowFailed);
+            SetResult(result, BehaviorTreeFlowResult.Failure);
 
             SequenceComponent comp = context.GetScriptOwner() as SequenceComponent;
             // The result stays failed when the owner, its game object or its blackboard is
@@ -134,7 +142,7 @@ namespace Ixtarex.Sequences
             BB.AddKnowledge(OutputKey, ref OutputKey_kn, nearest.WorldPosition, 5.0f);
             storeThisObjectAsVisited(nearest.Name);
 
-            SetResult(result, BehaviorTreeFlowResult.BehaviorFlowSuccess);
+            SetResult(result, BehaviorTreeFlowResult.Success);
         }
     }
 }
