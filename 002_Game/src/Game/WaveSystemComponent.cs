@@ -757,10 +757,10 @@ namespace Game
             else
             {
                 // The farthest such instance from the player is chosen, so the one destroyed is
-                // the least likely to be seen vanishing. Objects no template made are passed over.
+                // the least likely to be seen vanishing.
                 HealthComponent healthCompTemplateMat = World.Root.AllComponents.OfType<HealthComponent>().Where(
                 c => (!c.Alive || !c.GameObject.Active) &&
-                c.GameObject.Template?.SourceName == templatePath
+                c.GameObject.Template.SourceName == templatePath
                 ).MaxByOrDefault(c => c.GameObject.WorldPosition.DistanceSq(playerPos));
                 if (healthCompTemplateMat != null)
                 {

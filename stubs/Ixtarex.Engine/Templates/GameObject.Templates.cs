@@ -29,8 +29,14 @@ namespace Ixtarex.Engine
         /// <summary>What each template path stands for: fills a new object with its components and children.</summary>
         public static readonly Dictionary<string, Action<GameObject>> TemplateBuilders = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>The template this object was made from, or null.</summary>
-        public TObject Template { get; private set; }
+        private TObject template;
+
+        /// <summary>The template this object was made from; an object made in code has one with no source file.</summary>
+        public TObject Template
+        {
+            get { return template ?? (template = TObject.FromFile(null)); }
+            private set { template = value; }
+        }
 
         /// <summary>Makes a child object from a template, at the position and rotation given (world space).</summary>
         public GameObject AddGameObject(TObject template, string name = null, Vector3? position = null, Quaternion? rotation = null, CreateOptions createOptions = CreateOptions.None)
