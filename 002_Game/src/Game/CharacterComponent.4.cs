@@ -73,7 +73,7 @@ namespace Game
 		private bool isInvincible;
 		private bool isCloaked;
 		private CharacterRigComponent rig;
-		private Component meshHelper;
+		private CharacterMeshHelperComponent meshHelper;
 		private HealthComponent health;
 		private IWeaponAim aim;
 		public Component TagComponent { get; set; }
@@ -131,7 +131,7 @@ namespace Game
 		private Component visComp;
 		private Component debugComp;
 		private bool forceFire;
-		private Component mercsComponent;
+		private MercsComponent mercsComponent;
 		private MultiplayerComponent multiplayer;
 		private bool isTaggable = true;
 		public event EventHandler CharacterTagAvailabilityChanged;
@@ -373,7 +373,7 @@ namespace Game
 		public SquadMemberComponent SquadMember => GetComponent<SquadMemberComponent>() ?? player?.SquadMember;
 		internal MercIdentifierComponent MercComponent => GetComponent<MercIdentifierComponent>();
 		public CharacterRigComponent CharacterRig => rig;
-		public Component MeshHelper => meshHelper;
+		public CharacterMeshHelperComponent MeshHelper => meshHelper;
 		public IWeaponAim Aim => aim;
 		public CharacterControllerComponent Controller => controller;
 		public HealthComponent Health => health;
@@ -471,12 +471,14 @@ namespace Game
 			base.OnCreate();
 			health = GetComponent<HealthComponent>();
 			rig = GetComponent<CharacterRigComponent>();
+			meshHelper = GetComponent<CharacterMeshHelperComponent>();
 			input = GetComponent<CharacterInputComponent>();
 			filteredInput = input;
 			controller = GetComponent<CharacterControllerComponent>();
 			aim = GetComponent<IWeaponAim>();
 			multiplayer = World.LevelComponents.GetComponent<MultiplayerComponent>();
 			characterCache = World.GetCharacterCache();
+			mercsComponent = World.GetMetaGame()?.GetComponent<MercsComponent>();
 			csm = new CharacterStateMachine();
 			postSwapTimer = new SceneTimer(World);
 			temporaryUnzoomTimer = new SceneTimer(World);
