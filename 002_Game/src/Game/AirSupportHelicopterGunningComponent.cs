@@ -8,7 +8,7 @@ using System.ComponentModel;
 namespace Game
 {
 	[Component("Game Specific/Cards/Air Support Helicopter Gunning")]
-	public class AirSupportHelicopterGunningComponent : Component, IWeaponAim
+	public class AirSupportHelicopterGunningComponent : Ixtarex.Engine.Component, IWeaponAim
 	{
 		enum TargetAcquisitionResult
 		{

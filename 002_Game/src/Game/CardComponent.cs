@@ -19,7 +19,7 @@ namespace Game
 	/// PreExecuting, then Executing, then CoolingDown, and back to Available or NotReady. Only the
 	/// server moves it forward; clients follow the synced State.
 	/// </summary>
-	public abstract class CardComponent : Component, IFastAccess
+	public abstract class CardComponent : Ixtarex.Engine.Component, IFastAccess
 	{
 		public enum ExecutionState
 		{

@@ -24,5 +24,12 @@ namespace Game
 		{
 			return false;
 		}
+
+		/// <summary>
+		/// What a request to use an ability carries from the player to the server.
+		/// </summary>
+		public class AbilityRequestData
+		{
+		}
 	}
 }

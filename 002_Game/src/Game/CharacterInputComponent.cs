@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Ixtarex.Engine;
 
 namespace Game
@@ -23,5 +24,22 @@ namespace Game
 		}
 
 		public readonly InputValues Writer = new InputValues();
+
+		private readonly List<InputFilter> filters = new List<InputFilter>();
+
+		/// <summary>
+		/// The filters on the input now, in the order they were added.
+		/// </summary>
+		public IEnumerable<InputFilter> Filters => filters;
+
+		public void AddFilter(InputFilter filter)
+		{
+			filters.Add(filter);
+		}
+
+		public void RemoveFilter(InputFilter filter)
+		{
+			filters.Remove(filter);
+		}
 	}
 }

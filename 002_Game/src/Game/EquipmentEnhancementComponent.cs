@@ -40,6 +40,49 @@ namespace Game
 		{
 		}
 
+		/// <summary>
+		/// How far the current use has gone, from 0 to 1.
+		/// </summary>
+		public virtual float Progress => 0f;
+
+		/// <summary>
+		/// Starts a use: the equipment is enabled (in use) until StopAbility; the server part runs
+		/// on the server, then the parts of every peer.
+		/// </summary>
+		public void StartAbility(CharacterEnhancement.AbilityRequestData abilityRequestData)
+		{
+			Enabled = true;
+			if (IsServer)
+				StartAbilityOnServer(abilityRequestData);
+			StartAbilityOnClients(abilityRequestData);
+			StartAbilityOnClientsAndServer(abilityRequestData);
+		}
+
+		/// <summary>
+		/// Ends the use on every peer and disables the equipment until its next use.
+		/// </summary>
+		public void StopAbility()
+		{
+			StopAbilityOnClientsAndServer();
+			Enabled = false;
+		}
+
+		protected virtual void StartAbilityOnServer(CharacterEnhancement.AbilityRequestData abilityRequestData)
+		{
+		}
+
+		protected virtual void StartAbilityOnClients(CharacterEnhancement.AbilityRequestData abilityRequestData)
+		{
+		}
+
+		protected virtual void StartAbilityOnClientsAndServer(CharacterEnhancement.AbilityRequestData abilityRequestData)
+		{
+		}
+
+		protected virtual void StopAbilityOnClientsAndServer()
+		{
+		}
+
 		public override void OnUpdate()
 		{
 			base.OnUpdate();

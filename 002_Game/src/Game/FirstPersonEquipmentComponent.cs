@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Ixtarex.Engine;
 
 namespace Game
@@ -13,6 +14,13 @@ namespace Game
 		public CharacterComponent EnhancedCharacter => Enhancement?.Character;
 
 		protected FirstPersonEnhancementManagerComponent FirstPerson { get; private set; }
+
+		/// <summary>
+		/// The icons the HUD shows for the equipment, and which of them is shown now.
+		/// </summary>
+		protected virtual List<string> HudIcons => new List<string>();
+
+		protected virtual int CurrentIconIndex => 0;
 
 		public virtual void Setup(CharacterEnhancement enhancement)
 		{

@@ -1,5 +1,6 @@
 using System;
 using Ixtarex.Engine;
+using Ixtarex.Util;
 
 namespace Game
 {
@@ -28,6 +29,17 @@ namespace Game
 
 		public CharacterComponent CharacterFollowed { get; private set; }
 
+		/// <summary>
+		/// Raised on the manager's object when it starts, so that parts made before it can find it.
+		/// </summary>
+		public static readonly RoutedEvent<FirstPersonManagerStartedEventArgs> FirstPersonManagerStartedEvent = new RoutedEvent<FirstPersonManagerStartedEventArgs>(RoutingStrategy.Bubble);
+
+		public override void OnStart()
+		{
+			base.OnStart();
+			GameObject.RaiseEvent(FirstPersonManagerStartedEvent, new FirstPersonManagerStartedEventArgs(this));
+		}
+
 		public override void OnUpdate()
 		{
 			base.OnUpdate();
@@ -37,6 +49,16 @@ namespace Game
 				return;
 			CharacterFollowed = character;
 			FirstPersonCharacterChangedEvent?.Invoke(this, new CameraFollowChangedEventArgs(character));
+		}
+	}
+
+	public class FirstPersonManagerStartedEventArgs : RoutedEventArgs
+	{
+		public readonly FirstPersonManagerComponent FirstPersonManager;
+
+		public FirstPersonManagerStartedEventArgs(FirstPersonManagerComponent firstPersonManager)
+		{
+			FirstPersonManager = firstPersonManager;
 		}
 	}
 }
