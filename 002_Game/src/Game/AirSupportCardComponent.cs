@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Ixtarex.Util;
+using Ixtarex.Templates;
 using Ixtarex.UI;
 
 namespace Game

@@ -116,7 +116,7 @@ namespace Game
 		{
 			// In deathmatch the card initialization happens earlier than the assignment of the categories
 			// to the player. Do the initialization once we know for sure the category of the player
-			if (PlayerOwner == null)
+			if (string.IsNullOrEmpty(PlayerOwner.SquadMember?.SquadName))
 			{
 				PlayerOwner.PlayerConnectionSetEvent += OnPlayerConnectionSetEvent;
 			}
@@ -167,6 +167,7 @@ namespace Game
 			MaxExecutingInstancePerTeamCount = card.Specs.CardTeamMax;
 
 			CardInfo = card;
+			PlayerOwner.GetComponent<CashComponent>().CashSetEvent += OnCashSetEvent;
 				
 			InitializeCard(card);
 
@@ -223,6 +224,9 @@ namespace Game
 			}
 
 			World.LevelComponents.GetComponent<CardManagerComponent>().UnregisterCard(this);
+			var cash = PlayerOwner.GetComponent<CashComponent>();
+			if (cash != null)
+				cash.CashSetEvent -= OnCashSetEvent;
 		}
 
 		protected virtual void InitializeCard(Card card) {}
@@ -402,13 +406,13 @@ namespace Game
 		//Redundant check to double confirm a money debit
 		protected bool DebitMoneyForCard()
 		{
-			bool success = false;
+			bool success = World.LevelComponents.GetComponent<CashManagerComponent>().ProcessTransaction(this, new CashManagerEvent(PlayerOwner, -Cost, CashManagerEvent.CashChangeReason.CardUsed, GameObject.Name));
 			return success;
 		}
 
 		private bool IsMoneyAvailableForCard()
 		{
-			bool success = false;
+			bool success = CashManagerComponent.IsMoneyAmountAvailable(PlayerOwner.GetComponent<CashComponent>(), Cost);
 			return success;
 		}
 

@@ -163,7 +163,7 @@ namespace Game
         private async Task StartCardExecutionAsync(CardComponent card, CancellationToken ct)
         {
             var result = await card.ExecuteCardAsync(ct);
-            if (result != CardActivationResult.Succeed)
+            if (result != CardActivationResult.Success)
             {
                 DisplayCardActivationFailureMessage(result);
             }

@@ -16,6 +16,16 @@ namespace Game
 		}
 
 		/// <summary>
+		/// A unit vector at right angles to direction: across it on the ground plane, or along
+		/// Right when direction is vertical.
+		/// </summary>
+		public static Vector3 GetPerpendicular(Vector3 direction)
+		{
+			var perpendicular = Vector3.Cross(direction, Vector3.Up);
+			return perpendicular.LengthSq > 0f ? perpendicular.GetNormalized() : Vector3.Right;
+		}
+
+		/// <summary>
 		/// The level object that holds the weapons' effects.
 		/// </summary>
 		public static GameObject GetWeaponVfxObject(this World world)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Ixtarex.Engine;
 
 namespace Game
@@ -46,6 +48,18 @@ namespace Game
 				if (value != null)
 					CharacterRegisteredEvent?.Invoke(this, value);
 			}
+		}
+
+		/// <summary>
+		/// The cards the player takes into the match: those of its profile, built from the card
+		/// tables; none without a profile.
+		/// </summary>
+		public List<Card> GetEquipedCardsFromProfile()
+		{
+			var cardsInventory = World.GetMetaGame()?.GetComponent<CardsInventoryComponent>();
+			if (Profile == null || cardsInventory == null)
+				return new List<Card>();
+			return Profile.Cards.Select(x => cardsInventory.GetBuiltCard(x.Id, Profile)).ToList();
 		}
 
 		public override void OnStop()

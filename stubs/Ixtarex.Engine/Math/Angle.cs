@@ -24,6 +24,8 @@ namespace Ixtarex.Engine
         public static Angle operator -(Angle a, Angle b) { return new Angle(a.radians - b.radians); }
         public static Angle operator -(Angle a) { return new Angle(-a.radians); }
         public static Angle operator *(Angle a, float f) { return new Angle(a.radians * f); }
+        public static Angle operator *(float f, Angle a) { return new Angle(a.radians * f); }
+        public static float operator /(Angle a, Angle b) { return a.radians / b.radians; }
         public static bool operator <(Angle a, Angle b) { return a.radians < b.radians; }
         public static bool operator >(Angle a, Angle b) { return a.radians > b.radians; }
         public static bool operator ==(Angle a, Angle b) { return a.radians == b.radians; }

@@ -37,6 +37,16 @@ namespace Ixtarex.Engine
             return new Vector3(x, y, z);
         }
 
+        /// <summary>SmoothDamp for each axis of a 3D value, its change kept under maxSpeed a second.</summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, Time smoothTime, Time deltaTime, float maxSpeed)
+        {
+            var maxChange = maxSpeed * Max(0.0001f, smoothTime.Seconds);
+            var change = target - current;
+            if (change.LengthSq > maxChange * maxChange)
+                target = current + change.GetNormalized() * maxChange;
+            return SmoothDamp(current, target, ref velocity, smoothTime, deltaTime);
+        }
+
         /// <summary>
         /// Moves current towards target like a critically damped spring that reaches it in about
         /// smoothTime; velocity carries the spring's speed from one call to the next.

@@ -30,6 +30,8 @@ namespace Ixtarex.Engine
             return new Quaternion(axis.X * s, axis.Y * s, axis.Z * s, (float)System.Math.Cos(angle * 0.5f));
         }
 
+        public static Quaternion FromAngleAxis(Angle angle, Vector3 axis) { return FromAngleAxis(angle.Radians, axis); }
+
         /// <summary>Euler angles in degrees: pitch around X, yaw around Y, roll around Z, applied roll, pitch, then yaw.</summary>
         public static Quaternion FromEulerDeg(float x, float y, float z)
         {
@@ -48,7 +50,7 @@ namespace Ixtarex.Engine
             var yaw = (float)System.Math.Atan2(front.X, front.Z);
             var pitch = (float)System.Math.Asin(GameMath.Clamp(-front.Y, -1f, 1f));
             var unrolled = FromAngleAxis(yaw, Vector3.Up) * FromAngleAxis(pitch, Vector3.Right);
-            var roll = Vector3.AngleAroundAxis(unrolled * Vector3.Up, up, front);
+            var roll = Vector3.AngleAroundAxis(unrolled * Vector3.Up, up, front).Radians;
             return new Vector3(pitch * GameMath.RadToDeg, yaw * GameMath.RadToDeg, roll * GameMath.RadToDeg);
         }
 
@@ -101,11 +103,11 @@ namespace Ixtarex.Engine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W; }
 
-        /// <summary>The angle in radians of the rotation that turns a into b.</summary>
-        public static float AngleBetween(Quaternion a, Quaternion b)
+        /// <summary>The angle of the rotation that turns a into b.</summary>
+        public static Angle AngleBetween(Quaternion a, Quaternion b)
         {
             var d = System.Math.Abs(Dot(a.GetNormalized(), b.GetNormalized()));
-            return 2f * (float)System.Math.Acos(GameMath.Clamp(d, 0f, 1f));
+            return Angle.FromRadians(2f * (float)System.Math.Acos(GameMath.Clamp(d, 0f, 1f)));
         }
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)

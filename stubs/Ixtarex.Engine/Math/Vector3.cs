@@ -77,13 +77,13 @@ namespace Ixtarex.Engine
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 
-        /// <summary>Signed angle in radians from a to b, around the given axis.</summary>
-        public static float AngleAroundAxis(Vector3 a, Vector3 b, Vector3 axis)
+        /// <summary>Signed angle from a to b, around the given axis.</summary>
+        public static global::Ixtarex.Engine.Angle AngleAroundAxis(Vector3 a, Vector3 b, Vector3 axis)
         {
             axis = axis.GetNormalized();
             var pa = a - axis * Dot(a, axis);
             var pb = b - axis * Dot(b, axis);
-            return (float)System.Math.Atan2(Dot(Cross(pa, pb), axis), Dot(pa, pb));
+            return global::Ixtarex.Engine.Angle.FromRadians((float)System.Math.Atan2(Dot(Cross(pa, pb), axis), Dot(pa, pb)));
         }
 
         /// <summary>Unsigned angle in radians between a and b.</summary>
