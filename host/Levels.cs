@@ -16,6 +16,7 @@ namespace Game.Host
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
             Enhancements.Register();
+            Cards.Register();
         }
 
         /// <summary>The first level: the menu.</summary>

@@ -93,6 +93,8 @@ namespace Ixtarex.Engine
                 return;
             IsCreated = true;
             OnCreate();
+            if (IsActive)
+                OnActivate();
         }
 
         internal void Start()

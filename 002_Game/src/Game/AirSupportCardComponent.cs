@@ -262,7 +262,7 @@ namespace Game
 			// The patrol height is relative to the chosen spawn point, not to the ground under the
 			// target.
 			worldAirSupportCoordinate = worldAirSupportCoordinate.WithUp(closestSpawnPoint.GameObject.WorldPosition.Y + HelicopterPatrolHeight);
-			helicopter = World.Root.AddGameObjectFromFile(HelicopterTemplate, null, closestSpawnPoint.GameObject.WorldPosition);
+			helicopter = World.Root.AddGameObjectFromFile(HelicopterTemplate, null, closestSpawnPoint.GameObject.WorldPosition, null, CreateOptions.AutostartComponents);
 			var helicopterNavigationParameters = new AirSupportHelicopterNavigationParameters(worldAirSupportCoordinate, CircleRadius);
 			navigationComponent = helicopter.GetComponent<AirSupportHelicopterNavigationComponent>();
 			navigationComponent.Initialize(helicopterNavigationParameters);
@@ -291,7 +291,7 @@ namespace Game
 			helicopter.GetComponent<HealthComponent>().AddDamageOverride(new FriendlyFireDamageOverride(helicopter.GetComponent<SquadMemberComponent>()));
 
 			var spawnPointWeightPenaltyComponent = helicopter.GetComponent<SpawnPointWeightPenalty>();
-			if(spawnPointWeightPenaltyComponent != null) spawnPointWeightPenaltyComponent.Initialize(helicopter.GetComponent<SquadMemberComponent>().SquadName, GameObject.WorldPosition, false);
+			if(spawnPointWeightPenaltyComponent != null) spawnPointWeightPenaltyComponent.Initialize(helicopter.GetComponent<SquadMemberComponent>().SquadName, helicopter.WorldPosition, false);
 		}
 
 		void OnHelicopterDestroyed(object sender, AirSupportHelicopterDamageHandlerComponent e)

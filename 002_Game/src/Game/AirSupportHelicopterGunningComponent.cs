@@ -105,6 +105,8 @@ namespace Game
 				frontGun.FireBlanks = !IsServer;
 				// Unsubscribed in OnStop and in OnPlayerOwnerDisconnected.
 				frontGun.Owner.PlayerDisconnected += OnPlayerOwnerDisconnected;
+				BurstTime = GunningParams.burstTime;
+				BurstInterval = GunningParams.timeBetweenBurst;
 				// Set last, after every weapon field is assigned, because OnUpdate checks this
 				// flag before using the gun.
 				Initialized = true;

@@ -44,7 +44,7 @@ namespace Game
 
 		public void RemoveState(CharacterPrimaryState state)
 		{
-			if (state == CurrentState)
+			if (state != null && state == CurrentState)
 			{
 				CurrentState.Stop();
 				CurrentState = null;

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ixtarex.Aspects;
 using Ixtarex.Engine;
+using Ixtarex.Util;
 
 namespace Game
 {
@@ -41,6 +43,68 @@ namespace Game
 		public override void OnStart()
 		{
 			base.OnStart();
+			minimapSource = World.LevelComponents.GetChildByName("MinimapSource").GetComponent<MinimapSourceComponent>();
+			minimapCallCanvas = World.LevelComponents.GetChildByName("MinimapCallCanvas").GetComponent<MinimapCallCanvasComponent>();
+			characterCache = World.GetCharacterCache();
+			turretCache = World.LevelComponents.GetComponent<TurretCacheComponent>();
+			bomberCache = World.LevelComponents.GetComponent<BomberCacheComponent>();
+			foreach (var cacheInfo in characterCache.Characters)
+			{
+				AddEnemy(cacheInfo.Character);
+			}
+
+			minimapSource.ZoomChangedEvent += OnZoomChangedEvent;
+			characterCache.CharacterSpawnedEvent += OnCharacterSpawned;
+			characterCache.CharacterDeathEvent += OnCharacterDeath;
+			characterCache.CharacterDeathEvent += OnCharacterDeathEvent;
+			characterCache.CharacterStoppedEvent += OnCharacterStopped;
+			characterCache.CharacterStoppedEvent += OnCharacterUnspawnedEvent;
+			turretCache.TurretDestroyedEvent += OnTurretDestroyed;
+			bomberCache.BomberLeftEvent += OnBomberLeft;
+			World.AddHandler(WeaponComponent.ShotFiredRoutedEvent, OnShotFired);
+			ui?.OverrideNativeFunction("ActivateMap", new Action<string>(ActivateMap));
+		}
+
+		/// <summary>
+		/// Once the map is shown for a followed character: the player, the allies, the allied
+		/// turrets, the bombers, the enemies that fired this frame, every enemy while the advanced
+		/// radar runs, and the radar sweep.
+		/// </summary>
+		public override void OnUpdate()
+		{
+			base.OnUpdate();
+			if (character == null || asMinimap == null)
+			{
+				enemyFirerThisFrame.Clear();
+				return;
+			}
+
+			UpdatePlayer();
+			foreach (var cacheInfo in characterCache.Characters.Where(x => x.Character != character && x.Character.GameObject.Active && !x.Character.IsDead && SquadMemberComponent.SameSquad(character, x.Character)))
+			{
+				DisplayAllyCharacter(cacheInfo.Character);
+			}
+			foreach (var turretInfo in turretCache.Turrets.Where(x => x.Squad != null && x.Squad.SameSquad(character.SquadMember)))
+			{
+				DisplayAllyTurret(turretInfo.Turret);
+			}
+			foreach (var bomberInfo in bomberCache.Bombers)
+			{
+				DisplayBomber(bomberInfo.Bomber, bomberInfo.Squad != null && bomberInfo.Squad.SameSquad(character.SquadMember));
+			}
+			foreach (var enemy in enemyFirerThisFrame)
+			{
+				DisplayEnemyCharacter(enemy, false, false);
+			}
+			enemyFirerThisFrame.Clear();
+			if (advancedRadarStarted)
+			{
+				foreach (var enemy in enemies.Where(x => !SquadMemberComponent.SameSquad(character, x)))
+				{
+					DisplayEnemyCharacter(enemy, true, false);
+				}
+			}
+			UpdateSwipe();
 		}
 
 		ASCharacter asMinimap = null;
@@ -144,10 +208,27 @@ namespace Game
 
 		public override void OnStop()
 		{
+			base.OnStop();
+			minimapSource.ZoomChangedEvent -= OnZoomChangedEvent;
+			characterCache.CharacterSpawnedEvent -= OnCharacterSpawned;
+			characterCache.CharacterDeathEvent -= OnCharacterDeath;
+			characterCache.CharacterDeathEvent -= OnCharacterDeathEvent;
+			characterCache.CharacterStoppedEvent -= OnCharacterStopped;
+			characterCache.CharacterStoppedEvent -= OnCharacterUnspawnedEvent;
+			turretCache.TurretDestroyedEvent -= OnTurretDestroyed;
+			bomberCache.BomberLeftEvent -= OnBomberLeft;
+			World.RemoveHandler(WeaponComponent.ShotFiredRoutedEvent, OnShotFired);
+			ui?.RemoveNativeFunctionOverride("ActivateMap");
+			swipeRunning = false;
+			ReleaseASMapContainers();
 		}
 
 		protected override void OnCreate()
 		{
+			base.OnCreate();
+			ui = World.GetUI();
+			swipeIntervalTimer = new SceneTimer(World);
+			GetComponent<FirstPersonManagerComponent>().FirstPersonCharacterChangedEvent += OnCameraFollowChanged;
 		}
 
 		void InitMinimap()
@@ -184,6 +265,12 @@ namespace Game
 		void OnCameraFollowChanged(object sender, CameraFollowChangedEventArgs e)
 		{
 			character = e.CharacterFollowed;
+			// The map is shown, and the UI initialised, for the character now followed.
+			if (character != null && ui != null)
+			{
+				InitializeASMapContainers();
+				InitMinimap();
+			}
 		}
 
 		HashSet<CharacterComponent> enemyFirerThisFrame = new HashSet<CharacterComponent>();
@@ -208,8 +295,23 @@ namespace Game
 		}
 		HashSet<CharacterComponent> enemiesShownWithRotation = new HashSet<CharacterComponent>();
 
+		/// <summary>
+		/// An enemy hidden by AddInvisibleEnemy shows only with displayIfInvisible; its heading only
+		/// with showRotation.
+		/// </summary>
 		public void DisplayEnemyCharacter(CharacterComponent enemy, bool showRotation, bool displayIfInvisible, bool forceKill = false)
 		{
+			if (!displayIfInvisible && invisibleEnemies.Contains(enemy))
+			{
+				return;
+			}
+			var position = minimapSource.TransformWorldCoordinateToMapCoordinate(enemy.GameObject.WorldPosition);
+			Angle? angle = null;
+			if (showRotation)
+			{
+				angle = Vector3.AngleAroundAxis(Vector3.Front, minimapSource.RotateVectorToMapOrientation(enemy.GameObject.Front), Vector3.Down);
+			}
+			UpdateNode(enemy.CharacterID, NodeType.enemy, position.X, position.Y, angle, false, forceKill);
 		}
 
 		void DispatchEvent(string eventId, object data)
@@ -255,23 +357,37 @@ namespace Game
 
 		public void StartRadarSwipe(float scanSpeedMeterPerSec, Time scanInterval)
 		{
+			this.scanSpeedMeterPerSec = scanSpeedMeterPerSec;
+			scanTimeInterval = scanInterval;
+			characterIdsAlreadyDisplayedInSwipe.Clear();
+			swipeIntervalTimer.StartTimer();
+			swipeRunning = true;
 		}
 		
 
 		public void StopSwipe()
 		{
+			swipeRunning = false;
+			swipeIntervalTimer.StopTimer();
+			if (mc_uavLine != null)
+			{
+				DisplayRadarLine(0, false);
+			}
 		}
 
 		public void StartAdvancedRadar()
 		{
+			advancedRadarStarted = true;
 		}
 
 		public void StopAdvancedRadar()
 		{
+			advancedRadarStarted = false;
 		}
 		
 		public void SetMinimapJammed(bool jam)
 		{
+			isMinimapJammed = jam;
 		}
 
 		SceneTimer swipeIntervalTimer;
@@ -555,14 +671,22 @@ namespace Game
 
 		protected override void OnPropertyChanged(string propertyName)
 		{
+			base.OnPropertyChanged(propertyName);
+			// The UI gets the enemies' times with the map, so a new time sends the map again.
+			if ((propertyName == nameof(EnemyFadeTime) || propertyName == nameof(EnemyLifeTime)) && Created && character != null)
+			{
+				InitMinimap();
+			}
 		}
 
 		public void AddInvisibleEnemy(CharacterComponent enemy)
 		{
+			invisibleEnemies.Add(enemy);
 		}
 
 		public void RemoveInvisibleEnemy(CharacterComponent enemy)
 		{
+			invisibleEnemies.Remove(enemy);
 		}
 	}
 }

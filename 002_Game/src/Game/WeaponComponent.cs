@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Ixtarex.Engine;
+using Ixtarex.Util;
 
 namespace Game
 {
@@ -118,6 +119,11 @@ namespace Game
 
 		public event EventHandler<ShotFiredEventArgs> ShotFiredEvent;
 
+		/// <summary>
+		/// Each shot of a character's weapon, raised on the weapon's object so that the level hears it.
+		/// </summary>
+		public static readonly RoutedEvent<ShotFiredEventArgs> ShotFiredRoutedEvent = new RoutedEvent<ShotFiredEventArgs>(RoutingStrategy.Bubble);
+
 		public IWeaponAnimator WeaponAnimator
 		{
 			get { return weaponAnimator; }
@@ -183,7 +189,10 @@ namespace Game
 			if (!InfiniteAmmo)
 				Ammo--;
 			var holder = GameObject.Parent?.GetComponent<CharacterComponent>();
-			ShotFiredEvent?.Invoke(this, new ShotFiredEventArgs(holder));
+			var shot = new ShotFiredEventArgs(holder);
+			ShotFiredEvent?.Invoke(this, shot);
+			if (holder != null)
+				GameObject.RaiseEvent(ShotFiredRoutedEvent, shot);
 			if (FireBlanks)
 				return;
 			var cone = WeaponAim != null

@@ -42,9 +42,9 @@ namespace Ixtarex.Engine
             this = GetNormalized();
         }
 
-        public Vector3 SetLength(float length)
+        public void SetLength(float length)
         {
-            return GetNormalized() * length;
+            this = GetNormalized() * length;
         }
 
         public Vector3 WithX(float x) { return new Vector3(x, Y, Z); }
