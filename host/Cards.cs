@@ -111,7 +111,7 @@ namespace Game.Host
             level.AddGameObject("MinimapCallCanvas").AddComponent<MinimapCallCanvasComponent>();
 
             world.Root.AddGameObject("HelicopterSpawnPoint1").AddComponent<AirSupportHelicopterSpawnPointComponent>().GameObject.WorldPosition = new Vector3(-45, 20, 45);
-            world.Root.AddGameObject("HelicopterSpawnPoint2").AddComponent<AirSupportHelicopterSpawnPointComponent>().GameObject.WorldPosition = new Vector3(45, 20, -45);
+            world.Root.AddGameObject("HelicopterSpawnPoint2").AddComponent<AirSupportHelicopterSpawnPointComponent>().GameObject.WorldPosition = new Vector3(50, 20, -50);
 
             var announcer = level.GetComponent<AnnouncerComponent>();
             announcer.OpeningBomberMap_TeamA = "Announcer/OpeningBomberMap_A";

@@ -119,6 +119,8 @@ namespace Ixtarex.Engine
             if (IsDestroyed)
                 return;
             Stop();
+            if (IsCreated && IsActive)
+                OnDeactivate();
             IsDestroyed = true;
             if (IsCreated)
                 OnDestroy();
