@@ -83,6 +83,8 @@ namespace Game.Host
             templates[FragGrenade] = go =>
             {
                 go.AddComponent<WeaponComponent>();
+                // Held in the hand.
+                go.AddGameObject("Visual").LocalPosition = new Vector3(0.3f, 1.5f, 0.3f);
                 go.AddComponent<FragGrenadeComponent>();
                 go.AddComponent<BombComponent>();
                 go.AddComponent<BombExplosionComponent>();

@@ -38,7 +38,6 @@ namespace Game.Tests
             Run("tick 2");
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             player.GetComponent<CashComponent>().CashAmount = cash;
-            log.Clear();
         }
 
         private string Run(string line)
@@ -190,6 +189,200 @@ namespace Game.Tests
             Assert.Contains("info: sound: HelicopterExplosion on AirSupportCardHelicopter", log);
             Run("tick 100");
             Assert.True(helicopter.IsDestroyed);
+        }
+
+        [Fact]
+        public void ABomberRaidFliesThePathTheCacheTracksAndTheCardCoolsDownWhenItLeaves()
+        {
+            StartMatch(10, "4");
+            var card = Card<BomberCardComponent>();
+            var cache = world.LevelComponents.GetComponent<BomberCacheComponent>();
+
+            Run("call CardClick 0");
+            Assert.Contains("ui: REQUEST_BOMBER_RAID {\"Param1\":102.4,\"Param2\":204.8}", log);
+            Assert.Contains("info: sound: Announcer/OpeningBomberMap_A on LevelComponents", log);
+            // 200 to 330 pixels is about 25 m across the player's spawn point.
+            Assert.Equal("result: true", Run("call IsBomberRaidCoordinateValid 200 256 330 256").Trim());
+            Run("call SetBomberRaidCoordinate true 200 256 330 256");
+            Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
+            Assert.Equal(4, Cash);
+
+            Run("tick 2");
+            var bomber = cache.Bombers.Single().Bomber;
+            Assert.Equal(60f, bomber.GameObject.WorldPosition.Y);
+            Run("tick 60");
+            Assert.Contains("info: sound: BomberOverHead on Bomber", log);
+            Assert.Empty(cache.Bombers);
+            Assert.True(bomber.GameObject.IsDestroyed);
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
+            Run("tick 120");
+            Assert.Contains(log, x => x.EndsWith("vfx: explosion Bomb"));
+        }
+
+        [Fact]
+        public void ABomberPathOutOfRangeIsRefusedUnpaid()
+        {
+            StartMatch(10, "4");
+            var card = Card<BomberCardComponent>();
+
+            Run("call CardClick 0");
+            Assert.Equal("result: false", Run("call IsBomberRaidCoordinateValid 250 256 260 256").Trim());
+            Run("call SetBomberRaidCoordinate true 250 256 260 256");
+
+            Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Card is currently not available.\"}", log);
+            Assert.Contains("ui: CLOSE_BOMBER_RAID_REQUEST", log);
+            Assert.Equal(CardComponent.ExecutionState.Available, card.State);
+            Assert.Equal(10, Cash);
+        }
+
+        [Fact]
+        public void TheGrenadeCardThrowsAFragGrenadeOnTheButtonsRelease()
+        {
+            StartMatch(10, "1");
+            var card = Card<GrenadeCardComponent>();
+            var character = player.CurrentCharacter;
+            Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
+            var enemy = SpawnEnemy(new Vector3(0, 0, 8));
+
+            Run("call CardPress 0");
+            Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
+            Assert.Single(character.Input.Filters);
+            Run("tick 5");
+            Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
+
+            Run("call CardRelease 0");
+            Run("tick 2");
+            Assert.Same(world.Root, card.Grenade.GameObject.Parent);
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
+            Assert.Empty(character.Input.Filters);
+
+            Run("tick 90");
+            Assert.True(enemy.HealthAmount < 100);
+            Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
+        }
+
+        [Fact]
+        public void TheRadarSweepShowsEachEnemyOnceASweepUntilTheCardEnds()
+        {
+            StartMatch(10, "2");
+            var enemy = SpawnEnemy(new Vector3(20, 0, 0));
+            Run("tick 1");
+            log.Clear();
+            var shown = "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":358.4,\"posY\":256.0,\"rotation\":null,\"kill\":false}";
+
+            Run("call CardClick 0");
+            Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
+            Run("tick 30");
+            Assert.Single(log, shown);
+            // The next sweep starts after the 2 s interval.
+            Run("tick 40");
+            Assert.Equal(2, log.Count(x => x == shown));
+
+            Run("tick 250");
+            log.Clear();
+            Run("tick 70");
+            Assert.DoesNotContain(shown, log);
+        }
+
+        [Fact]
+        public void TurretSwitchMercAndDummyCardsRunAsCards()
+        {
+            StartMatch(10, "6", "7", "8");
+
+            Run("call CardClick 0");
+            Run("call CardClick 1");
+            Run("call CardClick 2");
+
+            Assert.All(player.CardContainer.AllComponents.OfType<CardComponent>(), x => Assert.Equal(CardComponent.ExecutionState.Executing, x.State));
+            Assert.Equal(5, Cash);
+        }
+
+        [Fact]
+        public void AdvancedRadarShowsEveryEnemyWithItsHeadingForItsDuration()
+        {
+            StartMatch(0);
+            var enemy = SpawnEnemy(new Vector3(10, 0, 10));
+            var radar = player.CurrentCharacter.GameObject.AddGameObjectFromFile(Cards.AdvancedRadar).GetComponent<AdvancedRadarEnhancementComponent>();
+            Run("tick 1");
+            Func<string, bool> shownWithHeading = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",") && !x.Contains("\"rotation\":null");
+
+            radar.StartAbility(new CharacterEnhancement.AbilityRequestData());
+            Assert.Contains("info: sound: Announcer/AdvancedRadarOwnTeam_A on LevelComponents", log);
+            Run("tick 2");
+            Assert.Contains(log, x => shownWithHeading(x));
+
+            Run("tick 300");
+            Assert.False(radar.IsInUse());
+            log.Clear();
+            Run("tick 5");
+            Assert.DoesNotContain(log, x => shownWithHeading(x));
+        }
+
+        [Fact]
+        public void TheTurretCacheKeepsTurretsUntilDestroyedAndTheMinimapShowsAlliedOnes()
+        {
+            StartMatch(0);
+            var turretObject = world.Root.AddGameObject("Turret");
+            turretObject.WorldPosition = new Vector3(0, 0, 25);
+            var turret = turretObject.AddComponent<TurretComponent>();
+            turretObject.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
+            turretObject.AddComponent<WeaponComponent>();
+            turretObject.AddComponent<HealthComponent>();
+            var cache = world.LevelComponents.GetComponent<TurretCacheComponent>();
+            TurretComponent destroyed = null;
+            cache.TurretDestroyedEvent += (s, e) => destroyed = e;
+
+            Run("tick 2");
+            Assert.Same(turret, cache.Turrets.Single().Turret);
+            Assert.Contains("ui: UPDATE_MINIMAP_TURRET {\"id\":" + turret.TurretID + ",\"posX\":256.0,\"posY\":128.0,\"rotation\":0.0,\"kill\":false}", log);
+
+            turret.GetComponent<HealthComponent>().ApplyDamage(new Damage(null, null, 1000, Damage.Type.Explosion, Vector3.Zero, Vector3.Front, BodyPart.Body, -1));
+            Assert.Same(turret, destroyed);
+            Assert.Empty(cache.Turrets);
+            Assert.Contains("ui: UPDATE_MINIMAP_TURRET {\"id\":" + turret.TurretID + ",\"posX\":0.0,\"posY\":0.0,\"rotation\":0.0,\"kill\":true}", log);
+        }
+
+        [Fact]
+        public void TheMinimapShowsAlliesAndEnemiesThatFire()
+        {
+            StartMatch(0);
+            Assert.Contains(log, x => x.StartsWith("ui: INIT_MINIMAP {\"mapWidth\":512.0,\"mapHeight\":512.0,\"miniMapImageFile\":\"Levels/Match/Minimap.png\",\"enemyFadeTime\":1.0,\"enemyLifeTime\":1.0,"));
+            var ally = SpawnEnemy(new Vector3(-10, 0, 0), "TeamA");
+            var enemy = SpawnEnemy(new Vector3(10, 0, 0));
+            Run("tick 1");
+            enemy.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
+            Run("tick 2");
+            Func<string, bool> enemyShown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",");
+            Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ALLY {\"id\":" + ally.CharacterID + ",\"posX\":204.8,\"posY\":256.0,"));
+            Assert.DoesNotContain(log, x => enemyShown(x));
+
+            enemy.WantToFire = true;
+            Run("tick 2");
+            Assert.Contains("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":307.2,\"posY\":256.0,\"rotation\":null,\"kill\":false}", log);
+            enemy.WantToFire = false;
+            Run("tick 1");
+            log.Clear();
+            Run("tick 5");
+            Assert.DoesNotContain(log, x => enemyShown(x));
+        }
+
+        [Fact]
+        public void TheHelicoptersPenaltyAreaLowersEnemySpawnPointsUnderItWhileItFlies()
+        {
+            StartMatch(10, "3");
+            var spawning = world.LevelComponents.GetComponent<TeamDeathMatchSpawningComponent>();
+            var under = world.Root.GetChildByName("HelicopterSpawnPoint1").GetComponent<SpawnPointComponent>();
+
+            Run("call CardClick 0");
+            Run("call SetAirSupportCoordinate true 256 256");
+            Assert.Equal(-10f, spawning.GetSpawnPointWeight(under, "TeamB"));
+            Assert.Equal(0f, spawning.GetSpawnPointWeight(under, "TeamA"));
+
+            var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
+            helicopter.GetComponent<HealthComponent>().ApplyDamage(new Damage(null, null, 1000, Damage.Type.Explosion, Vector3.Zero, Vector3.Up, BodyPart.Body, -1));
+            Run("tick 100");
+            under.GameObject.WorldPosition = helicopter.WorldPosition;
+            Assert.Equal(0f, spawning.GetSpawnPointWeight(under, "TeamB"));
         }
     }
 }
