@@ -224,9 +224,7 @@ namespace Game
 			}
 
 			World.LevelComponents.GetComponent<CardManagerComponent>().UnregisterCard(this);
-			var cash = PlayerOwner.GetComponent<CashComponent>();
-			if (cash != null)
-				cash.CashSetEvent -= OnCashSetEvent;
+			PlayerOwner.GetComponent<CashComponent>().CashSetEvent -= OnCashSetEvent;
 		}
 
 		protected virtual void InitializeCard(Card card) {}
