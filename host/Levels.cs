@@ -17,6 +17,7 @@ namespace Game.Host
             Match.Register();
             Enhancements.Register();
             AI.Register();
+            Cards.Register();
             MatchModes.Register();
         }
 

@@ -118,6 +118,8 @@ namespace Ixtarex.Engine
             if (IsDestroyed)
                 return;
             Stop();
+            if (IsCreated && IsActive)
+                OnDeactivate();
             IsDestroyed = true;
             if (IsCreated)
                 OnDestroy();

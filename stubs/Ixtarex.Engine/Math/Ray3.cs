@@ -13,6 +13,11 @@ namespace Ixtarex.Engine
             Direction = direction;
         }
 
+        public static Ray3 FromPointDirection(Vector3 origin, Vector3 direction)
+        {
+            return new Ray3(origin, direction);
+        }
+
         public Vector3 GetPoint(float distance)
         {
             return Origin + Direction * distance;
