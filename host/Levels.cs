@@ -15,6 +15,10 @@ namespace Game.Host
         {
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
+            Enhancements.Register();
+            AI.Register();
+            Cards.Register();
+            MatchModes.Register();
         }
 
         /// <summary>The first level: the menu.</summary>
@@ -23,6 +27,7 @@ namespace Game.Host
             world.LevelComponents.AddComponent<GameInputManagerComponent>();
             MetaGame.Build(world);
             LiveEvents.Build(world);
+            MainMenu.Build(world);
             Online.BuildScene(world);
         }
     }

@@ -23,7 +23,23 @@ namespace Ixtarex.Engine
 
         public World World { get; private set; }
         public string Name { get; set; }
-        public GameObject Parent { get; private set; }
+        private GameObject parent;
+
+        /// <summary>Setting it moves the object under another parent (null: out of the tree).</summary>
+        public GameObject Parent
+        {
+            get { return parent; }
+            set
+            {
+                if (value != null)
+                    value.AddChild(this);
+                else
+                {
+                    parent?.children.Remove(this);
+                    parent = null;
+                }
+            }
+        }
         public bool IsDestroyed { get; private set; }
 
         IRoutedEventNode IRoutedEventNode.Parent { get { return (IRoutedEventNode)Parent ?? World; } }
@@ -49,7 +65,7 @@ namespace Ixtarex.Engine
         public Quaternion WorldRotation
         {
             get { return Parent == null ? LocalRotation : Parent.WorldRotation * LocalRotation; }
-            set { LocalRotation = Parent == null ? value : Parent.WorldRotation.Inverse * value; }
+            set { LocalRotation = Parent == null ? value : Parent.WorldRotation.Inverse() * value; }
         }
 
         public Vector3 Front { get { return WorldRotation * Vector3.Front; } }
@@ -57,7 +73,7 @@ namespace Ixtarex.Engine
         public Vector3 Up { get { return WorldRotation * Vector3.Up; } }
 
         public Vector3 ObjectToWorld(Vector3 point) { return WorldPosition + WorldRotation * point; }
-        public Vector3 WorldToObject(Vector3 point) { return WorldRotation.Inverse * (point - WorldPosition); }
+        public Vector3 WorldToObject(Vector3 point) { return WorldRotation.Inverse() * (point - WorldPosition); }
 
         // Hierarchy
 
@@ -105,8 +121,8 @@ namespace Ixtarex.Engine
 
         public void AddChild(GameObject child)
         {
-            child.Parent?.children.Remove(child);
-            child.Parent = this;
+            child.parent?.children.Remove(child);
+            child.parent = this;
             children.Add(child);
         }
 

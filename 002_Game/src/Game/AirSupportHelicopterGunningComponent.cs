@@ -8,7 +8,7 @@ using System.ComponentModel;
 namespace Game
 {
 	[Component("Game Specific/Cards/Air Support Helicopter Gunning")]
-	public class AirSupportHelicopterGunningComponent : Component, IWeaponAim
+	public class AirSupportHelicopterGunningComponent : Ixtarex.Engine.Component, IWeaponAim
 	{
 		enum TargetAcquisitionResult
 		{
@@ -105,6 +105,8 @@ namespace Game
 				frontGun.FireBlanks = !IsServer;
 				// Unsubscribed in OnStop and in OnPlayerOwnerDisconnected.
 				frontGun.Owner.PlayerDisconnected += OnPlayerOwnerDisconnected;
+				BurstTime = GunningParams.burstTime;
+				BurstInterval = GunningParams.timeBetweenBurst;
 				// Set last, after every weapon field is assigned, because OnUpdate checks this
 				// flag before using the gun.
 				Initialized = true;

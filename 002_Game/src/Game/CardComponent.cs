@@ -19,7 +19,7 @@ namespace Game
 	/// PreExecuting, then Executing, then CoolingDown, and back to Available or NotReady. Only the
 	/// server moves it forward; clients follow the synced State.
 	/// </summary>
-	public abstract class CardComponent : Component, IFastAccess
+	public abstract class CardComponent : Ixtarex.Engine.Component, IFastAccess
 	{
 		public enum ExecutionState
 		{
@@ -116,7 +116,7 @@ namespace Game
 		{
 			// In deathmatch the card initialization happens earlier than the assignment of the categories
 			// to the player. Do the initialization once we know for sure the category of the player
-			if (PlayerOwner == null)
+			if (string.IsNullOrEmpty(PlayerOwner.SquadMember?.SquadName))
 			{
 				PlayerOwner.PlayerConnectionSetEvent += OnPlayerConnectionSetEvent;
 			}
@@ -167,6 +167,7 @@ namespace Game
 			MaxExecutingInstancePerTeamCount = card.Specs.CardTeamMax;
 
 			CardInfo = card;
+			PlayerOwner.GetComponent<CashComponent>().CashSetEvent += OnCashSetEvent;
 				
 			InitializeCard(card);
 
@@ -223,6 +224,7 @@ namespace Game
 			}
 
 			World.LevelComponents.GetComponent<CardManagerComponent>().UnregisterCard(this);
+			PlayerOwner.GetComponent<CashComponent>().CashSetEvent -= OnCashSetEvent;
 		}
 
 		protected virtual void InitializeCard(Card card) {}
@@ -402,13 +404,13 @@ namespace Game
 		//Redundant check to double confirm a money debit
 		protected bool DebitMoneyForCard()
 		{
-			bool success = false;
+			bool success = World.LevelComponents.GetComponent<CashManagerComponent>().ProcessTransaction(this, new CashManagerEvent(PlayerOwner, -Cost, CashManagerEvent.CashChangeReason.CardUsed, GameObject.Name));
 			return success;
 		}
 
 		private bool IsMoneyAvailableForCard()
 		{
-			bool success = false;
+			bool success = CashManagerComponent.IsMoneyAmountAvailable(PlayerOwner.GetComponent<CashComponent>(), Cost);
 			return success;
 		}
 

@@ -26,7 +26,7 @@ namespace Game
 	/// after its respawn delay while it may respawn.
 	/// </summary>
 	[Component("Game Specific/Gameplay/Gameplay")]
-	public class GameplayComponent : Component
+	public partial class GameplayComponent : Component
 	{
 		public MatchType CurrentMatchType { get; set; }
 		public GameMode GameMode { get; set; }
@@ -85,6 +85,14 @@ namespace Game
 		public static GameplayComponent GetGameplay(this World world)
 		{
 			return world.LevelComponents.GetComponent<GameplayComponent>();
+		}
+
+		/// <summary>
+		/// The level's input manager, where devices are added.
+		/// </summary>
+		public static GameInputManagerComponent GetGameInputManager(this World world)
+		{
+			return world.GetGlobalComponent<GameInputManagerComponent>();
 		}
 	}
 }

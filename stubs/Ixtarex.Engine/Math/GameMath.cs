@@ -28,6 +28,25 @@ namespace Ixtarex.Engine
         public static int RoundInt(float value) { return (int)System.Math.Round(value); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 
+        /// <summary>SmoothDamp for each axis of a 3D value.</summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, Time smoothTime, Time deltaTime)
+        {
+            var x = SmoothDamp(current.X, target.X, ref velocity.X, smoothTime.Seconds, deltaTime.Seconds);
+            var y = SmoothDamp(current.Y, target.Y, ref velocity.Y, smoothTime.Seconds, deltaTime.Seconds);
+            var z = SmoothDamp(current.Z, target.Z, ref velocity.Z, smoothTime.Seconds, deltaTime.Seconds);
+            return new Vector3(x, y, z);
+        }
+
+        /// <summary>SmoothDamp for each axis of a 3D value, its change kept under maxSpeed a second.</summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, Time smoothTime, Time deltaTime, float maxSpeed)
+        {
+            var maxChange = maxSpeed * Max(0.0001f, smoothTime.Seconds);
+            var change = target - current;
+            if (change.LengthSq > maxChange * maxChange)
+                target = current + change.GetNormalized() * maxChange;
+            return SmoothDamp(current, target, ref velocity, smoothTime, deltaTime);
+        }
+
         /// <summary>
         /// Moves current towards target like a critically damped spring that reaches it in about
         /// smoothTime; velocity carries the spring's speed from one call to the next.
@@ -42,6 +61,33 @@ namespace Ixtarex.Engine
             var temp = (velocity + omega * change) * deltaTime;
             velocity = (velocity - omega * temp) * exp;
             return target + (change + temp) * exp;
+        }
+
+        /// <summary>
+        /// SmoothDamp for a 2D value, its change limited to maxSpeed per second.
+        /// </summary>
+        public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 velocity, Time smoothTime, Time deltaTime, float maxSpeed)
+        {
+            var maxChange = maxSpeed * smoothTime.Seconds;
+            var change = current - target;
+            if (change.Length > maxChange)
+                target = current - change * (maxChange / change.Length);
+            var x = SmoothDamp(current.X, target.X, ref velocity.X, smoothTime.Seconds, deltaTime.Seconds);
+            var y = SmoothDamp(current.Y, target.Y, ref velocity.Y, smoothTime.Seconds, deltaTime.Seconds);
+            return new Vector2(x, y);
+        }
+
+        /// <summary>The mean of the values; zero for none.</summary>
+        public static Vector2 Average(this System.Collections.Generic.IEnumerable<Vector2> values)
+        {
+            var sum = Vector2.Zero;
+            var count = 0;
+            foreach (var value in values)
+            {
+                sum += value;
+                count++;
+            }
+            return count == 0 ? sum : sum / count;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Ixtarex engine's template instancing (not the engine's source): no template
 // file is read. The start registers in code, under each template path, what the template holds
-// (TemplateBuilders); instancing makes a child object and lets that builder fill it. A template
+// (TemplateBuilders); instancing makes a child object, lets that builder fill it and creates its
+// components (OnCreate), which start with the next frame. A template
 // that nothing registers (art: meshes, VFX) gives an empty object and one log line.
 using System;
 using System.Collections.Generic;
@@ -28,8 +29,14 @@ namespace Ixtarex.Engine
         /// <summary>What each template path stands for: fills a new object with its components and children.</summary>
         public static readonly Dictionary<string, Action<GameObject>> TemplateBuilders = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>The template this object was made from, or null.</summary>
-        public TObject Template { get; private set; }
+        private TObject template;
+
+        /// <summary>The template this object was made from; an object made in code has one with no source file.</summary>
+        public TObject Template
+        {
+            get { return template ?? (template = TObject.FromFile(null)); }
+            private set { template = value; }
+        }
 
         /// <summary>Makes a child object from a template, at the position and rotation given (world space).</summary>
         public GameObject AddGameObject(TObject template, string name = null, Vector3? position = null, Quaternion? rotation = null, CreateOptions createOptions = CreateOptions.None)
@@ -47,6 +54,8 @@ namespace Ixtarex.Engine
                 go.WorldPosition = position.Value;
             if (rotation.HasValue)
                 go.WorldRotation = rotation.Value;
+            foreach (var component in go.AllComponentsOfSubtree())
+                component.Create();
             if ((createOptions & CreateOptions.AutostartComponents) != 0 && go.Active)
             {
                 foreach (var component in go.AllComponentsOfSubtree())

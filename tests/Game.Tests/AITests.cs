@@ -1,0 +1,458 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using Game.Host;
+using Ixtarex.Engine;
+using Ixtarex.Sequences;
+using Xunit;
+using static Game.BlackBoardComponent;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The AI: the soldiers of the start's match level and the blocks of their behaviour trees.
+    /// </summary>
+    public class AITests : IDisposable
+    {
+        private const BehaviorTreeFlowResult Success = BehaviorTreeFlowResult.Success;
+        private const BehaviorTreeFlowResult Failure = BehaviorTreeFlowResult.Failure;
+
+        private World world;
+
+        public AITests()
+        {
+            world = Program.Start();
+            LoadMatch();
+        }
+
+        public void Dispose()
+        {
+            world.Dispose();
+        }
+
+        private void LoadMatch()
+        {
+            world.LoadLevelFromFile(Match.Level, CancellationToken.None);
+            Program.Execute(world, "tick 2", Console.Out);
+        }
+
+        private GameObject Soldier(int i = 1) => world.Root.GetChildByName("Soldier" + i);
+
+        private BlackBoardComponent BB(int i = 1) => Soldier(i).GetComponent<BlackBoardComponent>();
+
+        private CharacterComponent Player => world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer.CurrentCharacter;
+
+        private static Block Block(string name, params object[] properties) => SequenceBlocks.Create(name, properties);
+
+        /// <summary>Runs the tree on the soldier for one frame; the root's result.</summary>
+        private object Run(Block tree, int soldier = 1)
+        {
+            var sequence = Soldier(soldier).GetComponent<SequenceComponent>();
+            sequence.Root = tree;
+            Program.Execute(world, "tick", Console.Out);
+            return sequence.LastResult;
+        }
+
+        private CoverEnvironmentComponent Covers => world.Root.GetChildByName("Environment").GetComponent<CoverEnvironmentComponent>();
+
+        /// <summary>Bakes the level's covers, as the editor's verb does, and loads the level again.</summary>
+        private void BakeCovers()
+        {
+            Covers.BakeCovers();
+            LoadMatch();
+        }
+
+        private string CoverState(int soldier = 1) => Get<StringKnowledge>(CoverComponent.BB_Key_CoverState, soldier).Value;
+
+        private void Set(string key, Vector3 position)
+        {
+            PositionKnowledge kn = null;
+            BB().AddKnowledge(key, ref kn, position);
+        }
+
+        private void Set(string key, params Vector3[] positions)
+        {
+            ListPositionsKnowledge kn = null;
+            BB().TryToExtractOrCreateKnowledge(key, ref kn);
+            kn.Positions.Clear();
+            kn.Positions.AddRange(positions);
+        }
+
+        private T Get<T>(string key, int soldier = 1) where T : DatedKnowledge
+        {
+            T kn = null;
+            Assert.True(BB(soldier).TryToExtractKnowledge(key, ref kn));
+            return kn;
+        }
+
+        private List<Vector3> List(string key) => Get<ListPositionsKnowledge>(key).Positions;
+
+        private static Vector3 V(float x, float z) => new Vector3(x, 0, z);
+
+        [Fact]
+        public void TheSoldiersTreeRunsEachFrameOnItsBlackboard()
+        {
+            var sequence = Soldier().GetComponent<SequenceComponent>();
+            Soldier().WorldPosition = V(1, -10);
+            Program.Execute(world, "tick", Console.Out);
+            Assert.Equal(V(1, -10), Get<PositionKnowledge>("MyPosition").Value);
+            Soldier().WorldPosition = V(2, -10);
+            Program.Execute(world, "tick", Console.Out);
+            Assert.Equal(V(2, -10), Get<PositionKnowledge>("MyPosition").Value);
+            Assert.Equal(Failure, sequence.LastResult);
+            Assert.Contains(Player.CharacterID.ToString(), Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries.Keys);
+        }
+
+        [Fact]
+        public void VisibilityConditionsAnswerFromTheLevel()
+        {
+            // Soldier 1 stands at (0, 0, -9); the high wall stands at x = -8, from z = -10 to -6.
+            Set("Open", V(3, -5));
+            Set("Walled", V(-9, -8));
+            Assert.Equal(Success, Run(Block("Can See ?", "B", "Open")));
+            Assert.Equal(Failure, Run(Block("Can See ?", "B", "Walled")));
+            Assert.Equal(Success, Run(Block("Can Fire ?", "B", "Open")));
+            Assert.Equal(Failure, Run(Block("Can Fire ?", "B", "Walled")));
+            Assert.Equal(Success, Run(Block("Can Fire ?", "B", "Unknown")));
+
+            Assert.Equal(Failure, Run(Block("Is Hidden ?")));
+            Assert.Contains(Player.GameObject.WorldPosition, List("SeenByList"));
+            Soldier().WorldPosition = V(-9, -8);
+            Assert.Equal(Success, Run(Block("Is Hidden ?")));
+            Assert.Empty(List("SeenByList"));
+        }
+
+        [Fact]
+        public void BlackboardConditionsCompareWhatTheyRead()
+        {
+            Set("Full", V(1, 1), V(2, 2));
+            Set("Empty", new Vector3[0]);
+            Assert.Equal(Success, Run(Block("Test empty list", "Key", "Empty")));
+            Assert.Equal(Failure, Run(Block("Test empty list", "Key", "Full")));
+            Assert.Equal(Failure, Run(Block("Test not empty list", "Key", "Empty")));
+            Assert.Equal(Success, Run(Block("Test not empty list", "Key", "Full")));
+            Assert.Equal(Failure, Run(Block("Test not empty list", "Key", "Unknown")));
+
+            FloatKnowledge limit = null;
+            BB().AddKnowledge("Limit", ref limit, 2.5f);
+            Assert.Equal(Success, Run(Block("Test float", "InputValue", "3", "TestValue", "Limit")));
+            Assert.Equal(Failure, Run(Block("Test float", "InputValue", "Limit", "TestValue", "2.5", "Operator", 1)));
+            Assert.Equal(Success, Run(Block("Test float", "InputValue", "Limit", "TestValue", "2.5", "Operator", 4)));
+            Assert.Equal(Failure, Run(Block("Test float", "InputValue", "Unknown", "TestValue", "1")));
+
+            Set("A", V(0, 0));
+            Set("B", V(3, 4));
+            Assert.Equal(Success, Run(Block("Compare Distance Between Points", "A_Location", "A", "B_Location", "B", "OutputDistance", "AB")));
+            Assert.Equal(5f, Get<FloatKnowledge>("AB").Value);
+            Assert.Equal(Failure, Run(Block("Compare Distance Between Points", "A_Location", "A", "B_Location", "B", "Value", "4.9")));
+            Assert.Equal(Success, Run(Block("Compare Distance Between Points", "A_Location", "A", "B_Location", "B", "Value", "4.9", "Comparator", "Greater")));
+
+            Assert.Equal(Success, Run(Block("Check player health")));
+            Player.Health.Amount = 30;
+            Assert.Equal(Failure, Run(Block("Check player health")));
+
+            Assert.Equal(Failure, Run(Block("Is Ally With Player", "OutPlayer", "ThePlayer")));
+            Assert.Same(Player.Player.GameObject, Get<GameObjectKnowledge>("ThePlayer").Value);
+            Soldier().GetComponent<SquadMemberComponent>().SquadName = "TeamA";
+            Assert.Equal(Success, Run(Block("Is Ally With Player")));
+        }
+
+        [Fact]
+        public void DataBlocksWriteWhatTheyCompute()
+        {
+            Set("A", V(0, 0));
+            Set("B", V(3, 4));
+            Assert.Equal(Success, Run(Block("Compute distance", "A", "A", "B", "B", "Result", "AB")));
+            Assert.Equal(5f, Get<FloatKnowledge>("AB").Value);
+            Assert.Equal(Success, Run(Block("Multiply by float", "Input", "AB", "Multiplier", "0.5", "Output", "Half")));
+            Assert.Equal(2.5f, Get<FloatKnowledge>("Half").Value);
+            Assert.Equal(Failure, Run(Block("Multiply by float", "Input", "Unknown", "Output", "Half")));
+
+            // Soldier 1 ("Me!") stands at (0, 0, -9).
+            Set("Other", V(0, -5));
+            Assert.Equal(Success, Run(Block("Test Position In Min Max From Spot", "OtherPosition", "Other")));
+            Set("Other", V(0, -1));
+            Assert.Equal(Failure, Run(Block("Test Position In Min Max From Spot", "OtherPosition", "Other")));
+
+            Soldier().GetComponent<CharacterInputComponent>().Writer.Forward = 1;
+            Program.Execute(world, "tick", Console.Out);
+            var position = Soldier().WorldPosition;
+            Assert.Equal(Success, Run(Block("Predict Position")));
+            // One second ahead at walk speed, from where the soldier stood when the block ran.
+            Assert.InRange(Get<PositionKnowledge>("PredictedPosition").Value.Z - position.Z, 3.99f, 4.14f);
+            Soldier().GetComponent<CharacterInputComponent>().Writer.Forward = 0;
+
+            var select = Block("Select nearest object", "NameBeginWith", "S", "OutputKey", "Nearest");
+            Assert.Equal(Success, Run(select));
+            Assert.Equal(Soldier(2).WorldPosition, Get<PositionKnowledge>("Nearest").Value);
+            Program.Execute(world, "tick", Console.Out);
+            Assert.NotEqual(Soldier(2).WorldPosition, Get<PositionKnowledge>("Nearest").Value);
+        }
+
+        [Fact]
+        public void ListBlocksMakeTheirLists()
+        {
+            Set("A", V(1, 0), V(2, 0), V(3, 0), V(4, 0));
+            Set("B", V(2, 0), V(4, 0), V(9, 0));
+            Assert.Equal(Success, Run(Block("List intersect", "InputList_A", "A", "InputList_B", "B", "OutputList", "AiB")));
+            Assert.Equal(new[] { V(2, 0), V(4, 0) }, List("AiB"));
+            Assert.Equal(Success, Run(Block("List substract", "InputList_A", "A", "InputList_B", "B", "OutputList", "AmB")));
+            Assert.Equal(new[] { V(1, 0), V(3, 0) }, List("AmB"));
+            Assert.Equal(Failure, Run(Block("List substract", "InputList_A", "AmB", "InputList_B", "B", "FailsIfNoIntersection", true)));
+
+            Set("Center", V(0, 0));
+            Assert.Equal(Success, Run(Block("Positions sorting", "InputList", "B", "CenterPosition", "Center", "Ascending", false)));
+            Assert.Equal(new[] { V(9, 0), V(4, 0), V(2, 0) }, List("OutputList"));
+            Assert.Equal(Success, Run(Block("Filter positions", "InputPositions", "A", "Comparator", 0, "DistanceFromPoint_Center", "Center", "DistanceFromPoint_Radius", "2.5", "DistanceFromPoint_InsideRadius", true)));
+            Assert.Equal(new[] { V(1, 0), V(2, 0) }, List("FilteredPositions"));
+            Set("Start", V(0, 0));
+            Set("End", V(-1, 0));
+            Set("From", V(2.5f, 0));
+            Assert.Equal(Success, Run(Block("Filter positions", "InputPositions", "A", "Comparator", 1, "InFrontOf_Position", "From", "InFrontOf_V_Start", "Start", "InFrontOf_V_End", "End")));
+            Assert.Equal(new[] { V(1, 0), V(2, 0) }, List("FilteredPositions"));
+
+            Assert.Equal(Success, Run(Block("List remove elements", "InputList", "A", "InputIndexBegin", "1", "InputIndexEnd", "-1")));
+            Assert.Equal(new[] { V(1, 0) }, List("A"));
+            Assert.Equal(Failure, Run(Block("List remove elements", "InputList", "A", "InputIndexBegin", "1")));
+            Assert.Equal(Success, Run(Block("Pick element in list", "InputList", "B", "ElementIndex", 2)));
+            Assert.Equal(V(9, 0), Get<PositionKnowledge>("Element").Value);
+            Assert.Equal(Failure, Run(Block("Pick element in list", "InputList", "B", "ElementIndex", 3)));
+            Assert.Equal(Success, Run(Block("Take random in list", "List", "B", "Output", "Any", "NbFirstElements", 1)));
+            Assert.Equal(V(2, 0), Get<PositionKnowledge>("Any").Value);
+            Assert.Equal(Success, Run(Block("Shuffle list", "ListToShuffle", "B", "NFirstElements", 2)));
+            Assert.Equal(V(9, 0), List("B")[2]);
+            Assert.Equal(new[] { V(2, 0), V(4, 0) }, List("B").Take(2).OrderBy(x => x.X));
+
+            // Soldier 1 stands at (0, 0, -9): the destination at (0, 0, -8) is reached already.
+            Set("Destinations", V(0, -8), V(0, -4), V(0, -1));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var weight = Block("Weight Position", "InputDestinations", "Destinations");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(Success, Run(weight));
+            Assert.Equal(new[] { 0f, 1f / 6f, 1f / 9f }, Get<ListScoredPositionKnowledge>("WeightedDestinations").Scores);
+            Assert.Equal(Success, Run(Block("Positions sorting", "InputList", "WeightedDestinations", "CenterPosition", "Center", "SortBy", 1, "Ascending", false)));
+            Assert.Equal(V(0, -4), Get<ListScoredPositionKnowledge>("OutputList").Location(0));
+            Assert.Equal(Failure, Run(Block("Positions sorting", "InputList", "Destinations", "CenterPosition", "Center", "SortBy", 1)));
+        }
+
+        [Fact]
+        public void SpotBlocksReadTheVisibilityGraph()
+        {
+            Set("Here", V(0, -9));
+            FloatKnowledge radius = null;
+            BB().AddKnowledge("Radius", ref radius, 2.5f);
+            Assert.Equal(Success, Run(Block("Spots around position", "InputPosition", "Here", "DistanceMax", "Radius", "OutputPositions", "Around")));
+            Assert.Equal(6, List("Around").Count);
+            Assert.All(List("Around"), x => Assert.True(x.Distance2D(V(0, -9)) <= 2.5f));
+
+            // Behind the high wall (x = -8), the spot (-9, -9) is hidden from soldier 1.
+            Set("Spots", new Vector3(-9, 1.7f, -9), new Vector3(3, 1.7f, -5));
+            Assert.Equal(Success, Run(Block("Visible by spots", "InputPositions", "Spots", "InputStandUpHeadHeight", true)));
+            Assert.Equal(new[] { new Vector3(3, 1.7f, -5) }, List("OutputPositions"));
+            Assert.Equal(Success, Run(Block("Find spots to look at", "InputPositions", "Spots")));
+            Assert.Equal(new[] { new Vector3(3, 1.7f, -5) }, List("SelectedSpots"));
+
+            Set("SeenByList", new[] { Player.GameObject.WorldPosition });
+            Assert.Equal(Success, Run(Block("Find hidden spots")));
+            Assert.Equal(Success, Run(Block("Find best spots", "OutputDestinationName", "BestSpots")));
+            foreach (var key in new[] { "HiddenSpots", "BestSpots" })
+            {
+                Assert.NotEmpty(List(key));
+                Assert.All(List(key), x => Assert.True(world.CollideAnyWithLine(new Line3(CharacterComponent.HeadPosition(Player.GameObject.WorldPosition), x), CollisionMask.VisibilityLineOfSight)));
+            }
+            Assert.Equal(BehaviorTreeFlowResult.Running, Run(Block("Find hidden spots", "SeenByList", "Unknown")));
+
+            DictionaryKnowledge objects = null;
+            BB().TryToExtractOrCreateKnowledge("Objects", ref objects);
+            foreach (var go in new[] { Player.GameObject, Soldier(2) })
+            {
+                var kn = new GameObjectKnowledge();
+                kn.Set(go, -1f, world);
+                objects.Entries[go.Name] = kn;
+            }
+            Assert.Equal(Success, Run(Block("Pop nearest GO", "InputPosition", "Here", "InputGameObjectsList", "Objects")));
+            Assert.Same(Soldier(2), Get<GameObjectKnowledge>("Nearest").Value);
+            Assert.Equal(new[] { Player.GameObject.Name }, objects.Entries.Keys);
+            Assert.Equal(Failure, Run(Block("Pop nearest GO", "InputPosition", "Here", "InputGameObjectsList", "Unknown")));
+        }
+
+        [Fact]
+        public void SeenEnemiesAreForgottenAfterTheMemoryDuration()
+        {
+            var key = Player.CharacterID.ToString();
+            var commander = world.Root.GetChildByName("Squad" + AI.Squad).GetComponent<BlackBoardComponent>();
+            Player.GameObject.WorldPosition = V(-12, -8);
+            Program.Execute(world, "tick 140", Console.Out);
+            Assert.Contains(key, Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries.Keys);
+            Program.Execute(world, "tick 20", Console.Out);
+            Assert.Empty(Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries);
+            DictionaryKnowledge squadTargets = null;
+            Assert.True(commander.TryToExtractKnowledge(BlackBoardComponent.Key_VisibleTargets_Recent, ref squadTargets));
+            Assert.Empty(squadTargets.Entries);
+        }
+
+        [Fact]
+        public void SetSpeedFromDistanceSlowsTheSoldierNearItsTargetAndStopsItThere()
+        {
+            Soldier().WorldPosition = V(5, -9);
+            Set("Target", V(5, -4));
+            var input = Soldier().GetComponent<CharacterInputComponent>().Writer;
+            input.Forward = 1;
+            var tree = Block("Sequence").Add(
+                Block("Store my position", "Key", "MyPosition"),
+                Block("Set speed according distance", "DistanceEnd", "0", "A", "MyPosition", "B", "Target", "Slope", "-0.5"));
+            Assert.Equal(Success, Run(tree));
+            Program.Execute(world, "tick 10", Console.Out);
+            Assert.Equal(1f, input.Forward, 3);
+            Assert.InRange(Soldier().WorldPosition.Z, -7.8f, -7.2f);
+
+            Program.Execute(world, "tick 30", Console.Out);
+            var distance = V(5, -4).Distance(Soldier().WorldPosition);
+            Assert.InRange(distance, 0.2f, 2f);
+            Assert.Equal(distance / 2f, input.Forward, 1);
+
+            Program.Execute(world, "tick 60", Console.Out);
+            Assert.Equal(0f, input.Forward);
+            Assert.True(V(5, -4).Distance(Soldier().WorldPosition) < 0.25f);
+            Assert.Equal(Vector3.Zero, Soldier().GetComponent<CharacterControllerComponent>().Velocity);
+        }
+
+        [Fact]
+        public void AttackTokensAreSharedInASurvivorMatch()
+        {
+            world.Root.GetChildByName("Squad" + AI.Squad).GetComponent<SquadComponent>().AttackTokenCount = 1;
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 2));
+
+            world.GetGameplay().CurrentMatchType = MatchType.Survivor;
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+            Assert.Equal(Failure, Run(Block("Request Attack Token"), 2));
+            Assert.Equal(Success, Run(Block("Release Attack Token"), 1));
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 2));
+
+            Soldier().GetComponent<SquadMemberComponent>().SquadName = "Alone";
+            Assert.Equal(Success, Run(Block("Request Attack Token"), 1));
+        }
+
+        [Fact]
+        public void TheSoldierTakesTheCoverItPicksAgainstTheEnemy()
+        {
+            BakeCovers();
+            Soldier().WorldPosition = V(0, -7);
+            Set("Path", V(0, -7), V(0, -5.8f));
+            Program.Execute(world, "tick 2", Console.Out);
+            var cover = Soldier().GetComponent<CoverComponent>();
+            Assert.Equal("1", CoverState());
+            Assert.Equal(V(0, -5.75f), cover.PresentCover.Location);
+            Assert.True(cover.PresentCover.IsLowCover);
+
+            Program.Execute(world, "tick 30", Console.Out);
+            Assert.Equal("2", CoverState());
+            Assert.True(Soldier().WorldPosition.Distance(new Vector3(0.1f, 0, -5.45f)) < 0.06f);
+            Assert.True(Soldier().GetComponent<CharacterComponent>().CoverConfirmed && Soldier().GetComponent<CharacterComponent>().IsCrouching);
+            Assert.IsType<CoverComponent.CoverAimRayProvider>(Soldier().GetComponent<AimComponent>().AimRayProvider);
+
+            // A path that comes back to the cover only after a detour: too far to be in cover.
+            Set("Path", Soldier().WorldPosition, V(5, -12), V(0, -5.8f));
+            Program.Execute(world, "tick 2", Console.Out);
+            Assert.Equal("0", CoverState());
+            Assert.Null(cover.PresentCover);
+            Assert.False(Soldier().GetComponent<CharacterComponent>().CoverConfirmed);
+        }
+
+        [Fact]
+        public void ASquadmatesRaisedShieldIsACover()
+        {
+            var bearer = Soldier(2);
+            var shield = bearer.AddComponent<EnergyShieldComponent>();
+            Program.Execute(world, "tick 2", Console.Out);
+            Assert.Empty(bearer.GetComponent<AttachedCoversComponent>().ActiveCovers);
+            shield.SpecialWeaponActive = true;
+            Assert.True(BB(2).ShieldActive);
+            Assert.Equal(2, bearer.GetComponent<AttachedCoversComponent>().ActiveCovers.Count);
+
+            // The bearer stands at (3, 0, -9) facing the players: its covers lie 1.3 behind it.
+            Soldier().WorldPosition = V(3, -12);
+            Set("Path", V(3, -12), V(3, -10.4f));
+            Program.Execute(world, "tick 30", Console.Out);
+            var cover = Soldier().GetComponent<CoverComponent>();
+            Assert.Equal("2", CoverState());
+            var shieldCover = Assert.IsType<CoverEnvironmentComponent.CoverBehindShield>(cover.PresentCover);
+            Assert.Same(bearer, shieldCover.Owner);
+            Assert.Equal(cover.LeftRightPreference == CoverEnvironmentComponent.LeftRightPreference_t.Left, shieldCover.IsLeftCover);
+            Assert.True(Soldier().WorldPosition.Distance(V(3, -10)) < 0.2f);
+        }
+
+        [Fact]
+        public void BakedCoversAreSavedLoadedAndQueried()
+        {
+            Covers.BakeCovers();
+            var baked = Covers.allCoverSpots.ToList();
+            // Behind the low wall on both sides, looking over it; beside the high wall's corners.
+            Assert.Contains(baked, x => x.Location == V(0, -5.75f) && x.IsLowCover && !x.IsSideCover && x.LookAt.Z > x.Location.Z);
+            Assert.Contains(baked, x => x.Location == V(0, -4.25f) && x.IsLowCover && !x.IsSideCover && x.LookAt.Z < x.Location.Z);
+            Assert.Contains(baked, x => x.IsSideCover && x.IsLowCover && x.Location.X > -3);
+            Assert.Contains(baked, x => x.IsSideCover && !x.IsLowCover && x.Location.X < -7);
+            Assert.DoesNotContain(baked, x => x.IsSideCover && !x.IsLowCover && x.Location.X > -3);
+
+            LoadMatch();
+            Assert.Equal(baked.Select(x => x.Location), Covers.allCoverSpots.Select(x => x.Location));
+            Assert.True(Covers.NearestCover(new Vector3(0.2f, 0, -5.8f), Covers.RadiusTouchCoverSpot, out List<CoverEnvironmentComponent.Cover> near));
+            Assert.Equal(V(0, -5.75f), Assert.Single(near).Location);
+            Assert.False(Covers.NearestCover(V(10, 10), Covers.RadiusTouchCoverSpot, out near));
+
+            var corner = Covers.allCoverSpots.Where(x => x.Location.X < -7).ToList();
+            Covers.BestCoverFromPreferences(corner, CoverEnvironmentComponent.UpDownPreference_t.Down, CoverEnvironmentComponent.LeftRightPreference_t.NoMatter, out var index);
+            Assert.True(corner[index].IsLowCover);
+            Covers.BestCoverFromPreferences(corner, CoverEnvironmentComponent.UpDownPreference_t.Up, CoverEnvironmentComponent.LeftRightPreference_t.NoMatter, out index);
+            Assert.False(corner[index].IsLowCover);
+        }
+
+        [Fact]
+        public void DisplayBlocksDrawWhenShowDebugIsOn()
+        {
+            Set("Positions", V(1, 1), V(2, 2));
+            Set("Start", V(0, 0));
+            ListScoredPositionKnowledge scored = null;
+            BB().TryToExtractOrCreateKnowledge("Scored", ref scored);
+            scored.Positions.AddRange(new[] { V(1, 1), V(2, 2), V(3, 3) });
+            scored.Scores.AddRange(new[] { 0f, 1f, 2f });
+            var lines = new List<string>();
+            var writer = Ixtarex.Log.Writer;
+            Ixtarex.Log.Writer = lines.Add;
+            try
+            {
+                Func<string, int> drawn = x => lines.Count(l => l.Contains("draw " + x));
+                Run(Block("display circles 2"));
+                Assert.Equal(0, drawn("circle"));
+                Run(Block("display circles 2", "ShowDebug", true));
+                Assert.Equal(2, drawn("circle"));
+                lines.Clear();
+                Assert.Equal(Success, Run(Block("display positions 2", "ShowDebug", true)));
+                Assert.Equal(2, drawn("box"));
+                lines.Clear();
+                Assert.Equal(Success, Run(Block("display scored positions", "Positions", "Scored", "ShowDebug", true)));
+                Assert.Equal(3, drawn("box"));
+                Assert.Equal(3, lines.Distinct().Count());
+
+                Run(Block("Sequence").Add(Block("display positions", "ShowDebug", true), Block("display lines", "StartPosition", "Start", "EndPositions", "Positions", "ShowDebug", true)));
+                lines.Clear();
+                Program.Execute(world, "tick", Console.Out);
+                Assert.Equal(2, drawn("box"));
+                Assert.Equal(0, drawn("line"));
+                Run(Block("display lines", "StartPosition", "Start", "EndPositions", "Positions", "ShowDebug", true));
+                lines.Clear();
+                Program.Execute(world, "tick", Console.Out);
+                Assert.Equal(2, drawn("line"));
+            }
+            finally
+            {
+                Ixtarex.Log.Writer = writer;
+            }
+        }
+    }
+}
