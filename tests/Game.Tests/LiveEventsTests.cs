@@ -57,7 +57,7 @@ namespace Game.Tests
 
             Assert.Equal(new object[] { GameMode.PVE, MatchType.Survivor, "op_depot_pve", 2 },
                 new object[] { Persistent.GameMode, Persistent.MatchType, Persistent.OperationId, Persistent.DifficultyId });
-            Assert.Equal(Match.Level, world.CurrentLevelPath);
+            Assert.Equal(MatchModes.SurvivalLevel, world.CurrentLevelPath);
         }
 
         [Fact]
