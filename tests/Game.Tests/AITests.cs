@@ -14,28 +14,20 @@ namespace Game.Tests
     /// <summary>
     /// The AI: the soldiers of the start's match level and the blocks of their behaviour trees.
     /// </summary>
-    public class AITests : IDisposable
+    public class AITests : StartedWorldTest
     {
         private const BehaviorTreeFlowResult Success = BehaviorTreeFlowResult.Success;
         private const BehaviorTreeFlowResult Failure = BehaviorTreeFlowResult.Failure;
 
-        private World world;
-
         public AITests()
         {
-            world = Program.Start();
-            LoadMatch();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
+            Start(Match.Level);
         }
 
         private void LoadMatch()
         {
             world.LoadLevelFromFile(Match.Level, CancellationToken.None);
-            Program.Execute(world, "tick 2", Console.Out);
+            Tick(2);
         }
 
         private GameObject Soldier(int i = 1) => world.Root.GetChildByName("Soldier" + i);

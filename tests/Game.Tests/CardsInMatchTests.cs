@@ -12,17 +12,9 @@ namespace Game.Tests
     /// <summary>
     /// Cards in the start's match level, used through the card HUD's typed call lines.
     /// </summary>
-    public class CardsInMatchTests : IDisposable
+    public class CardsInMatchTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private World world;
         private PlayerComponent player;
-
-        public void Dispose()
-        {
-            world?.Dispose();
-            Log.Writer = Console.WriteLine;
-        }
 
         /// <summary>
         /// The match with the local player's profile holding the cards (the HUD sorts them by
@@ -30,21 +22,13 @@ namespace Game.Tests
         /// </summary>
         private void StartMatch(int cash, params string[] cardIds)
         {
-            Log.Writer = log.Add;
             world = Program.Start();
             foreach (var id in cardIds)
                 world.GetProfileComponent().AddCard(new Card.ShortDef(id), 0);
             world.LoadLevelFromFile(Match.Level, CancellationToken.None);
-            Run("tick 2");
+            Call("tick 2");
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             player.GetComponent<CashComponent>().CashAmount = cash;
-        }
-
-        private string Run(string line)
-        {
-            var output = new StringWriter();
-            Program.Execute(world, line, output);
-            return output.ToString();
         }
 
         private T Card<T>() where T : CardComponent
@@ -56,14 +40,7 @@ namespace Game.Tests
 
         private CharacterComponent SpawnEnemy(Vector3 position, string squad = "TeamB")
         {
-            var enemyPlayer = world.Root.AddGameObject("Enemy");
-            enemyPlayer.AddComponent<PlayerComponent>();
-            enemyPlayer.AddComponent<SquadMemberComponent>().SquadName = squad;
-            enemyPlayer.AddComponent<CashComponent>();
-            world.Update();
-            var enemy = enemyPlayer.GetComponent<PlayerComponent>().CurrentCharacter;
-            enemy.Respawn(position, Angle.Zero);
-            return enemy;
+            return SpawnCharacter(squad, position);
         }
 
         [Fact]
@@ -72,18 +49,18 @@ namespace Game.Tests
             StartMatch(12, "5");
             var card = Card<MissileStrikeCardComponent>();
 
-            Run("call CardClick 0");
+            Call("call CardClick 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
             Assert.Equal(7, Cash);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"Executing\",\"cooldown\":null}", log);
 
-            Run("tick 301");
+            Call("tick 301");
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"CoolingDown\",\"cooldown\":15.0}", log);
-            Run("call CardClick 0");
+            Call("call CardClick 0");
             Assert.Equal(7, Cash);
 
-            Run("tick 450");
+            Call("tick 450");
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
         }
 
@@ -94,8 +71,8 @@ namespace Game.Tests
             var card = Card<MissileStrikeCardComponent>();
             Assert.Equal(CardComponent.ExecutionState.NotReady, card.State);
 
-            Run("call CardPress 0");
-            Run("call CardRelease 0");
+            Call("call CardPress 0");
+            Call("call CardRelease 0");
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Not enough money to use card.\"}", log);
             Assert.Equal(3, Cash);
 
@@ -112,8 +89,8 @@ namespace Game.Tests
 
             missile.UsingExclusiveCard = true;
             turret.MaxExecutingInstancePerTeamCount = 0;
-            Run("call CardClick 0");
-            Run("call CardClick 1");
+            Call("call CardClick 0");
+            Call("call CardClick 1");
 
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Cannot start, maximum per team instance reached.\"}", log);
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"\"}", log);
@@ -130,10 +107,10 @@ namespace Game.Tests
             SpawnEnemy(new Vector3(3, 0, 0)).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
             var card = Card<AirSupportCardComponent>();
 
-            Run("call CardClick 0");
+            Call("call CardClick 0");
             Assert.Contains("ui: REQUEST_AIR_SUPPORT_COORDINATE {\"Param1\":256.0}", log);
-            Assert.Equal("result: true\n", Run("call IsAirSupportCoordinateValid 256 256").Replace("\r", ""));
-            Run("call SetAirSupportCoordinate true 256 256");
+            Assert.Equal("result: true\n", Call("call IsAirSupportCoordinateValid 256 256").Replace("\r", ""));
+            Call("call SetAirSupportCoordinate true 256 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
             Assert.Equal(5, Cash);
             var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
@@ -141,13 +118,13 @@ namespace Game.Tests
             // The card's burst time reaches the gun.
             Assert.Equal(Time.FromSeconds(2), helicopter.GetComponent<AirSupportHelicopterGunningComponent>().BurstTime);
 
-            Run("tick 300");
+            Call("tick 300");
             // On the 50 m circle around the chosen point, at the patrol height.
             Assert.InRange(helicopter.WorldPosition.Distance2D(Vector3.Zero), 49f, 51f);
             Assert.Equal(45f, helicopter.WorldPosition.Y, 2);
             Assert.True(hit);
 
-            Run("tick 900");
+            Call("tick 900");
             Assert.True(helicopter.IsDestroyed);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
         }
@@ -158,13 +135,13 @@ namespace Game.Tests
             StartMatch(10, "3");
             var card = Card<AirSupportCardComponent>();
 
-            Run("call CardClick 0");
-            Run("call SetAirSupportCoordinate false 0 0");
+            Call("call CardClick 0");
+            Call("call SetAirSupportCoordinate false 0 0");
 
             Assert.Contains("ui: REQUEST_CLOSE_AIR_SUPPORT_COORDINATE", log);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
             Assert.Equal(10, Cash);
-            Assert.Contains("No native function 'SetAirSupportCoordinate'", Run("call SetAirSupportCoordinate true 0 0"));
+            Assert.Contains("No native function 'SetAirSupportCoordinate'", Call("call SetAirSupportCoordinate true 0 0"));
         }
 
         [Fact]
@@ -176,10 +153,10 @@ namespace Game.Tests
             var wall = world.Root.AddGameObject("Wall");
             wall.WorldPosition = new Vector3(-20, 40, 20);
             wall.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(5, 10, 5);
-            Run("tick 1");
+            Call("tick 1");
 
-            Run("call CardClick 0");
-            Run("call SetAirSupportCoordinate true 256 256");
+            Call("call CardClick 0");
+            Call("call SetAirSupportCoordinate true 256 256");
             var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
             Assert.Equal(new Vector3(50, 20, -50), helicopter.WorldPosition);
 
@@ -187,7 +164,7 @@ namespace Game.Tests
             helicopter.GetComponent<HealthComponent>().ApplyDamage(new Damage(enemy.Player, null, 1000, Damage.Type.Bullet, helicopter.WorldPosition, Vector3.Up, BodyPart.Body, -1));
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
             Assert.Contains("info: sound: HelicopterExplosion on AirSupportCardHelicopter", log);
-            Run("tick 100");
+            Call("tick 100");
             Assert.True(helicopter.IsDestroyed);
         }
 
@@ -198,24 +175,24 @@ namespace Game.Tests
             var card = Card<BomberCardComponent>();
             var cache = world.LevelComponents.GetComponent<BomberCacheComponent>();
 
-            Run("call CardClick 0");
+            Call("call CardClick 0");
             Assert.Contains("ui: REQUEST_BOMBER_RAID {\"Param1\":102.4,\"Param2\":204.8}", log);
             Assert.Contains("info: sound: Announcer/OpeningBomberMap_A on LevelComponents", log);
             // 200 to 330 pixels is about 25 m across the player's spawn point.
-            Assert.Equal("result: true", Run("call IsBomberRaidCoordinateValid 200 256 330 256").Trim());
-            Run("call SetBomberRaidCoordinate true 200 256 330 256");
+            Assert.Equal("result: true", Call("call IsBomberRaidCoordinateValid 200 256 330 256").Trim());
+            Call("call SetBomberRaidCoordinate true 200 256 330 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
             Assert.Equal(4, Cash);
 
-            Run("tick 2");
+            Call("tick 2");
             var bomber = cache.Bombers.Single().Bomber;
             Assert.Equal(60f, bomber.GameObject.WorldPosition.Y);
-            Run("tick 60");
+            Call("tick 60");
             Assert.Contains("info: sound: BomberOverHead on Bomber", log);
             Assert.Empty(cache.Bombers);
             Assert.True(bomber.GameObject.IsDestroyed);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
-            Run("tick 120");
+            Call("tick 120");
             Assert.Contains(log, x => x.EndsWith("vfx: explosion Bomb"));
         }
 
@@ -225,9 +202,9 @@ namespace Game.Tests
             StartMatch(10, "4");
             var card = Card<BomberCardComponent>();
 
-            Run("call CardClick 0");
-            Assert.Equal("result: false", Run("call IsBomberRaidCoordinateValid 250 256 260 256").Trim());
-            Run("call SetBomberRaidCoordinate true 250 256 260 256");
+            Call("call CardClick 0");
+            Assert.Equal("result: false", Call("call IsBomberRaidCoordinateValid 250 256 260 256").Trim());
+            Call("call SetBomberRaidCoordinate true 250 256 260 256");
 
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Card is currently not available.\"}", log);
             Assert.Contains("ui: CLOSE_BOMBER_RAID_REQUEST", log);
@@ -244,19 +221,19 @@ namespace Game.Tests
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
             var enemy = SpawnEnemy(new Vector3(0, 0, 8));
 
-            Run("call CardPress 0");
+            Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
             Assert.Single(character.Input.Filters);
-            Run("tick 5");
+            Call("tick 5");
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
 
-            Run("call CardRelease 0");
-            Run("tick 2");
+            Call("call CardRelease 0");
+            Call("tick 2");
             Assert.Same(world.Root, card.Grenade.GameObject.Parent);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
             Assert.Empty(character.Input.Filters);
 
-            Run("tick 90");
+            Call("tick 90");
             Assert.True(enemy.HealthAmount < 100);
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
         }
@@ -266,21 +243,21 @@ namespace Game.Tests
         {
             StartMatch(10, "2");
             var enemy = SpawnEnemy(new Vector3(20, 0, 0));
-            Run("tick 1");
+            Call("tick 1");
             log.Clear();
             var shown = "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":358.4,\"posY\":256.0,\"rotation\":null,\"kill\":false}";
 
-            Run("call CardClick 0");
+            Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
-            Run("tick 30");
+            Call("tick 30");
             Assert.Single(log, shown);
             // The next sweep starts after the 2 s interval.
-            Run("tick 40");
+            Call("tick 40");
             Assert.Equal(2, log.Count(x => x == shown));
 
-            Run("tick 250");
+            Call("tick 250");
             log.Clear();
-            Run("tick 70");
+            Call("tick 70");
             Assert.DoesNotContain(shown, log);
         }
 
@@ -289,9 +266,9 @@ namespace Game.Tests
         {
             StartMatch(10, "6", "7", "8");
 
-            Run("call CardClick 0");
-            Run("call CardClick 1");
-            Run("call CardClick 2");
+            Call("call CardClick 0");
+            Call("call CardClick 1");
+            Call("call CardClick 2");
 
             Assert.All(player.CardContainer.AllComponents.OfType<CardComponent>(), x => Assert.Equal(CardComponent.ExecutionState.Executing, x.State));
             Assert.Equal(5, Cash);
@@ -303,18 +280,18 @@ namespace Game.Tests
             StartMatch(0);
             var enemy = SpawnEnemy(new Vector3(10, 0, 10));
             var radar = player.CurrentCharacter.GameObject.AddGameObjectFromFile(Cards.AdvancedRadar).GetComponent<AdvancedRadarEnhancementComponent>();
-            Run("tick 1");
+            Call("tick 1");
             Func<string, bool> shownWithHeading = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",") && !x.Contains("\"rotation\":null");
 
             radar.StartAbility(new CharacterEnhancement.AbilityRequestData());
             Assert.Contains("info: sound: Announcer/AdvancedRadarOwnTeam_A on LevelComponents", log);
-            Run("tick 2");
+            Call("tick 2");
             Assert.Contains(log, x => shownWithHeading(x));
 
-            Run("tick 300");
+            Call("tick 300");
             Assert.False(radar.IsInUse());
             log.Clear();
-            Run("tick 5");
+            Call("tick 5");
             Assert.DoesNotContain(log, x => shownWithHeading(x));
         }
 
@@ -332,7 +309,7 @@ namespace Game.Tests
             TurretComponent destroyed = null;
             cache.TurretDestroyedEvent += (s, e) => destroyed = e;
 
-            Run("tick 2");
+            Call("tick 2");
             Assert.Same(turret, cache.Turrets.Single().Turret);
             Assert.Contains("ui: UPDATE_MINIMAP_TURRET {\"id\":" + turret.TurretID + ",\"posX\":256.0,\"posY\":128.0,\"rotation\":0.0,\"kill\":false}", log);
 
@@ -349,20 +326,20 @@ namespace Game.Tests
             Assert.Contains(log, x => x.StartsWith("ui: INIT_MINIMAP {\"mapWidth\":512.0,\"mapHeight\":512.0,\"miniMapImageFile\":\"Levels/Match/Minimap.png\",\"enemyFadeTime\":1.0,\"enemyLifeTime\":1.0,"));
             var ally = SpawnEnemy(new Vector3(-10, 0, 0), "TeamA");
             var enemy = SpawnEnemy(new Vector3(10, 0, 0));
-            Run("tick 1");
+            Call("tick 1");
             enemy.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
-            Run("tick 2");
+            Call("tick 2");
             Func<string, bool> enemyShown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",");
             Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ALLY {\"id\":" + ally.CharacterID + ",\"posX\":204.8,\"posY\":256.0,"));
             Assert.DoesNotContain(log, x => enemyShown(x));
 
             enemy.WantToFire = true;
-            Run("tick 2");
+            Call("tick 2");
             Assert.Contains("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":307.2,\"posY\":256.0,\"rotation\":null,\"kill\":false}", log);
             enemy.WantToFire = false;
-            Run("tick 1");
+            Call("tick 1");
             log.Clear();
-            Run("tick 5");
+            Call("tick 5");
             Assert.DoesNotContain(log, x => enemyShown(x));
         }
 
@@ -373,14 +350,14 @@ namespace Game.Tests
             var spawning = world.LevelComponents.GetComponent<TeamDeathMatchSpawningComponent>();
             var under = world.Root.GetChildByName("HelicopterSpawnPoint1").GetComponent<SpawnPointComponent>();
 
-            Run("call CardClick 0");
-            Run("call SetAirSupportCoordinate true 256 256");
+            Call("call CardClick 0");
+            Call("call SetAirSupportCoordinate true 256 256");
             Assert.Equal(-10f, spawning.GetSpawnPointWeight(under, "TeamB"));
             Assert.Equal(0f, spawning.GetSpawnPointWeight(under, "TeamA"));
 
             var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
             helicopter.GetComponent<HealthComponent>().ApplyDamage(new Damage(null, null, 1000, Damage.Type.Explosion, Vector3.Zero, Vector3.Up, BodyPart.Body, -1));
-            Run("tick 100");
+            Call("tick 100");
             under.GameObject.WorldPosition = helicopter.WorldPosition;
             Assert.Equal(0f, spawning.GetSpawnPointWeight(under, "TeamB"));
         }

@@ -12,30 +12,14 @@ namespace Game.Tests
     /// <summary>
     /// The card collection on the start's menu, through typed call lines.
     /// </summary>
-    public class CardsTests : IDisposable
+    public class CardsTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private readonly World world;
         private readonly PlayerProfileComponent profile;
 
         public CardsTests()
         {
-            Log.Writer = log.Add;
-            world = Program.Start();
+            Start();
             profile = world.GetProfileComponent();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
-            Log.Writer = Console.WriteLine;
-        }
-
-        private string Call(string line)
-        {
-            var output = new StringWriter();
-            Program.Execute(world, line, output);
-            return output.ToString();
         }
 
         [Fact]

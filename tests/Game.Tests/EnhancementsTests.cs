@@ -14,38 +14,22 @@ namespace Game.Tests
     /// <summary>
     /// Enhancements and character effects, run in the start's match level.
     /// </summary>
-    public class EnhancementsTests : IDisposable
+    public class EnhancementsTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private readonly World world;
         private readonly PlayerComponent player;
 
         public EnhancementsTests()
         {
-            Log.Writer = log.Add;
-            world = Program.Start();
-            world.LoadLevelFromFile(Match.Level, CancellationToken.None);
+            Start(Match.Level);
             // The level's AI soldiers stay out of these tests, which place their own enemies.
             foreach (var soldier in new[] { "Soldier1", "Soldier2" })
                 world.Root.GetChildByName(soldier, false).Destroy();
-            Tick(2);
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
-            Log.Writer = Console.WriteLine;
         }
 
         private CharacterComponent Character => player.CurrentCharacter;
 
         private GameObject FirstPerson => world.Root.GetChildByName("FirstPerson", false);
-
-        private void Tick(int frames)
-        {
-            Program.Execute(world, "tick " + frames, new StringWriter());
-        }
 
         /// <summary>Gives the character the enhancement of the template.</summary>
         private T Equip<T>(string template, CharacterComponent character = null) where T : Component
@@ -59,18 +43,6 @@ namespace Game.Tests
         {
             Character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), true, CancellationToken.None).Wait();
             Tick(1);
-        }
-
-        private CharacterComponent SpawnCharacter(string squad, Vector3 position)
-        {
-            var other = world.Root.AddGameObject("Player" + squad);
-            other.AddComponent<PlayerComponent>();
-            other.AddComponent<SquadMemberComponent>().SquadName = squad;
-            other.AddComponent<CashComponent>();
-            Tick(2);
-            var character = other.GetComponent<PlayerComponent>().CurrentCharacter;
-            character.Respawn(position, Angle.Zero);
-            return character;
         }
 
         private static Damage Bullet(PlayerComponent inflictor, float amount, BodyPart bodyPart = BodyPart.Body)

@@ -14,30 +14,14 @@ namespace Game.Tests
     /// The live events of data/LiveEvents.json on the start's menu: operations started into a
     /// match, the weekly contract, and the event templates, through typed call lines.
     /// </summary>
-    public class LiveEventsTests : IDisposable
+    public class LiveEventsTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private readonly World world;
         private readonly PlayerProfileComponent profile;
 
         public LiveEventsTests()
         {
-            Log.Writer = log.Add;
-            world = Program.Start();
+            Start();
             profile = world.GetProfileComponent();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
-            Log.Writer = Console.WriteLine;
-        }
-
-        private string Call(string line)
-        {
-            var output = new StringWriter();
-            Program.Execute(world, line, output);
-            return output.ToString();
         }
 
         /// <summary>The arguments of the last UI event of that name.</summary>

@@ -13,34 +13,14 @@ namespace Game.Tests
     /// <summary>
     /// The match modes in the start's match levels: zone control, uphold and survival.
     /// </summary>
-    public class MatchModesTests : IDisposable
+    public class MatchModesTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private World world;
         private PlayerComponent player;
-
-        public MatchModesTests()
-        {
-            Log.Writer = log.Add;
-        }
-
-        public void Dispose()
-        {
-            world?.Dispose();
-            Log.Writer = Console.WriteLine;
-        }
 
         private void Load(string level)
         {
-            world = Program.Start();
-            world.LoadLevelFromFile(level, CancellationToken.None);
-            Tick(2);
+            Start(level);
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
-        }
-
-        private void Tick(int frames)
-        {
-            Program.Execute(world, "tick " + frames, System.IO.TextWriter.Null);
         }
 
         private CharacterComponent Character => player.CurrentCharacter;
@@ -48,18 +28,6 @@ namespace Game.Tests
         private ControlPointCaptureZoneComponent Zone(string letter)
         {
             return world.Root.GetChildByName("Zone" + letter).GetComponent<ControlPointCaptureZoneComponent>();
-        }
-
-        /// <summary>A character of another player of that team, standing at the position.</summary>
-        private CharacterComponent SpawnCharacter(string team, Vector3 position)
-        {
-            var other = world.Root.AddGameObject("Player" + team + world.FrameCount);
-            other.AddComponent<PlayerComponent>();
-            other.AddComponent<SquadMemberComponent>().SquadName = team;
-            Tick(2);
-            var character = other.GetComponent<PlayerComponent>().CurrentCharacter;
-            character.Respawn(position, Angle.Zero);
-            return character;
         }
 
         private static void Kill(CharacterComponent victim, PlayerComponent killer, BodyPart bodyPart = BodyPart.Body)

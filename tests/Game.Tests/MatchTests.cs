@@ -13,22 +13,14 @@ namespace Game.Tests
     /// <summary>
     /// The character and match core, run in the start's match level.
     /// </summary>
-    public class MatchTests : IDisposable
+    public class MatchTests : StartedWorldTest
     {
-        private readonly World world;
         private readonly PlayerComponent player;
 
         public MatchTests()
         {
-            world = Program.Start();
-            world.LoadLevelFromFile(Match.Level, CancellationToken.None);
-            Program.Execute(world, "tick 2", Console.Out);
+            Start(Match.Level);
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
         }
 
         private CharacterComponent Character => player.CurrentCharacter;
@@ -36,14 +28,7 @@ namespace Game.Tests
         /// <summary>A second character, of another team, spawned from the same template.</summary>
         private CharacterComponent SpawnEnemy(Vector3 position)
         {
-            var enemyPlayer = world.Root.AddGameObject("Enemy");
-            enemyPlayer.AddComponent<PlayerComponent>();
-            enemyPlayer.AddComponent<SquadMemberComponent>().SquadName = "TeamB";
-            enemyPlayer.AddComponent<CashComponent>();
-            Program.Execute(world, "tick 2", Console.Out);
-            var enemy = enemyPlayer.GetComponent<PlayerComponent>().CurrentCharacter;
-            enemy.Respawn(position, Angle.Zero);
-            return enemy;
+            return SpawnCharacter("TeamB", position);
         }
 
         private static Damage Bullet(PlayerComponent inflictor, float amount, Damage.Type type = Damage.Type.Bullet)

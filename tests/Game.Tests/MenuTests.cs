@@ -12,24 +12,15 @@ namespace Game.Tests
     /// The main menu of the start's menu level: model drag and slide, the crate opening and its
     /// lottery show, the menu camera steps, the crate animation and VFX.
     /// </summary>
-    public class MenuTests : IDisposable
+    public class MenuTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private readonly World world;
         private readonly GameObject mainMenu;
 
         public MenuTests()
         {
-            Log.Writer = log.Add;
-            world = Program.Start();
+            Start();
             mainMenu = world.GetMainMenu();
             log.Clear();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
-            Log.Writer = Console.WriteLine;
         }
 
         private void Run(params string[] lines)

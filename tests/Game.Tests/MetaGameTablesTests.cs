@@ -10,22 +10,16 @@ namespace Game.Tests
     /// <summary>
     /// The meta-game tables, read through the start's meta-game object.
     /// </summary>
-    public class MetaGameTablesTests : IDisposable
+    public class MetaGameTablesTests : StartedWorldTest
     {
-        private readonly World world;
         private readonly PlayerProfileComponent profile;
         private readonly MetagameComponent metagame;
 
         public MetaGameTablesTests()
         {
-            world = Program.Start();
+            Start();
             profile = world.GetProfileComponent();
             metagame = world.GetMetaGame().GetComponent<MetagameComponent>();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
         }
 
         [Fact]

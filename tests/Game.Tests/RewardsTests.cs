@@ -12,24 +12,15 @@ namespace Game.Tests
     /// Rewards made from their table type and claimed into the profile, and the VIP levels, on the
     /// start's menu.
     /// </summary>
-    public class RewardsTests : IDisposable
+    public class RewardsTests : StartedWorldTest
     {
-        private readonly List<string> log = new List<string>();
-        private readonly World world;
         private readonly PlayerProfileComponent profile;
         private readonly RewardItem.TrackingSource source = new RewardItem.TrackingSource { From = GameTrackingComponent.IncomeSource.CRM_REWARD };
 
         public RewardsTests()
         {
-            Log.Writer = log.Add;
-            world = Program.Start();
+            Start();
             profile = world.GetProfileComponent();
-        }
-
-        public void Dispose()
-        {
-            world.Dispose();
-            Log.Writer = Console.WriteLine;
         }
 
         private void Claim(string itemId, int quantity)

@@ -1,5 +1,5 @@
-// Stand-in for the Ixtarex engine's gamepad input (not the engine's source): button and stick
-// states that the start sets from typed lines.
+// Stand-in for the Ixtarex engine's gamepad input (not the engine's source): button states that
+// the start sets from typed lines; no typed line moves a stick, so the sticks stay at rest.
 using System;
 
 namespace Ixtarex.Engine.Input
@@ -17,8 +17,6 @@ namespace Ixtarex.Engine.Input
 
     public class GamepadSettings
     {
-        /// <summary>Stick values under this magnitude read as zero.</summary>
-        public float DeadZone { get; set; } = 0.2f;
     }
 
     /// <summary>
@@ -28,17 +26,16 @@ namespace Ixtarex.Engine.Input
     {
         private static readonly bool[] buttons = new bool[Enum.GetValues(typeof(Gamepad.InputSource)).Length];
         private static readonly bool[] polled = new bool[buttons.Length];
-        private static Vector2 rightStick;
-        private static Vector2 polledRightStick;
 
         public static bool GamepadIsButtonDownRaw(int button)
         {
             return button >= 0 && button < polled.Length && polled[button];
         }
 
+        /// <summary>The right stick, at rest.</summary>
         public static Vector2 GetRightStickValues()
         {
-            return polledRightStick;
+            return Vector2.Zero;
         }
 
         /// <summary>Presses or releases a button; read from the next poll on.</summary>
@@ -48,19 +45,10 @@ namespace Ixtarex.Engine.Input
                 buttons[(int)button] = pressed;
         }
 
-        public static void SetRightStick(Vector2 value)
+        internal static void Poll()
         {
             lock (buttons)
-                rightStick = value;
-        }
-
-        internal static void Poll(GamepadSettings settings)
-        {
-            lock (buttons)
-            {
                 Array.Copy(buttons, polled, buttons.Length);
-                polledRightStick = settings != null && rightStick.Length < settings.DeadZone ? Vector2.Zero : rightStick;
-            }
         }
     }
 }

@@ -76,18 +76,9 @@ namespace Ixtarex.Engine.Input
             OnDeviceConnect?.Invoke(device);
         }
 
-        public static void Disconnect(IInputDevice device)
-        {
-            bool removed;
-            lock (connectedDevices)
-                removed = connectedDevices.Remove(device);
-            if (removed)
-                OnDeviceDisconnect?.Invoke(device);
-        }
-
         public static void UpdateGamepadState()
         {
-            GamepadEvents.Poll(GamepadSettings);
+            GamepadEvents.Poll();
         }
 
         /// <summary>The last wheel movement that an input sent.</summary>

@@ -49,7 +49,6 @@ namespace Ixtarex.Engine
 
         public Vector3 WithX(float x) { return new Vector3(x, Y, Z); }
         public Vector3 WithY(float y) { return new Vector3(X, y, Z); }
-        public Vector3 WithZ(float z) { return new Vector3(X, Y, z); }
         public Vector3 WithUp(float up) { return WithY(up); }
 
         public float Dot(Vector3 other) { return Dot(this, other); }

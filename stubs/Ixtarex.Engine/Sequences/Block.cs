@@ -131,7 +131,6 @@ namespace Ixtarex.Sequences
 
         protected Connection AddFlowInput(string name) { return Add(name, true, true); }
         protected Connection AddFlowOutput(string name) { return Add(name, false, true); }
-        protected Connection AddInput(string name) { return Add(name, true, false); }
         protected Connection AddOutput(string name) { return Add(name, false, false); }
 
         private Connection Add(string name, bool isInput, bool isFlow)

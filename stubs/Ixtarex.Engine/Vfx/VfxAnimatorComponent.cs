@@ -50,9 +50,6 @@ namespace Ixtarex.Engine
         public event Action<VfxAnimatorComponent> StoppedEvent;
         public event EventHandler AnimationEndedEvent;
 
-        /// <summary>The meshes the effect is drawn on.</summary>
-        public IEnumerable<MeshComponent> Meshes { get { return meshes; } }
-
         /// <summary>Rewinds the effect so that it plays again from its start.</summary>
         public void Initialize()
         {
