@@ -49,7 +49,8 @@ namespace Game.Host
                 var go = crates.AddGameObject(crate.Id);
                 go.AddComponent<CrateAnimatorComponent>();
                 var model = go.AddGameObject("CrateModel");
-                model.AddComponent<AnimatorComponent>();
+                // The crate's open clip carries its "open" event.
+                model.AddComponent<AnimatorComponent>().Clips["isOpening"] = new List<KeyValuePair<string, Time>> { new KeyValuePair<string, Time>("open", Time.FromSeconds(0.5)) };
                 model.AddComponent<MeshComponent>();
             }
             var reveal = mainMenu.CratesStageGameObject.AddGameObject("Chest_reveal").AddComponent<EmbeddedAnimatorComponent>();
@@ -67,6 +68,7 @@ namespace Game.Host
 
             mainMenu.LotteryStageGameObject = menu.AddGameObject("LotteryStage");
             var lottery = mainMenu.LotteryStageGameObject.AddComponent<LotteryComponentDemoMode>();
+            lottery.PrinterStatesList = new List<string> { "ShufflePortraits", "PrintMercPortrait", "PrintSoftCurrency", "PrintHardCurrency", "PrintWeaponCamo", "PrintMercSkin" };
             mainMenu.LotteryStageGameObject.AddComponent<LotteryTintManagerComponent>();
             mainMenu.LotteryStageGameObject.AddComponent<LotteryExposureBloomManagerComponent>();
             lottery.BackgroundStageGameObject = mainMenu.BackgroundStageGameObject;

@@ -51,7 +51,12 @@ namespace Game.Host
                 case "quit":
                     return false;
                 case "tick":
-                    var frames = words.Length > 1 ? int.Parse(words[1]) : 1;
+                    var frames = 1;
+                    if (words.Length > 1 && !int.TryParse(words[1], out frames))
+                    {
+                        output.WriteLine("usage: tick [n]");
+                        break;
+                    }
                     for (var i = 0; i < frames; i++)
                         world.Update();
                     output.WriteLine("time: " + world.TotalTime);

@@ -288,12 +288,12 @@ namespace Ixtarex.Engine
             }
 
             /// <summary>
-            /// Releasing any one member of a fully held combo fires ReleaseEvent once; later
+            /// Releasing any one member of a combo whose press fired fires ReleaseEvent once; later
             /// releases see wasDown false.
             /// </summary>
             public void OnKeyRelease(Keyboard.Key key)
             {
-                var wasDown = keyState.All(x => x);
+                var wasDown = IsPressed;
 
                 var index = Array.FindIndex(Keys, x => x == key);
                 if (index >= 0)

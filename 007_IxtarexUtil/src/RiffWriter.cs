@@ -76,6 +76,10 @@ namespace Ixtarex.Util
                 if(endPosition != BaseStream.Position)
                     BaseStream.Seek(endPosition, SeekOrigin.Begin);
             }
+
+            // Chunks stay word-aligned: an odd-sized chunk is followed by a pad byte its size leaves out.
+            if((chunkSize & 1) != 0)
+                currentWriter.Write((byte) 0);
         }
 
         /// <summary>

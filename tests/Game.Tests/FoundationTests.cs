@@ -33,6 +33,7 @@ namespace Game.Tests
                 var before = world.TotalTime;
                 Run(world, "tick 3");
                 Assert.Equal(before + world.DeltaTime * 3, world.TotalTime);
+                Assert.StartsWith("usage: tick [n]", Run(world, "tick x"));
                 Assert.False(Program.Execute(world, "quit", TextWriter.Null));
             }
             finally
@@ -52,6 +53,7 @@ namespace Game.Tests
                 input.AddKeyPressListener(() => heard.Add("A pressed"), Keyboard.Key.A);
                 input.AddKeyReleaseListener(() => heard.Add("A released"), Keyboard.Key.A);
                 input.AddKeyPressListener(() => heard.Add("Ctrl+S"), Keyboard.Key.LeftControl, Keyboard.Key.S);
+                input.AddKeyReleaseListener(() => heard.Add("Ctrl+S up"), Keyboard.Key.LeftControl, Keyboard.Key.S);
 
                 Run(world, "key A down", "tick");
                 Assert.True(input.GetKey(Keyboard.Key.A) && input.GetKeyDown(Keyboard.Key.A));
@@ -60,11 +62,11 @@ namespace Game.Tests
                 Run(world, "key A up", "tick");
                 Assert.True(!input.GetKey(Keyboard.Key.A) && input.GetKeyUp(Keyboard.Key.A));
 
-                // A combo fires only when its keys go down in order.
+                // A combo fires only when its keys go down in order, and is released only once pressed.
                 Run(world, "key S down", "key LeftControl down", "tick", "key S up", "key LeftControl up", "tick");
-                Assert.DoesNotContain("Ctrl+S", heard);
+                Assert.Equal(new[] { "A pressed", "A released" }, heard);
                 Run(world, "key LeftControl down", "key S down", "tick", "key S up", "key LeftControl up", "tick");
-                Assert.Equal(new[] { "A pressed", "A released", "Ctrl+S" }, heard);
+                Assert.Equal(new[] { "A pressed", "A released", "Ctrl+S", "Ctrl+S up" }, heard);
 
                 var buttons = new List<string>();
                 input.AddGamepadKeyPressListener(() => buttons.Add("A"), Gamepad.InputSource.ButtonA);
@@ -238,19 +240,26 @@ namespace Game.Tests
                 writer.BeginChunk("RIFF");
                 writer.WriteRiffId("TEST");
                 writer.BeginChunk("data");
-                writer.Write(7);
+                writer.Write((byte) 7);
+                writer.EndChunk();
+                writer.BeginChunk("next");
+                writer.Write(9);
                 writer.EndChunk();
             }
             var bytes = File.ReadAllBytes(path);
             File.Delete(path);
             var reader = new BinaryReader(new MemoryStream(bytes));
-            Assert.Equal(24, bytes.Length);
+            Assert.Equal(34, bytes.Length);
             Assert.Equal("RIFF", new string(reader.ReadChars(4)));
-            Assert.Equal(16, reader.ReadInt32());
+            Assert.Equal(26, reader.ReadInt32());
             Assert.Equal("TEST", new string(reader.ReadChars(4)));
             Assert.Equal("data", new string(reader.ReadChars(4)));
+            Assert.Equal(1, reader.ReadInt32());
+            Assert.Equal(7, reader.ReadByte());
+            reader.ReadByte();
+            Assert.Equal("next", new string(reader.ReadChars(4)));
             Assert.Equal(4, reader.ReadInt32());
-            Assert.Equal(7, reader.ReadInt32());
+            Assert.Equal(9, reader.ReadInt32());
             Assert.Throws<IOException>(() => RiffWriter.FromStream(new MemoryStream()).WriteRiffId("toolong"));
         }
 

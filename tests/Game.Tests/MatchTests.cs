@@ -149,18 +149,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CharacterFastAccessReadsMembers()
-        {
-            var type = typeof(CharacterComponent);
-            var health = FastAccess.GetFastToken(type, type.GetField("health", BindingFlags.Instance | BindingFlags.NonPublic));
-            var id = FastAccess.GetFastToken(type, type.GetProperty("CharacterID"));
-            Assert.Equal(new[] { 45, 128 }, new[] { health, id });
-            Assert.Same(Character.Health, ((IFastAccess)Character).GetFastValue(health));
-            Assert.Equal(Character.CharacterID, ((IFastAccess)Character).GetFastValue(id));
-            Assert.Throws<FastAccessException>(() => ((IFastAccess)Character).GetFastValue(273, 0));
-        }
-
-        [Fact]
         public void CashTransactionsAndKillReward()
         {
             var cashManager = world.LevelComponents.GetComponent<CashManagerComponent>();

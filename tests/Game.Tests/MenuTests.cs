@@ -81,6 +81,8 @@ namespace Game.Tests
             var profile = world.GetProfileComponent();
             Run("call OpenCrate cb Crate_Basic");
             Assert.Equal(new[] { 100, 5 }, new[] { profile.SoftCurrency, profile.HardCurrency });
+            // Pressed during the wheel's intro, the printer skips nothing.
+            Run("tick 200", "call PrinterNextState");
 
             // Each reward is printed; the player skips its beauty shot, then goes to the next.
             var printed = new List<string>();
@@ -94,6 +96,8 @@ namespace Game.Tests
                 Assert.Contains("\"type\":\"" + type + "\"", printed.Last());
                 Run("call PrinterNextState");
             }
+            // Pressed during the leave, it does not stop the exit.
+            Run("tick", "call PrinterNextState");
             TickUntil("ui: cb {\"action\":\"exit\"}");
             Assert.Contains("\"quantity\":5,", printed[2]);
             Assert.Contains("\"oldCount\":0,\"totalCount\":5", printed[2]);
@@ -150,28 +154,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCrateGetsReadyOpensAndItsVfxPlay()
+        public void TheCrateOpensAtItsClipsOpenEventAndItsVfxPlay()
         {
-            var crate = Get<CrateAnimatorComponent>("Crate_Basic");
-            var model = crate.GameObject.GetChildByName("CrateModel").GetComponent<AnimatorComponent>();
-            crate.AnimateReady();
-            crate.AnimateOpen();
+            Run("call OpenCrate cb Crate_Basic");
+            TickUntil("CrateModel isOpening=True");
+            Assert.DoesNotContain(log, x => x.Contains("Vfx/Menu/CrateOpening"));
             // The crate's clip reaches its "open" event: the opening effect in the crate's colour
             // and the background's opening VFX.
-            model.RaiseAnimationEvent("open");
+            TickUntil("template: Templates/Vfx/Background/CrateOpeningVFX.tx");
             Assert.Equal(new[]
             {
-                "info: [AnimatorComponent] animation: CrateModel isReady=True",
-                "info: [AnimatorComponent] animation: CrateModel isOpening=True",
                 "info: template: Templates/Vfx/Menu/CrateOpening.tx",
                 "info: template: Templates/Vfx/Background/CrateOpeningVFX.tx",
-            }, log.Skip(log.Count - 4));
+            }, log.Where(x => x.Contains("template: ") && x.Contains("CrateOpening")));
 
             var vfx = mainMenu.GetChildByName("CratesStage").GetChildByName("Vfx");
             var cratesVfx = vfx.GetComponent<AssetsCratesVfxComponent>();
             cratesVfx.InitClosed();
             cratesVfx.InitOpening();
-            Assert.Equal(new[] { "Templates/Vfx/Lottery/CrateExplosionVFX.tx", "Templates/Vfx/Crates/CrateExplosionVFX.tx" }, log.Where(x => x.Contains("template: Templates/Vfx/")).Skip(2).Select(x => x.Substring(x.IndexOf("Templates"))));
+            Assert.Equal(new[] { "Templates/Vfx/Lottery/CrateExplosionVFX.tx", "Templates/Vfx/Crates/CrateExplosionVFX.tx" }, log.Where(x => x.Contains("template: Templates/Vfx/") && x.Contains("Explosion")).Select(x => x.Substring(x.IndexOf("Templates"))));
             Assert.Single(vfx.Children);
             cratesVfx.PlayOut();
             Run("tick 20");
@@ -187,10 +188,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShuffleShowsTheCratesCarouselBeforeThePrints()
+        {
+            Run("call OpenCrate cb Crate_Basic");
+            TickUntil("ui: crate_reveal_portrait");
+            Assert.True(log.Count(x => x == "ui: crate_printer_shuffle") > 3);
+            // The carousel's entries that the crate's rewards loaded show in turn, with the shuffle's effect.
+            var rewards = mainMenu.GetChildByName("RewardContainer");
+            foreach (var entry in new[] { "Portrait_Damian_LowPoly", "SoftCurrency_LowPoly" })
+                Assert.NotNull(rewards.GetChildByName(entry).GetChildByName("LotteryShuffle"));
+        }
+
+        [Fact]
         public void AShuffleOverAnEmptyCarouselShowsNothingAndMovesOn()
         {
             var lottery = mainMenu.GetChildByName("LotteryStage").GetComponent<LotteryComponentDemoMode>();
-            lottery.PrinterStatesList = new List<string> { "ShufflePortraits", "PrintSoftCurrency" };
             var reward = RewardHelper.CreateRewardItem("SoftCurrency", 10, new RewardItem.TrackingSource());
             lottery.OpenSchematicLottery("cb", "NoSuchCrate", new List<RewardItem> { reward });
             TickUntil("ui: crate_reveal_currency");

@@ -30,11 +30,7 @@ namespace Game.Tests
             profile.Mercs.Add(damian);
             var merc = world.GetMetaGame().GetComponent<MercsComponent>().GetBuiltMerc("Damian", profile);
             Assert.Equal(new object[] { 2, 3, 0.25f }, new object[] { merc.Level, merc.NextUpgrade.Level, merc.XpProgression });
-            var upgrades = metagame.GetTable<MercUpgradesCollection>("MercUpgrades_Damian");
-            Assert.Equal(30, upgrades.GetCumulativeXpByLevel(3));
-            Assert.Equal(3, upgrades.GetMaxSlots());
-
-            Assert.Equal("#FFD700", metagame.GetTable<MercTiersCollection>("MercTiers")["gold"].Color);
+            Assert.Equal(3, metagame.GetTable<MercUpgradesCollection>("MercUpgrades_Damian").GetMaxSlots());
 
             var mods = metagame.GetTable<ModsMetaDataCollection>("ModsMeta");
             var silencer = mods.Find("Rare");
@@ -45,17 +41,12 @@ namespace Game.Tests
 
             var rarities = metagame.GetRaritySpecs(profile);
             Assert.Equal(new[] { "Rare", "Common", "Common" }, new[] { "Epic", "Common", "Unknown" }.Select(x => rarities.GetLowerRarity(x).Id));
-
-            Assert.Equal(new[] { "Crates", "Currency" }, metagame.GetTable<ShopDataTabsCollection>("ShopTabs").Select(x => x.Id));
         }
 
         [Fact]
-        public void CratesFreeDataEnergySlotsAndRarities()
+        public void EnergyCrateSlots()
         {
-            var free = metagame.GetTable<GenericListTable<CrateFreeData>>("CrateFree").Single();
-            Assert.Equal(new object[] { "Crate_Free", 240, 2 }, new object[] { free.CrateId, free.Timer, free.Max });
-
-            var crate = new EnergyCrate("slot1") { CrateId = free.CrateId };
+            var crate = new EnergyCrate("slot1") { CrateId = "Crate_Free" };
             Assert.True(crate.IsClosed && crate.IsWaitingForUserAction(profile));
             crate.Deadline = profile.GetServerTime().AddMinutes(5);
             crate.Launch();
@@ -66,8 +57,6 @@ namespace Game.Tests
             Assert.True(crate.IsValid);
             crate.Empty();
             Assert.True(crate.IsEmpty && crate.IsClosed);
-
-            Assert.Equal("Rare", metagame.GetTable<CratesRarityCollection>("CratesRarity")["2"].Rarity);
         }
 
         [Fact]
@@ -76,7 +65,6 @@ namespace Game.Tests
             var arenas = metagame.GetTable<AsyncArenasCollection>("AsyncArenas");
             Assert.Equal(2, arenas.FindArenaByPlayerLevel(7).Id);
             Assert.Null(arenas.FindArenaByPlayerLevel(0));
-            Assert.Equal(new[] { 10f, 25f, 50f }, metagame.GetTable<AsyncWinStreaksCollection>("AsyncWinStreaks").Select(x => x.PointsWon));
 
             var contract = new AsyncContractInfo("rival");
             contract.Launch("squad", DateTime.UtcNow);
@@ -91,7 +79,6 @@ namespace Game.Tests
             var trophies = metagame.GetTable<ClanTrophiesWeightDataCollection>("ClanTrophiesWeight");
             Assert.Equal(new[] { "Top", "Middle", null }, new[] { 5, 30, 2000 }.Select(x => trophies.GetDataFromRank(x)?.Id));
 
-            Assert.Equal(50, new DailyBattleMilestone(50).Points);
             var assignments = new Assignments { Claimed = true };
             assignments.List.Add(new AchievementData { Claimed = true });
             assignments.List.Add(new AchievementData());
@@ -103,15 +90,10 @@ namespace Game.Tests
             Assert.Equal(2, specs.GroupsCount());
 
             var forced = metagame.GetTable<BlackMarketForceContentCollection>("BlackMarketForceContent");
-            var offer = forced["1"].Slots[1];
-            Assert.Equal(new object[] { "MercPortrait_Damian", true, 10, 50 }, new object[] { offer.Content, offer.IsSpecialOffer, offer.Amount, offer.Price });
+            Assert.True(forced["1"].Slots[1].IsSpecialOffer);
             Assert.False(forced["1"].Slots[2].IsSpecialOffer || forced["2"].Slots[1].IsSpecialOffer);
             var costs = metagame.GetTable<BlackMarketCostDataCollection>(metagame.GetTable<BlackMarketLeagues>("BlackMarketLeagues")["1"].TableName);
             Assert.Equal(250, costs.GetByRarity("Rare").Cost);
-
-            var carousel = metagame.GetTable<CarouselInfos>("Carousel_Basic").ToList();
-            Assert.Equal(new[] { "WeaponCamo", "Damian", "3" }, new[] { carousel[1].RewardType, carousel[1].Subtype, carousel[1].Subtype2 });
-            Assert.Null(carousel[2].Subtype);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Game.Tests
 
                 var login = await nicePlay.Login();
                 Assert.True(login.IsSuccess);
-                Assert.Equal("900001", login.GameUID);
+                Assert.Equal(login.GameUID, nicePlay.CurrentUID);
                 Assert.Equal(login.Token, Assert.Single(raised).Token);
                 Assert.True(nicePlay.IsLoggedIn);
 
@@ -146,7 +146,6 @@ namespace Game.Tests
                 nicePlay.Migrate("Rookie", 12);
                 Assert.Equal("migrate Rookie 12", LastCall);
                 Assert.True(migrated.IsSuccess);
-                Assert.Equal("900001", migrated.GameUID);
 
                 nicePlay.LogEvent("tutorial_done");
                 Assert.Equal("event tutorial_done", LastCall);

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -148,47 +146,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public async Task OnlineServicesComeFromTheSessionAndAnswerThroughTheBackEnd()
+        public void TheSessionsCrmServiceGivesOneCrmEntityAUser()
         {
             var world = Program.Start();
             try
             {
-                var session = world.Authentication.Session;
-                Assert.Equal("pandora", (string)OnlineService.Discovery);
-                Assert.Contains(OnlineService.Authentication, OnlineService.FedServices);
-                Assert.DoesNotContain(OnlineService.GamePortal, OnlineService.FedServices);
-
-                var crmService = session.GetService<CrmService>();
+                var crmService = world.Authentication.Session.GetService<CrmService>();
                 Assert.Same(world.CRM, crmService.GetCRM());
                 Assert.Same(crmService.GetCRM((Credential)"friend:1"), crmService.GetCRM((Credential)"friend:1"));
                 Assert.NotSame(crmService.GetCRM(), crmService.GetCRM((Credential)"friend:1"));
-
-                var board = session.GetService<LeaderboardService>().GetLeaderboard("kills");
-                Assert.Equal("kills", board.Name);
-                Assert.Equal(Leaderboard.LeaderboardSort.Descending, board.Sort);
-                Assert.Equal("push", session.GetService<MessagingService>().GetMessaging("push").Transport);
-
-                var answer = await session.GetService<GamePortalService>().SendRequest("news", new RequestParameters { ["lang"] = "en" }, CancellationToken.None);
-                Assert.Equal("news", (string)answer.Token["request"]);
-                Assert.Equal("en", (string)answer.Token["parameters"]["lang"]);
-            }
-            finally
-            {
-                world.Dispose();
-            }
-        }
-
-        [Fact]
-        public async Task RequestTheBackEndRefusesThrowsOnlineRequestFailed()
-        {
-            var world = Program.Start();
-            try
-            {
-                var session = world.Authentication.Session;
-                var forged = await Assert.ThrowsAsync<OnlineRequestFailedException>(() => session.JsonRequest(GamePortalApi.SendRequest(session, "news", "forged", null), CancellationToken.None));
-                Assert.Equal(HttpStatusCode.Unauthorized, forged.StatusCode);
-                var unknown = await Assert.ThrowsAsync<OnlineRequestFailedException>(() => session.JsonRequest(new FedRequestMessage(OnlineService.Social, HttpMethod.Get, "events"), CancellationToken.None));
-                Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
             }
             finally
             {

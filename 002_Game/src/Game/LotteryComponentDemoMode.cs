@@ -841,7 +841,7 @@ namespace Game
                     extraArg.Rotation = MercModelLocalRotation;
 
                     var mercId = (string)el.GetType().GetProperty("mercId").GetValue(el, null);
-                    menu3DLoader.LoadMercSkinModelAsync("", mercs?.GetBuiltMerc(mercId, this.profile), "1", RewardContainerGameObject, extraArg);
+                    menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", RewardContainerGameObject, extraArg);
                 }
                 else if (rewardType == "WeaponCamo")
                 {
@@ -941,15 +941,14 @@ namespace Game
                     string mercId = mp.GetMercId(this.profile);
 
                     var highEndExtraArg = new ExtraLoadArgs(this.MercModelLocalScale, this.MercModelLocalPosition, this.MercModelLocalRotation, null, false, false, true, false, true, null);
-                    Merc merc = mercs?.GetBuiltMerc(mercId, this.profile);
-                    this.menu3DLoader.LoadMercSkinModelAsync("", merc, "1", this.RewardContainerGameObject, highEndExtraArg);
+                    this.menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", this.RewardContainerGameObject, highEndExtraArg);
 
                     if (preloadLowPoly)
                     {
                         lowEndExtraArg.Scale = this.MercModelLocalScale;
                         lowEndExtraArg.Position = this.MercModelLocalPosition;
                         lowEndExtraArg.Rotation = this.MercModelLocalRotation;
-                        menu3DLoader.LoadMercSkinModelAsync("", merc, "1", this.RewardContainerGameObject, lowEndExtraArg);
+                        menu3DLoader.LoadMercSkinModelAsync("", mercId, "1", this.RewardContainerGameObject, lowEndExtraArg);
                     }
                 }
             }
@@ -1024,7 +1023,8 @@ namespace Game
 
                 displayProgress = 1.0f;
             }
-            else //Go to the next reward
+            // Go to the next reward, but not while the wheel's intro still holds the first one back, nor once the lottery leaves
+            else if (!wantsToDisplayShuffle && !wantsToDisplayReward && currentPrinterState < printerStatesList.Count)
             {
                 this.SwitchAllRewardsAssets(false);
                 menuAnimComp?.ClearAllQueue();
@@ -1241,7 +1241,10 @@ namespace Game
 
                     case "PrintHardCurrency":
                         var hardCurrencies = lotteryResultRewards.Where(r => r is HardCurrencyRewardItem);
-                        printerStatesList.AddRange(Enumerable.Repeat("PrintHardCurrency", hardCurrencies.Count()));
+                        // Hard currency rewards are queued under the "PrintSoftCurrency" state
+                        // name. ChangeCurrentPrinterState only checks that a state contains
+                        // "Print", so both names lead to the same reward display.
+                        printerStatesList.AddRange(Enumerable.Repeat("PrintSoftCurrency", hardCurrencies.Count()));
                         orderedList.AddRange(hardCurrencies);
                         break;
 

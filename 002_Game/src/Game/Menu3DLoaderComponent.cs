@@ -71,6 +71,15 @@ namespace Game
             return LoadModelAsync(callback, extraArgs.MercPortrait ? "MercPortrait" : "MercSkin", "Skin_" + merc.Id + "_" + skinId, string.Format(MercSkinTemplate, merc.Id, skinId), parent, extraArgs);
         }
 
+        /// <summary>
+        /// A merc's portrait: its skin model, whose low-poly copy (the one the shuffle shows) is
+        /// named "Portrait_mercId_LowPoly".
+        /// </summary>
+        public Task<GameObject> LoadMercSkinModelAsync(string callback, string mercId, string skinId, GameObject parent, ExtraLoadArgs extraArgs)
+        {
+            return LoadModelAsync(callback, "MercPortrait", extraArgs.LowPoly ? "Portrait_" + mercId : "Skin_" + mercId + "_" + skinId, string.Format(MercSkinTemplate, mercId, skinId), parent, extraArgs);
+        }
+
         public Task<GameObject> LoadCurrencyModelAsync(string callback, string currencyId, GameObject parent, ExtraLoadArgs extraArgs)
         {
             return LoadModelAsync(callback, "Currency", currencyId, string.Format(CurrencyTemplate, currencyId), parent, extraArgs);
@@ -213,7 +222,8 @@ namespace Game
         {
             LoadedModel model;
             // A portrait is the merc's skin model, loaded for a portrait reward: it shows as a skin.
-            return preloaded.TryGetValue(name ?? "", out model) && (model.Type == type || type == "MercSkin" && model.Type == "MercPortrait") ? model.GameObject : null;
+            // A currency is asked for by its own type too (the shuffle's "SoftCurrency").
+            return preloaded.TryGetValue(name ?? "", out model) && (model.Type == type || type == "MercSkin" && model.Type == "MercPortrait" || model.Type == "Currency" && type.Contains("Currency")) ? model.GameObject : null;
         }
 
         private bool IsLoaded(string type, string name)

@@ -109,7 +109,7 @@ namespace Game
             var sum = 0;
             var xps = Table.Where(x => x.Key <= level).Select(y => y.Value.XPRequired);
             foreach (var xp in xps)   {
-                sum = Math.Max(sum, xp);
+                sum += xp;
             }
 
             return sum;

@@ -1,8 +1,9 @@
-// Stand-in for the Ixtarex engine's animator (not the engine's source): no animation plays. The
-// animator keeps the variables the game sets (one log line each) and raises the animation events
-// that RaiseAnimationEvent is given.
+// Stand-in for the Ixtarex engine's animator (not the engine's source): no pose is computed. The
+// animator keeps the variables the game sets (one log line each); a bool variable that turns on
+// plays its clip, whose events are raised at their time in the clip, as the animation asset would.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Ixtarex.Engine
 {
@@ -20,6 +21,13 @@ namespace Ixtarex.Engine
     {
         private readonly List<string> names = new List<string>();
         private readonly List<object> values = new List<object>();
+        private readonly List<Tuple<string, string, Time>> dueEvents = new List<Tuple<string, string, Time>>();
+
+        /// <summary>
+        /// The clips of the animation asset, by the bool variable that plays each: the events the
+        /// clip carries and their time in it.
+        /// </summary>
+        public Dictionary<string, List<KeyValuePair<string, Time>>> Clips { get; } = new Dictionary<string, List<KeyValuePair<string, Time>>>();
 
         public event EventHandler<AnimatorEventArgs> EventHandlers;
 
@@ -54,12 +62,21 @@ namespace Ixtarex.Engine
                 return;
             values[index] = value;
             Log.Info("animation: " + GameObject?.Name + " " + names[index] + "=" + value);
+            // The clip stops with its variable, before the events still to come.
+            dueEvents.RemoveAll(x => x.Item1 == names[index]);
+            List<KeyValuePair<string, Time>> clip;
+            if (Equals(value, true) && Clips.TryGetValue(names[index], out clip))
+                dueEvents.AddRange(clip.Select(x => Tuple.Create(names[index], x.Key, World.TotalTime + x.Value)));
         }
 
-        /// <summary>An event of the playing clip (e.g. "fire"), as the animation would raise it.</summary>
-        public void RaiseAnimationEvent(string name)
+        public override void OnUpdate()
         {
-            EventHandlers?.Invoke(this, new AnimatorEventArgs(name));
+            base.OnUpdate();
+            foreach (var due in dueEvents.Where(x => x.Item3 <= World.TotalTime).ToList())
+            {
+                dueEvents.Remove(due);
+                EventHandlers?.Invoke(this, new AnimatorEventArgs(due.Item2));
+            }
         }
     }
 }
