@@ -121,6 +121,8 @@ namespace Ixtarex.Engine
             if (IsCreated && IsActive)
                 OnDeactivate();
             IsDestroyed = true;
+            // A component that holds a native object releases it as it is destroyed.
+            (this as IDisposable)?.Dispose();
             if (IsCreated)
                 OnDestroy();
         }

@@ -23,12 +23,6 @@ namespace Ixtarex
         public static void Error(string message, object category = null, object context = null, Exception exception = null) { Write("error", message, category, exception); }
         public static void Error(Exception exception) { Write("error", exception.Message, null, exception); }
 
-        public static void ErrorWhen(bool condition, string message)
-        {
-            if (condition)
-                Error(message);
-        }
-
         private static void Write(string level, string message, object category, Exception exception)
         {
             var line = level + ": " + (category != null ? "[" + category + "] " : "") + message;

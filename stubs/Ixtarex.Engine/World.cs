@@ -51,7 +51,6 @@ namespace Ixtarex.Engine
         /// <summary>The fixed step of one frame.</summary>
         public Time DeltaTime { get; set; } = Time.FromSeconds(1.0 / 30.0);
         public Time TotalTime { get; private set; } = Time.Zero;
-        public long FrameCount { get; private set; }
 
         public CancellationToken LevelCancellationToken { get { return levelCancellation.Token; } }
         public CancellationToken CancellationToken { get { return worldCancellation.Token; } }
@@ -77,7 +76,6 @@ namespace Ixtarex.Engine
         public void Update()
         {
             TotalTime += DeltaTime;
-            FrameCount++;
             var all = Root.AllComponentsOfSubtree();
             foreach (var component in all.Where(x => !x.IsCreated && !x.IsDestroyed))
                 component.Create();

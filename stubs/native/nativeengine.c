@@ -3,7 +3,8 @@
  * that PopUpsComponent drives. ShowPopup loads the popup on the view's own thread, which answers a
  * moment later: a popup with an id and an access token shows (one "popup: show <id>" line on
  * standard output, then the shown callback); one asked for while another is on screen, or without
- * an id or a token, will not show. HidePopup closes the one on screen.
+ * an id or a token, will not show. HidePopup closes the one on screen. Destruct closes the view:
+ * an answer still on its way is dropped (the view itself is kept, so a late answer finds it).
  * No player taps a popup here: PopUpsComponent_Redirect_stub plays a tap on a link of the popup on
  * screen (redirection callback).
  */
@@ -25,7 +26,10 @@ typedef struct popups {
     will_not_show_cb will_not_show;
     char language[16];
     int showing;
+    int destroyed;
 } popups;
+
+static pthread_mutex_t views_lock = PTHREAD_MUTEX_INITIALIZER;
 
 void *PopUpsComponent_Construct(int instance, redirection_cb redirection, animated_cb shown, animated_cb closed, will_not_show_cb will_not_show)
 {
@@ -38,9 +42,11 @@ void *PopUpsComponent_Construct(int instance, redirection_cb redirection, animat
     return self;
 }
 
-void PopUpsComponent_Destruct(void *self)
+void PopUpsComponent_Destruct(popups *self)
 {
-    free(self);
+    pthread_mutex_lock(&views_lock);
+    self->destroyed = 1;
+    pthread_mutex_unlock(&views_lock);
 }
 
 void PopUpsComponent_Init_private(popups *self, const char *language)
@@ -63,13 +69,17 @@ static void *load_popup(void *arg)
 {
     struct show_request *request = arg;
     usleep(20000);
-    if (request->show) {
+    pthread_mutex_lock(&views_lock);
+    if (request->self->destroyed) {
+        /* the view closed before its answer */
+    } else if (request->show) {
         printf("popup: show %s (%s)\n", request->popup_id, request->self->language);
         fflush(stdout);
         request->self->shown(request->self->instance, 1);
     } else {
         request->self->will_not_show(request->self->instance);
     }
+    pthread_mutex_unlock(&views_lock);
     free(request);
     return NULL;
 }

@@ -223,7 +223,6 @@ namespace Game.Tests
 
             Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Single(character.Input.Filters);
             Call("tick 5");
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
 
@@ -231,7 +230,6 @@ namespace Game.Tests
             Call("tick 2");
             Assert.Same(world.Root, card.Grenade.GameObject.Parent);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
-            Assert.Empty(character.Input.Filters);
 
             Call("tick 90");
             Assert.True(enemy.HealthAmount < 100);

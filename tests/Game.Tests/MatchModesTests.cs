@@ -214,7 +214,7 @@ namespace Game.Tests
             waves.NewWaveEvent += (s, e) => newWaves.Add(e);
             Assert.Equal(2, waves.RoundCount);
             Assert.Equal(2, match.MaxRoundCount);
-            Assert.True(world.PreloadedTemplates.ContainsKey(MatchModes.GruntTemplate));
+            Assert.Contains(log, x => x.StartsWith("info: preload: " + MatchModes.GruntTemplate + " x"));
 
             Tick(60);
             var first = waves.AliveCharacters.ToList();

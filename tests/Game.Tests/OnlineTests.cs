@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Game.Host;
 using Ixtarex.Engine;
 using Ixtarex.NicePlaySDK;
 using Ixtarex.OnlinePlatform;
@@ -11,11 +10,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class OnlineTests
+    public class OnlineTests : StartedWorldTest
     {
         /// <summary>The native popup view's stand-in: the player taps a link of the popup on screen.</summary>
         [DllImport("nativeengine")]
         private static extern void PopUpsComponent_Redirect_stub(IntPtr self, string redirection);
+
+        private PopUpsComponent popups;
+        private readonly List<string> events = new List<string>();
 
         private static CRMComponent.TriggeredAction Popup(string campaign, string popupId)
         {
@@ -24,87 +26,62 @@ namespace Game.Tests
             return action;
         }
 
-        private static List<string> Watch(PopUpsComponent popups)
+        /// <summary>Starts the program and watches its popups, once the session's campaign popup has had time to show.</summary>
+        private void StartWatchingPopups()
         {
-            var events = new List<string>();
+            Start();
+            popups = world.CRM.GetUserComponent<PopUpsComponent>();
             popups.PopupShown += (s, animated) => events.Add("shown");
             popups.PopupClosed += (s, animated) => events.Add("closed");
             popups.PopupWillNotShow += (s, e) => events.Add("will not show");
             popups.PopupRedirection += (s, destination) => events.Add("redirect " + destination);
-            return events;
+            SpinWait.SpinUntil(() => events.Count > 0, 1000);
+            events.Clear();
         }
 
         [Fact]
-        public void CrmPopupActionIsShownOnTheClientAndItsCallbacksRaiseEvents()
+        public void TheSessionsCampaignPopupShowsAtTheStartAndItsCallbacksRaiseEvents()
         {
-            var world = Program.Start();
-            try
-            {
-                var crm = world.CRM.GetUserComponent<CRMComponent>();
-                var popups = world.CRM.GetUserComponent<PopUpsComponent>();
-                var events = Watch(popups);
-                var welcome = Popup("campaign-1", "welcome");
-                var offer = Popup("campaign-2", "offer");
+            StartWatchingPopups();
+            Assert.True(popups.isWelcomeScreenShow);
+            PopUpsComponent_Redirect_stub(((INativeReference)popups).Self, "store");
+            popups.ClosePopUp();
+            // The shown callback named the popup on screen, which the CRM hears closed.
+            Assert.Contains(log, x => x.EndsWith("crm: popup closed welcome"));
 
-                crm.TriggerPointcut("main_menu", welcome, offer);
-                Assert.True(SpinWait.SpinUntil(() => events.Count == 1, 5000));
-                Assert.True(popups.isWelcomeScreenShow);
-                Assert.True(welcome.Handled);
-                Assert.False(offer.Handled);
-
-                PopUpsComponent_Redirect_stub(((INativeReference)popups).Self, "store");
-                popups.ClosePopUp();
-                crm.TriggerPointcut("main_menu", offer);
-                Assert.True(SpinWait.SpinUntil(() => events.Count == 4, 5000));
-                Assert.Equal(new[] { "shown", "redirect store", "closed", "shown" }, events);
-            }
-            finally
-            {
-                world.Dispose();
-            }
+            // Once it is closed, the next campaign's popup shows; one at a time.
+            var offer = Popup("campaign-2", "offer");
+            var other = Popup("campaign-3", "other");
+            world.CRM.GetUserComponent<CRMComponent>().TriggerPointcut("main_menu", offer, other);
+            Assert.True(SpinWait.SpinUntil(() => events.Count == 3, 5000));
+            Assert.Equal(new[] { "redirect store", "closed", "shown" }, events);
+            Assert.True(offer.Handled);
+            Assert.False(other.Handled);
         }
 
         [Fact]
         public void PopupThatWillNotShowLetsFullscreenPopupsShowAgain()
         {
-            var world = Program.Start();
-            try
-            {
-                var crm = world.CRM.GetUserComponent<CRMComponent>();
-                var events = Watch(world.CRM.GetUserComponent<PopUpsComponent>());
-
-                crm.TriggerPointcut("main_menu", Popup("campaign-3", ""));
-                Assert.True(SpinWait.SpinUntil(() => events.Count == 1, 5000));
-                crm.TriggerPointcut("main_menu", Popup("campaign-4", "offer"));
-                Assert.True(SpinWait.SpinUntil(() => events.Count == 2, 5000));
-                Assert.Equal(new[] { "will not show", "shown" }, events);
-            }
-            finally
-            {
-                world.Dispose();
-            }
+            StartWatchingPopups();
+            popups.ClosePopUp();
+            events.Clear();
+            var crm = world.CRM.GetUserComponent<CRMComponent>();
+            crm.TriggerPointcut("main_menu", Popup("campaign-3", ""));
+            Assert.True(SpinWait.SpinUntil(() => events.Count == 1, 5000));
+            crm.TriggerPointcut("main_menu", Popup("campaign-4", "offer"));
+            Assert.True(SpinWait.SpinUntil(() => events.Count == 2, 5000));
+            Assert.Equal(new[] { "will not show", "shown" }, events);
         }
 
         [Fact]
         public void PopupsStopListeningToTheCrmWhenStopped()
         {
-            var world = Program.Start();
-            try
-            {
-                var crm = world.CRM.GetUserComponent<CRMComponent>();
-                var popups = world.CRM.GetUserComponent<PopUpsComponent>();
-                var events = Watch(popups);
-                popups.GameObject.RemoveComponent(popups);
-
-                var action = Popup("campaign-5", "welcome");
-                crm.TriggerPointcut("main_menu", action);
-                Assert.Empty(events);
-                Assert.True(action.Handled);
-            }
-            finally
-            {
-                world.Dispose();
-            }
+            StartWatchingPopups();
+            popups.GameObject.RemoveComponent(popups);
+            var action = Popup("campaign-5", "welcome");
+            world.CRM.GetUserComponent<CRMComponent>().TriggerPointcut("main_menu", action);
+            Assert.Empty(events);
+            Assert.True(action.Handled);
         }
 
         private static string Transaction(string item)
@@ -148,43 +125,29 @@ namespace Game.Tests
         [Fact]
         public void TheSessionsCrmServiceGivesOneCrmEntityAUser()
         {
-            var world = Program.Start();
-            try
-            {
-                var crmService = world.Authentication.Session.GetService<CrmService>();
-                Assert.Same(world.CRM, crmService.GetCRM());
-                Assert.Same(crmService.GetCRM((Credential)"friend:1"), crmService.GetCRM((Credential)"friend:1"));
-                Assert.NotSame(crmService.GetCRM(), crmService.GetCRM((Credential)"friend:1"));
-            }
-            finally
-            {
-                world.Dispose();
-            }
+            Start();
+            var crmService = world.Authentication.Session.GetService<CrmService>();
+            Assert.Same(world.CRM, crmService.GetCRM());
+            Assert.Same(crmService.GetCRM((Credential)"friend:1"), crmService.GetCRM((Credential)"friend:1"));
+            Assert.NotSame(crmService.GetCRM(), crmService.GetCRM((Credential)"friend:1"));
         }
 
         [Fact]
         public async Task CrmUserComponentIsGivenOnceTheUserEntityHasIt()
         {
-            var world = Program.Start();
-            try
+            Start();
+            var pending = world.CRM.GetUserComponentAsync<CRMComponent>("friend:1", CancellationToken.None);
+            using (var cancel = new CancellationTokenSource())
             {
-                var pending = world.CRM.GetUserComponentAsync<CRMComponent>("friend:1", CancellationToken.None);
-                using (var cancel = new CancellationTokenSource())
-                {
-                    var cancelled = world.CRM.GetUserComponentAsync<AdsComponent>("friend:1", cancel.Token);
-                    var crm = world.SceneComponents.AddGameObject("CRM friend:1").AddComponent<CRMComponent>();
-                    crm.FedId = "friend:1";
-                    Assert.False(pending.IsCompleted);
+                var cancelled = world.CRM.GetUserComponentAsync<AdsComponent>("friend:1", cancel.Token);
+                var crm = world.SceneComponents.AddGameObject("CRM friend:1").AddComponent<CRMComponent>();
+                crm.FedId = "friend:1";
+                Assert.False(pending.IsCompleted);
 
-                    world.Update();
-                    Assert.Same(crm, await pending);
-                    cancel.Cancel();
-                    await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cancelled);
-                }
-            }
-            finally
-            {
-                world.Dispose();
+                world.Update();
+                Assert.Same(crm, await pending);
+                cancel.Cancel();
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cancelled);
             }
         }
     }

@@ -58,7 +58,7 @@ namespace Game.Tests
         /// <summary>The character of a new player of that squad, standing at the position.</summary>
         protected CharacterComponent SpawnCharacter(string squad, Vector3 position)
         {
-            var other = world.Root.AddGameObject("Player" + squad + world.FrameCount);
+            var other = world.Root.AddGameObject("Player" + squad + world.TotalTime);
             other.AddComponent<PlayerComponent>();
             other.AddComponent<SquadMemberComponent>().SquadName = squad;
             other.AddComponent<CashComponent>();

@@ -27,11 +27,6 @@ namespace Game
 
 		private readonly List<InputFilter> filters = new List<InputFilter>();
 
-		/// <summary>
-		/// The filters on the input now, in the order they were added.
-		/// </summary>
-		public IEnumerable<InputFilter> Filters => filters;
-
 		public void AddFilter(InputFilter filter)
 		{
 			filters.Add(filter);

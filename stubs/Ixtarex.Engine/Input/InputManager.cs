@@ -81,14 +81,8 @@ namespace Ixtarex.Engine.Input
             GamepadEvents.Poll();
         }
 
-        /// <summary>The last wheel movement that an input sent.</summary>
-        public static int MouseWheelX { get; private set; }
-        public static int MouseWheelY { get; private set; }
-
         public static void MouseWheelEvent(int x, int y)
         {
-            MouseWheelX = x;
-            MouseWheelY = y;
             Log.Info("input: mouse wheel " + x + " " + y);
         }
     }

@@ -24,10 +24,5 @@ namespace Ixtarex.Engine
         {
             return min + (float)random.NextDouble() * (max - min);
         }
-
-        public int NextInt(int min, int max)
-        {
-            return random.Next(min, max);
-        }
     }
 }

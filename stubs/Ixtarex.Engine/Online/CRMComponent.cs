@@ -1,9 +1,13 @@
 // Stand-in for the CRM service's campaign component (not its source): the CRM decides when a
 // campaign's actions are due at a pointcut (a place in the game) and pushes them to the user's
-// entity; here a caller pushes them with TriggerPointcut. Closed popups are only logged.
+// entity with TriggerPointcut. The back end's campaigns are the data file data/CrmCampaigns.json
+// (id, pointcut, action type, popup id, priority); those of the "session_start" pointcut are
+// pushed once the user's entity has started. Closed popups are only logged.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace Ixtarex.Engine
 {
@@ -43,6 +47,14 @@ namespace Ixtarex.Engine
         }
 
         public event EventHandler<PointcutActionTriggeredArgs> PointcutActionTriggered;
+
+        /// <summary>The session starts: the campaigns due at its start are pushed.</summary>
+        public override void OnPostStart()
+        {
+            base.OnPostStart();
+            var due = JArray.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "CrmCampaigns.json"))).Where(x => (string)x["pointcut"] == "session_start");
+            TriggerPointcut("session_start", due.Select(x => new TriggeredAction { Action = new PointCutAction { Id = (string)x["id"], Type = (string)x["type"], PopupId = (string)x["popup_id"], Priority = (int)x["priority"] } }).ToArray());
+        }
 
         /// <summary>The CRM reached the pointcut at location with these actions due.</summary>
         public void TriggerPointcut(string location, params TriggeredAction[] actions)

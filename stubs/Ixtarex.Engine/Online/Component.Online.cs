@@ -38,6 +38,5 @@ namespace Ixtarex.Engine
         public void Warning(string message, object category = null) { Ixtarex.Log.Warning(message, category ?? owner.GetType().Name); }
         public void Error(string message, object category = null, object context = null, System.Exception exception = null) { Ixtarex.Log.Error(message, category ?? owner.GetType().Name, context, exception); }
         public void Error(System.Exception exception) { Ixtarex.Log.Error(exception.Message, owner.GetType().Name, null, exception); }
-        public void ErrorWhen(bool condition, string message) { if (condition) Error(message); }
     }
 }

@@ -26,8 +26,6 @@ namespace Ixtarex.Engine
         /// <summary>Degrees, clockwise.</summary>
         public float Rotation { get; set; }
 
-        public int CurrentFrame { get; private set; }
-
         /// <summary>The position in the movie's (stage) coordinates.</summary>
         public Vector2 WorldPosition { get { return parent != null ? parent.LocalToGlobal(Position) : Position; } }
 
@@ -85,7 +83,7 @@ namespace Ixtarex.Engine
 
         public void GotoAndStop(int frame)
         {
-            CurrentFrame = frame;
+            // No movie is loaded: there is no frame to show.
         }
 
         public void Dispose()
