@@ -13,6 +13,7 @@ namespace Game.Host
         public const string CharacterTemplate = "Templates/Characters/Character.tx";
         public const string SmgTemplate = "Templates/Weapons/SMG.tx";
         public const string RifleTemplate = "Templates/Weapons/Rifle.tx";
+        public const string RedDotTemplate = "Templates/Weapons/Attachments/RedDot.tx";
 
         public static void Register()
         {
@@ -20,6 +21,8 @@ namespace Game.Host
             GameObject.TemplateBuilders[CharacterTemplate] = BuildCharacter;
             GameObject.TemplateBuilders[SmgTemplate] = BuildWeapon;
             GameObject.TemplateBuilders[RifleTemplate] = BuildWeapon;
+            // An attachment is only drawn: a blank object.
+            GameObject.TemplateBuilders[RedDotTemplate] = go => { };
         }
 
         private static void Build(World world)
@@ -43,6 +46,14 @@ namespace Game.Host
             multiplayer.MyPlayer = player.AddComponent<PlayerComponent>();
             player.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
             player.AddComponent<CashComponent>();
+            // The team deathmatch level's own kill events and rewards; a mode's level, whose match
+            // is already there, adds its own.
+            if (world.LevelComponents.GetComponent<GameMatch>() == null)
+            {
+                player.AddComponent<PlayerMatchEventManager>();
+                player.AddComponent<PlayerMatchEventRewardManager>();
+                player.AddComponent<PlayerMatchStatsComponent>();
+            }
         }
 
         /// <summary>

@@ -135,9 +135,9 @@ namespace Game.Tests
             var mate = SpawnCharacter("TeamA", new Vector3(-5, 0, 0));
             Func<int> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().Count();
 
-            Character.WantToUseEquipment = true;
+            Call("key E down");
             Tick(3);
-            Character.WantToUseEquipment = false;
+            Call("key E up");
             Assert.True(hunter.IsInUse());
             Assert.Equal(1.25f, Character.LocoSpeedMultiplier.Value);
             Assert.Contains("info: sound: HunterActivation on Hunter", log);
@@ -168,7 +168,7 @@ namespace Game.Tests
         public void HackingEndsTheHuntAndTheHunterWaitsForItsCooldown()
         {
             var hunter = Equip<HunterEnhancementComponent>(Enhancements.Hunter);
-            Character.WantToUseEquipment = true;
+            Call("key E down");
             Tick(2);
             Assert.True(hunter.IsInUse());
 
@@ -193,9 +193,9 @@ namespace Game.Tests
             Assert.Same(Character, companion().EnhancedCharacter);
             var weapon = Character.CurrentWeapon;
 
-            Character.WantToUseEquipment = true;
+            Call("key E down");
             Tick(2);
-            Character.WantToUseEquipment = false;
+            Call("key E up");
             Assert.Same(bufferSwap.SpecialWeapon, Character.CurrentWeapon);
             Assert.Single(bufferSwap.SpecialWeapon.GameObject.Children, x => x.Name == "BufferSwapGun");
             Character.Health.ApplyDamage(Bullet(null, 20));
@@ -228,9 +228,9 @@ namespace Game.Tests
             tagged.CharacterTaggedEvent += x => events.Add("tagged " + x.GameObject.Name);
             tagged.CharacterUntaggedEvent += x => events.Add("untagged " + x.GameObject.Name);
 
-            Character.WantToUseEquipment = true;
+            Call("key E down");
             Tick(2);
-            Character.WantToUseEquipment = false;
+            Call("key E up");
             Assert.Equal(1, enemy.PulseDaggerTagCount);
             Assert.Equal(new[] { "tagged Character" }, events);
             Assert.Contains("info: vfx: Overlay on Body", log);
@@ -325,7 +325,7 @@ namespace Game.Tests
         public void TeslaTetherShotPlaysTheFirstOrThirdPersonSound()
         {
             var tether = Equip<TeslaTetherEnhancementComponent>(Enhancements.TeslaTether);
-            Character.WantToUseEquipment = true;
+            Call("key E down");
             Tick(1);
             Assert.Contains("info: sound: TeslaTetherShot1P on TeslaTether", log);
             Character.HasAI = true;

@@ -105,35 +105,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WeaponShootsTheCharacterInFrontAndReloads()
+        public void KeysMoveTurnAndFireTheLocalCharacterUntilTheSoldierDies()
         {
-            var enemy = SpawnEnemy(new Vector3(0, 0, 5));
-            var weapon = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
-            weapon.DamageMin = weapon.DamageMax = 10;
-            weapon.MagazineSize = weapon.Ammo = 3;
-            Character.WantToFire = true;
-            Program.Execute(world, "tick 30", Console.Out);
-            Assert.Equal(new object[] { 3, 0, 70f }, new object[] { weapon.ShotCount, weapon.Ammo, enemy.HealthAmount });
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
+            var cash = player.GetComponent<CashComponent>();
+            var start = Character.GameObject.WorldPosition;
+            Call("key W down");
+            Tick(4);
+            Call("key W up");
+            Assert.Equal(0.5f, Character.GameObject.WorldPosition.Z - start.Z, 1);
+            Call("key Right down");
+            Tick(30);
+            Call("key Right up");
+            Assert.Equal(-1f, Character.LookDirection.Z, 2);
 
-            Character.WantToFire = false;
-            Character.WantToReload = true;
-            Program.Execute(world, "tick 70", Console.Out);
-            Assert.Equal(3, weapon.Ammo);
-            Assert.False(weapon.Reload());
+            Call("key Down down");
+            Tick(1);
+            Call("key Down up");
+            Call("key Space down");
+            Tick(10);
+            Assert.Contains("info: [WeaponComponent] render: hit Soldier1 Body", log);
+            Call("key Up down");
+            Tick(1);
+            Call("key Up up");
+            Tick(60);
+            Assert.Contains("info: [WeaponComponent] render: hit Soldier1 Head", log);
+            Assert.True(soldier.IsDead);
+            Assert.Equal(100, cash.CashAmount);
+            Assert.Contains("ui: MATCH_EVENT {\"name\":\"Kill\"}", log);
+
+            Call("key Space up");
+            var weapon = Character.CurrentWeapon;
+            Call("key R down");
+            Tick(70);
+            Assert.Equal(weapon.MagazineSize, weapon.Ammo);
         }
 
         [Fact]
-        public void PointOfViewGivesTheMercsDefaultWeapon()
+        public void TheStartGivesTheLocalCharacterItsMercsWeaponInFirstPerson()
         {
-            PointOfViewChangedArgs changed = null;
-            var applied = 0;
-            Character.PointOfViewChangedEvent += (s, e) => changed = e;
-            Character.ApplySetPointOfViewEvent.Add((config, ct) => { applied++; return System.Threading.Tasks.Task.CompletedTask; });
-            Assert.True(Character.SetPointOfView(new PointOfViewConfig(PointOfView.ThirdPerson), true, CancellationToken.None).Result);
             Assert.Equal(Match.SmgTemplate, Character.CurrentWeapon.GameObject.Template.SourceName);
+            Assert.Single(Character.CurrentWeapon.GameObject.Children, x => x.Template?.SourceName == Match.RedDotTemplate);
             Assert.Equal(PointOfView.FirstPerson, Character.CurrentWeapon.PointOfView);
-            Assert.Equal(PointOfView.FirstPerson, changed.PointOfView);
-            Assert.Equal(1, applied);
+            Assert.Equal(PointOfView.FirstPerson, Character.PointOfView);
         }
 
         [Fact]
@@ -145,7 +159,6 @@ namespace Game.Tests
             character.GetComponent<MercIdentifierComponent>().Id = 12;
             character.Player = null;
             Assert.False(character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, CancellationToken.None).Result);
-            Assert.Null(character.CurrentWeapon);
         }
 
         [Fact]

@@ -80,6 +80,9 @@ namespace Game
                     var mercWpnCompo = World.GetMetaGame().GetComponent<MercWeaponComponent>();
                     
                     //attempt to equip a weapon
+                    mercWpnCompo.GetMercWeaponSpecs(mercProfile.EquippedWeapon, player.FedId);
+                    
+                    
                     var wpnSpecs = mercWpnCompo.GetMercWeaponsSpecs(mercProfile.Id, player);
 
                     // Unlocks and equips the first spec flagged "YES"; if none is flagged,

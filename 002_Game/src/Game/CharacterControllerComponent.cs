@@ -4,7 +4,8 @@ namespace Game
 {
 	/// <summary>
 	/// Moves a living character on the ground from its input: forward and strafe, at walk or
-	/// sprint speed times the character's speed multipliers.
+	/// sprint speed times the character's speed multipliers; turns it and raises its look at the
+	/// character's rotation velocities (degrees a second).
 	/// </summary>
 	[Component("Game Specific/Character/Character Controller")]
 	public partial class CharacterControllerComponent : Component
@@ -35,6 +36,10 @@ namespace Game
 			var speed = (character.WantToSprint && character.SprintEnabled ? character.SprintSpeed : character.WalkSpeed) * character.LocoSpeedMultiplier * character.RemoteSpeedMultiplier;
 			Velocity = move * speed;
 			GameObject.WorldPosition += Velocity * World.DeltaTime.Seconds;
+			if (character.HorizontalRotationVelocity != 0)
+				character.HorizontalRotation += Angle.FromDegrees(character.HorizontalRotationVelocity * World.DeltaTime.Seconds);
+			if (character.LookElevationVelocity != 0)
+				character.LookElevation += Angle.FromDegrees(character.LookElevationVelocity * World.DeltaTime.Seconds);
 		}
 	}
 }

@@ -19,7 +19,8 @@ namespace Game
 
 	/// <summary>
 	/// The local player's first-person view: it follows the local player's current character once
-	/// spawned, and tells when the followed character changes.
+	/// spawned, sets that character's first-person view (which gives it its merc's weapon), and
+	/// tells when the followed character changes.
 	/// </summary>
 	[KeepInHeadlessMode(false)]
 	[Component("Game Specific/Character/First Person/First Person Manager", false)]
@@ -48,6 +49,7 @@ namespace Game
 			if (character == CharacterFollowed || (character != null && !character.IsSpawned))
 				return;
 			CharacterFollowed = character;
+			character?.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), true, CancellationToken);
 			FirstPersonCharacterChangedEvent?.Invoke(this, new CameraFollowChangedEventArgs(character));
 		}
 	}

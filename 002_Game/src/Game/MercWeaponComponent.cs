@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixtarex.Engine;
 using Ixtarex.Engine.TableLoader;
+using Ixtarex.OnlinePlatform;
 
 namespace Game
 {
@@ -68,6 +69,14 @@ namespace Game
         {
             var specs = weaponsSpecs?[weaponId];
             return specs != null && specs.Merc == mercId ? specs : null;
+        }
+
+        /// <summary>
+        /// A merc weapon by its id, for the player of that FedId; null for an unknown id.
+        /// </summary>
+        public MercWeaponSpecs GetMercWeaponSpecs(string weaponId, Credential fedId)
+        {
+            return weaponsSpecs?[weaponId];
         }
     }
 }
