@@ -33,6 +33,7 @@ namespace Game.Host
             gameplay.CurrentMatchType = MatchType.TeamDeathMatch;
             gameplay.GameMode = GameMode.PVP;
             gameplay.CharacterTemplate = CharacterTemplate;
+            gameplay.StartingCash = 5;
             level.AddComponent<CharacterCacheComponent>();
             level.AddComponent<CashManagerComponent>();
             level.AddComponent<AnnouncerComponent>();

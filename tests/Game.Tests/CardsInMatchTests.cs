@@ -17,18 +17,36 @@ namespace Game.Tests
         private PlayerComponent player;
 
         /// <summary>
-        /// The match with the local player's profile holding the cards (the HUD sorts them by
-        /// cost) and the player holding cash.
+        /// The match, with the saved profile edited to hold those cards (the HUD sorts them by
+        /// cost) as a user edits data/Profiles.json; the player starts with the match's cash.
         /// </summary>
-        private void StartMatch(int cash, params string[] cardIds)
+        private void StartMatch(params string[] cardIds)
         {
-            world = Program.Start();
-            foreach (var id in cardIds)
-                world.GetProfileComponent().AddCard(new Card.ShortDef(id), 0);
+            var file = Path.Combine(AppContext.BaseDirectory, "data", "Profiles.json");
+            var saved = File.ReadAllText(file);
+            if (cardIds.Length > 0)
+                File.WriteAllText(file, "{\"local\":{\"Cards\":[" + string.Join(",", cardIds.Select(x => "{\"Id\":\"" + x + "\"}")) + "]}}");
+            try
+            {
+                world = Program.Start();
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
             world.LoadLevelFromFile(Match.Level, CancellationToken.None);
             Call("tick 2");
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
-            player.GetComponent<CashComponent>().CashAmount = cash;
+        }
+
+        /// <summary>
+        /// Typed lines that turn the local character to squad TeamB's first soldier and shoot it
+        /// dead; its kill cash comes.
+        /// </summary>
+        private void KillTheFirstSoldier()
+        {
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key Space down", "tick 40", "key Space up" })
+                Call(line);
         }
 
         private T Card<T>() where T : CardComponent
@@ -46,44 +64,47 @@ namespace Game.Tests
         [Fact]
         public void ACardIsPaidRunsForItsDurationThenCoolsDown()
         {
-            StartMatch(12, "5");
+            StartMatch("5");
             var card = Card<MissileStrikeCardComponent>();
 
             Call("call CardClick 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(7, Cash);
+            Assert.Equal(0, Cash);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"Executing\",\"cooldown\":null}", log);
 
             Call("tick 301");
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"CoolingDown\",\"cooldown\":15.0}", log);
             Call("call CardClick 0");
-            Assert.Equal(7, Cash);
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
 
+            // The cooldown ends with no cash left to pay it again.
             Call("tick 450");
-            Assert.Equal(CardComponent.ExecutionState.Available, card.State);
+            Assert.Equal(CardComponent.ExecutionState.NotReady, card.State);
         }
 
         [Fact]
         public void ACardShortOfCashWaitsUntilTheCashComes()
         {
-            StartMatch(3, "5");
-            var card = Card<MissileStrikeCardComponent>();
+            StartMatch();
+            var card = Card<BomberCardComponent>();
             Assert.Equal(CardComponent.ExecutionState.NotReady, card.State);
 
-            Call("call CardPress 0");
-            Call("call CardRelease 0");
+            Call("call CardPress 2");
+            Call("call CardRelease 2");
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Not enough money to use card.\"}", log);
-            Assert.Equal(3, Cash);
+            Assert.Equal(5, Cash);
 
-            world.LevelComponents.GetComponent<CashManagerComponent>().ProcessTransaction(this, new CashManagerEvent(player, 2, CashManagerEvent.CashChangeReason.Kill, null));
+            KillTheFirstSoldier();
+            Assert.Equal(105, Cash);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
+            Assert.Contains("ui: UPDATE_CARD {\"index\":2,\"state\":\"Available\",\"cooldown\":null}", log);
         }
 
         [Fact]
         public void ACardAtItsInstanceLimitOrBlockedByAnExclusiveCardIsRefused()
         {
-            StartMatch(20, "5", "6");
+            StartMatch("5", "6");
             var missile = Card<MissileStrikeCardComponent>();
             var turret = Card<TurretCardComponent>();
 
@@ -96,13 +117,13 @@ namespace Game.Tests
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"\"}", log);
             Assert.Equal(CardComponent.ExecutionState.Available, missile.State);
             Assert.Equal(CardComponent.ExecutionState.Available, turret.State);
-            Assert.Equal(20, Cash);
+            Assert.Equal(5, Cash);
         }
 
         [Fact]
         public void AirSupportHelicopterOrbitsTheChosenPointShootsEnemiesAndLeaves()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var hit = false;
             SpawnEnemy(new Vector3(3, 0, 0)).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
             var card = Card<AirSupportCardComponent>();
@@ -112,7 +133,7 @@ namespace Game.Tests
             Assert.Equal("result: true\n", Call("call IsAirSupportCoordinateValid 256 256").Replace("\r", ""));
             Call("call SetAirSupportCoordinate true 256 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(5, Cash);
+            Assert.Equal(0, Cash);
             var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
             Assert.Equal(new Vector3(-45, 20, 45), helicopter.WorldPosition);
             // The card's burst time reaches the gun.
@@ -132,7 +153,7 @@ namespace Game.Tests
         [Fact]
         public void DecliningTheAirSupportPointCancelsTheCardUnpaid()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var card = Card<AirSupportCardComponent>();
 
             Call("call CardClick 0");
@@ -140,14 +161,14 @@ namespace Game.Tests
 
             Assert.Contains("ui: REQUEST_CLOSE_AIR_SUPPORT_COORDINATE", log);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
-            Assert.Equal(10, Cash);
+            Assert.Equal(5, Cash);
             Assert.Contains("No native function 'SetAirSupportCoordinate'", Call("call SetAirSupportCoordinate true 0 0"));
         }
 
         [Fact]
         public void TheHelicopterComesFromTheNearestClearSpawnPointAndItsLossCoolsTheCardDown()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var card = Card<AirSupportCardComponent>();
             // A wall between the nearest spawn point and the point asked for.
             var wall = world.Root.AddGameObject("Wall");
@@ -171,7 +192,8 @@ namespace Game.Tests
         [Fact]
         public void ABomberRaidFliesThePathTheCacheTracksAndTheCardCoolsDownWhenItLeaves()
         {
-            StartMatch(10, "4");
+            StartMatch("4");
+            KillTheFirstSoldier();
             var card = Card<BomberCardComponent>();
             var cache = world.LevelComponents.GetComponent<BomberCacheComponent>();
 
@@ -182,7 +204,7 @@ namespace Game.Tests
             Assert.Equal("result: true", Call("call IsBomberRaidCoordinateValid 200 256 330 256").Trim());
             Call("call SetBomberRaidCoordinate true 200 256 330 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(4, Cash);
+            Assert.Equal(99, Cash);
 
             Call("tick 2");
             var bomber = cache.Bombers.Single().Bomber;
@@ -199,7 +221,8 @@ namespace Game.Tests
         [Fact]
         public void ABomberPathOutOfRangeIsRefusedUnpaid()
         {
-            StartMatch(10, "4");
+            StartMatch("4");
+            KillTheFirstSoldier();
             var card = Card<BomberCardComponent>();
 
             Call("call CardClick 0");
@@ -209,13 +232,13 @@ namespace Game.Tests
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Card is currently not available.\"}", log);
             Assert.Contains("ui: CLOSE_BOMBER_RAID_REQUEST", log);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
-            Assert.Equal(10, Cash);
+            Assert.Equal(105, Cash);
         }
 
         [Fact]
         public void TheGrenadeCardThrowsAFragGrenadeOnTheButtonsRelease()
         {
-            StartMatch(10, "1");
+            StartMatch("1");
             var card = Card<GrenadeCardComponent>();
             var character = player.CurrentCharacter;
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
@@ -241,7 +264,7 @@ namespace Game.Tests
         [Fact]
         public void TheRadarSweepShowsEachEnemyOnceASweepUntilTheCardEnds()
         {
-            StartMatch(10, "2");
+            StartMatch("2");
             var enemy = SpawnEnemy(new Vector3(20, 0, 0));
             Call("tick 1");
             log.Clear();
@@ -264,20 +287,20 @@ namespace Game.Tests
         [Fact]
         public void TurretSwitchMercAndDummyCardsRunAsCards()
         {
-            StartMatch(10, "6", "7", "8");
+            StartMatch("6", "7", "8");
 
             Call("call CardClick 0");
             Call("call CardClick 1");
             Call("call CardClick 2");
 
             Assert.All(player.CardContainer.AllComponents.OfType<CardComponent>(), x => Assert.Equal(CardComponent.ExecutionState.Executing, x.State));
-            Assert.Equal(5, Cash);
+            Assert.Equal(0, Cash);
         }
 
         [Fact]
         public void AdvancedRadarShowsEveryEnemyWithItsHeadingForItsDuration()
         {
-            StartMatch(0);
+            StartMatch();
             var enemy = SpawnEnemy(new Vector3(10, 0, 10));
             var radar = player.CurrentCharacter.GameObject.AddGameObjectFromFile(Cards.AdvancedRadar).GetComponent<AdvancedRadarEnhancementComponent>();
             Call("tick 1");
@@ -298,7 +321,7 @@ namespace Game.Tests
         [Fact]
         public void TheTurretCacheKeepsTurretsUntilDestroyedAndTheMinimapShowsAlliedOnes()
         {
-            StartMatch(0);
+            StartMatch();
             var turretObject = world.Root.AddGameObject("Turret");
             turretObject.WorldPosition = new Vector3(0, 0, 25);
             var turret = turretObject.AddComponent<TurretComponent>();
@@ -322,7 +345,7 @@ namespace Game.Tests
         [Fact]
         public void TheMinimapShowsAlliesAndEnemiesThatFire()
         {
-            StartMatch(0);
+            StartMatch();
             Assert.Contains(log, x => x.StartsWith("ui: INIT_MINIMAP {\"mapWidth\":512.0,\"mapHeight\":512.0,\"miniMapImageFile\":\"Levels/Match/Minimap.png\",\"enemyFadeTime\":1.0,\"enemyLifeTime\":1.0,"));
             var ally = SpawnEnemy(new Vector3(-10, 0, 0), "TeamA");
             var enemy = SpawnEnemy(new Vector3(10, 0, 0));
@@ -346,7 +369,7 @@ namespace Game.Tests
         [Fact]
         public void TheHelicoptersPenaltyAreaLowersEnemySpawnPointsUnderItWhileItFlies()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var spawning = world.LevelComponents.GetComponent<TeamDeathMatchSpawningComponent>();
             var under = world.Root.GetChildByName("HelicopterSpawnPoint1").GetComponent<SpawnPointComponent>();
 

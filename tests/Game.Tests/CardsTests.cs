@@ -28,11 +28,12 @@ namespace Game.Tests
             profile.AddCard(new Card.ShortDef("3"), 4);
 
             var inventory = JObject.Parse(Call("call GetCardsInventory").Substring("result: ".Length))["inventory"];
-            Assert.Equal(new[] { "3", "1", "2", "4", "5", "6", "7", "8" }, inventory.Select(x => (string)x["id"]));
-            Assert.Equal(new[] { true, false, false, false, false, false, false, false }, inventory.Select(x => (bool)x["found"]));
-            Assert.Equal(1, (int)inventory[0]["index"]);
-            Assert.Equal(4, (int)inventory[0]["xp"]["xpInLevel"]);
-            Assert.True((bool)inventory[0]["upgradeAvailable"]);
+            // The saved profile's grenade, air support and bomber come first.
+            Assert.Equal(new[] { "1", "3", "4", "2", "5", "6", "7", "8" }, inventory.Select(x => (string)x["id"]));
+            Assert.Equal(new[] { true, true, true, false, false, false, false, false }, inventory.Select(x => (bool)x["found"]));
+            Assert.Equal(1, (int)inventory[1]["index"]);
+            Assert.Equal(4, (int)inventory[1]["xp"]["xpInLevel"]);
+            Assert.True((bool)inventory[1]["upgradeAvailable"]);
 
             var details = JObject.Parse(Call("call GetCardDetails 1").Substring("result: ".Length));
             // Radius is the same at every level, so only Damage is shown.

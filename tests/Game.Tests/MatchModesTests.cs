@@ -107,7 +107,8 @@ namespace Game.Tests
             var cash = player.GetComponent<CashComponent>();
             Character.GameObject.WorldPosition = Zone("A").GameObject.WorldPosition;
             Tick(160);
-            Assert.Equal(3, cash.CashAmount);
+            // The match's starting 5 and the capture's 3.
+            Assert.Equal(8, cash.CashAmount);
             Assert.Equal(1, stats.NbCaptures);
             Assert.IsType<ElixirGainedByCaptureEventArgs>(elixir.Single());
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"Capture\",\"elixir\":3.0,\"score\":200}", log);

@@ -124,19 +124,21 @@ namespace Game.Tests
             Call("key Down up");
             Call("key Space down");
             Tick(10);
-            Assert.Contains("info: [WeaponComponent] render: hit Soldier1 Body", log);
+            Assert.Contains("info: [HealthComponent] render: hit Soldier1 Body 10", log);
             Call("key Up down");
             Tick(1);
             Call("key Up up");
             Tick(60);
-            Assert.Contains("info: [WeaponComponent] render: hit Soldier1 Head", log);
+            Assert.Contains("info: [HealthComponent] render: hit Soldier1 Head 10", log);
             Assert.True(soldier.IsDead);
-            Assert.Equal(100, cash.CashAmount);
+            Assert.Equal(105, cash.CashAmount);
             Assert.Contains("ui: MATCH_EVENT {\"name\":\"Kill\"}", log);
 
             Call("key Space up");
             var weapon = Character.CurrentWeapon;
             Call("key R down");
+            Tick(1);
+            Call("key R up");
             Tick(70);
             Assert.Equal(weapon.MagazineSize, weapon.Ammo);
         }
@@ -178,20 +180,22 @@ namespace Game.Tests
         {
             var cashManager = world.LevelComponents.GetComponent<CashManagerComponent>();
             var cash = player.GetComponent<CashComponent>();
+            // The match's starting cash.
+            Assert.Equal(5, cash.CashAmount);
             Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, 40, CashManagerEvent.CashChangeReason.Capture, null)));
             Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -50, CashManagerEvent.CashChangeReason.CardUsed, null)));
             Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -30, CashManagerEvent.CashChangeReason.CardUsed, null)));
             Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(null, 10, CashManagerEvent.CashChangeReason.Kill, null)));
-            Assert.Equal(new[] { 10, 40 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+            Assert.Equal(new[] { 15, 45 }, new[] { cash.CashAmount, cash.TotalCashObtained });
 
             var enemy = SpawnEnemy(new Vector3(3, 0, 0));
             enemy.Health.ApplyDamage(Bullet(player, 200));
-            Assert.Equal(110, cash.CashAmount);
+            Assert.Equal(115, cash.CashAmount);
             Character.Health.ApplyDamage(Bullet(null, 200));
-            Assert.Equal(110, cash.CashAmount);
+            Assert.Equal(115, cash.CashAmount);
 
             cashManager.ResetPlayerCash();
-            Assert.Equal(new[] { 0, 140 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+            Assert.Equal(new[] { 0, 145 }, new[] { cash.CashAmount, cash.TotalCashObtained });
         }
 
         [Fact]

@@ -110,6 +110,7 @@ namespace Game.Tests
         [Fact]
         public void OneTimeRewardsAreForDevelopersOnAVipLevelWithRewards()
         {
+            var cards = profile.Cards.Count;
             profile.VipPoints = 300;
             Program.Execute(world, "call GetOneTimeRewards cb", new StringWriter());
             profile.IsValidDeveloper = true;
@@ -117,7 +118,7 @@ namespace Game.Tests
             Program.Execute(world, "call GetOneTimeRewards cb", new StringWriter());
 
             Assert.Equal(new[] { "ui: cb {\"Param1\":1,\"Param2\":[]}", "ui: cb {\"Param1\":0}" }, log.Where(x => x.StartsWith("ui: cb")));
-            Assert.Empty(profile.Cards);
+            Assert.Equal(cards, profile.Cards.Count);
         }
     }
 }

@@ -144,6 +144,7 @@ namespace Game
 		private Task changeVisibilityTask;
 		public event Action SwapWeaponEnded;
 		private WeaponComponent currentWeapon;
+		private WeaponComponent previousWeapon;
 		private FriendlyFireDamageOverride friendlyFireDamageOverride;
 		private Component visibilityComponent;
 		private bool showVisibility;
@@ -613,15 +614,16 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Removes the current weapon; with selectNext another weapon the character holds becomes
-		/// current.
+		/// Removes the current weapon; with selectNext the weapon held before it becomes current
+		/// again, else another weapon the character holds.
 		/// </summary>
 		public void RemoveCurrentWeapon(bool selectNext)
 		{
+			var previous = previousWeapon;
 			RemoveWeapon(currentWeapon);
 			if (selectNext)
 			{
-				_swapToWeapon = GameObject.AllComponents.OfType<WeaponComponent>().FirstOrDefault(x => !x.GameObject.IsDestroyed);
+				_swapToWeapon = previous != null && !previous.GameObject.IsDestroyed ? previous : GameObject.AllComponents.OfType<WeaponComponent>().FirstOrDefault(x => !x.GameObject.IsDestroyed);
 				if (_swapToWeapon != null)
 					EndSwap();
 			}
@@ -629,6 +631,7 @@ namespace Game
 
 		private void EndSwap()
 		{
+			previousWeapon = currentWeapon;
 			currentWeapon = _swapToWeapon;
 			CurrentShootingComponent = currentWeapon;
 			_swapToWeapon = null;

@@ -22,8 +22,8 @@ namespace Game
 
 	/// <summary>
 	/// The level's match rules: which match is played, and, on the master, each player's
-	/// character made from CharacterTemplate at a starting spawn point, and brought back there
-	/// after its respawn delay while it may respawn.
+	/// character made from CharacterTemplate at a starting spawn point with the starting cash, and
+	/// brought back there after its respawn delay while it may respawn.
 	/// </summary>
 	[Component("Game Specific/Gameplay/Gameplay")]
 	public partial class GameplayComponent : Component
@@ -35,6 +35,11 @@ namespace Game
 		/// The template of the players' characters.
 		/// </summary>
 		public string CharacterTemplate { get; set; }
+
+		/// <summary>
+		/// The cash a player starts the match with, credited when its first character is made.
+		/// </summary>
+		public int StartingCash { get; set; }
 
 		public override void OnUpdate()
 		{
@@ -61,6 +66,7 @@ namespace Game
 				return;
 			character.HorizontalRotation = Facing(spawnPoint);
 			character.Player = player;
+			World.LevelComponents.GetComponent<CashManagerComponent>()?.ProcessTransaction(this, new CashManagerEvent(player, StartingCash, CashManagerEvent.CashChangeReason.Initialize, null));
 		}
 
 		/// <summary>

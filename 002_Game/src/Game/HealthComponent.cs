@@ -102,7 +102,7 @@ namespace Game
 
 		/// <summary>
 		/// Only the master applies damage, and only to a living health. Each override sees the
-		/// damage the previous one returned.
+		/// damage the previous one returned; the hit that lands is drawn.
 		/// </summary>
 		public void ApplyDamage(Damage damage)
 		{
@@ -113,6 +113,7 @@ namespace Game
 			if (Character != null && Character.IsInvincible)
 				return;
 			damage.VictimPositionOnServer = GameObject.WorldPosition;
+			Log.Info("render: hit " + GameObject.Name + " " + damage.BodyPart + " " + damage.Amount);
 			var newAmount = Amount - damage.Amount;
 			if (newAmount > Min)
 			{

@@ -177,7 +177,7 @@ namespace Game
 
 		/// <summary>
 		/// One shot along the aim: the first collider hit within Range takes the damage when it
-		/// belongs to a health; the hit is drawn where it lands.
+		/// belongs to a health.
 		/// </summary>
 		private void Shoot()
 		{
@@ -204,7 +204,6 @@ namespace Game
 				return;
 			var amount = (DamageMin + (DamageMax - DamageMin) * GameRandom.NonDeterministic.NextFloatInRange(0f, 1f)) * DamageMultiplier;
 			var bodyPart = hit.Position.Y >= target.GameObject.WorldPosition.Y + CharacterComponent.CharacterHeight() - 0.2f ? BodyPart.Head : BodyPart.Body;
-			Log.Info("render: hit " + target.GameObject.Name + " " + bodyPart);
 			target.ApplyDamage(new Damage(Owner, DamageSource, amount, DamageType, hit.Position, cone.Direction, bodyPart, ShotCount));
 		}
 
