@@ -4,8 +4,8 @@ namespace Game.Host
 {
     /// <summary>
     /// The match level and the templates a match makes, built in code as the engine would build
-    /// them from their files: the level's components, its starting spawn points, the local player,
-    /// and the character and weapon templates.
+    /// them from their files: the level's components, each squad's starting spawn points, the
+    /// local player, and the character and weapon templates.
     /// </summary>
     public static class Match
     {
@@ -40,8 +40,10 @@ namespace Game.Host
             level.AddComponent<WeaponCollisionsProtectionCache>();
             level.AddComponent<GameInputManagerComponent>();
 
-            world.Root.AddGameObject("SpawnPoint1").AddComponent<StartingSpawnPointComponent>();
-            world.Root.AddGameObject("SpawnPoint2").AddComponent<StartingSpawnPointComponent>().GameObject.WorldPosition = new Vector3(6, 0, 0);
+            AddSpawnPoint(world, "SpawnPoint1", "TeamA", Vector3.Zero);
+            AddSpawnPoint(world, "SpawnPoint2", "TeamA", new Vector3(6, 0, 0));
+            AddSpawnPoint(world, "SpawnPointB1", "TeamB", new Vector3(-5, 0, -12));
+            AddSpawnPoint(world, "SpawnPointB2", "TeamB", new Vector3(8, 0, -12));
 
             var player = world.Root.AddGameObject("LocalPlayer");
             multiplayer.MyPlayer = player.AddComponent<PlayerComponent>();
@@ -55,6 +57,18 @@ namespace Game.Host
                 player.AddComponent<PlayerMatchEventRewardManager>();
                 player.AddComponent<PlayerMatchStatsComponent>();
             }
+        }
+
+        /// <summary>
+        /// A starting spawn point of the squad, facing the level's front (squad TeamA's back, squad
+        /// TeamB's way to TeamA).
+        /// </summary>
+        private static void AddSpawnPoint(World world, string name, string squad, Vector3 position)
+        {
+            var spawnPoint = world.Root.AddGameObject(name);
+            spawnPoint.WorldPosition = position;
+            spawnPoint.AddComponent<StartingSpawnPointComponent>();
+            spawnPoint.AddComponent<SquadMemberComponent>().SquadName = squad;
         }
 
         /// <summary>

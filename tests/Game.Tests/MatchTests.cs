@@ -144,6 +144,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDeadSoldierRespawnsAtASpawnPointOfItsSquadAwayFromTheHelicopter()
+        {
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
+            Func<string, Vector3> spawnPoint = name => world.Root.GetChildByName(name).WorldPosition;
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key Space down", "tick 40", "key Space up", "tick 90" })
+                Call(line);
+            Assert.False(soldier.IsDead);
+            Assert.Equal(spawnPoint("SpawnPointB1"), soldier.GameObject.WorldPosition);
+
+            // The air support's helicopter hovers over B1, which weighs less for squad TeamB.
+            Call("call CardClick 1");
+            Call("call SetAirSupportCoordinate true 484 287");
+            Tick(420);
+            foreach (var line in new[] { "key Right down", "tick 4", "key Right up", "key Space down", "tick 40", "key Space up", "tick 90" })
+                Call(line);
+            Assert.Equal(spawnPoint("SpawnPointB2"), soldier.GameObject.WorldPosition);
+            Assert.Equal(100, soldier.HealthAmount);
+        }
+
+        [Fact]
         public void TheStartGivesTheLocalCharacterItsMercsWeaponInFirstPerson()
         {
             Assert.Equal(Match.SmgTemplate, Character.CurrentWeapon.GameObject.Template.SourceName);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Ixtarex.Engine;
 
@@ -22,8 +23,8 @@ namespace Game
 
 	/// <summary>
 	/// The level's match rules: which match is played, and, on the master, each player's
-	/// character made from CharacterTemplate at a starting spawn point with the starting cash, and
-	/// brought back there after its respawn delay while it may respawn.
+	/// character made from CharacterTemplate at a starting spawn point of its squad with the
+	/// starting cash, and brought back at one after its respawn delay while it may respawn.
 	/// </summary>
 	[Component("Game Specific/Gameplay/Gameplay")]
 	public partial class GameplayComponent : Component
@@ -50,7 +51,7 @@ namespace Game
 				SpawnCharacter(player);
 			foreach (var character in World.EnumerateActiveComponents<CharacterComponent>().Where(x => x.IsDead && x.CanRespawn && x.RespawnCount != 0 && World.TotalTime >= x.readyToSpawnTime))
 			{
-				var spawnPoint = FindSpawnPoint();
+				var spawnPoint = FindSpawnPoint(character.SquadName);
 				if (spawnPoint != null)
 					character.Respawn(spawnPoint.GameObject.WorldPosition, Facing(spawnPoint));
 			}
@@ -58,7 +59,7 @@ namespace Game
 
 		private void SpawnCharacter(PlayerComponent player)
 		{
-			var spawnPoint = FindSpawnPoint();
+			var spawnPoint = FindSpawnPoint(player.SquadMember?.SquadName);
 			if (spawnPoint == null || string.IsNullOrEmpty(CharacterTemplate))
 				return;
 			var character = World.Root.AddGameObjectFromFile(CharacterTemplate, null, spawnPoint.GameObject.WorldPosition).GetComponent<CharacterComponent>();
@@ -70,13 +71,17 @@ namespace Game
 		}
 
 		/// <summary>
-		/// The first starting spawn point with no living character on it, else the first one.
+		/// Of the starting spawn points of the squad (those in no squad are anybody's), the ones
+		/// that the team deathmatch spawning weighs best for the squad; of those the first with no
+		/// living character on it, else the first one.
 		/// </summary>
-		private StartingSpawnPointComponent FindSpawnPoint()
+		private StartingSpawnPointComponent FindSpawnPoint(string squadName)
 		{
-			var spawnPoints = World.EnumerateActiveComponents<StartingSpawnPointComponent>().ToList();
+			var spawning = World.LevelComponents.GetComponent<TeamDeathMatchSpawningComponent>();
+			var spawnPoints = World.EnumerateActiveComponents<StartingSpawnPointComponent>().Where(p => (p.GetComponent<SquadMemberComponent>()?.SquadName ?? squadName) == squadName).ToList();
 			var living = World.EnumerateActiveComponents<CharacterComponent>().Where(x => !x.IsDead).ToList();
-			return spawnPoints.FirstOrDefault(p => living.All(c => c.GameObject.WorldPosition.DistanceSq(p.GameObject.WorldPosition) > 1f)) ?? spawnPoints.FirstOrDefault();
+			Func<StartingSpawnPointComponent, bool> taken = p => living.Any(c => c.GameObject.WorldPosition.DistanceSq(p.GameObject.WorldPosition) <= 1f);
+			return spawnPoints.OrderByDescending(p => spawning?.GetSpawnPointWeight(p, squadName) ?? 0f).ThenBy(taken).FirstOrDefault();
 		}
 
 		private static Angle Facing(StartingSpawnPointComponent spawnPoint)
