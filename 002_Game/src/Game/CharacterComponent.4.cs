@@ -549,7 +549,7 @@ namespace Game
 
 		/// <summary>
 		/// Brings a dead (or pooled) character back at the position, facing the rotation, with
-		/// full health; one respawn fewer is left.
+		/// full health, drawn there; one respawn fewer is left.
 		/// </summary>
 		public void Respawn(Vector3 position, Angle horizontalRotation)
 		{
@@ -560,6 +560,7 @@ namespace Game
 			LookElevation = Angle.Zero;
 			if (health != null)
 				health.Amount = health.Max;
+			Log.Info("render: " + GameObject.Name + " respawns at " + position);
 			Respawned?.Invoke(this, EventArgs.Empty);
 			GameObject.RaiseEvent(CharacterSpawnedEvent, new CharacterSpawnedEventArgs(this));
 		}
