@@ -240,25 +240,34 @@ namespace Game.Tests
             Assert.Equal(12, size);
         }
 
-        private class RifleOnly : WeaponCollisionsProtectionComponent
+        private class SmgPassesThrough : WeaponCollisionsProtectionComponent
         {
-            public override bool CanCollideWith(WeaponComponent weapon) => weapon.GameObject.Template?.SourceName == Match.RifleTemplate;
+            public override bool CanCollideWith(WeaponComponent weapon) => weapon.GameObject.Template?.SourceName != Match.SmgTemplate;
         }
 
         [Fact]
-        public void WeaponCollisionsProtectionFiltersColliders()
+        public void ShotsPassThroughWhatAProtectionKeepsFromTheWeapon()
         {
-            var cache = world.LevelComponents.GetComponent<WeaponCollisionsProtectionCache>();
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
             var wall = world.Root.AddGameObject("Wall");
-            var wallCollider = wall.AddGameObject("Brick").AddComponent<PhysicsObjectComponent>();
-            var open = world.Root.AddGameObject("Open").AddComponent<PhysicsObjectComponent>();
-            var protection = wall.AddComponent(new RifleOnly());
-            world.Update();
-            var smg = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, false);
-            var rifle = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.RifleTemplate }, false);
-            Assert.Equal(new[] { false, true, true }, new[] { cache.CanCollideWith(wallCollider, smg), cache.CanCollideWith(wallCollider, rifle), cache.CanCollideWith(open, smg) });
+            wall.WorldPosition = new Vector3(0, 1.5f, -3);
+            wall.AddGameObject("Brick").AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(2, 1.5f, 0.25f);
+            Func<float> shoot = () =>
+            {
+                foreach (var line in new[] { "key Space down", "tick 5", "key Space up", "tick 1" })
+                    Call(line);
+                return soldier.HealthAmount;
+            };
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up" })
+                Call(line);
+
+            Assert.Equal(100f, shoot());
+            var protection = wall.AddComponent(new SmgPassesThrough());
+            Tick(1);
+            Assert.True(shoot() < 100f);
             wall.RemoveComponent(protection);
-            Assert.True(cache.CanCollideWith(wallCollider, smg));
+            var health = soldier.HealthAmount;
+            Assert.Equal(health, shoot());
         }
 
         [Fact]

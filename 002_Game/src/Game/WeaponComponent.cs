@@ -176,8 +176,8 @@ namespace Game
 		}
 
 		/// <summary>
-		/// One shot along the aim: the first collider hit within Range takes the damage when it
-		/// belongs to a health.
+		/// One shot along the aim: the first collider within Range that the level's weapon
+		/// collision protections let this weapon hit takes the damage when it belongs to a health.
 		/// </summary>
 		private void Shoot()
 		{
@@ -198,7 +198,8 @@ namespace Game
 			var cone = WeaponAim != null
 				? WeaponAim.GetAimCone()
 				: holder != null ? new AimCone(holder.EyesPosition + holder.LookDirection * 0.5f, holder.LookDirection, Angle.Zero) : new AimCone(Firepoint.WorldPosition, Firepoint.Front, Angle.Zero);
-			var hit = World.CollideClosestWithLine(new Line3(cone.Origin, cone.Origin + cone.Direction * Range), CollisionMask.All);
+			var protections = World.LevelComponents.GetComponent<WeaponCollisionsProtectionCache>();
+			var hit = World.CollideClosestWithLine(new Line3(cone.Origin, cone.Origin + cone.Direction * Range), CollisionMask.All, x => protections == null || protections.CanCollideWith(x, this));
 			var target = hit.Collided ? hit.Collider.GameObject.ParentsAndSelf.Select(x => x.GetComponent<HealthComponent>()).FirstOrDefault(x => x != null) : null;
 			if (target == null)
 				return;

@@ -83,11 +83,14 @@ namespace Ixtarex.Engine
             return CollideClosestWithLine(line, mask).Collided;
         }
 
-        /// <summary>The first active collider of the mask's layers that the segment enters.</summary>
-        public CollisionResult CollideClosestWithLine(Line3 line, CollisionMask mask)
+        /// <summary>
+        /// The first active collider of the mask's layers that the segment enters; with a filter,
+        /// only the colliders it accepts.
+        /// </summary>
+        public CollisionResult CollideClosestWithLine(Line3 line, CollisionMask mask, Func<ICollider, bool> filter = null)
         {
             var result = new CollisionResult();
-            foreach (var collider in EnumerateActiveComponents<PhysicsObjectComponent>().Where(x => (x.Mask & mask) != 0))
+            foreach (var collider in EnumerateActiveComponents<PhysicsObjectComponent>().Where(x => (x.Mask & mask) != 0 && (filter == null || filter(x))))
             {
                 var distance = collider.Intersect(line);
                 if (distance.HasValue && (!result.Collided || distance.Value < result.Distance))
