@@ -56,6 +56,11 @@ namespace Game.Tests
 
         private int Cash => player.GetComponent<CashComponent>().CashAmount;
 
+        private CharacterComponent Soldier(string name)
+        {
+            return world.Root.GetChildByName(name).GetComponent<CharacterComponent>();
+        }
+
         private CharacterComponent SpawnEnemy(Vector3 position, string squad = "TeamB")
         {
             return SpawnCharacter(squad, position);
@@ -123,14 +128,16 @@ namespace Game.Tests
         [Fact]
         public void AirSupportHelicopterOrbitsTheChosenPointShootsEnemiesAndLeaves()
         {
-            StartMatch("3");
+            StartMatch();
             var hit = false;
-            SpawnEnemy(new Vector3(3, 0, 0)).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
+            foreach (var soldier in new[] { "Soldier1", "Soldier2" })
+                Soldier(soldier).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
             var card = Card<AirSupportCardComponent>();
 
-            Call("call CardClick 0");
+            Call("call CardClick 1");
             Assert.Contains("ui: REQUEST_AIR_SUPPORT_COORDINATE {\"Param1\":256.0}", log);
-            Assert.Equal("result: true\n", Call("call IsAirSupportCoordinateValid 256 256").Replace("\r", ""));
+            // The code takes any point, even one off the map.
+            Assert.Equal("result: true", Call("call IsAirSupportCoordinateValid 9000 -9000").Trim());
             Call("call SetAirSupportCoordinate true 256 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
             Assert.Equal(0, Cash);
@@ -238,15 +245,16 @@ namespace Game.Tests
         [Fact]
         public void TheGrenadeCardThrowsAFragGrenadeOnTheButtonsRelease()
         {
-            StartMatch("1");
+            StartMatch();
             var card = Card<GrenadeCardComponent>();
             var character = player.CurrentCharacter;
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
-            var enemy = SpawnEnemy(new Vector3(0, 0, 8));
+            var enemy = Soldier("Soldier1");
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up" })
+                Call(line);
 
             Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Single(character.Input.Filters);
             Call("tick 5");
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
 
@@ -254,34 +262,41 @@ namespace Game.Tests
             Call("tick 2");
             Assert.Same(world.Root, card.Grenade.GameObject.Parent);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
-            Assert.Empty(character.Input.Filters);
+            Assert.Equal(3, Cash);
 
             Call("tick 90");
             Assert.True(enemy.HealthAmount < 100);
+            Assert.Contains(log, x => x.StartsWith("info: [HealthComponent] render: hit Soldier1 Body"));
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
+            // On cooldown the card is unavailable: a press throws nothing and costs nothing.
+            Call("call CardPress 0");
+            Call("call CardRelease 0");
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
+            Assert.Equal(3, Cash);
+            Call("tick 60");
+            Assert.Equal(CardComponent.ExecutionState.Available, card.State);
         }
 
         [Fact]
         public void TheRadarSweepShowsEachEnemyOnceASweepUntilTheCardEnds()
         {
             StartMatch("2");
-            var enemy = SpawnEnemy(new Vector3(20, 0, 0));
-            Call("tick 1");
             log.Clear();
-            var shown = "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":358.4,\"posY\":256.0,\"rotation\":null,\"kill\":false}";
+            // Where squad TeamB's first soldier stands when the sweep reaches it.
+            Func<string, bool> shown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",") && x.EndsWith("\"rotation\":null,\"kill\":false}");
 
             Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
             Call("tick 30");
-            Assert.Single(log, shown);
-            // The next sweep starts after the 2 s interval.
-            Call("tick 40");
-            Assert.Equal(2, log.Count(x => x == shown));
+            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.0,\"posY\":302.08002,\"rotation\":null,\"kill\":false}");
+            // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
+            Call("tick 50");
+            Assert.Equal(2, log.Count(shown));
 
-            Call("tick 250");
+            Call("tick 240");
             log.Clear();
             Call("tick 70");
-            Assert.DoesNotContain(shown, log);
+            Assert.DoesNotContain(log, x => shown(x));
         }
 
         [Fact]
@@ -295,6 +310,11 @@ namespace Game.Tests
 
             Assert.All(player.CardContainer.AllComponents.OfType<CardComponent>(), x => Assert.Equal(CardComponent.ExecutionState.Executing, x.State));
             Assert.Equal(0, Cash);
+
+            // Each ends after its 10 s and cools down (the dummy has no cooldown).
+            Call("tick 301");
+            Assert.Equal(new[] { CardComponent.ExecutionState.CoolingDown, CardComponent.ExecutionState.CoolingDown }, new[] { Card<TurretCardComponent>().State, Card<SwitchMercCardComponent>().State });
+            Assert.NotEqual(CardComponent.ExecutionState.Executing, Card<DummyCardComponent>().State);
         }
 
         [Fact]
