@@ -255,7 +255,12 @@ namespace Game.Tests
 
             Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
+            // While the grenade is in hand the gun does not fire.
+            var shots = character.CurrentWeapon.ShotCount;
+            Call("key Space down");
             Call("tick 5");
+            Call("key Space up");
+            Assert.Equal(shots, character.CurrentWeapon.ShotCount);
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
 
             Call("call CardRelease 0");

@@ -110,9 +110,10 @@ namespace Game.Tests
             var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
             var cash = player.GetComponent<CashComponent>();
             var start = Character.GameObject.WorldPosition;
-            Call("key W down");
+            // The gamepad's buttons stand beside the keys.
+            Call("key DPadUp down");
             Tick(4);
-            Call("key W up");
+            Call("key DPadUp up");
             Assert.Equal(0.5f, Character.GameObject.WorldPosition.Z - start.Z, 1);
             Call("key Right down");
             Tick(30);

@@ -49,11 +49,6 @@ namespace Game
 
 		private readonly List<InputFilter> filters = new List<InputFilter>();
 
-		/// <summary>
-		/// The filters on the input now, in the order they were added.
-		/// </summary>
-		public IEnumerable<InputFilter> Filters => filters;
-
 		protected override void OnCreate()
 		{
 			base.OnCreate();
@@ -72,10 +67,12 @@ namespace Game
 			Writer.Strafe = axis(StrafeRight, StrafeLeft);
 			character.HorizontalRotationVelocity = axis(TurnRight, TurnLeft) * character.CurrentRotationSpeed;
 			character.LookElevationVelocity = axis(LookUp, LookDown) * character.CurrentRotationSpeed;
-			character.WantToFire = held(Fire);
-			character.WantToReload = held(Reload);
-			character.WantToSprint = held(Sprint);
-			character.WantToUseEquipment = held(UseEquipment);
+			// A filter lets only its group through (look and walk).
+			var unfiltered = filters.Count == 0;
+			character.WantToFire = unfiltered && held(Fire);
+			character.WantToReload = unfiltered && held(Reload);
+			character.WantToSprint = unfiltered && held(Sprint);
+			character.WantToUseEquipment = unfiltered && held(UseEquipment);
 		}
 
 		public void AddFilter(InputFilter filter)
