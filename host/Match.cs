@@ -4,8 +4,8 @@ namespace Game.Host
 {
     /// <summary>
     /// The match level and the templates a match makes, built in code as the engine would build
-    /// them from their files: the level's components, its starting spawn points, the local player,
-    /// and the character and weapon templates.
+    /// them from their files: the level's components, each squad's starting spawn points, the
+    /// local player, and the character and weapon templates.
     /// </summary>
     public static class Match
     {
@@ -13,6 +13,7 @@ namespace Game.Host
         public const string CharacterTemplate = "Templates/Characters/Character.tx";
         public const string SmgTemplate = "Templates/Weapons/SMG.tx";
         public const string RifleTemplate = "Templates/Weapons/Rifle.tx";
+        public const string RedDotTemplate = "Templates/Weapons/Attachments/RedDot.tx";
 
         public static void Register()
         {
@@ -20,6 +21,8 @@ namespace Game.Host
             GameObject.TemplateBuilders[CharacterTemplate] = BuildCharacter;
             GameObject.TemplateBuilders[SmgTemplate] = BuildWeapon;
             GameObject.TemplateBuilders[RifleTemplate] = BuildWeapon;
+            // An attachment is only drawn: a blank object.
+            GameObject.TemplateBuilders[RedDotTemplate] = go => { };
         }
 
         private static void Build(World world)
@@ -30,19 +33,42 @@ namespace Game.Host
             gameplay.CurrentMatchType = MatchType.TeamDeathMatch;
             gameplay.GameMode = GameMode.PVP;
             gameplay.CharacterTemplate = CharacterTemplate;
+            gameplay.StartingCash = 5;
             level.AddComponent<CharacterCacheComponent>();
             level.AddComponent<CashManagerComponent>();
             level.AddComponent<AnnouncerComponent>();
             level.AddComponent<WeaponCollisionsProtectionCache>();
             level.AddComponent<GameInputManagerComponent>();
 
-            world.Root.AddGameObject("SpawnPoint1").AddComponent<StartingSpawnPointComponent>();
-            world.Root.AddGameObject("SpawnPoint2").AddComponent<StartingSpawnPointComponent>().GameObject.WorldPosition = new Vector3(6, 0, 0);
+            AddSpawnPoint(world, "SpawnPoint1", "TeamA", Vector3.Zero);
+            AddSpawnPoint(world, "SpawnPoint2", "TeamA", new Vector3(6, 0, 0));
+            AddSpawnPoint(world, "SpawnPointB1", "TeamB", new Vector3(-5, 0, -12));
+            AddSpawnPoint(world, "SpawnPointB2", "TeamB", new Vector3(8, 0, -12));
 
             var player = world.Root.AddGameObject("LocalPlayer");
             multiplayer.MyPlayer = player.AddComponent<PlayerComponent>();
             player.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
             player.AddComponent<CashComponent>();
+            // The team deathmatch level's own kill events and rewards; a mode's level, whose match
+            // is already there, adds its own.
+            if (world.LevelComponents.GetComponent<GameMatch>() == null)
+            {
+                player.AddComponent<PlayerMatchEventManager>();
+                player.AddComponent<PlayerMatchEventRewardManager>();
+                player.AddComponent<PlayerMatchStatsComponent>();
+            }
+        }
+
+        /// <summary>
+        /// A starting spawn point of the squad, facing the level's front (squad TeamA's back, squad
+        /// TeamB's way to TeamA).
+        /// </summary>
+        private static void AddSpawnPoint(World world, string name, string squad, Vector3 position)
+        {
+            var spawnPoint = world.Root.AddGameObject(name);
+            spawnPoint.WorldPosition = position;
+            spawnPoint.AddComponent<StartingSpawnPointComponent>();
+            spawnPoint.AddComponent<SquadMemberComponent>().SquadName = squad;
         }
 
         /// <summary>

@@ -17,18 +17,36 @@ namespace Game.Tests
         private PlayerComponent player;
 
         /// <summary>
-        /// The match with the local player's profile holding the cards (the HUD sorts them by
-        /// cost) and the player holding cash.
+        /// The match, with the saved profile edited to hold those cards (the HUD sorts them by
+        /// cost) as a user edits data/Profiles.json; the player starts with the match's cash.
         /// </summary>
-        private void StartMatch(int cash, params string[] cardIds)
+        private void StartMatch(params string[] cardIds)
         {
-            world = Program.Start();
-            foreach (var id in cardIds)
-                world.GetProfileComponent().AddCard(new Card.ShortDef(id), 0);
+            var file = Path.Combine(AppContext.BaseDirectory, "data", "Profiles.json");
+            var saved = File.ReadAllText(file);
+            if (cardIds.Length > 0)
+                File.WriteAllText(file, "{\"local\":{\"Cards\":[" + string.Join(",", cardIds.Select(x => "{\"Id\":\"" + x + "\"}")) + "]}}");
+            try
+            {
+                world = Program.Start();
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
             world.LoadLevelFromFile(Match.Level, CancellationToken.None);
             Call("tick 2");
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
-            player.GetComponent<CashComponent>().CashAmount = cash;
+        }
+
+        /// <summary>
+        /// Typed lines that turn the local character to squad TeamB's first soldier and shoot it
+        /// dead; its kill cash comes.
+        /// </summary>
+        private void KillTheFirstSoldier()
+        {
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key Space down", "tick 40", "key Space up" })
+                Call(line);
         }
 
         private T Card<T>() where T : CardComponent
@@ -38,6 +56,11 @@ namespace Game.Tests
 
         private int Cash => player.GetComponent<CashComponent>().CashAmount;
 
+        private CharacterComponent Soldier(string name)
+        {
+            return world.Root.GetChildByName(name).GetComponent<CharacterComponent>();
+        }
+
         private CharacterComponent SpawnEnemy(Vector3 position, string squad = "TeamB")
         {
             return SpawnCharacter(squad, position);
@@ -46,44 +69,47 @@ namespace Game.Tests
         [Fact]
         public void ACardIsPaidRunsForItsDurationThenCoolsDown()
         {
-            StartMatch(12, "5");
+            StartMatch("5");
             var card = Card<MissileStrikeCardComponent>();
 
             Call("call CardClick 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(7, Cash);
+            Assert.Equal(0, Cash);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"Executing\",\"cooldown\":null}", log);
 
             Call("tick 301");
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
             Assert.Contains("ui: UPDATE_CARD {\"index\":0,\"state\":\"CoolingDown\",\"cooldown\":15.0}", log);
             Call("call CardClick 0");
-            Assert.Equal(7, Cash);
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
 
+            // The cooldown ends with no cash left to pay it again.
             Call("tick 450");
-            Assert.Equal(CardComponent.ExecutionState.Available, card.State);
+            Assert.Equal(CardComponent.ExecutionState.NotReady, card.State);
         }
 
         [Fact]
         public void ACardShortOfCashWaitsUntilTheCashComes()
         {
-            StartMatch(3, "5");
-            var card = Card<MissileStrikeCardComponent>();
+            StartMatch();
+            var card = Card<BomberCardComponent>();
             Assert.Equal(CardComponent.ExecutionState.NotReady, card.State);
 
-            Call("call CardPress 0");
-            Call("call CardRelease 0");
+            Call("call CardPress 2");
+            Call("call CardRelease 2");
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Not enough money to use card.\"}", log);
-            Assert.Equal(3, Cash);
+            Assert.Equal(5, Cash);
 
-            world.LevelComponents.GetComponent<CashManagerComponent>().ProcessTransaction(this, new CashManagerEvent(player, 2, CashManagerEvent.CashChangeReason.Kill, null));
+            KillTheFirstSoldier();
+            Assert.Equal(105, Cash);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
+            Assert.Contains("ui: UPDATE_CARD {\"index\":2,\"state\":\"Available\",\"cooldown\":null}", log);
         }
 
         [Fact]
         public void ACardAtItsInstanceLimitOrBlockedByAnExclusiveCardIsRefused()
         {
-            StartMatch(20, "5", "6");
+            StartMatch("5", "6");
             var missile = Card<MissileStrikeCardComponent>();
             var turret = Card<TurretCardComponent>();
 
@@ -96,23 +122,25 @@ namespace Game.Tests
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"\"}", log);
             Assert.Equal(CardComponent.ExecutionState.Available, missile.State);
             Assert.Equal(CardComponent.ExecutionState.Available, turret.State);
-            Assert.Equal(20, Cash);
+            Assert.Equal(5, Cash);
         }
 
         [Fact]
         public void AirSupportHelicopterOrbitsTheChosenPointShootsEnemiesAndLeaves()
         {
-            StartMatch(10, "3");
+            StartMatch();
             var hit = false;
-            SpawnEnemy(new Vector3(3, 0, 0)).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
+            foreach (var soldier in new[] { "Soldier1", "Soldier2" })
+                Soldier(soldier).GetComponent<HealthComponent>().DamageReceivedEvent += (s, e) => hit |= e.Damage.Inflictor == player;
             var card = Card<AirSupportCardComponent>();
 
-            Call("call CardClick 0");
+            Call("call CardClick 1");
             Assert.Contains("ui: REQUEST_AIR_SUPPORT_COORDINATE {\"Param1\":256.0}", log);
-            Assert.Equal("result: true\n", Call("call IsAirSupportCoordinateValid 256 256").Replace("\r", ""));
+            // The code takes any point, even one off the map.
+            Assert.Equal("result: true", Call("call IsAirSupportCoordinateValid 9000 -9000").Trim());
             Call("call SetAirSupportCoordinate true 256 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(5, Cash);
+            Assert.Equal(0, Cash);
             var helicopter = world.Root.GetChildByName("AirSupportCardHelicopter", false);
             Assert.Equal(new Vector3(-45, 20, 45), helicopter.WorldPosition);
             // The card's burst time reaches the gun.
@@ -132,7 +160,7 @@ namespace Game.Tests
         [Fact]
         public void DecliningTheAirSupportPointCancelsTheCardUnpaid()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var card = Card<AirSupportCardComponent>();
 
             Call("call CardClick 0");
@@ -140,14 +168,14 @@ namespace Game.Tests
 
             Assert.Contains("ui: REQUEST_CLOSE_AIR_SUPPORT_COORDINATE", log);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
-            Assert.Equal(10, Cash);
+            Assert.Equal(5, Cash);
             Assert.Contains("No native function 'SetAirSupportCoordinate'", Call("call SetAirSupportCoordinate true 0 0"));
         }
 
         [Fact]
         public void TheHelicopterComesFromTheNearestClearSpawnPointAndItsLossCoolsTheCardDown()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var card = Card<AirSupportCardComponent>();
             // A wall between the nearest spawn point and the point asked for.
             var wall = world.Root.AddGameObject("Wall");
@@ -171,7 +199,8 @@ namespace Game.Tests
         [Fact]
         public void ABomberRaidFliesThePathTheCacheTracksAndTheCardCoolsDownWhenItLeaves()
         {
-            StartMatch(10, "4");
+            StartMatch("4");
+            KillTheFirstSoldier();
             var card = Card<BomberCardComponent>();
             var cache = world.LevelComponents.GetComponent<BomberCacheComponent>();
 
@@ -182,7 +211,7 @@ namespace Game.Tests
             Assert.Equal("result: true", Call("call IsBomberRaidCoordinateValid 200 256 330 256").Trim());
             Call("call SetBomberRaidCoordinate true 200 256 330 256");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
-            Assert.Equal(4, Cash);
+            Assert.Equal(99, Cash);
 
             Call("tick 2");
             var bomber = cache.Bombers.Single().Bomber;
@@ -199,7 +228,8 @@ namespace Game.Tests
         [Fact]
         public void ABomberPathOutOfRangeIsRefusedUnpaid()
         {
-            StartMatch(10, "4");
+            StartMatch("4");
+            KillTheFirstSoldier();
             var card = Card<BomberCardComponent>();
 
             Call("call CardClick 0");
@@ -209,73 +239,93 @@ namespace Game.Tests
             Assert.Contains("ui: UPDATE_CARD_ERROR {\"message\":\"Card is currently not available.\"}", log);
             Assert.Contains("ui: CLOSE_BOMBER_RAID_REQUEST", log);
             Assert.Equal(CardComponent.ExecutionState.Available, card.State);
-            Assert.Equal(10, Cash);
+            Assert.Equal(105, Cash);
         }
 
         [Fact]
         public void TheGrenadeCardThrowsAFragGrenadeOnTheButtonsRelease()
         {
-            StartMatch(10, "1");
+            StartMatch();
             var card = Card<GrenadeCardComponent>();
             var character = player.CurrentCharacter;
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
-            var enemy = SpawnEnemy(new Vector3(0, 0, 8));
+            var enemy = Soldier("Soldier1");
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up" })
+                Call(line);
 
             Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);
+            // While the grenade is in hand the gun does not fire.
+            var shots = character.CurrentWeapon.ShotCount;
+            Call("key Space down");
             Call("tick 5");
+            Call("key Space up");
+            Assert.Equal(shots, character.CurrentWeapon.ShotCount);
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
 
             Call("call CardRelease 0");
             Call("tick 2");
             Assert.Same(world.Root, card.Grenade.GameObject.Parent);
             Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
+            Assert.Equal(3, Cash);
 
             Call("tick 90");
             Assert.True(enemy.HealthAmount < 100);
+            Assert.Contains(log, x => x.StartsWith("info: [HealthComponent] render: hit Soldier1 Body"));
             Assert.Same(character.GameObject, card.Grenade.GameObject.Parent);
+            // On cooldown the card is unavailable: a press throws nothing and costs nothing.
+            Call("call CardPress 0");
+            Call("call CardRelease 0");
+            Assert.Equal(CardComponent.ExecutionState.CoolingDown, card.State);
+            Assert.Equal(3, Cash);
+            Call("tick 60");
+            Assert.Equal(CardComponent.ExecutionState.Available, card.State);
         }
 
         [Fact]
         public void TheRadarSweepShowsEachEnemyOnceASweepUntilTheCardEnds()
         {
-            StartMatch(10, "2");
-            var enemy = SpawnEnemy(new Vector3(20, 0, 0));
-            Call("tick 1");
+            StartMatch("2");
             log.Clear();
-            var shown = "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":358.4,\"posY\":256.0,\"rotation\":null,\"kill\":false}";
+            // Where squad TeamB's first soldier stands when the sweep reaches it.
+            Func<string, bool> shown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",") && x.EndsWith("\"rotation\":null,\"kill\":false}");
 
             Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
             Call("tick 30");
-            Assert.Single(log, shown);
-            // The next sweep starts after the 2 s interval.
-            Call("tick 40");
-            Assert.Equal(2, log.Count(x => x == shown));
+            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.0,\"posY\":302.08002,\"rotation\":null,\"kill\":false}");
+            // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
+            Call("tick 50");
+            Assert.Equal(2, log.Count(shown));
 
-            Call("tick 250");
+            Call("tick 240");
             log.Clear();
             Call("tick 70");
-            Assert.DoesNotContain(shown, log);
+            Assert.DoesNotContain(log, x => shown(x));
         }
 
         [Fact]
         public void TurretSwitchMercAndDummyCardsRunAsCards()
         {
-            StartMatch(10, "6", "7", "8");
+            StartMatch("6", "7", "8");
 
             Call("call CardClick 0");
             Call("call CardClick 1");
             Call("call CardClick 2");
 
             Assert.All(player.CardContainer.AllComponents.OfType<CardComponent>(), x => Assert.Equal(CardComponent.ExecutionState.Executing, x.State));
-            Assert.Equal(5, Cash);
+            Assert.Equal(0, Cash);
+
+            // Each ends after its 10 s and cools down (the dummy has no cooldown).
+            Call("tick 301");
+            Assert.Equal(new[] { CardComponent.ExecutionState.CoolingDown, CardComponent.ExecutionState.CoolingDown }, new[] { Card<TurretCardComponent>().State, Card<SwitchMercCardComponent>().State });
+            Assert.NotEqual(CardComponent.ExecutionState.Executing, Card<DummyCardComponent>().State);
         }
 
         [Fact]
         public void AdvancedRadarShowsEveryEnemyWithItsHeadingForItsDuration()
         {
-            StartMatch(0);
+            StartMatch();
             var enemy = SpawnEnemy(new Vector3(10, 0, 10));
             var radar = player.CurrentCharacter.GameObject.AddGameObjectFromFile(Cards.AdvancedRadar).GetComponent<AdvancedRadarEnhancementComponent>();
             Call("tick 1");
@@ -296,7 +346,7 @@ namespace Game.Tests
         [Fact]
         public void TheTurretCacheKeepsTurretsUntilDestroyedAndTheMinimapShowsAlliedOnes()
         {
-            StartMatch(0);
+            StartMatch();
             var turretObject = world.Root.AddGameObject("Turret");
             turretObject.WorldPosition = new Vector3(0, 0, 25);
             var turret = turretObject.AddComponent<TurretComponent>();
@@ -320,7 +370,7 @@ namespace Game.Tests
         [Fact]
         public void TheMinimapShowsAlliesAndEnemiesThatFire()
         {
-            StartMatch(0);
+            StartMatch();
             Assert.Contains(log, x => x.StartsWith("ui: INIT_MINIMAP {\"mapWidth\":512.0,\"mapHeight\":512.0,\"miniMapImageFile\":\"Levels/Match/Minimap.png\",\"enemyFadeTime\":1.0,\"enemyLifeTime\":1.0,"));
             var ally = SpawnEnemy(new Vector3(-10, 0, 0), "TeamA");
             var enemy = SpawnEnemy(new Vector3(10, 0, 0));
@@ -344,7 +394,7 @@ namespace Game.Tests
         [Fact]
         public void TheHelicoptersPenaltyAreaLowersEnemySpawnPointsUnderItWhileItFlies()
         {
-            StartMatch(10, "3");
+            StartMatch("3");
             var spawning = world.LevelComponents.GetComponent<TeamDeathMatchSpawningComponent>();
             var under = world.Root.GetChildByName("HelicopterSpawnPoint1").GetComponent<SpawnPointComponent>();
 

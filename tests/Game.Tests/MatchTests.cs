@@ -105,35 +105,72 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WeaponShootsTheCharacterInFrontAndReloads()
+        public void KeysMoveTurnAndFireTheLocalCharacterUntilTheSoldierDies()
         {
-            var enemy = SpawnEnemy(new Vector3(0, 0, 5));
-            var weapon = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
-            weapon.DamageMin = weapon.DamageMax = 10;
-            weapon.MagazineSize = weapon.Ammo = 3;
-            Character.WantToFire = true;
-            Program.Execute(world, "tick 30", Console.Out);
-            Assert.Equal(new object[] { 3, 0, 70f }, new object[] { weapon.ShotCount, weapon.Ammo, enemy.HealthAmount });
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
+            var cash = player.GetComponent<CashComponent>();
+            var start = Character.GameObject.WorldPosition;
+            // The gamepad's buttons stand beside the keys.
+            Call("key DPadUp down");
+            Tick(4);
+            Call("key DPadUp up");
+            Assert.Equal(0.5f, Character.GameObject.WorldPosition.Z - start.Z, 1);
+            Call("key Right down");
+            Tick(30);
+            Call("key Right up");
+            Assert.Equal(-1f, Character.LookDirection.Z, 2);
 
-            Character.WantToFire = false;
-            Character.WantToReload = true;
-            Program.Execute(world, "tick 70", Console.Out);
-            Assert.Equal(3, weapon.Ammo);
-            Assert.False(weapon.Reload());
+            Call("key Down down");
+            Tick(1);
+            Call("key Down up");
+            Call("key Space down");
+            Tick(10);
+            Assert.Contains("info: [HealthComponent] render: hit Soldier1 Body 10", log);
+            Call("key Up down");
+            Tick(1);
+            Call("key Up up");
+            Tick(60);
+            Assert.Contains("info: [HealthComponent] render: hit Soldier1 Head 10", log);
+            Assert.True(soldier.IsDead);
+            Assert.Equal(105, cash.CashAmount);
+            Assert.Contains("ui: MATCH_EVENT {\"name\":\"Kill\"}", log);
+
+            Call("key Space up");
+            var weapon = Character.CurrentWeapon;
+            Call("key R down");
+            Tick(1);
+            Call("key R up");
+            Tick(70);
+            Assert.Equal(weapon.MagazineSize, weapon.Ammo);
         }
 
         [Fact]
-        public void PointOfViewGivesTheMercsDefaultWeapon()
+        public void TheDeadSoldierRespawnsAtASpawnPointOfItsSquadAwayFromTheHelicopter()
         {
-            PointOfViewChangedArgs changed = null;
-            var applied = 0;
-            Character.PointOfViewChangedEvent += (s, e) => changed = e;
-            Character.ApplySetPointOfViewEvent.Add((config, ct) => { applied++; return System.Threading.Tasks.Task.CompletedTask; });
-            Assert.True(Character.SetPointOfView(new PointOfViewConfig(PointOfView.ThirdPerson), true, CancellationToken.None).Result);
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
+            Func<string, Vector3> spawnPoint = name => world.Root.GetChildByName(name).WorldPosition;
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key Space down", "tick 40", "key Space up", "tick 90" })
+                Call(line);
+            Assert.False(soldier.IsDead);
+            Assert.Equal(spawnPoint("SpawnPointB1"), soldier.GameObject.WorldPosition);
+
+            // The air support's helicopter hovers over B1, which weighs less for squad TeamB.
+            Call("call CardClick 1");
+            Call("call SetAirSupportCoordinate true 484 287");
+            Tick(420);
+            foreach (var line in new[] { "key Right down", "tick 4", "key Right up", "key Space down", "tick 40", "key Space up", "tick 90" })
+                Call(line);
+            Assert.Equal(spawnPoint("SpawnPointB2"), soldier.GameObject.WorldPosition);
+            Assert.Equal(100, soldier.HealthAmount);
+        }
+
+        [Fact]
+        public void TheStartGivesTheLocalCharacterItsMercsWeaponInFirstPerson()
+        {
             Assert.Equal(Match.SmgTemplate, Character.CurrentWeapon.GameObject.Template.SourceName);
+            Assert.Single(Character.CurrentWeapon.GameObject.Children, x => x.Template?.SourceName == Match.RedDotTemplate);
             Assert.Equal(PointOfView.FirstPerson, Character.CurrentWeapon.PointOfView);
-            Assert.Equal(PointOfView.FirstPerson, changed.PointOfView);
-            Assert.Equal(1, applied);
+            Assert.Equal(PointOfView.FirstPerson, Character.PointOfView);
         }
 
         [Fact]
@@ -145,7 +182,6 @@ namespace Game.Tests
             character.GetComponent<MercIdentifierComponent>().Id = 12;
             character.Player = null;
             Assert.False(character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), false, CancellationToken.None).Result);
-            Assert.Null(character.CurrentWeapon);
         }
 
         [Fact]
@@ -153,20 +189,22 @@ namespace Game.Tests
         {
             var cashManager = world.LevelComponents.GetComponent<CashManagerComponent>();
             var cash = player.GetComponent<CashComponent>();
+            // The match's starting cash.
+            Assert.Equal(5, cash.CashAmount);
             Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, 40, CashManagerEvent.CashChangeReason.Capture, null)));
             Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -50, CashManagerEvent.CashChangeReason.CardUsed, null)));
             Assert.True(cashManager.ProcessTransaction(this, new CashManagerEvent(player, -30, CashManagerEvent.CashChangeReason.CardUsed, null)));
             Assert.False(cashManager.ProcessTransaction(this, new CashManagerEvent(null, 10, CashManagerEvent.CashChangeReason.Kill, null)));
-            Assert.Equal(new[] { 10, 40 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+            Assert.Equal(new[] { 15, 45 }, new[] { cash.CashAmount, cash.TotalCashObtained });
 
             var enemy = SpawnEnemy(new Vector3(3, 0, 0));
             enemy.Health.ApplyDamage(Bullet(player, 200));
-            Assert.Equal(110, cash.CashAmount);
+            Assert.Equal(115, cash.CashAmount);
             Character.Health.ApplyDamage(Bullet(null, 200));
-            Assert.Equal(110, cash.CashAmount);
+            Assert.Equal(115, cash.CashAmount);
 
             cashManager.ResetPlayerCash();
-            Assert.Equal(new[] { 0, 140 }, new[] { cash.CashAmount, cash.TotalCashObtained });
+            Assert.Equal(new[] { 0, 145 }, new[] { cash.CashAmount, cash.TotalCashObtained });
         }
 
         [Fact]
@@ -191,25 +229,34 @@ namespace Game.Tests
             Assert.Equal(12, size);
         }
 
-        private class RifleOnly : WeaponCollisionsProtectionComponent
+        private class SmgPassesThrough : WeaponCollisionsProtectionComponent
         {
-            public override bool CanCollideWith(WeaponComponent weapon) => weapon.GameObject.Template?.SourceName == Match.RifleTemplate;
+            public override bool CanCollideWith(WeaponComponent weapon) => weapon.GameObject.Template?.SourceName != Match.SmgTemplate;
         }
 
         [Fact]
-        public void WeaponCollisionsProtectionFiltersColliders()
+        public void ShotsPassThroughWhatAProtectionKeepsFromTheWeapon()
         {
-            var cache = world.LevelComponents.GetComponent<WeaponCollisionsProtectionCache>();
+            var soldier = world.Root.GetChildByName("Soldier1").GetComponent<CharacterComponent>();
             var wall = world.Root.AddGameObject("Wall");
-            var wallCollider = wall.AddGameObject("Brick").AddComponent<PhysicsObjectComponent>();
-            var open = world.Root.AddGameObject("Open").AddComponent<PhysicsObjectComponent>();
-            var protection = wall.AddComponent(new RifleOnly());
-            world.Update();
-            var smg = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, false);
-            var rifle = Character.AddWeapon(new WeaponConfig { WeaponTemplate = Match.RifleTemplate }, false);
-            Assert.Equal(new[] { false, true, true }, new[] { cache.CanCollideWith(wallCollider, smg), cache.CanCollideWith(wallCollider, rifle), cache.CanCollideWith(open, smg) });
+            wall.WorldPosition = new Vector3(0, 1.5f, -3);
+            wall.AddGameObject("Brick").AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(2, 1.5f, 0.25f);
+            Func<float> shoot = () =>
+            {
+                foreach (var line in new[] { "key Space down", "tick 5", "key Space up", "tick 1" })
+                    Call(line);
+                return soldier.HealthAmount;
+            };
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up" })
+                Call(line);
+
+            Assert.Equal(100f, shoot());
+            var protection = wall.AddComponent(new SmgPassesThrough());
+            Tick(1);
+            Assert.True(shoot() < 100f);
             wall.RemoveComponent(protection);
-            Assert.True(cache.CanCollideWith(wallCollider, smg));
+            var health = soldier.HealthAmount;
+            Assert.Equal(health, shoot());
         }
 
         [Fact]

@@ -144,6 +144,7 @@ namespace Game
 		private Task changeVisibilityTask;
 		public event Action SwapWeaponEnded;
 		private WeaponComponent currentWeapon;
+		private WeaponComponent previousWeapon;
 		private FriendlyFireDamageOverride friendlyFireDamageOverride;
 		private Component visibilityComponent;
 		private bool showVisibility;
@@ -548,7 +549,7 @@ namespace Game
 
 		/// <summary>
 		/// Brings a dead (or pooled) character back at the position, facing the rotation, with
-		/// full health; one respawn fewer is left.
+		/// full health, drawn there; one respawn fewer is left.
 		/// </summary>
 		public void Respawn(Vector3 position, Angle horizontalRotation)
 		{
@@ -559,6 +560,7 @@ namespace Game
 			LookElevation = Angle.Zero;
 			if (health != null)
 				health.Amount = health.Max;
+			Log.Info("render: " + GameObject.Name + " respawns at " + position);
 			Respawned?.Invoke(this, EventArgs.Empty);
 			GameObject.RaiseEvent(CharacterSpawnedEvent, new CharacterSpawnedEventArgs(this));
 		}
@@ -613,15 +615,16 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Removes the current weapon; with selectNext another weapon the character holds becomes
-		/// current.
+		/// Removes the current weapon; with selectNext the weapon held before it becomes current
+		/// again, else another weapon the character holds.
 		/// </summary>
 		public void RemoveCurrentWeapon(bool selectNext)
 		{
+			var previous = previousWeapon;
 			RemoveWeapon(currentWeapon);
 			if (selectNext)
 			{
-				_swapToWeapon = GameObject.AllComponents.OfType<WeaponComponent>().FirstOrDefault(x => !x.GameObject.IsDestroyed);
+				_swapToWeapon = previous != null && !previous.GameObject.IsDestroyed ? previous : GameObject.AllComponents.OfType<WeaponComponent>().FirstOrDefault(x => !x.GameObject.IsDestroyed);
 				if (_swapToWeapon != null)
 					EndSwap();
 			}
@@ -629,6 +632,7 @@ namespace Game
 
 		private void EndSwap()
 		{
+			previousWeapon = currentWeapon;
 			currentWeapon = _swapToWeapon;
 			CurrentShootingComponent = currentWeapon;
 			_swapToWeapon = null;
