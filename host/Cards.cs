@@ -5,8 +5,8 @@ namespace Game.Host
     /// <summary>
     /// The cards in the match, built in code as the engine would build them from their files: on
     /// the match level the card manager, the bomber and turret caches, the team deathmatch
-    /// spawning, the walkable floor, the minimap's source and call canvas, the helicopter spawn
-    /// points and the announcer's card lines; on the first-person view the card HUD, the minimap
+    /// spawning, the walkable floor, the minimap's source and call canvas, squad TeamA's turret, the
+    /// helicopter spawn points and the announcer's card lines; on the first-person view the card HUD, the minimap
     /// and the first-person card parts; under the local player the cards it has equipped (those
     /// of its profile, each made from its card's template); and the templates of the cards, of the
     /// helicopter, bomber, bombs and grenade they make, and of the advanced radar equipment.
@@ -111,6 +111,18 @@ namespace Game.Host
             var minimapSource = level.AddGameObject("MinimapSource").AddComponent<MinimapSourceComponent>();
             minimapSource.MiniMapImageFile = "Levels/Match/Minimap.png";
             level.AddGameObject("MinimapCallCanvas").AddComponent<MinimapCallCanvasComponent>();
+
+            // Squad TeamA's turret, placed as the level would place it: the turret cache and the
+            // minimap follow it until it is shot down.
+            var turret = world.Root.AddGameObject("Turret");
+            turret.WorldPosition = new Vector3(0, 0, 25);
+            turret.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
+            turret.AddComponent<HealthComponent>();
+            turret.AddComponent<WeaponComponent>();
+            turret.AddComponent<TurretComponent>();
+            var turretBody = turret.AddGameObject("Body");
+            turretBody.LocalPosition = new Vector3(0, 1, 0);
+            turretBody.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(0.5f, 1, 0.5f);
 
             world.Root.AddGameObject("HelicopterSpawnPoint1").AddComponent<AirSupportHelicopterSpawnPointComponent>().GameObject.WorldPosition = new Vector3(-45, 20, 45);
             world.Root.AddGameObject("HelicopterSpawnPoint2").AddComponent<AirSupportHelicopterSpawnPointComponent>().GameObject.WorldPosition = new Vector3(50, 20, -50);

@@ -429,7 +429,7 @@ namespace Game.Tests
                 lines.Clear();
                 Assert.Equal(Success, Run(Block("display scored positions", "Positions", "Scored", "ShowDebug", true)));
                 Assert.Equal(3, drawn("box"));
-                Assert.Equal(3, lines.Distinct().Count());
+                Assert.Equal(3, lines.Where(x => x.Contains("draw ")).Distinct().Count());
 
                 Run(Block("Sequence").Add(Block("display positions", "ShowDebug", true), Block("display lines", "StartPosition", "Start", "EndPositions", "Positions", "ShowDebug", true)));
                 lines.Clear();

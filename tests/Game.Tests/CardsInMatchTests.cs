@@ -344,24 +344,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTurretCacheKeepsTurretsUntilDestroyedAndTheMinimapShowsAlliedOnes()
+        public void TheLevelsTurretShowsOnTheMinimapUntilItIsShotDown()
         {
             StartMatch();
-            var turretObject = world.Root.AddGameObject("Turret");
-            turretObject.WorldPosition = new Vector3(0, 0, 25);
-            var turret = turretObject.AddComponent<TurretComponent>();
-            turretObject.AddComponent<SquadMemberComponent>().SquadName = "TeamA";
-            turretObject.AddComponent<WeaponComponent>();
-            turretObject.AddComponent<HealthComponent>();
             var cache = world.LevelComponents.GetComponent<TurretCacheComponent>();
+            var turret = cache.Turrets.Single().Turret;
             TurretComponent destroyed = null;
             cache.TurretDestroyedEvent += (s, e) => destroyed = e;
-
-            Call("tick 2");
-            Assert.Same(turret, cache.Turrets.Single().Turret);
             Assert.Contains("ui: UPDATE_MINIMAP_TURRET {\"id\":" + turret.TurretID + ",\"posX\":256.0,\"posY\":128.0,\"rotation\":0.0,\"kill\":false}", log);
 
-            turret.GetComponent<HealthComponent>().ApplyDamage(new Damage(null, null, 1000, Damage.Type.Explosion, Vector3.Zero, Vector3.Front, BodyPart.Body, -1));
+            Call("key Space down");
+            Call("tick 40");
+            Call("key Space up");
             Assert.Same(turret, destroyed);
             Assert.Empty(cache.Turrets);
             Assert.Contains("ui: UPDATE_MINIMAP_TURRET {\"id\":" + turret.TurretID + ",\"posX\":0.0,\"posY\":0.0,\"rotation\":0.0,\"kill\":true}", log);
