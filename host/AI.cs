@@ -39,7 +39,7 @@ namespace Game.Host
             commander.AddComponent<BlackBoardComponent>();
             commander.AddComponent<TacticalPositioningComponent>();
 
-            AddSoldier(world, "Soldier1", new Vector3(0, 0, -9));
+            AddSoldier(world, "Soldier1", new Vector3(0, 0, -7.5f));
             AddSoldier(world, "Soldier2", new Vector3(3, 0, -9));
         }
 
@@ -51,15 +51,24 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An AI soldier facing the players' side; its tree notes where it stands, then takes
-        /// cover against the enemies it knows of.
+        /// An AI soldier facing the players' side.
         /// </summary>
         private static void AddSoldier(World world, string name, Vector3 position)
         {
             var soldier = world.Root.AddGameObjectFromFile(Match.CharacterTemplate, name, position);
-            var character = soldier.GetComponent<CharacterComponent>();
-            character.HasAI = true;
+            BuildSoldier(soldier);
             soldier.GetComponent<SquadMemberComponent>().SquadName = Squad;
+        }
+
+        /// <summary>
+        /// Makes a character an AI soldier. Its tree notes where it stands, then keeps the cover it
+        /// is in, or, seeing the nearest player's character, picks the spot within 2 m nearest to
+        /// that enemy as its path, and takes the cover there that holds against the enemies it
+        /// knows of: the cover component walks it there.
+        /// </summary>
+        public static void BuildSoldier(GameObject soldier)
+        {
+            soldier.GetComponent<CharacterComponent>().HasAI = true;
             soldier.AddComponent<BlackBoardComponent>();
             soldier.AddComponent<AwarenessComponent>();
             soldier.AddComponent<AimComponent>();
@@ -70,7 +79,15 @@ namespace Game.Host
             soldier.AddComponent<BT_Root>();
             soldier.AddComponent<SequenceComponent>().Root = SequenceBlocks.Create("Sequence").Add(
                 SequenceBlocks.Create("Store my position", "Key", "MyPosition"),
-                SequenceBlocks.Create("Cover State", "Path", "Path"));
+                SequenceBlocks.Create("Selector").Add(
+                    SequenceBlocks.Create("Cover State", "Path", "NoPath"),
+                    SequenceBlocks.Create("Sequence").Add(
+                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", "Character", "OutputKey", "Enemy"),
+                        SequenceBlocks.Create("Can See ?", "B", "Enemy"),
+                        SequenceBlocks.Create("Spots around position", "InputPosition", "MyPosition", "DistanceMax", "2", "OutputPositions", "Path"),
+                        SequenceBlocks.Create("Positions sorting", "InputList", "Path", "CenterPosition", "Enemy", "OutputList", "Path"),
+                        SequenceBlocks.Create("List remove elements", "InputList", "Path", "InputIndexBegin", "1", "InputIndexEnd", "-1"),
+                        SequenceBlocks.Create("Cover State", "Path", "Path"))));
         }
     }
 }

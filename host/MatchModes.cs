@@ -124,16 +124,16 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An enemy of the waves: a character (Match.CharacterTemplate) run by the AI, with the
-        /// default weapon it is spawned with; the wave system recycles it instead of respawning it.
+        /// An enemy of the waves: a character (Match.CharacterTemplate) run by the soldiers' AI,
+        /// with the default weapon it is spawned with; the wave system recycles it instead of
+        /// respawning it.
         /// </summary>
         private static void BuildEnemy(GameObject go, float health)
         {
             GameObject.TemplateBuilders[Match.CharacterTemplate](go);
             go.GetComponent<HealthComponent>().Max = health;
-            var character = go.GetComponent<CharacterComponent>();
-            character.HasAI = true;
-            character.CanRespawn = false;
+            AI.BuildSoldier(go);
+            go.GetComponent<CharacterComponent>().CanRespawn = false;
             go.AddComponent<CharacterWeaponInventoryComponent>().DefaultWeaponTemplate = Match.SmgTemplate;
         }
     }

@@ -4,9 +4,9 @@ using System.Linq;
 namespace Ixtarex.Engine
 {
     /// <summary>
-    /// Spots over the level's walkable ground, one per TileSize square at a standing and at a
-    /// crouching eye height (spot 2 × tile, then 2 × tile + 1), and which spots can be seen from a
-    /// position.
+    /// Spots on the walkable ground (the nav mesh beside it, else the level's first), two per TileSize square: a standing and a crouching
+    /// one (spot 2 × tile, then 2 × tile + 1), and which spots can be seen from a position: a spot
+    /// is seen when a line reaches its standing or crouching eye height.
     /// </summary>
     [Component("AI/Visibility Graph", false)]
     public class VisibilityGraphComponent : Component
@@ -25,7 +25,7 @@ namespace Ixtarex.Engine
             {
                 if (navMesh == null)
                 {
-                    navMesh = World.Root.AllComponents.OfType<NavMeshComponent>().FirstOrDefault();
+                    navMesh = GetComponent<NavMeshComponent>() ?? World.Root.AllComponents.OfType<NavMeshComponent>().FirstOrDefault();
                     if (navMesh != null)
                     {
                         tilesX = (int)System.Math.Ceiling((navMesh.Max.X - navMesh.Min.X) / TileSize);
@@ -49,8 +49,12 @@ namespace Ixtarex.Engine
         public Vector3 PositionFromIndex(int index)
         {
             int tile = index / 2;
-            Vector3 ground = NavMesh.Min + new Vector3((tile % tilesX + 0.5f) * TileSize, 0f, (tile / tilesX + 0.5f) * TileSize);
-            return ground + Vector3.Up * (IsCrouchIndex(index) ? HeightCrouch : HeightStandUp);
+            return NavMesh.Min + new Vector3((tile % tilesX + 0.5f) * TileSize, 0f, (tile / tilesX + 0.5f) * TileSize);
+        }
+
+        private Vector3 eyeFromIndex(int index)
+        {
+            return PositionFromIndex(index) + Vector3.Up * (IsCrouchIndex(index) ? HeightCrouch : HeightStandUp);
         }
 
         /// <summary>
@@ -76,9 +80,10 @@ namespace Ixtarex.Engine
             visibleIndices = new List<int>();
             int index;
             lastTileQueried = IndexFromPosition(position, out index) ? index / 2 : -1;
+            var sees = seesFrom(position);
             for (int i = 0; i < Count; ++i)
             {
-                if (!World.CollideAnyWithLine(new Line3(position, PositionFromIndex(i)), CollisionMask.VisibilityLineOfSight))
+                if (sees(i))
                     visibleIndices.Add(i);
             }
         }
@@ -89,12 +94,22 @@ namespace Ixtarex.Engine
         public void VisibleBy(Vector3 position, out List<Vector3> visiblePositions)
         {
             visiblePositions = new List<Vector3>();
+            var sees = seesFrom(position);
             for (int i = 0; i < Count; ++i)
             {
-                var spot = PositionFromIndex(i);
-                if (!World.CollideAnyWithLine(new Line3(position, spot), CollisionMask.VisibilityLineOfSight))
-                    visiblePositions.Add(spot);
+                if (sees(i))
+                    visiblePositions.Add(PositionFromIndex(i));
             }
+        }
+
+        /// <summary>
+        /// Whether a line of sight from position reaches a spot's eye height, past the level's
+        /// line-of-sight colliders as they stand now.
+        /// </summary>
+        private System.Func<int, bool> seesFrom(Vector3 position)
+        {
+            var colliders = World.EnumerateActiveComponents<PhysicsObjectComponent>().Where(x => (x.Mask & CollisionMask.VisibilityLineOfSight) != 0).ToList();
+            return i => !colliders.Any(x => x.Intersect(new Line3(position, eyeFromIndex(i))).HasValue);
         }
 
         /// <summary>

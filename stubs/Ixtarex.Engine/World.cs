@@ -94,7 +94,8 @@ namespace Ixtarex.Engine
 
         /// <summary>
         /// Replaces the current level with the one registered for path: the old level's objects
-        /// are destroyed, then the builder adds the new ones. The World's scene objects stay.
+        /// are destroyed, then the builder adds the new ones and their baked data is made. The
+        /// World's scene objects stay.
         /// </summary>
         public Task LoadLevelFromFile(string path, CancellationToken ct)
         {
@@ -109,6 +110,13 @@ namespace Ixtarex.Engine
             CurrentLevelPath = path;
             Log.Info("level: " + path);
             builder(this);
+            // A level's file holds what its components baked in the editor: built in code, the
+            // level bakes what has no data yet once its objects exist.
+            foreach (var bakeable in Root.AllComponents.OfType<IBakeable>().Where(x => x.IsDirty).ToList())
+            {
+                ((Component)bakeable).Create();
+                bakeable.Bake();
+            }
             return Task.CompletedTask;
         }
 

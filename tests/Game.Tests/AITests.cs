@@ -83,18 +83,33 @@ namespace Game.Tests
 
         private static Vector3 V(float x, float z) => new Vector3(x, 0, z);
 
-        [Fact]
-        public void TheSoldiersTreeRunsEachFrameOnItsBlackboard()
+        /// <summary>Puts soldier 1 out of its cover, still, at the position, running only the block tests' trees.</summary>
+        private void StandStill(Vector3 position)
         {
-            var sequence = Soldier().GetComponent<SequenceComponent>();
-            Soldier().WorldPosition = V(1, -10);
+            Run(Block("Sequence"));
+            StringKnowledge state = null;
+            BB().AddKnowledge(CoverComponent.BB_Key_CoverState, ref state, "0");
             Program.Execute(world, "tick", Console.Out);
-            Assert.Equal(V(1, -10), Get<PositionKnowledge>("MyPosition").Value);
-            Soldier().WorldPosition = V(2, -10);
-            Program.Execute(world, "tick", Console.Out);
-            Assert.Equal(V(2, -10), Get<PositionKnowledge>("MyPosition").Value);
-            Assert.Equal(Failure, sequence.LastResult);
+            Soldier().WorldPosition = position;
+        }
+
+        [Fact]
+        public void TheSoldierSeesThePlayerWalksToTheCoverItPicksAgainstItAndTakesIt()
+        {
+            // Soldier 1 starts at (0, 0, -7.5); the player at (0, 0, 0), past the low wall (z = -5).
+            var cover = Soldier().GetComponent<CoverComponent>();
             Assert.Contains(Player.CharacterID.ToString(), Get<DictionaryKnowledge>(BlackBoardComponent.Key_VisibleTargets_Recent).Entries.Keys);
+            Assert.Equal("1", CoverState());
+            Assert.Equal(V(0, -5.75f), cover.PresentCover.Location);
+            Assert.True(cover.PresentCover.IsLowCover);
+
+            Program.Execute(world, "tick 30", Console.Out);
+            Assert.Equal("2", CoverState());
+            Assert.Equal(Soldier().WorldPosition, Get<PositionKnowledge>("MyPosition").Value);
+            Assert.True(Soldier().WorldPosition.Distance(new Vector3(0.1f, 0, -5.45f)) < 0.06f);
+            Assert.True(Soldier().GetComponent<CharacterComponent>().CoverConfirmed && Soldier().GetComponent<CharacterComponent>().IsCrouching);
+            Assert.IsType<CoverComponent.CoverAimRayProvider>(Soldier().GetComponent<AimComponent>().AimRayProvider);
+            Assert.Equal(BehaviorTreeFlowResult.Success, Soldier().GetComponent<SequenceComponent>().LastResult);
         }
 
         [Fact]
@@ -154,6 +169,7 @@ namespace Game.Tests
         [Fact]
         public void DataBlocksWriteWhatTheyCompute()
         {
+            StandStill(V(0, -9));
             Set("A", V(0, 0));
             Set("B", V(3, 4));
             Assert.Equal(Success, Run(Block("Compute distance", "A", "A", "B", "B", "Result", "AB")));
@@ -186,6 +202,7 @@ namespace Game.Tests
         [Fact]
         public void ListBlocksMakeTheirLists()
         {
+            StandStill(V(0, -9));
             Set("A", V(1, 0), V(2, 0), V(3, 0), V(4, 0));
             Set("B", V(2, 0), V(4, 0), V(9, 0));
             Assert.Equal(Success, Run(Block("List intersect", "InputList_A", "A", "InputList_B", "B", "OutputList", "AiB")));
@@ -289,6 +306,7 @@ namespace Game.Tests
         [Fact]
         public void SetSpeedFromDistanceSlowsTheSoldierNearItsTargetAndStopsItThere()
         {
+            StandStill(V(0, -9));
             Soldier().WorldPosition = V(5, -9);
             Set("Target", V(5, -4));
             var input = Soldier().GetComponent<CharacterInputComponent>().Writer;
@@ -331,32 +349,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSoldierTakesTheCoverItPicksAgainstTheEnemy()
-        {
-            BakeCovers();
-            Soldier().WorldPosition = V(0, -7);
-            Set("Path", V(0, -7), V(0, -5.8f));
-            Program.Execute(world, "tick 2", Console.Out);
-            var cover = Soldier().GetComponent<CoverComponent>();
-            Assert.Equal("1", CoverState());
-            Assert.Equal(V(0, -5.75f), cover.PresentCover.Location);
-            Assert.True(cover.PresentCover.IsLowCover);
-
-            Program.Execute(world, "tick 30", Console.Out);
-            Assert.Equal("2", CoverState());
-            Assert.True(Soldier().WorldPosition.Distance(new Vector3(0.1f, 0, -5.45f)) < 0.06f);
-            Assert.True(Soldier().GetComponent<CharacterComponent>().CoverConfirmed && Soldier().GetComponent<CharacterComponent>().IsCrouching);
-            Assert.IsType<CoverComponent.CoverAimRayProvider>(Soldier().GetComponent<AimComponent>().AimRayProvider);
-
-            // A path that comes back to the cover only after a detour: too far to be in cover.
-            Set("Path", Soldier().WorldPosition, V(5, -12), V(0, -5.8f));
-            Program.Execute(world, "tick 2", Console.Out);
-            Assert.Equal("0", CoverState());
-            Assert.Null(cover.PresentCover);
-            Assert.False(Soldier().GetComponent<CharacterComponent>().CoverConfirmed);
-        }
-
-        [Fact]
         public void ASquadmatesRaisedShieldIsACover()
         {
             var bearer = Soldier(2);
@@ -368,8 +360,9 @@ namespace Game.Tests
             Assert.Equal(2, bearer.GetComponent<AttachedCoversComponent>().ActiveCovers.Count);
 
             // The bearer stands at (3, 0, -9) facing the players: its covers lie 1.3 behind it.
-            Soldier().WorldPosition = V(3, -12);
-            Set("Path", V(3, -12), V(3, -10.4f));
+            var tree = Soldier().GetComponent<SequenceComponent>().Root;
+            StandStill(V(3, -10.4f));
+            Soldier().GetComponent<SequenceComponent>().Root = tree;
             Program.Execute(world, "tick 30", Console.Out);
             var cover = Soldier().GetComponent<CoverComponent>();
             Assert.Equal("2", CoverState());

@@ -1,5 +1,6 @@
 // Stand-in for the Ixtarex engine's behaviour-tree composites (not the engine's source): the
-// sequence, which runs the children linked to its output in order.
+// sequence, which runs the children linked to its output in order, and the selector, which runs
+// them until one does not fail.
 namespace Ixtarex.Sequences
 {
     /// <summary>
@@ -22,6 +23,36 @@ namespace Ixtarex.Sequences
             {
                 flowResult = SequenceRunner.Execute(target.Block, target, context);
                 if (!BehaviorTreeFlowResult.Success.Equals(flowResult))
+                    break;
+            }
+            return new RunResult(OutConnection, activate: false, run: false, flowResult: flowResult);
+        }
+
+        public Connection InConnection { get; private set; }
+
+        public Connection OutConnection { get; private set; }
+    }
+
+    /// <summary>
+    /// Runs its children in order while they fail; its result is the first child's result that is
+    /// not Failure, or Failure.
+    /// </summary>
+    [SequenceBlock("Selector", "Behaviour Tree/Composite")]
+    public class SelectorCompositeBlock : FlowBlock
+    {
+        public SelectorCompositeBlock()
+        {
+            InConnection = AddFlowInput("in");
+            OutConnection = AddFlowOutput("out");
+        }
+
+        public override RunResult Run(Connection input, IScriptContext context)
+        {
+            object flowResult = BehaviorTreeFlowResult.Failure;
+            foreach (var target in OutConnection.Links)
+            {
+                flowResult = SequenceRunner.Execute(target.Block, target, context);
+                if (!BehaviorTreeFlowResult.Failure.Equals(flowResult))
                     break;
             }
             return new RunResult(OutConnection, activate: false, run: false, flowResult: flowResult);
