@@ -50,8 +50,8 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// Zone control: the zones A, B and C, each a terminal with its animators, the match's
-        /// HUD messages and announcer lines.
+        /// Zone control: the zones A, B and C, each a terminal with its animators, a short walk
+        /// from the spawn points, the match's HUD messages and announcer lines.
         /// </summary>
         private static void BuildZoneControl(World world)
         {
@@ -66,11 +66,13 @@ namespace Game.Host
             foreach (var line in typeof(AnnouncerComponent).GetProperties().Where(x => x.Name.StartsWith("Zone") || x.Name.StartsWith("Dominat")))
                 line.SetValue(announcer, "VO_" + line.Name);
 
+            // Zone A lies 6 m ahead of the first spawn point, B and C 10 m to its sides.
             var letters = new[] { ZoneControlCaptureZoneComponent.ZoneControlLetter.A, ZoneControlCaptureZoneComponent.ZoneControlLetter.B, ZoneControlCaptureZoneComponent.ZoneControlLetter.C };
+            var positions = new[] { new Vector3(0, 0, 6), new Vector3(-10, 0, 6), new Vector3(10, 0, 6) };
             for (var i = 0; i < letters.Length; i++)
             {
                 var zone = world.Root.AddGameObject("Zone" + letters[i]);
-                zone.WorldPosition = new Vector3(-12 + 12 * i, 0, 12);
+                zone.WorldPosition = positions[i];
                 zone.AddComponent<ControlPointCaptureZoneComponent>().Letter = letters[i];
                 zone.GetComponent<ControlPointCaptureZoneComponent>().Radius = 3;
                 var terminal = zone.AddGameObject("terminal_activation").AddComponent<EmbeddedAnimatorComponent>();

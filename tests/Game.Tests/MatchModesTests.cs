@@ -38,17 +38,22 @@ namespace Game.Tests
         [Fact]
         public void ZoneIsCapturedOverTimeThenAnimatedAndToldToTheHud()
         {
-            Load(MatchModes.ZoneControlLevel);
+            Start();
+            Call("call StartMatch op_depot_pvp ZoneControl_1");
+            Tick(5);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             ZoneCapturedEventArgs captured = null;
             world.AddHandler(CaptureZoneComponent.ZoneCaptured, (object s, ZoneCapturedEventArgs e) => captured = e);
-            Character.GameObject.WorldPosition = Zone("A").GameObject.WorldPosition;
-
-            Tick(60);
+            // Zone A's edge is 3 m ahead: one second of walking crosses it.
+            Call("key W down");
+            Tick(30);
+            Call("key W up");
+            Tick(30);
             Assert.Equal(Team.TeamA, Zone("A").CapturingTeam);
             Assert.Equal(Team.TeamUnassigned, Zone("A").ControllingTeam);
             Assert.Null(captured);
 
-            Tick(100);
+            Tick(140);
             Assert.Equal(Team.TeamA, Zone("A").ControllingTeam);
             Assert.Same(Zone("A"), captured.Zone);
             Assert.Contains(player, captured.Capturers);
