@@ -147,6 +147,36 @@ namespace Game.Tests
             Assert.Equal(1, player.PlayerMatchStats.NbKills);
         }
 
+        /// <summary>
+        /// The README's keys: the local player turns to squad TeamB's first soldier, in cover behind
+        /// the low wall, and shoots it with a body shot then head shots until it dies.
+        /// </summary>
+        private void KillTheFirstSoldierWithKeys()
+        {
+            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+                Call(line);
+        }
+
+        [Fact]
+        public void AHeadShotKillDropsATokenThatThePlayerWalksOverAndScores()
+        {
+            Start();
+            Call("call StartMatch op_depot_pvp Uphold_1");
+            Tick(5);
+            var match = world.LevelComponents.GetComponent<UpholdMatchComponent>();
+            KillTheFirstSoldierWithKeys();
+            Assert.Contains("ui: MEDAL_EARNED {\"id\":\"Headshot\",\"score\":50}", log);
+            var token = world.EnumerateActiveComponents<UpholdTokenComponent>().Single();
+            Assert.Equal(0, match.TeamAScore);
+
+            // The soldier fell 5 m ahead, behind the low wall.
+            Call("key W down");
+            Tick(40);
+            Call("key W up");
+            Assert.True(token.GameObject.IsDestroyed);
+            Assert.Equal(1, match.TeamAScore);
+        }
+
         [Fact]
         public void EnteringTokenScoresAndOvertimeSwitchesMusic()
         {

@@ -90,7 +90,10 @@ namespace Game
 				else if (team == Team.TeamB)
 					TeamBScore++;
 			}
-			TokenCapturedEvent?.Invoke(this, new UpholdTokenCapturedEventArgs(capturer, spawner, e.UpholdToken));
+			// The medal dispatchers weigh the spawner's squad: a token of a character that no
+			// player owns (an AI soldier) scores without telling them.
+			if (spawner != null)
+				TokenCapturedEvent?.Invoke(this, new UpholdTokenCapturedEventArgs(capturer, spawner, e.UpholdToken));
 
 			if (TeamAScore >= ScoreLimit || TeamBScore >= ScoreLimit || (SuddenDeathActive && TeamAScore != TeamBScore))
 				MatchState = State.BattleEnded;
