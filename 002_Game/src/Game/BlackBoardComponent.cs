@@ -214,6 +214,16 @@ namespace Game
 
 		private readonly Dictionary<string, DatedKnowledge> knowledges = new Dictionary<string, DatedKnowledge>();
 
+		/// <summary>
+		/// A character forgets all it knew when it respawns: it starts afresh.
+		/// </summary>
+		public override void OnStart()
+		{
+			base.OnStart();
+			if (Character != null)
+				Character.Respawned += (sender, e) => knowledges.Clear();
+		}
+
 		#region Shortcuts
 
 		public CharacterComponent Character => GetComponent<CharacterComponent>();
