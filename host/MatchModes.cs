@@ -66,9 +66,10 @@ namespace Game.Host
             foreach (var line in typeof(AnnouncerComponent).GetProperties().Where(x => x.Name.StartsWith("Zone") || x.Name.StartsWith("Dominat")))
                 line.SetValue(announcer, "VO_" + line.Name);
 
-            // Zone A lies 6 m ahead of the first spawn point, B and C 10 m to its sides.
+            // Zone A lies 6 m ahead of the first spawn point, B 6 m behind it around squad TeamB's
+            // low wall, C 10 m to its side.
             var letters = new[] { ZoneControlCaptureZoneComponent.ZoneControlLetter.A, ZoneControlCaptureZoneComponent.ZoneControlLetter.B, ZoneControlCaptureZoneComponent.ZoneControlLetter.C };
-            var positions = new[] { new Vector3(0, 0, 6), new Vector3(-10, 0, 6), new Vector3(10, 0, 6) };
+            var positions = new[] { new Vector3(0, 0, 6), new Vector3(0, 0, -6), new Vector3(10, 0, 0) };
             for (var i = 0; i < letters.Length; i++)
             {
                 var zone = world.Root.AddGameObject("Zone" + letters[i]);

@@ -69,21 +69,52 @@ namespace Game.Tests
         public void ContestedZoneStopsAndEmptyZoneLosesProgress()
         {
             Load(MatchModes.ZoneControlLevel);
-            Character.GameObject.WorldPosition = Zone("B").GameObject.WorldPosition;
+            Character.GameObject.WorldPosition = Zone("C").GameObject.WorldPosition;
             Tick(30);
-            var enemy = SpawnCharacter("TeamB", Zone("B").GameObject.WorldPosition + new Vector3(1, 0, 0));
+            var enemy = SpawnCharacter("TeamB", Zone("C").GameObject.WorldPosition + new Vector3(1, 0, 0));
             Tick(1);
-            var progress = Zone("B").CapturedTime;
+            var progress = Zone("C").CapturedTime;
             Assert.True(progress > Time.Zero);
             Tick(30);
-            Assert.True(Zone("B").Contested);
-            Assert.Equal(progress, Zone("B").CapturedTime);
+            Assert.True(Zone("C").Contested);
+            Assert.Equal(progress, Zone("C").CapturedTime);
 
             Kill(enemy, player);
             Character.GameObject.WorldPosition = Vector3.Zero;
             Tick(1);
-            Assert.Equal(Time.Zero, Zone("B").CapturedTime);
-            Assert.Equal(Team.TeamUnassigned, Zone("B").CapturingTeam);
+            Assert.Equal(Time.Zero, Zone("C").CapturedTime);
+            Assert.Equal(Team.TeamUnassigned, Zone("C").CapturingTeam);
+        }
+
+        [Fact]
+        public void TheSoldierInZoneBHoldsItUntilItsZoneKillThenThePlayerCapturesIt()
+        {
+            Start();
+            Call("call StartMatch op_depot_pvp ZoneControl_1");
+            Tick(5);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
+            // Zone B lies 6 m behind the spawn point, around the low wall where soldier 1 takes
+            // cover and starts capturing it for squad TeamB.
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key W down", "tick 30", "key W up" })
+                Call(line);
+            var progress = Zone("B").CapturedTime;
+            Tick(30);
+            Assert.True(Zone("B").Contested);
+            Assert.Equal(Team.TeamB, Zone("B").CapturingTeam);
+            Assert.Equal(progress, Zone("B").CapturedTime);
+
+            foreach (var line in new[] { "key S down", "tick 30", "key S up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+                Call(line);
+            Assert.Contains("ui: MATCH_REWARD {\"name\":\"ZoneKill\",\"elixir\":1.0,\"score\":150}", log);
+            Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).NbZoneKills);
+
+            Call("key W down");
+            Tick(30);
+            Call("key W up");
+            Tick(200);
+            Assert.Equal(Team.TeamA, Zone("B").ControllingTeam);
+            Assert.Contains("ui: MATCH_REWARD {\"name\":\"Capture\",\"elixir\":3.0,\"score\":200}", log);
+            Assert.Contains("info: sound: VO_ZoneBCapturedTeamA on LevelComponents", log);
         }
 
         [Fact]
