@@ -108,6 +108,7 @@ namespace Game.Tests
             Assert.Equal(Soldier().WorldPosition, Get<PositionKnowledge>("MyPosition").Value);
             Assert.True(Soldier().WorldPosition.Distance(new Vector3(0.1f, 0, -5.45f)) < 0.06f);
             Assert.True(Soldier().GetComponent<CharacterComponent>().CoverConfirmed && Soldier().GetComponent<CharacterComponent>().IsCrouching);
+            Assert.Contains("info: [CharacterAnimatorComponent] animation: Soldier1 IsInCover=True", log);
             Assert.IsType<CoverComponent.CoverAimRayProvider>(Soldier().GetComponent<AimComponent>().AimRayProvider);
             Assert.Equal(BehaviorTreeFlowResult.Success, Soldier().GetComponent<SequenceComponent>().LastResult);
         }

@@ -17,6 +17,19 @@ namespace Game
 
 		public readonly AnimationFlags Animation = new AnimationFlags();
 		public readonly LegsController LegsController = new LegsController();
-		public bool IsInCover { get; set; }
+		private bool isInCover;
+
+		/// <summary>
+		/// The cover pose; nothing is drawn, so each change writes one log line.
+		/// </summary>
+		public bool IsInCover
+		{
+			get { return isInCover; }
+			set
+			{
+				if (NotifySet(ref isInCover, value))
+					Log.Info("animation: " + GameObject?.Name + " IsInCover=" + value);
+			}
+		}
 	}
 }
