@@ -274,7 +274,10 @@ namespace Game.Tests
         [Fact]
         public void SurvivalWavesSpawnFromSheetsAndFollowEachOther()
         {
-            Load(MatchModes.SurvivalLevel);
+            Start();
+            Call("call StartPVE op_depot_pve 2");
+            Tick(2);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             var waves = world.GetGlobalComponent<WaveSystemComponent>();
             var match = world.GetGameplay().CurrentMatch as SurvivalGameMatch;
             var newWaves = new List<WaveSystemComponent.NewWaveEventArgs>();
@@ -288,6 +291,9 @@ namespace Game.Tests
             Assert.NotEmpty(first);
             var north = world.Root.GetChildByName("SpawnNorth").WorldPosition;
             Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 4 && x.GameObject.WorldPosition.Z > 4));
+            // On the ground, each running the soldiers' tree.
+            Assert.All(first, x => Assert.Equal(0f, x.GameObject.WorldPosition.Y));
+            Assert.All(first, x => Assert.NotNull(x.GetComponent<Ixtarex.Sequences.SequenceComponent>().LastResult));
             Assert.All(first, x => Assert.Equal(0.5f, x.CurrentWeapon.DamageMultiplier.BaseValue));
             Assert.All(first, x => Assert.NotEqual(x.GetComponent<CharacterWeaponInventoryComponent>().DefaultWeapon, x.CurrentWeapon));
             Assert.Equal("Alpha", first[0].SquadName);
