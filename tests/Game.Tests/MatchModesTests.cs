@@ -184,7 +184,7 @@ namespace Game.Tests
         /// </summary>
         private void KillTheFirstSoldierWithKeys()
         {
-            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key S down", "tick 4", "key S up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
                 Call(line);
         }
 
