@@ -4,9 +4,10 @@ using System.Linq;
 namespace Ixtarex.Engine
 {
     /// <summary>
-    /// Spots on the walkable ground (the nav mesh beside it, else the level's first), two per TileSize square: a standing and a crouching
-    /// one (spot 2 × tile, then 2 × tile + 1), and which spots can be seen from a position: a spot
-    /// is seen when a line reaches its standing or crouching eye height.
+    /// Spots on the walkable ground (the nav mesh beside it, else the level's first), two per
+    /// TileSize square: a standing and a crouching one (spot 2 × tile, then 2 × tile + 1), and
+    /// which spots can be seen from a position: a spot is seen when a line reaches its standing or
+    /// crouching eye height.
     /// </summary>
     [Component("AI/Visibility Graph", false)]
     public class VisibilityGraphComponent : Component

@@ -49,13 +49,6 @@ namespace Game.Tests
 
         private CoverEnvironmentComponent Covers => world.Root.GetChildByName("Environment").GetComponent<CoverEnvironmentComponent>();
 
-        /// <summary>Bakes the level's covers, as the editor's verb does, and loads the level again.</summary>
-        private void BakeCovers()
-        {
-            Covers.BakeCovers();
-            LoadMatch();
-        }
-
         private string CoverState(int soldier = 1) => Get<StringKnowledge>(CoverComponent.BB_Key_CoverState, soldier).Value;
 
         private void Set(string key, Vector3 position)
