@@ -50,8 +50,8 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// Zone control: the zones A, B and C, each a terminal with its animators, the match's
-        /// HUD messages and announcer lines.
+        /// Zone control: the zones A, B and C, each a terminal with its animators, a short walk
+        /// from the spawn points, the match's HUD messages and announcer lines.
         /// </summary>
         private static void BuildZoneControl(World world)
         {
@@ -66,11 +66,14 @@ namespace Game.Host
             foreach (var line in typeof(AnnouncerComponent).GetProperties().Where(x => x.Name.StartsWith("Zone") || x.Name.StartsWith("Dominat")))
                 line.SetValue(announcer, "VO_" + line.Name);
 
+            // Zone A lies 6 m ahead of the first spawn point, B 6 m behind it around squad TeamB's
+            // low wall, C 10 m to its side.
             var letters = new[] { ZoneControlCaptureZoneComponent.ZoneControlLetter.A, ZoneControlCaptureZoneComponent.ZoneControlLetter.B, ZoneControlCaptureZoneComponent.ZoneControlLetter.C };
+            var positions = new[] { new Vector3(0, 0, 6), new Vector3(0, 0, -6), new Vector3(10, 0, 0) };
             for (var i = 0; i < letters.Length; i++)
             {
                 var zone = world.Root.AddGameObject("Zone" + letters[i]);
-                zone.WorldPosition = new Vector3(-12 + 12 * i, 0, 12);
+                zone.WorldPosition = positions[i];
                 zone.AddComponent<ControlPointCaptureZoneComponent>().Letter = letters[i];
                 zone.GetComponent<ControlPointCaptureZoneComponent>().Radius = 3;
                 var terminal = zone.AddGameObject("terminal_activation").AddComponent<EmbeddedAnimatorComponent>();
@@ -124,16 +127,16 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An enemy of the waves: a character (Match.CharacterTemplate) run by the AI, with the
-        /// default weapon it is spawned with; the wave system recycles it instead of respawning it.
+        /// An enemy of the waves: a character (Match.CharacterTemplate) run by the soldiers' AI,
+        /// with the default weapon it is spawned with; the wave system recycles it instead of
+        /// respawning it.
         /// </summary>
         private static void BuildEnemy(GameObject go, float health)
         {
             GameObject.TemplateBuilders[Match.CharacterTemplate](go);
             go.GetComponent<HealthComponent>().Max = health;
-            var character = go.GetComponent<CharacterComponent>();
-            character.HasAI = true;
-            character.CanRespawn = false;
+            AI.BuildSoldier(go);
+            go.GetComponent<CharacterComponent>().CanRespawn = false;
             go.AddComponent<CharacterWeaponInventoryComponent>().DefaultWeaponTemplate = Match.SmgTemplate;
         }
     }

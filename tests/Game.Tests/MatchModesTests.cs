@@ -38,17 +38,22 @@ namespace Game.Tests
         [Fact]
         public void ZoneIsCapturedOverTimeThenAnimatedAndToldToTheHud()
         {
-            Load(MatchModes.ZoneControlLevel);
+            Start();
+            Call("call StartMatch op_depot_pvp ZoneControl_1");
+            Tick(5);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             ZoneCapturedEventArgs captured = null;
             world.AddHandler(CaptureZoneComponent.ZoneCaptured, (object s, ZoneCapturedEventArgs e) => captured = e);
-            Character.GameObject.WorldPosition = Zone("A").GameObject.WorldPosition;
-
-            Tick(60);
+            // Zone A's edge is 3 m ahead: one second of walking crosses it.
+            Call("key W down");
+            Tick(30);
+            Call("key W up");
+            Tick(30);
             Assert.Equal(Team.TeamA, Zone("A").CapturingTeam);
             Assert.Equal(Team.TeamUnassigned, Zone("A").ControllingTeam);
             Assert.Null(captured);
 
-            Tick(100);
+            Tick(140);
             Assert.Equal(Team.TeamA, Zone("A").ControllingTeam);
             Assert.Same(Zone("A"), captured.Zone);
             Assert.Contains(player, captured.Capturers);
@@ -64,21 +69,52 @@ namespace Game.Tests
         public void ContestedZoneStopsAndEmptyZoneLosesProgress()
         {
             Load(MatchModes.ZoneControlLevel);
-            Character.GameObject.WorldPosition = Zone("B").GameObject.WorldPosition;
+            Character.GameObject.WorldPosition = Zone("C").GameObject.WorldPosition;
             Tick(30);
-            var enemy = SpawnCharacter("TeamB", Zone("B").GameObject.WorldPosition + new Vector3(1, 0, 0));
+            var enemy = SpawnCharacter("TeamB", Zone("C").GameObject.WorldPosition + new Vector3(1, 0, 0));
             Tick(1);
-            var progress = Zone("B").CapturedTime;
+            var progress = Zone("C").CapturedTime;
             Assert.True(progress > Time.Zero);
             Tick(30);
-            Assert.True(Zone("B").Contested);
-            Assert.Equal(progress, Zone("B").CapturedTime);
+            Assert.True(Zone("C").Contested);
+            Assert.Equal(progress, Zone("C").CapturedTime);
 
             Kill(enemy, player);
             Character.GameObject.WorldPosition = Vector3.Zero;
             Tick(1);
-            Assert.Equal(Time.Zero, Zone("B").CapturedTime);
-            Assert.Equal(Team.TeamUnassigned, Zone("B").CapturingTeam);
+            Assert.Equal(Time.Zero, Zone("C").CapturedTime);
+            Assert.Equal(Team.TeamUnassigned, Zone("C").CapturingTeam);
+        }
+
+        [Fact]
+        public void TheSoldierInZoneBHoldsItUntilItsZoneKillThenThePlayerCapturesIt()
+        {
+            Start();
+            Call("call StartMatch op_depot_pvp ZoneControl_1");
+            Tick(5);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
+            // Zone B lies 6 m behind the spawn point, around the low wall where soldier 1 takes
+            // cover and starts capturing it for squad TeamB.
+            foreach (var line in new[] { "key Right down", "tick 30", "key Right up", "key W down", "tick 30", "key W up" })
+                Call(line);
+            var progress = Zone("B").CapturedTime;
+            Tick(30);
+            Assert.True(Zone("B").Contested);
+            Assert.Equal(Team.TeamB, Zone("B").CapturingTeam);
+            Assert.Equal(progress, Zone("B").CapturedTime);
+
+            foreach (var line in new[] { "key S down", "tick 30", "key S up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+                Call(line);
+            Assert.Contains("ui: MATCH_REWARD {\"name\":\"ZoneKill\",\"elixir\":1.0,\"score\":150}", log);
+            Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).NbZoneKills);
+
+            Call("key W down");
+            Tick(30);
+            Call("key W up");
+            Tick(200);
+            Assert.Equal(Team.TeamA, Zone("B").ControllingTeam);
+            Assert.Contains("ui: MATCH_REWARD {\"name\":\"Capture\",\"elixir\":3.0,\"score\":200}", log);
+            Assert.Contains("info: sound: VO_ZoneBCapturedTeamA on LevelComponents", log);
         }
 
         [Fact]
@@ -140,6 +176,36 @@ namespace Game.Tests
             Kill(SpawnCharacter("TeamA", new Vector3(-3, 0, 0)), player);
             Assert.DoesNotContain(log, x => x.StartsWith("ui: MATCH_"));
             Assert.Equal(1, player.PlayerMatchStats.NbKills);
+        }
+
+        /// <summary>
+        /// The README's keys: the local player turns to squad TeamB's first soldier, in cover behind
+        /// the low wall, and shoots it with a body shot then head shots until it dies.
+        /// </summary>
+        private void KillTheFirstSoldierWithKeys()
+        {
+            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key S down", "tick 4", "key S up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+                Call(line);
+        }
+
+        [Fact]
+        public void AHeadShotKillDropsATokenThatThePlayerWalksOverAndScores()
+        {
+            Start();
+            Call("call StartMatch op_depot_pvp Uphold_1");
+            Tick(5);
+            var match = world.LevelComponents.GetComponent<UpholdMatchComponent>();
+            KillTheFirstSoldierWithKeys();
+            Assert.Contains("ui: MEDAL_EARNED {\"id\":\"Headshot\",\"score\":50}", log);
+            var token = world.EnumerateActiveComponents<UpholdTokenComponent>().Single();
+            Assert.Equal(0, match.TeamAScore);
+
+            // The soldier fell 5 m ahead, behind the low wall.
+            Call("key W down");
+            Tick(40);
+            Call("key W up");
+            Assert.True(token.GameObject.IsDestroyed);
+            Assert.Equal(1, match.TeamAScore);
         }
 
         [Fact]
@@ -208,7 +274,10 @@ namespace Game.Tests
         [Fact]
         public void SurvivalWavesSpawnFromSheetsAndFollowEachOther()
         {
-            Load(MatchModes.SurvivalLevel);
+            Start();
+            Call("call StartPVE op_depot_pve 2");
+            Tick(2);
+            player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
             var waves = world.GetGlobalComponent<WaveSystemComponent>();
             var match = world.GetGameplay().CurrentMatch as SurvivalGameMatch;
             var newWaves = new List<WaveSystemComponent.NewWaveEventArgs>();
@@ -222,6 +291,9 @@ namespace Game.Tests
             Assert.NotEmpty(first);
             var north = world.Root.GetChildByName("SpawnNorth").WorldPosition;
             Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 4 && x.GameObject.WorldPosition.Z > 4));
+            // On the ground, each running the soldiers' tree.
+            Assert.All(first, x => Assert.Equal(0f, x.GameObject.WorldPosition.Y));
+            Assert.All(first, x => Assert.NotNull(x.GetComponent<Ixtarex.Sequences.SequenceComponent>().LastResult));
             Assert.All(first, x => Assert.Equal(0.5f, x.CurrentWeapon.DamageMultiplier.BaseValue));
             Assert.All(first, x => Assert.NotEqual(x.GetComponent<CharacterWeaponInventoryComponent>().DefaultWeapon, x.CurrentWeapon));
             Assert.Equal("Alpha", first[0].SquadName);
