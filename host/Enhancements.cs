@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Ixtarex.Engine;
 
 namespace Game.Host
@@ -6,9 +7,11 @@ namespace Game.Host
     /// <summary>
     /// The character enhancements and their effects in the match, built in code as the engine
     /// would build them from their files: on the match level the first-person view (its
-    /// enhancement manager, camera animator and HUD), the status effects' database and a healing
-    /// station; on each character its effect manager, enhancement manager and meshes; and the
-    /// templates of each enhancement, of its first-person side and of the effects they show.
+    /// enhancement manager, camera animator and HUD), the status effects' database and an active
+    /// healing station; on each character its effect manager, enhancement manager and meshes; on
+    /// the local player's character its equipment (hunter, tesla tether, buffer swap, augmented
+    /// reality) and on each AI soldier its last stand; and the templates of each enhancement, of
+    /// its first-person side and of the effects they show.
     /// </summary>
     public static class Enhancements
     {
@@ -31,6 +34,7 @@ namespace Game.Host
         private const string AugmentedRealityFirstPerson = "Templates/FirstPerson/AugmentedReality.tx";
         private const string ReviveSkin = "Templates/Vfx/Skins/Revive.tx";
         private const string OverlaySkin = "Templates/Vfx/Skins/Overlay.tx";
+        private const string HunterHighlightSkin = "Templates/Vfx/Skins/HunterHighlight.tx";
 
         /// <summary>
         /// Registers the templates, and adds the enhancements' parts to the match level and to
@@ -86,7 +90,17 @@ namespace Game.Host
                 hunter.ActivationSound = "HunterActivation";
                 hunter.Cooldown = Time.FromSeconds(20);
             };
-            templates[HunterFirstPerson] = go => go.AddComponent<FirstPersonHunterEnhancementComponent>().FirstPersonVFx = "Templates/Vfx/Hud/Hunting.tx";
+            templates[HunterFirstPerson] = go =>
+            {
+                var firstPerson = go.AddComponent<FirstPersonHunterEnhancementComponent>();
+                firstPerson.FirstPersonVFx = "Templates/Vfx/Hud/Hunting.tx";
+                firstPerson.HighlightVfx = HunterHighlightSkin;
+            };
+            templates[HunterHighlightSkin] = go =>
+            {
+                go.AddComponent<VfxAnimatorComponent>();
+                go.AddComponent<HunterHighlightComponent>();
+            };
             templates["Templates/Vfx/Hud/Hunting.tx"] = go => go.AddComponent<VfxAnimatorComponent>();
             templates[HunterTrace] = go =>
             {
@@ -176,18 +190,28 @@ namespace Game.Host
             firstPerson.AddComponent<FirstPersonPulseDaggerTaggedComponent>().ThirdPersonTagVfx = PulseDaggerTagEffect;
 
             var station = world.Root.AddGameObject("HealingStation");
-            station.WorldPosition = new Vector3(0, 0, 3);
+            station.WorldPosition = new Vector3(-1.5f, 0, -11);
             station.AddComponent<HealthComponent>().Max = 200;
+            var body = station.AddGameObject("Body");
+            body.LocalPosition = new Vector3(0, 1, 0);
+            body.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(0.5f, 1, 0.5f);
             station.AddComponent<OwnedByAbilityComponent>();
-            station.AddComponent<HealingStationComponent>();
+            station.AddComponent<HealingStationComponent>().Duration = Time.FromSeconds(300);
             var vfx = station.AddComponent<HealingStationVfxComponent>();
             vfx.ExplosionVfx = "Templates/Vfx/Abilities/HealingStationExplosion.tx";
             vfx.SmokeVfx = SmokeVfx;
             vfx.DestructionVfx = DestructionVfx;
             vfx.SmokeActivationVfx = "Templates/Vfx/Abilities/HealingStationSmokeActivation.tx";
             vfx.EvolutionAdditionalSmokeTemplate = "Templates/Vfx/Abilities/HealingStationEvolutionSmoke.tx";
-            // The station waits for an ability to place it.
-            station.Enabled = false;
+
+            // The local player's character carries the equipment, each AI soldier its last stand.
+            world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer.CharacterRegisteredEvent += (sender, character) =>
+            {
+                foreach (var equipment in new[] { Hunter, TeslaTether, BufferSwap, AugmentedReality })
+                    character.GameObject.AddGameObjectFromFile(equipment);
+            };
+            foreach (var soldier in world.Root.Children.Where(x => x.GetComponent<CharacterComponent>()?.HasAI ?? false).ToList())
+                soldier.AddGameObjectFromFile(LastStand);
         }
 
         private static void BuildCharacter(GameObject go)

@@ -15,8 +15,8 @@ namespace Game.Host
         {
             World.LevelBuilders[Menu] = BuildMenu;
             Match.Register();
-            Enhancements.Register();
             AI.Register();
+            Enhancements.Register();
             Cards.Register();
             MatchModes.Register();
         }

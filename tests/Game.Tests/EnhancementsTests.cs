@@ -39,6 +39,12 @@ namespace Game.Tests
             return enhancement;
         }
 
+        /// <summary>The enhancement that the local player's character carries.</summary>
+        private T Carried<T>() where T : Component
+        {
+            return Character.GameObject.AllComponents.OfType<T>().Single();
+        }
+
         private void EnterFirstPerson()
         {
             Character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), true, CancellationToken.None).Wait();
@@ -129,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void HunterBoostsAndLeavesFadingTracesOfEnemiesUntilItsDurationEnds()
         {
-            var hunter = Equip<HunterEnhancementComponent>(Enhancements.Hunter);
+            var hunter = Carried<HunterEnhancementComponent>();
             EnterFirstPerson();
             var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
             var mate = SpawnCharacter("TeamA", new Vector3(-5, 0, 0));
@@ -167,7 +173,7 @@ namespace Game.Tests
         [Fact]
         public void HackingEndsTheHuntAndTheHunterWaitsForItsCooldown()
         {
-            var hunter = Equip<HunterEnhancementComponent>(Enhancements.Hunter);
+            var hunter = Carried<HunterEnhancementComponent>();
             Character.WantToUseEquipment = true;
             Tick(2);
             Assert.True(hunter.IsInUse());
@@ -186,7 +192,7 @@ namespace Game.Tests
         [Fact]
         public void FirstPersonCompanionFollowsPointOfViewAndItsEnhancement()
         {
-            var bufferSwap = Equip<BufferSwapEnhancementComponent>(Enhancements.BufferSwap);
+            var bufferSwap = Carried<BufferSwapEnhancementComponent>();
             Func<FirstPersonBufferSwapVfxComponent> companion = () => FirstPerson.AllComponents.OfType<FirstPersonBufferSwapVfxComponent>().SingleOrDefault();
             Assert.Null(companion());
             EnterFirstPerson();
@@ -220,7 +226,7 @@ namespace Game.Tests
         [Fact]
         public void PulseTagsEnemiesWithTheirMarkerAndMakesTheFirstPersonMeshesGlow()
         {
-            var pulse = Equip<AugmentedRealityComponent>(Enhancements.AugmentedReality);
+            var pulse = Carried<AugmentedRealityComponent>();
             EnterFirstPerson();
             var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
             var tagged = FirstPerson.GetComponent<FirstPersonPulseDaggerTaggedComponent>();
@@ -304,6 +310,7 @@ namespace Game.Tests
         public void HealingStationShowsItsEffectsEachTimeItIsUsedAndDestroyed()
         {
             var station = world.Root.GetChildByName("HealingStation", false);
+            Character.Respawn(station.WorldPosition + new Vector3(1, 0, 0), Angle.Zero);
             Character.Health.ApplyDamage(Bullet(null, 50));
             for (var use = 1; use <= 2; use++)
             {
@@ -324,7 +331,7 @@ namespace Game.Tests
         [Fact]
         public void TeslaTetherShotPlaysTheFirstOrThirdPersonSound()
         {
-            var tether = Equip<TeslaTetherEnhancementComponent>(Enhancements.TeslaTether);
+            var tether = Carried<TeslaTetherEnhancementComponent>();
             Character.WantToUseEquipment = true;
             Tick(1);
             Assert.Contains("info: sound: TeslaTetherShot1P on TeslaTether", log);

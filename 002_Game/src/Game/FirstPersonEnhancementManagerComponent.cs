@@ -113,6 +113,12 @@ namespace Game
         [FileName("All", "*.*")]
         public string FirstPersonVFx { get; set; }
 
+        /// <summary>
+        /// The skin effect that highlights each hunted enemy.
+        /// </summary>
+        [FileName("All", "*.*")]
+        public string HighlightVfx { get; set; }
+
         private GameObject firstPersonVfxGO;
 
         public override void Setup(CharacterEnhancement enhancement)
@@ -173,7 +179,11 @@ namespace Game
         {
             // Checked first so an enemy traced twice keeps a single marker component.
             if (enemy.GameObject.GetComponent<HunterTracedEnemy>() == null)
+            {
                 enemy.GameObject.AddComponent<HunterTracedEnemy>().Initialize(HunterEnhancement);
+                enemy.GameObject.AddComponent<HunterFollowedOnRadarEnemy>().Initialize(HunterEnhancement, FirstPerson.GetComponent<MinimapComponent>());
+                enemy.GameObject.AddGameObjectFromFile(HighlightVfx);
+            }
         }
 
         private void OnHideEnemyTrace(CharacterComponent enemy, bool keepVisibleTraces)
@@ -187,6 +197,8 @@ namespace Game
                     hunterEnemy.RemoveTraces();
 
                 enemy.GameObject.RemoveComponent<HunterTracedEnemy>();
+                enemy.GameObject.RemoveComponent<HunterFollowedOnRadarEnemy>();
+                enemy.GameObject.AllComponents.OfType<HunterHighlightComponent>().FirstOrDefault()?.GameObject.Destroy();
             }
         }
 

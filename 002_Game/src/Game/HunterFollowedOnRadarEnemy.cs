@@ -34,6 +34,7 @@ namespace Game
         public override void OnUpdate()
         {
             base.OnUpdate();
+            DisplayEnemyOnRadar();
         }
 
         private void DisplayEnemyOnRadar()
