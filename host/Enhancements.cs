@@ -190,11 +190,12 @@ namespace Game.Host
             firstPerson.AddComponent<FirstPersonPulseDaggerTaggedComponent>().ThirdPersonTagVfx = PulseDaggerTagEffect;
 
             var station = world.Root.AddGameObject("HealingStation");
-            station.WorldPosition = new Vector3(-1.5f, 0, -11);
+            station.WorldPosition = new Vector3(4.5f, 0, -9);
             station.AddComponent<HealthComponent>().Max = 200;
             var body = station.AddGameObject("Body");
             body.LocalPosition = new Vector3(0, 1, 0);
-            body.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(0.5f, 1, 0.5f);
+            body.AddComponent<PhysicsObjectComponent>().Mask = CollisionMask.Component;
+            body.GetComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(0.5f, 1, 0.5f);
             station.AddComponent<OwnedByAbilityComponent>();
             station.AddComponent<HealingStationComponent>().Duration = Time.FromSeconds(300);
             var vfx = station.AddComponent<HealingStationVfxComponent>();

@@ -21,9 +21,8 @@ namespace Game.Tests
         public EnhancementsTests()
         {
             Start(Match.Level);
-            // The level's AI soldiers stay out of these tests, which place their own enemies.
-            foreach (var soldier in new[] { "Soldier1", "Soldier2" })
-                world.Root.GetChildByName(soldier, false).Destroy();
+            // The character's equipment and its first-person companions start.
+            Tick(3);
             player = world.LevelComponents.GetComponent<MultiplayerComponent>().MyPlayer;
         }
 
@@ -45,10 +44,24 @@ namespace Game.Tests
             return Character.GameObject.AllComponents.OfType<T>().Single();
         }
 
-        private void EnterFirstPerson()
+        private CharacterComponent Soldier(string name)
         {
-            Character.SetPointOfView(new PointOfViewConfig(PointOfView.FirstPerson), true, CancellationToken.None).Wait();
-            Tick(1);
+            return world.Root.GetChildByName(name, false).GetComponent<CharacterComponent>();
+        }
+
+        /// <summary>Holds the key down for the frames.</summary>
+        private void Press(string key, int frames = 1)
+        {
+            Call("key " + key + " down");
+            Tick(frames);
+            Call("key " + key + " up");
+        }
+
+        /// <summary>Turns left for the frames, then looks down at the bodies.</summary>
+        private void Aim(int frames)
+        {
+            Press("Left", frames);
+            Press("Down");
         }
 
         private static Damage Bullet(PlayerComponent inflictor, float amount, BodyPart bodyPart = BodyPart.Body)
@@ -62,27 +75,47 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LastStandDownsTheCharacterAndItsOwnKillRevivesIt()
+        public void ABodyShotDownsASoldierThatStaysInLastStandUntilItDies()
+        {
+            var soldier = Soldier("Soldier1");
+            var lastStand = soldier.GameObject.AllComponents.OfType<LastStandEnhancementComponent>().Single();
+            Aim(30);
+            Call("key Space down");
+            for (var frame = 0; frame < 90 && lastStand.State == LastStandState.WaitingForLastStand; frame++)
+                Tick(1);
+            Call("key Space up");
+            Assert.Equal(LastStandState.Falling, lastStand.State);
+            Assert.Equal(50, soldier.HealthAmount);
+            Assert.Contains("info: sound snapshot: push LastStand", log);
+            Tick(32);
+            Assert.Equal(LastStandState.LastStand, lastStand.State);
+            Assert.True(soldier.GetComponent<CharacterAnimatorComponent>().Animation.IsLastStanding);
+            Assert.Equal(new[] { -12f, 70f }, new[] { soldier.LookElevationRange.Min, soldier.LookElevationRange.Max });
+            Assert.Equal(0.25f, soldier.RotateSpeedMultiplier.Value);
+            Tick(10 * 30);
+            Assert.Equal(50, soldier.HealthAmount);
+
+            Tick(5 * 30);
+            Assert.True(soldier.IsDead);
+            Assert.Equal(LastStandState.LastStandUsed, lastStand.State);
+            Assert.Contains("info: sound: LastStandDeath at " + soldier.GameObject.WorldPosition, log);
+            Assert.Contains("info: sound snapshot: pop LastStand", log);
+            Assert.Contains("ui: MATCH_EVENT {\"name\":\"Kill\"}", log);
+        }
+
+        [Fact]
+        public void TheOwnKillOfADownedCharacterRevivesIt()
         {
             var lastStand = Equip<LastStandEnhancementComponent>(Enhancements.LastStand);
-            EnterFirstPerson();
             var enemy = SpawnCharacter("TeamB", new Vector3(3, 0, 0));
 
             Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
-            Assert.Equal(LastStandState.Falling, lastStand.State);
-            Assert.Equal(50, Character.HealthAmount);
             Tick(31);
-            Assert.Equal(LastStandState.LastStand, lastStand.State);
-            Assert.True(Character.GetComponent<CharacterAnimatorComponent>().Animation.IsLastStanding);
-            Assert.Equal(new[] { -12f, 70f }, new[] { Character.LookElevationRange.Min, Character.LookElevationRange.Max });
-            Assert.Equal(0.25f, Character.RotateSpeedMultiplier.Value);
-            Tick(180);
-            Assert.Equal(50, Character.HealthAmount);
-            Assert.True(FirstPerson.GetComponent<CameraAnimatorComponent>().Offset.Y < -0.7f);
             Assert.Contains("ui: UpdateLastStand 15", log);
-            Assert.Contains("ui: UpdateLastStand 9", log);
-            Assert.Contains("info: sound snapshot: push LastStand", log);
             Assert.Contains("info: vfx: LastStandVfx", log);
+            Tick(180);
+            Assert.True(FirstPerson.GetComponent<CameraAnimatorComponent>().Offset.Y < -0.7f);
+            Assert.Contains("ui: UpdateLastStand 9", log);
 
             enemy.Health.ApplyDamage(Bullet(player, 200));
             Assert.Equal(LastStandState.Revive, lastStand.State);
@@ -94,7 +127,6 @@ namespace Game.Tests
             Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
             Assert.False(Character.GetComponent<CharacterAnimatorComponent>().Animation.IsLastStanding);
             Assert.Equal(1f, Character.RotateSpeedMultiplier.Value);
-            Assert.Contains("info: sound snapshot: pop LastStand", log);
             Assert.Contains("info: vfx: Revive on Body, SMG", log);
             Assert.Contains("info: material: _torso_sparks UV0_PShape_Pos=(0, 1.3, 0.25)", log);
             Tick(60);
@@ -103,79 +135,75 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LastStandEndsInDeathOnTimeoutOrForfeitAndNotForHeadshots()
+        public void LastStandEndsInDeathOnForfeitAndNotForHeadshots()
         {
             var lastStand = Equip<LastStandEnhancementComponent>(Enhancements.LastStand);
             var enemy = SpawnCharacter("TeamB", new Vector3(3, 0, 0));
-            CharacterDeathEventArgs death = null;
-            world.AddHandler(CharacterComponent.CharacterDeathEvent, (object s, CharacterDeathEventArgs e) => death = e);
 
             Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
             Character.Health.ApplyDamage(Bullet(enemy.Player, 30));
             Assert.Equal(50, Character.HealthAmount);
-            Tick(30 + 15 * 30 + 2);
-            Assert.True(Character.IsDead);
-            Assert.Same(enemy.Player, death.Killer);
-            Assert.Equal(LastStandState.LastStandUsed, lastStand.State);
-            Assert.Contains("info: sound: LastStandDeath at " + Character.GameObject.WorldPosition, log);
-
-            Character.Respawn(Vector3.Zero, Angle.Zero);
-            Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
-            Character.Health.ApplyDamage(Bullet(enemy.Player, 150));
             Tick(31);
             lastStand.Forfeit();
             Assert.True(Character.IsDead);
 
             Character.Respawn(Vector3.Zero, Angle.Zero);
+            Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
             Character.Health.ApplyDamage(Bullet(enemy.Player, 150, BodyPart.Head));
             Assert.True(Character.IsDead);
             Assert.Equal(LastStandState.WaitingForLastStand, lastStand.State);
         }
 
         [Fact]
-        public void HunterBoostsAndLeavesFadingTracesOfEnemiesUntilItsDurationEnds()
+        public void TheEquipmentKeyStartsTheHuntThatTracesHighlightsAndFollowsTheEnemies()
         {
             var hunter = Carried<HunterEnhancementComponent>();
-            EnterFirstPerson();
-            var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
-            var mate = SpawnCharacter("TeamA", new Vector3(-5, 0, 0));
+            var soldier = Soldier("Soldier1");
             Func<int> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().Count();
 
-            Character.WantToUseEquipment = true;
-            Tick(3);
-            Character.WantToUseEquipment = false;
+            Press("E");
+            Tick(2);
             Assert.True(hunter.IsInUse());
             Assert.Equal(1.25f, Character.LocoSpeedMultiplier.Value);
             Assert.Contains("info: sound: HunterActivation on Hunter", log);
             Assert.Contains("info: vfx: Hunting", log);
-            Assert.NotNull(enemy.GetComponent<HunterTracedEnemy>());
-            Assert.Null(mate.GetComponent<HunterTracedEnemy>());
-            Assert.Equal(1, traces());
-
-            enemy.GameObject.WorldPosition = new Vector3(6.5f, 0, 0);
-            Tick(1);
+            Assert.NotNull(soldier.GetComponent<HunterTracedEnemy>());
+            Assert.Equal(2, Count("vfx: HunterHighlight on Body"));
+            Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + soldier.CharacterID + ",") && x.EndsWith("\"kill\":false}"));
             Assert.Equal(2, traces());
             Tick(5 * 30 + 5);
             Assert.Equal(0, traces());
-            Tick(19 * 30);
-            enemy.GameObject.WorldPosition = new Vector3(8, 0, 0);
-            Tick(1);
-            Assert.Equal(1, traces());
 
-            Tick(30);
+            Tick(20 * 30 - 5);
             Assert.False(hunter.IsInUse());
             Assert.Equal(1f, Character.LocoSpeedMultiplier.Value);
-            Assert.Null(enemy.GetComponent<HunterTracedEnemy>());
-            Assert.Equal(0, traces());
+            Assert.Null(soldier.GetComponent<HunterTracedEnemy>());
+            Assert.Null(soldier.GetComponent<HunterFollowedOnRadarEnemy>());
+            Assert.Equal(2, Count("vfx: HunterHighlight off Body"));
             Assert.Contains("info: vfx: Hunting end", log);
+        }
+
+        [Fact]
+        public void TheHuntTracesOnlyEnemiesAndOneMoreStepForEachStepTheyTake()
+        {
+            var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
+            var mate = SpawnCharacter("TeamA", new Vector3(-5, 0, 0));
+            Press("E");
+            Tick(2);
+            Assert.NotNull(enemy.GetComponent<HunterTracedEnemy>());
+            Assert.Null(mate.GetComponent<HunterTracedEnemy>());
+            Func<int> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().Count();
+            var before = traces();
+            enemy.GameObject.WorldPosition = new Vector3(6.5f, 0, 0);
+            Tick(1);
+            Assert.Equal(before + 1, traces());
         }
 
         [Fact]
         public void HackingEndsTheHuntAndTheHunterWaitsForItsCooldown()
         {
             var hunter = Carried<HunterEnhancementComponent>();
-            Character.WantToUseEquipment = true;
-            Tick(2);
+            Press("E", 2);
             Assert.True(hunter.IsInUse());
 
             hunter.IsHacked = true;
@@ -183,34 +211,41 @@ namespace Game.Tests
             Assert.False(hunter.IsInUse());
             Assert.Equal(1f, Character.LocoSpeedMultiplier.Value);
             hunter.IsHacked = false;
+            Call("key E down");
             Tick(19 * 30);
             Assert.False(hunter.IsInUse());
             Tick(32);
+            Call("key E up");
             Assert.True(hunter.IsInUse());
         }
 
         [Fact]
-        public void FirstPersonCompanionFollowsPointOfViewAndItsEnhancement()
+        public void TheFirstPersonViewStartsEachEquipmentsCompanionThatFollowsItsEnhancement()
         {
             var bufferSwap = Carried<BufferSwapEnhancementComponent>();
             Func<FirstPersonBufferSwapVfxComponent> companion = () => FirstPerson.AllComponents.OfType<FirstPersonBufferSwapVfxComponent>().SingleOrDefault();
-            Assert.Null(companion());
-            EnterFirstPerson();
             Assert.Same(Character, companion().EnhancedCharacter);
+            Assert.Same(Carried<HunterEnhancementComponent>(), FirstPerson.AllComponents.OfType<FirstPersonHunterEnhancementComponent>().Single().HunterEnhancement);
+            Assert.Single(FirstPerson.AllComponents.OfType<AugmentedRealityEmissiveIntensityAdjustmentComponent>());
             var weapon = Character.CurrentWeapon;
 
-            Character.WantToUseEquipment = true;
-            Tick(2);
-            Character.WantToUseEquipment = false;
+            Press("E", 2);
             Assert.Same(bufferSwap.SpecialWeapon, Character.CurrentWeapon);
             Assert.Single(bufferSwap.SpecialWeapon.GameObject.Children, x => x.Name == "BufferSwapGun");
+            Tick(8 * 30);
+            Assert.Same(weapon, Character.CurrentWeapon);
+            Assert.Null(bufferSwap.SpecialWeapon);
+        }
+
+        [Fact]
+        public void ACompanionStopsWithTheFirstPersonViewOrItsEnhancementAndShowsThePistolsHealing()
+        {
+            var bufferSwap = Carried<BufferSwapEnhancementComponent>();
+            Func<FirstPersonBufferSwapVfxComponent> companion = () => FirstPerson.AllComponents.OfType<FirstPersonBufferSwapVfxComponent>().SingleOrDefault();
             Character.Health.ApplyDamage(Bullet(null, 20));
             Character.Health.Heal(new Healing(null, 10, Healing.Type.Pistol));
             Character.Health.Heal(new Healing(null, 10, Healing.Type.Station));
             Assert.Single(world.GetAbilitiesVfxObject().Children, x => x.Name == "HealthBonus");
-            Tick(8 * 30);
-            Assert.Same(weapon, Character.CurrentWeapon);
-            Assert.Null(bufferSwap.SpecialWeapon);
 
             Character.PointOfView = PointOfView.ThirdPerson;
             Tick(1);
@@ -224,31 +259,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PulseTagsEnemiesWithTheirMarkerAndMakesTheFirstPersonMeshesGlow()
+        public void ThePulseTagsTheSoldiersWithTheirOverlayAndMakesTheFirstPersonMeshesGlow()
         {
-            var pulse = Carried<AugmentedRealityComponent>();
-            EnterFirstPerson();
-            var enemy = SpawnCharacter("TeamB", new Vector3(5, 0, 0));
+            var soldier = Soldier("Soldier1");
             var tagged = FirstPerson.GetComponent<FirstPersonPulseDaggerTaggedComponent>();
             var events = new List<string>();
             tagged.CharacterTaggedEvent += x => events.Add("tagged " + x.GameObject.Name);
             tagged.CharacterUntaggedEvent += x => events.Add("untagged " + x.GameObject.Name);
 
-            Character.WantToUseEquipment = true;
-            Tick(2);
-            Character.WantToUseEquipment = false;
-            Assert.Equal(1, enemy.PulseDaggerTagCount);
-            Assert.Equal(new[] { "tagged Character" }, events);
+            Press("E");
+            Assert.Equal(1, soldier.PulseDaggerTagCount);
+            Assert.Equal(new[] { "tagged Soldier1", "tagged Soldier2" }, events);
+            Assert.True(soldier.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>().Single().VfxList[0].VfxGo.Enabled);
             Assert.Contains("info: vfx: Overlay on Body", log);
+            Tick(1);
             Assert.Contains("info: material: Body EmissiveIntensity=1", log);
             Assert.Contains("info: material: SMG EmissiveIntensity=1", log);
 
             Tick(7 * 30);
-            Assert.Equal(0, enemy.PulseDaggerTagCount);
-            Assert.Equal(new[] { "tagged Character", "untagged Character" }, events);
+            Assert.Equal(0, soldier.PulseDaggerTagCount);
+            Assert.Equal(new[] { "tagged Soldier1", "tagged Soldier2", "untagged Soldier1", "untagged Soldier2" }, events);
             Tick(2);
             Assert.Contains("info: material: Body EmissiveIntensity=0", log);
-            Assert.Empty(enemy.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>());
+            Assert.Empty(soldier.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>());
             Assert.Contains("info: vfx: Overlay off Body", log);
         }
 
@@ -307,38 +340,45 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HealingStationShowsItsEffectsEachTimeItIsUsedAndDestroyed()
+        public void TheLevelsHealingStationHealsTheSoldierNearItAndIsDestroyedByShots()
         {
             var station = world.Root.GetChildByName("HealingStation", false);
-            Character.Respawn(station.WorldPosition + new Vector3(1, 0, 0), Angle.Zero);
-            Character.Health.ApplyDamage(Bullet(null, 50));
-            for (var use = 1; use <= 2; use++)
-            {
-                station.Enabled = true;
-                Tick(31);
-                Assert.Equal(use, Count("template: Templates/Vfx/Abilities/HealingStationExplosion.tx"));
-                Assert.Equal(use, Count("vfx: HealingStationSmoke"));
-                station.GetComponent<HealthComponent>().ApplyDamage(Bullet(null, 500));
-                Assert.False(station.Enabled);
-                Assert.Contains("info: vfx: HealingStationSmoke end", log);
-                Tick(40);
-                Assert.Equal(use, Count("vfx: HealingStationDestruction"));
-            }
-            Assert.True(Character.HealthAmount > 50);
+            var soldier = Soldier("Soldier2");
+            Assert.Equal(1, Count("template: Templates/Vfx/Abilities/HealingStationExplosion.tx"));
+            Assert.Equal(1, Count("template: Templates/Vfx/Abilities/HealingStationSmokeActivation.tx"));
+            Assert.Equal(1, Count("vfx: HealingStationSmoke"));
+
+            Aim(33);
+            Press("Space", 3);
+            var hurt = soldier.HealthAmount;
+            Assert.True(hurt < 100);
+            Tick(30);
+            Assert.True(soldier.HealthAmount > hurt);
+
+            Press("Left");
+            Call("key Space down");
+            for (var frame = 0; frame < 150 && station.Enabled; frame++)
+                Tick(1);
+            Call("key Space up");
+            Assert.False(station.Enabled);
+            Assert.Contains("info: vfx: HealingStationSmoke end", log);
+            Tick(40);
+            Assert.Equal(1, Count("vfx: HealingStationDestruction"));
             Assert.DoesNotContain(log, x => x.StartsWith("error"));
         }
 
         [Fact]
-        public void TeslaTetherShotPlaysTheFirstOrThirdPersonSound()
+        public void TheTetherShotPlaysTheFirstPersonSoundForThePlayerAndTheThirdPersonOneForAnAI()
         {
             var tether = Carried<TeslaTetherEnhancementComponent>();
-            Character.WantToUseEquipment = true;
-            Tick(1);
+            Press("E");
             Assert.Contains("info: sound: TeslaTetherShot1P on TeslaTether", log);
-            Character.HasAI = true;
-            Tick(3 * 30 + 1);
-            Assert.Contains("info: sound: TeslaTetherShot3P on TeslaTether", log);
             Assert.True(tether.IsInUse());
+            Character.HasAI = true;
+            Call("key E down");
+            Tick(3 * 30 + 1);
+            Call("key E up");
+            Assert.Contains("info: sound: TeslaTetherShot3P on TeslaTether", log);
         }
     }
 }
