@@ -354,6 +354,7 @@ namespace Game.Tests
             Assert.True(hurt < 100);
             Tick(30);
             Assert.True(soldier.HealthAmount > hurt);
+            Assert.Contains(log, x => x.Contains("render: heal Soldier2 Station"));
 
             Press("Left");
             Call("key Space down");

@@ -131,12 +131,14 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Adds the healing to a living health, up to Max.
+		/// Adds the healing to a living health, up to Max; healing that lands is drawn.
 		/// </summary>
 		public void Heal(Healing healing)
 		{
 			if (!Alive)
 				return;
+			if (Amount < Max)
+				Log.Info("render: heal " + GameObject.Name + " " + healing.HealingType + " " + (GameMath.Min(Max, Amount + healing.Amount) - Amount));
 			Amount = GameMath.Min(Max, Amount + healing.Amount);
 			HealingReceivedEvent?.Invoke(this, new HealingReceivedEventArgs(healing));
 		}
