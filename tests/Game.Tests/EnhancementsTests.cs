@@ -159,7 +159,7 @@ namespace Game.Tests
         {
             var hunter = Carried<HunterEnhancementComponent>();
             var soldier = Soldier("Soldier1");
-            Func<int> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().Count();
+            Func<List<HunterTraceComponent>> traces = () => world.GetAbilitiesVfxObject().AllComponents.OfType<HunterTraceComponent>().ToList();
 
             Press("E");
             Tick(2);
@@ -170,15 +170,17 @@ namespace Game.Tests
             Assert.NotNull(soldier.GetComponent<HunterTracedEnemy>());
             Assert.Equal(2, Count("vfx: HunterHighlight on Body"));
             Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + soldier.CharacterID + ",") && x.EndsWith("\"kill\":false}"));
-            Assert.Equal(2, traces());
+            var firstTraces = traces();
+            Assert.Equal(2, firstTraces.Count);
             Tick(5 * 30 + 5);
-            Assert.Equal(0, traces());
+            Assert.All(firstTraces, x => Assert.True(x.GameObject.IsDestroyed));
 
             Tick(20 * 30 - 5);
             Assert.False(hunter.IsInUse());
             Assert.Equal(1f, Character.LocoSpeedMultiplier.Value);
             Assert.Null(soldier.GetComponent<HunterTracedEnemy>());
             Assert.Null(soldier.GetComponent<HunterFollowedOnRadarEnemy>());
+            Assert.Empty(traces());
             Assert.Equal(2, Count("vfx: HunterHighlight off Body"));
             Assert.Contains("info: vfx: Hunting end", log);
         }
