@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using Game.Host;
 using Ixtarex.Engine;
 using Ixtarex.Util;
@@ -31,9 +29,9 @@ namespace Game.Tests
         private GameObject FirstPerson => world.Root.GetChildByName("FirstPerson", false);
 
         /// <summary>Gives the character the enhancement of the template.</summary>
-        private T Equip<T>(string template, CharacterComponent character = null) where T : Component
+        private T Equip<T>(string template) where T : Component
         {
-            var enhancement = (character ?? Character).GameObject.AddGameObjectFromFile(template).GetComponent<T>();
+            var enhancement = Character.GameObject.AddGameObjectFromFile(template).GetComponent<T>();
             Tick(1);
             return enhancement;
         }
