@@ -51,22 +51,25 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An AI soldier facing the players' side.
+        /// An AI soldier facing the players' side, with the SMG in hand.
         /// </summary>
         private static void AddSoldier(World world, string name, Vector3 position)
         {
             var soldier = world.Root.AddGameObjectFromFile(Match.CharacterTemplate, name, position);
             BuildSoldier(soldier);
+            soldier.AddComponent<CharacterWeaponInventoryComponent>().DefaultWeaponTemplate = Match.SmgTemplate;
             soldier.GetComponent<SquadMemberComponent>().SquadName = Squad;
         }
 
         /// <summary>
-        /// Makes a character an AI soldier. Its tree notes where it stands, then keeps the cover it
-        /// is in, or, seeing the nearest player's character, picks the spot within 2 m nearest to
-        /// that enemy as its path, and takes the cover there that holds against the enemies it
-        /// knows of: the cover component walks it there.
+        /// Makes a character an AI soldier. Its tree notes where it stands; fires at the nearest
+        /// enemy (objects named from enemies: the players' characters) while it sees it, may fire
+        /// at it, the player keeps half its health and it holds an attack token, else stops and hands the token back; then keeps the
+        /// cover it is in, or, seeing that enemy, picks the spot within 2 m nearest to it as its
+        /// path, and takes the cover there that holds against the enemies it knows of: the cover
+        /// component walks it there.
         /// </summary>
-        public static void BuildSoldier(GameObject soldier)
+        public static void BuildSoldier(GameObject soldier, string enemies = "Character")
         {
             soldier.GetComponent<CharacterComponent>().HasAI = true;
             soldier.AddComponent<BlackBoardComponent>();
@@ -80,9 +83,20 @@ namespace Game.Host
             soldier.AddComponent<SequenceComponent>().Root = SequenceBlocks.Create("Sequence").Add(
                 SequenceBlocks.Create("Store my position", "Key", "MyPosition"),
                 SequenceBlocks.Create("Selector").Add(
+                    SequenceBlocks.Create("Sequence").Add(
+                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", enemies, "OutputKey", "ClosestTarget", "VisitedObjListName", "VisitedTargets"),
+                        SequenceBlocks.Create("Can See ?", "B", "ClosestTarget"),
+                        SequenceBlocks.Create("Can Fire ?", "B", "ClosestTarget"),
+                        SequenceBlocks.Create("Check player health", "HealthAboveRatio", "0.5"),
+                        SequenceBlocks.Create("Request Attack Token"),
+                        SequenceBlocks.Create("Set property", "Component", "CharacterComponent", "Property", "WantToFire", "Value", "true")),
+                    SequenceBlocks.Create("Sequence").Add(
+                        SequenceBlocks.Create("Set property", "Component", "CharacterComponent", "Property", "WantToFire", "Value", "false"),
+                        SequenceBlocks.Create("Release Attack Token"))),
+                SequenceBlocks.Create("Selector").Add(
                     SequenceBlocks.Create("Cover State", "Path", "NoPath"),
                     SequenceBlocks.Create("Sequence").Add(
-                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", "Character", "OutputKey", "Enemy"),
+                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", enemies, "OutputKey", "Enemy"),
                         SequenceBlocks.Create("Can See ?", "B", "Enemy"),
                         SequenceBlocks.Create("Spots around position", "InputPosition", "MyPosition", "DistanceMax", "2", "OutputPositions", "Path"),
                         SequenceBlocks.Create("Positions sorting", "InputList", "Path", "CenterPosition", "Enemy", "OutputList", "Path"),

@@ -186,11 +186,11 @@ namespace Game.Tests
             Assert.InRange(Get<PositionKnowledge>("PredictedPosition").Value.Z - position.Z, 3.99f, 4.14f);
             Soldier().GetComponent<CharacterInputComponent>().Writer.Forward = 0;
 
-            var select = Block("Select nearest object", "NameBeginWith", "S", "OutputKey", "Nearest");
+            var select = Block("Select nearest object", "NameBeginWith", "Sp", "OutputKey", "Nearest");
             Assert.Equal(Success, Run(select));
-            Assert.Equal(Soldier(2).WorldPosition, Get<PositionKnowledge>("Nearest").Value);
+            Assert.Equal(world.Root.GetChildByName("SpawnPointB1").WorldPosition, Get<PositionKnowledge>("Nearest").Value);
             Program.Execute(world, "tick", Console.Out);
-            Assert.NotEqual(Soldier(2).WorldPosition, Get<PositionKnowledge>("Nearest").Value);
+            Assert.NotEqual(world.Root.GetChildByName("SpawnPointB1").WorldPosition, Get<PositionKnowledge>("Nearest").Value);
         }
 
         [Fact]

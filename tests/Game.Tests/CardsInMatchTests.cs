@@ -293,14 +293,16 @@ namespace Game.Tests
             Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
             Call("tick 30");
-            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.37418,\"posY\":286.72913,\"rotation\":null,\"kill\":false}");
+            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.39914,\"posY\":286.21774,\"rotation\":null,\"kill\":false}");
             // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
+            // The soldiers, which fired until the character had half its health, hold their fire.
+            log.Clear();
             Call("tick 50");
-            Assert.Equal(2, log.Count(shown));
+            Assert.Single(log, x => shown(x));
 
             Call("tick 240");
             log.Clear();
-            Call("tick 70");
+            Call("tick 60");
             Assert.DoesNotContain(log, x => shown(x));
         }
 

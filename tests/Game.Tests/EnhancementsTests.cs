@@ -166,7 +166,7 @@ namespace Game.Tests
             Assert.Contains("info: sound: HunterActivation on Hunter", log);
             Assert.Contains("info: vfx: Hunting", log);
             Assert.NotNull(soldier.GetComponent<HunterTracedEnemy>());
-            Assert.Equal(2, Count("vfx: HunterHighlight on Body"));
+            Assert.Equal(2, Count("vfx: HunterHighlight on Body, SMG"));
             Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + soldier.CharacterID + ",") && x.EndsWith("\"kill\":false}"));
             var firstTraces = traces();
             Assert.Equal(2, firstTraces.Count);
@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.Null(soldier.GetComponent<HunterTracedEnemy>());
             Assert.Null(soldier.GetComponent<HunterFollowedOnRadarEnemy>());
             Assert.Empty(traces());
-            Assert.Equal(2, Count("vfx: HunterHighlight off Body"));
+            Assert.Equal(2, Count("vfx: HunterHighlight off Body, SMG"));
             Assert.Contains("info: vfx: Hunting end", log);
         }
 
@@ -271,7 +271,7 @@ namespace Game.Tests
             Assert.Equal(1, soldier.PulseDaggerTagCount);
             Assert.Equal(new[] { "tagged Soldier1", "tagged Soldier2" }, events);
             Assert.True(soldier.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>().Single().VfxList[0].VfxGo.Enabled);
-            Assert.Contains("info: vfx: Overlay on Body", log);
+            Assert.Contains("info: vfx: Overlay on Body, SMG", log);
             Tick(1);
             Assert.Contains("info: material: Body EmissiveIntensity=1", log);
             Assert.Contains("info: material: SMG EmissiveIntensity=1", log);
@@ -282,7 +282,7 @@ namespace Game.Tests
             Tick(2);
             Assert.Contains("info: material: Body EmissiveIntensity=0", log);
             Assert.Empty(soldier.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>());
-            Assert.Contains("info: vfx: Overlay off Body", log);
+            Assert.Contains("info: vfx: Overlay off Body, SMG", log);
         }
 
         [Fact]

@@ -54,21 +54,25 @@ namespace Game.Tests
             var enemy = SpawnEnemy(new Vector3(3, 0, 0));
             CharacterDeathEventArgs death = null;
             world.AddHandler(CharacterComponent.CharacterDeathEvent, (object s, CharacterDeathEventArgs e) => death = e);
+            // Squad TeamB's soldiers fire at the character too.
+            var health = Character.HealthAmount;
             Character.Health.ApplyDamage(Bullet(enemy.Player, 30));
-            Assert.Equal(70, Character.HealthAmount);
+            Assert.Equal(health - 30, Character.HealthAmount);
 
             Character.Health.AddDamageOverride(new DefenseDomeDamageOverride());
             Character.Health.ApplyDamage(Bullet(enemy.Player, 30, Damage.Type.Fire));
-            Assert.Equal(70, Character.HealthAmount);
+            Assert.Equal(health - 30, Character.HealthAmount);
 
             Character.Health.ApplyDamage(Bullet(enemy.Player, 100));
             Assert.True(Character.IsDead);
             Assert.Same(enemy.Player, death.Killer);
 
             Character.RespawnCount = 1;
+            float respawnHealth = 0;
+            Character.Respawned += (s, e) => respawnHealth = Character.HealthAmount;
             Program.Execute(world, "tick 100", Console.Out);
             Assert.False(Character.IsDead);
-            Assert.Equal(100, Character.HealthAmount);
+            Assert.Equal(100, respawnHealth);
             Assert.Equal(0, Character.RespawnCount);
 
             Character.Health.ApplyDamage(Bullet(enemy.Player, 100));
@@ -82,8 +86,9 @@ namespace Game.Tests
             var mate = SpawnEnemy(new Vector3(3, 0, 0));
             mate.Player.SquadMember.SquadName = "TeamA";
             mate.SquadMember.SquadName = "TeamA";
+            var health = Character.HealthAmount;
             Character.Health.ApplyDamage(Bullet(mate.Player, 50));
-            Assert.Equal(100, Character.HealthAmount);
+            Assert.Equal(health, Character.HealthAmount);
 
             var keepHalf = new KeepHalf();
             Character.Health.AddDeathOverride(keepHalf);

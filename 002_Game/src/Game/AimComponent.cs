@@ -12,10 +12,23 @@ namespace Game
 
 	/// <summary>
 	/// The character's aim: the provider of its aim ray, which others (such as cover) may swap.
+	/// The character's weapon shoots along that ray, else along the character's look.
 	/// </summary>
 	[Component("Game Specific/Character/Aim", false)]
-	public class AimComponent : Component
+	public class AimComponent : Component, IWeaponAim
 	{
 		public IAimRayProvider AimRayProvider { get; set; }
+
+		public AimCone GetAimCone()
+		{
+			var character = GetComponent<CharacterComponent>();
+			var ray = AimRayProvider?.AimRay ?? new Ray3(character.EyesPosition + character.LookDirection * 0.5f, character.LookDirection);
+			return new AimCone(ray.Origin, ray.Direction, Angle.Zero);
+		}
+
+		public bool IsZoomed()
+		{
+			return false;
+		}
 	}
 }

@@ -35,13 +35,17 @@ namespace Ixtarex.Sequences
             base.Init(context);
             secComp = context.GetScriptOwner() as SequenceComponent;
             world = secComp.World;
+            findPlayerHealth();
+        }
 
+        private void findPlayerHealth()
+        {
             // A missing level component set or multiplayer component counts as offline, so the
             // lookup still runs; online it never does and healthComp stays null.
             if (world.LevelComponents?.GetComponent<MultiplayerComponent>()?.IsOffline ?? true)
             {
                 // Takes the first cached character flagged as player; the health component is
-                // captured once here, so a player spawned after Init is never seen.
+                // captured once found, so Run looks again until a player has spawned.
                 CharacterCacheComponent.CharacterCacheInfo characterCacheInfo = (world.GetCharacterCache().Characters.FirstOrDefault(x => x.Character.IsPlayer));
                 CharacterComponent cc = characterCacheInfo?.Character;
                 if (cc != null)
@@ -52,6 +56,8 @@ namespace Ixtarex.Sequences
         public override void Run(Connection input, IScriptContext context, RunResult result)
         {
             SetResult(result, BehaviorTreeFlowResult.Success);
+            if (healthComp == null)
+                findPlayerHealth();
 
             if (healthComp != null)
             {
