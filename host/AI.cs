@@ -7,8 +7,9 @@ namespace Game.Host
     /// <summary>
     /// The match level's AI, built in code as the engine would build it from the level's file: the
     /// walkable ground, its visibility graph, a low wall and a high wall with the parkour baker and
-    /// the cover environment that bake their covers, and squad TeamB (its commander and two AI
-    /// soldiers made from the character template, each running its behaviour tree).
+    /// the cover environment that bake their covers, squad TeamB (its commander and two AI
+    /// soldiers made from the character template, each running its behaviour tree) and an AI
+    /// soldier of the local player's squad TeamA.
     /// </summary>
     public static class AI
     {
@@ -41,6 +42,8 @@ namespace Game.Host
 
             AddSoldier(world, "Soldier1", new Vector3(0, 0, -7.5f));
             AddSoldier(world, "Soldier2", new Vector3(3, 0, -9));
+            // Squad TeamA's soldier, out of the way behind the high wall, which hides TeamB's soldiers from it.
+            AddSoldier(world, "Ally1", new Vector3(-10, 0, -8), "TeamA", "Soldier");
         }
 
         private static void AddWall(World world, string name, Vector3 center, Vector3 halfExtents)
@@ -51,14 +54,15 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An AI soldier facing the players' side, with the SMG in hand.
+        /// An AI soldier of the squad (squad TeamB's by default) facing the level's front, with the
+        /// SMG in hand, fighting the enemies its tree names.
         /// </summary>
-        private static void AddSoldier(World world, string name, Vector3 position)
+        private static void AddSoldier(World world, string name, Vector3 position, string squad = Squad, string enemies = "Character")
         {
             var soldier = world.Root.AddGameObjectFromFile(Match.CharacterTemplate, name, position);
-            BuildSoldier(soldier);
+            BuildSoldier(soldier, enemies);
             soldier.AddComponent<CharacterWeaponInventoryComponent>().DefaultWeaponTemplate = Match.SmgTemplate;
-            soldier.GetComponent<SquadMemberComponent>().SquadName = Squad;
+            soldier.GetComponent<SquadMemberComponent>().SquadName = squad;
         }
 
         /// <summary>

@@ -107,6 +107,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSoldiersFireAtThePlayerWhileItKeepsHalfItsHealth()
+        {
+            Func<int> hits = () => log.Count(x => x.StartsWith("info: [HealthComponent] render: hit Character "));
+            Tick(30);
+            var fired = hits();
+            Assert.True(fired >= 5);
+            Assert.InRange(Player.HealthAmount, 1, 49);
+            Assert.False(Soldier().GetComponent<CharacterComponent>().WantToFire);
+            // The health comes back 5 s after the last hit; above half, they fire again.
+            Tick(150);
+            Assert.Equal(fired, hits());
+            Tick(60);
+            Assert.True(hits() > fired);
+        }
+
+        [Fact]
+        public void InASurvivalMatchTheWaveSharesItsSquadsTwoAttackTokens()
+        {
+            Call("call StartPVE op_depot_pve 2");
+            Call("tick 60");
+            // Past the wall that hides the wave from the player's side.
+            Call("key W down");
+            Call("tick 50");
+            Call("key W up");
+            var most = 0;
+            for (var i = 0; i < 200; i++)
+            {
+                Tick(1);
+                most = Math.Max(most, world.EnumerateActiveComponents<CharacterComponent>().Count(x => x.GameObject.Name == "Grunt" && x.WantToFire));
+            }
+            Assert.Equal(3, world.EnumerateActiveComponents<CharacterComponent>().Count(x => x.GameObject.Name == "Grunt"));
+            Assert.Equal(2, most);
+        }
+
+        [Fact]
         public void VisibilityConditionsAnswerFromTheLevel()
         {
             // Soldier 1 stands at (0, 0, -9); the high wall stands at x = -8, from z = -10 to -6.
@@ -121,6 +156,11 @@ namespace Game.Tests
             Assert.Equal(Failure, Run(Block("Is Hidden ?")));
             Assert.Contains(Player.GameObject.WorldPosition, List("SeenByList"));
             Soldier().WorldPosition = V(-9, -8);
+            // Hidden from the player there, but squad TeamA's soldier behind the wall sees it.
+            var ally = world.Root.GetChildByName("Ally1");
+            Assert.Equal(Failure, Run(Block("Is Hidden ?")));
+            Assert.Equal(new[] { ally.WorldPosition }, List("SeenByList"));
+            ally.Enabled = false;
             Assert.Equal(Success, Run(Block("Is Hidden ?")));
             Assert.Empty(List("SeenByList"));
         }

@@ -368,23 +368,16 @@ namespace Game.Tests
         {
             StartMatch();
             Assert.Contains(log, x => x.StartsWith("ui: INIT_MINIMAP {\"mapWidth\":512.0,\"mapHeight\":512.0,\"miniMapImageFile\":\"Levels/Match/Minimap.png\",\"enemyFadeTime\":1.0,\"enemyLifeTime\":1.0,"));
-            var ally = SpawnEnemy(new Vector3(-10, 0, 0), "TeamA");
-            var enemy = SpawnEnemy(new Vector3(10, 0, 0));
-            Call("tick 1");
-            enemy.AddWeapon(new WeaponConfig { WeaponTemplate = Match.SmgTemplate }, true, true);
-            Call("tick 2");
-            Func<string, bool> enemyShown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",");
-            Assert.Contains(log, x => x.StartsWith("ui: UPDATE_MINIMAP_ALLY {\"id\":" + ally.CharacterID + ",\"posX\":204.8,\"posY\":256.0,"));
-            Assert.DoesNotContain(log, x => enemyShown(x));
+            Assert.Contains("ui: UPDATE_MINIMAP_ALLY {\"id\":" + Soldier("Ally1").CharacterID + ",\"posX\":204.8,\"posY\":296.96,\"rotation\":0.0,\"kill\":false}", log);
+            Func<string, bool> soldierShown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",") && x.EndsWith("\"rotation\":null,\"kill\":false}");
 
-            enemy.WantToFire = true;
-            Call("tick 2");
-            Assert.Contains("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + enemy.CharacterID + ",\"posX\":307.2,\"posY\":256.0,\"rotation\":null,\"kill\":false}", log);
-            enemy.WantToFire = false;
-            Call("tick 1");
+            // Squad TeamB's soldiers fire at the local character until it has half its health left.
+            Call("tick 20");
+            Assert.Contains(log, x => soldierShown(x));
+            Assert.True(player.CurrentCharacter.HealthAmount <= 50);
             log.Clear();
-            Call("tick 5");
-            Assert.DoesNotContain(log, x => enemyShown(x));
+            Call("tick 30");
+            Assert.DoesNotContain(log, x => soldierShown(x));
         }
 
         [Fact]

@@ -12,17 +12,19 @@ namespace Game
 
 	/// <summary>
 	/// The character's aim: the provider of its aim ray, which others (such as cover) may swap.
-	/// The character's weapon shoots along that ray, else along the character's look.
+	/// The character's weapon shoots along that ray, else along the ray toward its closest target
+	/// that cover aims with.
 	/// </summary>
 	[Component("Game Specific/Character/Aim", false)]
 	public class AimComponent : Component, IWeaponAim
 	{
+		private IAimRayProvider targetAimRay;
+
 		public IAimRayProvider AimRayProvider { get; set; }
 
 		public AimCone GetAimCone()
 		{
-			var character = GetComponent<CharacterComponent>();
-			var ray = AimRayProvider?.AimRay ?? new Ray3(character.EyesPosition + character.LookDirection * 0.5f, character.LookDirection);
+			var ray = (AimRayProvider ?? (targetAimRay ?? (targetAimRay = new CoverComponent.CoverAimRayProvider(GameObject)))).AimRay;
 			return new AimCone(ray.Origin, ray.Direction, Angle.Zero);
 		}
 
