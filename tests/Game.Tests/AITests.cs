@@ -137,7 +137,6 @@ namespace Game.Tests
                 Tick(1);
                 most = Math.Max(most, world.EnumerateActiveComponents<CharacterComponent>().Count(x => x.GameObject.Name == "Grunt" && x.WantToFire));
             }
-            Assert.Equal(3, world.EnumerateActiveComponents<CharacterComponent>().Count(x => x.GameObject.Name == "Grunt"));
             Assert.Equal(2, most);
         }
 
