@@ -206,6 +206,8 @@ namespace Game.Tests
             Call("key W up");
             Assert.True(token.GameObject.IsDestroyed);
             Assert.Equal(1, match.TeamAScore);
+            Assert.Contains("info: [UpholdMatchComponent] render: uphold score TeamA 1 TeamB 0", log);
+            Assert.Contains("ui: MEDAL_EARNED {\"id\":\"EnemyTokenCaptured\",\"score\":50}", log);
         }
 
         [Fact]
@@ -222,7 +224,7 @@ namespace Game.Tests
             Character.GameObject.WorldPosition = token.GameObject.WorldPosition;
             Tick(1);
             Assert.Same(Character, entered.Capturer);
-            Assert.Same(enemy.Player, token.Spawner);
+            Assert.Same(enemy, token.Spawner);
             Assert.Equal(1, match.TeamAScore);
             Assert.True(token.GameObject.IsDestroyed);
 

@@ -68,7 +68,7 @@ namespace Game
 			var token = World.Root.AddGameObjectFromFile(TokenTemplate, null, e.Character.GameObject.WorldPosition).GetComponent<UpholdTokenComponent>();
 			if (token != null)
 			{
-				token.Spawner = e.Character.Player;
+				token.Spawner = e.Character;
 				token.EnteredUpholdTokenEvent += OnEnteredUpholdToken;
 			}
 		}
@@ -89,9 +89,8 @@ namespace Game
 					TeamAScore++;
 				else if (team == Team.TeamB)
 					TeamBScore++;
+				Log.Info("render: uphold score TeamA " + TeamAScore + " TeamB " + TeamBScore);
 			}
-			// The medal dispatchers weigh the spawner's squad: a token of a character that no
-			// player owns (an AI soldier) scores without telling them.
 			if (spawner != null)
 				TokenCapturedEvent?.Invoke(this, new UpholdTokenCapturedEventArgs(capturer, spawner, e.UpholdToken));
 
@@ -106,10 +105,10 @@ namespace Game
 	public class UpholdTokenCapturedEventArgs : EventArgs
 	{
 		public readonly PlayerComponent Capturer;
-		public readonly PlayerComponent Spawner;
+		public readonly CharacterComponent Spawner;
 		public readonly UpholdTokenComponent Token;
 
-		public UpholdTokenCapturedEventArgs(PlayerComponent capturer, PlayerComponent spawner, UpholdTokenComponent token)
+		public UpholdTokenCapturedEventArgs(PlayerComponent capturer, CharacterComponent spawner, UpholdTokenComponent token)
 		{
 			Capturer = capturer;
 			Spawner = spawner;

@@ -5,7 +5,7 @@ using Ixtarex.Engine;
 namespace Game
 {
 	/// <summary>
-	/// A token dropped by a death (its Spawner is the dead character's player). On the master, the
+	/// A token dropped by a death (its Spawner is the dead character). On the master, the
 	/// first living character that comes within Radius enters it and raises EnteredUpholdTokenEvent.
 	/// </summary>
 	[Component("Game Specific/Multiplayer/Uphold/UpholdToken")]
@@ -13,7 +13,7 @@ namespace Game
 	{
 		public event EventHandler<EnteredUpholdTokenEventArgs> EnteredUpholdTokenEvent;
 
-		public PlayerComponent Spawner { get; set; }
+		public CharacterComponent Spawner { get; set; }
 
 		[Radius]
 		public float Radius { get; set; } = 1.5f;
