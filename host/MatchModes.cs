@@ -117,9 +117,10 @@ namespace Game.Host
             var wall = world.Root.AddGameObject("Wall");
             wall.WorldPosition = new Vector3(0, 1.5f, 4);
             wall.AddComponent<PhysicsObjectComponent>().HalfExtents = new Vector3(10, 1.5f, 0.25f);
+            // The north area lies where a grenade thrown straight ahead from the spawn point lands.
             var north = world.Root.AddGameObject("SpawnNorth");
-            north.WorldPosition = new Vector3(-4, 0, 8);
-            north.AddComponent<WaveSpawnComponent>().Radius = 4;
+            north.WorldPosition = new Vector3(0, 0, 9);
+            north.AddComponent<WaveSpawnComponent>().Radius = 2.5f;
             var east = world.Root.AddGameObject("SpawnEast");
             east.WorldPosition = new Vector3(5, 0, 8);
             east.AddComponent<WaveSpawnComponent>().Radius = 4;

@@ -274,7 +274,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SurvivalWavesSpawnFromSheetsAndFollowEachOther()
+        public void SurvivalWavesSpawnFromSheetsAndTwoGrenadesOnTheFirstStartTheNext()
         {
             Start();
             Call("call StartPVE op_depot_pve 2");
@@ -292,7 +292,7 @@ namespace Game.Tests
             var first = waves.AliveCharacters.ToList();
             Assert.NotEmpty(first);
             var north = world.Root.GetChildByName("SpawnNorth").WorldPosition;
-            Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 4 && x.GameObject.WorldPosition.Z > 4));
+            Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 2.5f && x.GameObject.WorldPosition.Z > 4));
             // On the ground, each running the soldiers' tree.
             Assert.All(first, x => Assert.Equal(0f, x.GameObject.WorldPosition.Y));
             Assert.All(first, x => Assert.NotNull(x.GetComponent<Ixtarex.Sequences.SequenceComponent>().LastResult));
@@ -300,11 +300,25 @@ namespace Game.Tests
             Assert.All(first, x => Assert.NotEqual(x.GetComponent<CharacterWeaponInventoryComponent>().DefaultWeapon, x.CurrentWeapon));
             Assert.Equal("Alpha", first[0].SquadName);
 
-            first.ForEach(x => Kill(x, player));
-            Tick(60);
+            // Two grenades thrown straight ahead, over the wall, each land among them.
+            foreach (var line in new[] { "call CardPress 0", "tick 3", "call CardRelease 0", "tick 153", "call CardPress 0", "tick 3", "call CardRelease 0", "tick 160" })
+                Call(line);
+            Assert.Equal(first.Count, log.Count(x => x == "ui: MATCH_EVENT {\"name\":\"Kill\"}"));
             Assert.Equal(1, newWaves[0].Wave);
             Assert.NotEmpty(waves.AliveCharacters);
             Assert.All(waves.AliveCharacters, x => Assert.Equal(0.75f, x.CurrentWeapon.DamageMultiplier.BaseValue));
+        }
+
+        [Fact]
+        public void TheLastWaveOfARoundEndsItAndTheLastRoundEndsTheMatch()
+        {
+            Load(MatchModes.SurvivalLevel);
+            var waves = world.GetGlobalComponent<WaveSystemComponent>();
+            var match = world.GetGameplay().CurrentMatch as SurvivalGameMatch;
+            Tick(60);
+            var first = waves.AliveCharacters.ToList();
+            first.ForEach(x => Kill(x, player));
+            Tick(60);
             // All the preloaded grunts are in use: the second wave recycles the dead ones.
             Assert.Contains(first, x => x.GameObject.IsDestroyed);
 
