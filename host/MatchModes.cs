@@ -68,6 +68,9 @@ namespace Game.Host
 
             // Zone A lies 6 m ahead of the first spawn point, B 6 m behind it around squad TeamB's
             // low wall, C 10 m to its side.
+            // Squad TeamB's first spawn point lies in zone B behind the low wall: a soldier killed
+            // there comes back to its cover and holds the zone again.
+            world.Root.GetChildByName("SpawnPointB1").WorldPosition = new Vector3(0, 0, -7.5f);
             var letters = new[] { ZoneControlCaptureZoneComponent.ZoneControlLetter.A, ZoneControlCaptureZoneComponent.ZoneControlLetter.B, ZoneControlCaptureZoneComponent.ZoneControlLetter.C };
             var positions = new[] { new Vector3(0, 0, 6), new Vector3(0, 0, -6), new Vector3(10, 0, 0) };
             for (var i = 0; i < letters.Length; i++)

@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSoldierInZoneBHoldsItUntilItsZoneKillThenThePlayerCapturesIt()
+        public void TheSoldierInZoneBHoldsItUntilKilledThenThePlayerCapturesAndDefendsIt()
         {
             Start();
             Call("call StartMatch op_depot_pvp ZoneControl_1");
@@ -108,13 +108,23 @@ namespace Game.Tests
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"ZoneKill\",\"elixir\":1.0,\"score\":150}", log);
             Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).NbZoneKills);
 
-            Call("key W down");
-            Tick(30);
-            Call("key W up");
-            Tick(200);
+            // The soldier comes back from its spawn point in zone B to its cover and holds the zone;
+            // killed again (then a reload), it leaves time for the capture.
+            foreach (var line in new[] { "key W down", "tick 30", "key W up", "tick 90" })
+                Call(line);
+            Assert.True(Zone("B").Contested);
+            foreach (var line in new[] { "key Space down", "tick 40", "key Space up", "key R down", "tick", "key R up", "tick 150" })
+                Call(line);
             Assert.Equal(Team.TeamA, Zone("B").ControllingTeam);
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"Capture\",\"elixir\":3.0,\"score\":200}", log);
             Assert.Contains("info: sound: VO_ZoneBCapturedTeamA on LevelComponents", log);
+
+            // Back once more in the zone that TeamA now holds, its death is a defence.
+            Assert.True(Zone("B").Contested);
+            foreach (var line in new[] { "key Space down", "tick 40", "key Space up" })
+                Call(line);
+            Assert.Contains("ui: MATCH_EVENT {\"name\":\"Defense\"}", log);
+            Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).nbDefense);
         }
 
         [Fact]
