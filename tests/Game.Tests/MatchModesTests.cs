@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSoldierInZoneBHoldsItUntilItsZoneKillThenThePlayerCapturesIt()
+        public void TheSoldierInZoneBHoldsItUntilKilledThenThePlayerCapturesAndDefendsIt()
         {
             Start();
             Call("call StartMatch op_depot_pvp ZoneControl_1");
@@ -108,13 +108,23 @@ namespace Game.Tests
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"ZoneKill\",\"elixir\":1.0,\"score\":150}", log);
             Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).NbZoneKills);
 
-            Call("key W down");
-            Tick(30);
-            Call("key W up");
-            Tick(200);
+            // The soldier comes back from its spawn point in zone B to its cover and holds the zone;
+            // killed again (then a reload), it leaves time for the capture.
+            foreach (var line in new[] { "key W down", "tick 30", "key W up", "tick 90" })
+                Call(line);
+            Assert.True(Zone("B").Contested);
+            foreach (var line in new[] { "key Space down", "tick 40", "key Space up", "key R down", "tick", "key R up", "tick 150" })
+                Call(line);
             Assert.Equal(Team.TeamA, Zone("B").ControllingTeam);
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"Capture\",\"elixir\":3.0,\"score\":200}", log);
             Assert.Contains("info: sound: VO_ZoneBCapturedTeamA on LevelComponents", log);
+
+            // Back once more in the zone that TeamA now holds, its death is a defence.
+            Assert.True(Zone("B").Contested);
+            foreach (var line in new[] { "key Space down", "tick 40", "key Space up" })
+                Call(line);
+            Assert.Contains("ui: MATCH_EVENT {\"name\":\"Defense\"}", log);
+            Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).nbDefense);
         }
 
         [Fact]
@@ -206,6 +216,8 @@ namespace Game.Tests
             Call("key W up");
             Assert.True(token.GameObject.IsDestroyed);
             Assert.Equal(1, match.TeamAScore);
+            Assert.Contains("info: [UpholdMatchComponent] render: uphold score TeamA 1 TeamB 0", log);
+            Assert.Contains("ui: MEDAL_EARNED {\"id\":\"EnemyTokenCaptured\",\"score\":50}", log);
         }
 
         [Fact]
@@ -222,7 +234,7 @@ namespace Game.Tests
             Character.GameObject.WorldPosition = token.GameObject.WorldPosition;
             Tick(1);
             Assert.Same(Character, entered.Capturer);
-            Assert.Same(enemy.Player, token.Spawner);
+            Assert.Same(enemy, token.Spawner);
             Assert.Equal(1, match.TeamAScore);
             Assert.True(token.GameObject.IsDestroyed);
 
@@ -272,7 +284,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SurvivalWavesSpawnFromSheetsAndFollowEachOther()
+        public void SurvivalWavesSpawnFromSheetsAndTwoGrenadesOnTheFirstStartTheNext()
         {
             Start();
             Call("call StartPVE op_depot_pve 2");
@@ -290,7 +302,7 @@ namespace Game.Tests
             var first = waves.AliveCharacters.ToList();
             Assert.NotEmpty(first);
             var north = world.Root.GetChildByName("SpawnNorth").WorldPosition;
-            Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 4 && x.GameObject.WorldPosition.Z > 4));
+            Assert.All(first, x => Assert.True(x.GameObject.WorldPosition.Distance2D(north) < 2.5f && x.GameObject.WorldPosition.Z > 4));
             // On the ground, each running the soldiers' tree.
             Assert.All(first, x => Assert.Equal(0f, x.GameObject.WorldPosition.Y));
             Assert.All(first, x => Assert.NotNull(x.GetComponent<Ixtarex.Sequences.SequenceComponent>().LastResult));
@@ -298,11 +310,25 @@ namespace Game.Tests
             Assert.All(first, x => Assert.NotEqual(x.GetComponent<CharacterWeaponInventoryComponent>().DefaultWeapon, x.CurrentWeapon));
             Assert.Equal("Alpha", first[0].SquadName);
 
-            first.ForEach(x => Kill(x, player));
-            Tick(60);
+            // Two grenades thrown straight ahead, over the wall, each land among them.
+            foreach (var line in new[] { "call CardPress 0", "tick 3", "call CardRelease 0", "tick 153", "call CardPress 0", "tick 3", "call CardRelease 0", "tick 160" })
+                Call(line);
+            Assert.Equal(first.Count, log.Count(x => x == "ui: MATCH_EVENT {\"name\":\"Kill\"}"));
             Assert.Equal(1, newWaves[0].Wave);
             Assert.NotEmpty(waves.AliveCharacters);
             Assert.All(waves.AliveCharacters, x => Assert.Equal(0.75f, x.CurrentWeapon.DamageMultiplier.BaseValue));
+        }
+
+        [Fact]
+        public void TheLastWaveOfARoundEndsItAndTheLastRoundEndsTheMatch()
+        {
+            Load(MatchModes.SurvivalLevel);
+            var waves = world.GetGlobalComponent<WaveSystemComponent>();
+            var match = world.GetGameplay().CurrentMatch as SurvivalGameMatch;
+            Tick(60);
+            var first = waves.AliveCharacters.ToList();
+            first.ForEach(x => Kill(x, player));
+            Tick(60);
             // All the preloaded grunts are in use: the second wave recycles the dead ones.
             Assert.Contains(first, x => x.GameObject.IsDestroyed);
 
