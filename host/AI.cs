@@ -68,10 +68,10 @@ namespace Game.Host
         /// <summary>
         /// Makes a character an AI soldier. Its tree notes where it stands; fires at the nearest
         /// enemy (objects named from enemies: the players' characters) while it sees it, may fire
-        /// at it, the player keeps half its health and it holds an attack token, else stops and hands the token back; then keeps the
-        /// cover it is in, or, seeing that enemy, picks the spot within 2 m nearest to it as its
-        /// path, and takes the cover there that holds against the enemies it knows of: the cover
-        /// component walks it there.
+        /// at it, the player keeps half its health and it holds an attack token, else stops and
+        /// hands the token back; then keeps the cover it is in, or, seeing that enemy, picks the
+        /// spot within 2 m nearest to it as its path, and takes the cover there that holds against
+        /// the enemies it knows of: the cover component walks it there.
         /// </summary>
         public static void BuildSoldier(GameObject soldier, string enemies = "Character")
         {
