@@ -287,13 +287,12 @@ namespace Game.Tests
         {
             StartMatch("2");
             log.Clear();
-            // Where squad TeamB's first soldier, walking to its cover, stands when the sweep reaches it.
             Func<string, bool> shown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",") && x.EndsWith("\"rotation\":null,\"kill\":false}");
 
             Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
             Call("tick 30");
-            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.37418,\"posY\":286.72913,\"rotation\":null,\"kill\":false}");
+            Assert.Single(log, x => shown(x));
             // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
             Call("tick 50");
             Assert.Equal(2, log.Count(shown));

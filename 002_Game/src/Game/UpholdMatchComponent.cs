@@ -91,8 +91,7 @@ namespace Game
 					TeamBScore++;
 				Log.Info("render: uphold score TeamA " + TeamAScore + " TeamB " + TeamBScore);
 			}
-			if (spawner != null)
-				TokenCapturedEvent?.Invoke(this, new UpholdTokenCapturedEventArgs(capturer, spawner, e.UpholdToken));
+			TokenCapturedEvent?.Invoke(this, new UpholdTokenCapturedEventArgs(capturer, spawner, e.UpholdToken));
 
 			if (TeamAScore >= ScoreLimit || TeamBScore >= ScoreLimit || (SuddenDeathActive && TeamAScore != TeamBScore))
 				MatchState = State.BattleEnded;
