@@ -16,13 +16,16 @@ namespace Ixtarex.Sequences
             OutConnection = AddFlowOutput("out");
         }
 
+        /// <summary>The result on which the next child runs.</summary>
+        protected virtual object ContinueWhile => BehaviorTreeFlowResult.Success;
+
         public override RunResult Run(Connection input, IScriptContext context)
         {
-            object flowResult = BehaviorTreeFlowResult.Success;
+            object flowResult = ContinueWhile;
             foreach (var target in OutConnection.Links)
             {
                 flowResult = SequenceRunner.Execute(target.Block, target, context);
-                if (!BehaviorTreeFlowResult.Success.Equals(flowResult))
+                if (!ContinueWhile.Equals(flowResult))
                     break;
             }
             return new RunResult(OutConnection, activate: false, run: false, flowResult: flowResult);
@@ -38,28 +41,8 @@ namespace Ixtarex.Sequences
     /// not Failure, or Failure.
     /// </summary>
     [SequenceBlock("Selector", "Behaviour Tree/Composite")]
-    public class SelectorCompositeBlock : FlowBlock
+    public class SelectorCompositeBlock : SequenceCompositeBlock
     {
-        public SelectorCompositeBlock()
-        {
-            InConnection = AddFlowInput("in");
-            OutConnection = AddFlowOutput("out");
-        }
-
-        public override RunResult Run(Connection input, IScriptContext context)
-        {
-            object flowResult = BehaviorTreeFlowResult.Failure;
-            foreach (var target in OutConnection.Links)
-            {
-                flowResult = SequenceRunner.Execute(target.Block, target, context);
-                if (!BehaviorTreeFlowResult.Failure.Equals(flowResult))
-                    break;
-            }
-            return new RunResult(OutConnection, activate: false, run: false, flowResult: flowResult);
-        }
-
-        public Connection InConnection { get; private set; }
-
-        public Connection OutConnection { get; private set; }
+        protected override object ContinueWhile => BehaviorTreeFlowResult.Failure;
     }
 }
