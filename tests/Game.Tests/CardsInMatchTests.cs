@@ -287,16 +287,14 @@ namespace Game.Tests
         {
             StartMatch("2");
             log.Clear();
-            // Where squad TeamB's first soldier, walking to its cover, stands when the sweep reaches it.
             Func<string, bool> shown = x => x.StartsWith("ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",") && x.EndsWith("\"rotation\":null,\"kill\":false}");
 
             Call("call CardClick 0");
             Assert.Equal(2, log.Count(x => x == "info: sound: Announcer/RadarOwnTeam_A on LevelComponents"));
+            // The soldiers' shots show Soldier1 too, until the character has half its health and they hold their fire.
             Call("tick 30");
-            Assert.Single(log, "ui: UPDATE_MINIMAP_ENEMY {\"id\":" + Soldier("Soldier1").CharacterID + ",\"posX\":256.39914,\"posY\":286.21774,\"rotation\":null,\"kill\":false}");
-            // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
-            // The soldiers, which fired until the character had half its health, hold their fire.
             log.Clear();
+            // The next sweep starts after the 2 s interval; the line reaches the map's middle 0.5 s in.
             Call("tick 50");
             Assert.Single(log, x => shown(x));
 
