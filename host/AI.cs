@@ -7,8 +7,9 @@ namespace Game.Host
     /// <summary>
     /// The match level's AI, built in code as the engine would build it from the level's file: the
     /// walkable ground, its visibility graph, a low wall and a high wall with the parkour baker and
-    /// the cover environment that bake their covers, and squad TeamB (its commander and two AI
-    /// soldiers made from the character template, each running its behaviour tree).
+    /// the cover environment that bake their covers, squad TeamB (its commander and two AI
+    /// soldiers made from the character template, each running its behaviour tree) and an AI
+    /// soldier of the local player's squad TeamA.
     /// </summary>
     public static class AI
     {
@@ -41,6 +42,8 @@ namespace Game.Host
 
             AddSoldier(world, "Soldier1", new Vector3(0, 0, -7.5f));
             AddSoldier(world, "Soldier2", new Vector3(3, 0, -9));
+            // Squad TeamA's soldier, out of the way behind the high wall, which hides TeamB's soldiers from it.
+            AddSoldier(world, "Ally1", new Vector3(-10, 0, -8), "TeamA", "Soldier");
         }
 
         private static void AddWall(World world, string name, Vector3 center, Vector3 halfExtents)
@@ -51,22 +54,26 @@ namespace Game.Host
         }
 
         /// <summary>
-        /// An AI soldier facing the players' side.
+        /// An AI soldier of the squad (squad TeamB's by default) facing the level's front, with the
+        /// SMG in hand, fighting the enemies its tree names.
         /// </summary>
-        private static void AddSoldier(World world, string name, Vector3 position)
+        private static void AddSoldier(World world, string name, Vector3 position, string squad = Squad, string enemies = "Character")
         {
             var soldier = world.Root.AddGameObjectFromFile(Match.CharacterTemplate, name, position);
-            BuildSoldier(soldier);
-            soldier.GetComponent<SquadMemberComponent>().SquadName = Squad;
+            BuildSoldier(soldier, enemies);
+            soldier.AddComponent<CharacterWeaponInventoryComponent>().DefaultWeaponTemplate = Match.SmgTemplate;
+            soldier.GetComponent<SquadMemberComponent>().SquadName = squad;
         }
 
         /// <summary>
-        /// Makes a character an AI soldier. Its tree notes where it stands, then keeps the cover it
-        /// is in, or, seeing the nearest player's character, picks the spot within 2 m nearest to
-        /// that enemy as its path, and takes the cover there that holds against the enemies it
-        /// knows of: the cover component walks it there.
+        /// Makes a character an AI soldier. Its tree notes where it stands; fires at the nearest
+        /// enemy (objects named from enemies: the players' characters) while it sees it, may fire
+        /// at it, the player keeps half its health and it holds an attack token, else stops and
+        /// hands the token back; then keeps the cover it is in, or, seeing that enemy, picks the
+        /// spot within 2 m nearest to it as its path, and takes the cover there that holds against
+        /// the enemies it knows of: the cover component walks it there.
         /// </summary>
-        public static void BuildSoldier(GameObject soldier)
+        public static void BuildSoldier(GameObject soldier, string enemies = "Character")
         {
             soldier.GetComponent<CharacterComponent>().HasAI = true;
             soldier.AddComponent<BlackBoardComponent>();
@@ -80,9 +87,20 @@ namespace Game.Host
             soldier.AddComponent<SequenceComponent>().Root = SequenceBlocks.Create("Sequence").Add(
                 SequenceBlocks.Create("Store my position", "Key", "MyPosition"),
                 SequenceBlocks.Create("Selector").Add(
+                    SequenceBlocks.Create("Sequence").Add(
+                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", enemies, "OutputKey", "ClosestTarget", "VisitedObjListName", "VisitedTargets"),
+                        SequenceBlocks.Create("Can See ?", "B", "ClosestTarget"),
+                        SequenceBlocks.Create("Can Fire ?", "B", "ClosestTarget"),
+                        SequenceBlocks.Create("Check player health", "HealthAboveRatio", "0.5"),
+                        SequenceBlocks.Create("Request Attack Token"),
+                        SequenceBlocks.Create("Set property", "Component", "CharacterComponent", "Property", "WantToFire", "Value", "true")),
+                    SequenceBlocks.Create("Sequence").Add(
+                        SequenceBlocks.Create("Set property", "Component", "CharacterComponent", "Property", "WantToFire", "Value", "false"),
+                        SequenceBlocks.Create("Release Attack Token"))),
+                SequenceBlocks.Create("Selector").Add(
                     SequenceBlocks.Create("Cover State", "Path", "NoPath"),
                     SequenceBlocks.Create("Sequence").Add(
-                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", "Character", "OutputKey", "Enemy"),
+                        SequenceBlocks.Create("Select nearest object", "NameBeginWith", enemies, "OutputKey", "Enemy"),
                         SequenceBlocks.Create("Can See ?", "B", "Enemy"),
                         SequenceBlocks.Create("Spots around position", "InputPosition", "MyPosition", "DistanceMax", "2", "OutputPositions", "Path"),
                         SequenceBlocks.Create("Positions sorting", "InputList", "Path", "CenterPosition", "Enemy", "OutputList", "Path"),
