@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ixtarex.Engine;
 
 namespace Game.Host
@@ -7,7 +9,8 @@ namespace Game.Host
     /// The main menu's objects, built in code as the engine would build them from the menu level:
     /// the main menu object with its cameras, 3D loader, background manager, animations and HUD;
     /// its stages (weapon, mercs, crates with a crate model per crate of the crates table,
-    /// background, lottery printer); and the merc models' base skin templates.
+    /// background, lottery printer); the merc models' base skin templates, and the models that
+    /// the crates' carousels and rewards name.
     /// </summary>
     public static class MainMenu
     {
@@ -19,6 +22,27 @@ namespace Game.Host
                 // Every merc has its base skin, "1": a rigged model that the menu animates.
                 GameObject.TemplateBuilders["Templates/Mercs/" + merc.Id + "/Skin_1.tx"] = BuildMercModel;
                 GameObject.TemplateBuilders["Templates/Mercs/" + merc.Id + "/Skin_1_LowPoly.tx"] = BuildMercModel;
+            }
+            // The models that the crates' carousels and rewards name (each with its low-poly copy):
+            // a merc's skin, rigged as the base skin; each weapon of the merc in a camo; a currency.
+            var mercWeapons = database.GetTable<MercWeaponSpecsCollection>("MercWeapons");
+            foreach (var crate in database.GetTable<CratesSpecsCollection>("Crates"))
+            {
+                var rewards = database.Tables[crate.RewardsTableName];
+                var items = database.GetTable<CarouselInfos>(crate.CarouselTableName).Select(x => x.RewardID)
+                    .Concat(rewards.Rows.Select(x => x[rewards.GetFieldIndex("Item")].ToString()));
+                foreach (var id in items.Select(x => x.Split('_')))
+                {
+                    if (id[0] == "MercSkin")
+                        RegisterModel("Templates/Mercs/" + id[1] + "/Skin_" + id[2], BuildMercModel);
+                    else if (id[0] == "WeaponCamo")
+                    {
+                        foreach (var weapon in mercWeapons.Where(x => x.Merc == id[1]))
+                            RegisterModel("Templates/Weapons/" + weapon.Id + "/" + weapon.Id + "_" + id[2], go => go.AddComponent<MeshComponent>());
+                    }
+                    else if (id[0].EndsWith("Currency"))
+                        RegisterModel("Templates/Currencies/" + id[0], go => go.AddComponent<MeshComponent>());
+                }
             }
 
             var menu = world.LevelComponents.AddGameObject("MainMenu");
@@ -82,6 +106,12 @@ namespace Game.Host
             var printVfx = lottery.RewardContainerGameObject.AddGameObject("LotteryPrintVFX");
             printVfx.AddComponent<LotteryVFXAnimatorComponent>();
             printVfx.AddGameObject("CharacterBase").AddComponent<MeshComponent>();
+        }
+
+        private static void RegisterModel(string template, Action<GameObject> build)
+        {
+            GameObject.TemplateBuilders[template + ".tx"] = build;
+            GameObject.TemplateBuilders[template + "_LowPoly.tx"] = build;
         }
 
         private static void BuildMercModel(GameObject model)

@@ -140,6 +140,8 @@ namespace Game.Tests
             for (var i = 0; i < 10 && !log.Contains("ui: cb {\"action\":\"exit\"}"); i++)
                 Run("call PrinterNextState", "tick 300");
             Assert.Contains("ui: cb {\"action\":\"exit\"}", log);
+            // The merc skin reward's model shows and cheers.
+            Assert.Contains("info: [AnimatorComponent] animation: Skin_Damian_2 isCheering=True", log);
             Assert.Contains("ui: crate_printer_zoom_out", log);
             Assert.Contains("info: [AnimatorComponent] animation: LotteryPrintingWheel isOutro=True", log);
             Assert.Contains("info: [SpriteComponent] sprite: Picture position (0, 0, 0) in 0.5s", log);
@@ -193,10 +195,13 @@ namespace Game.Tests
             Run("call OpenCrate cb Crate_Basic");
             TickUntil("ui: crate_reveal_portrait");
             Assert.True(log.Count(x => x == "ui: crate_printer_shuffle") > 3);
-            // The carousel's entries that the crate's rewards loaded show in turn, with the shuffle's effect.
+            // The carousel's entries show in turn, with the shuffle's effect; the weapon entry is the
+            // merc's default weapon in its camo.
             var rewards = mainMenu.GetChildByName("RewardContainer");
-            foreach (var entry in new[] { "Portrait_Damian_LowPoly", "SoftCurrency_LowPoly" })
+            foreach (var entry in new[] { "Portrait_Damian_LowPoly", "DamianSMG_3_LowPoly", "SoftCurrency_LowPoly" })
                 Assert.NotNull(rewards.GetChildByName(entry).GetChildByName("LotteryShuffle"));
+            // Each entry and reward loads a registered model: only effects are left as art.
+            Assert.DoesNotContain(log, x => x.Contains("template: Templates/") && !x.Contains("/Vfx/"));
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace Game
 
     /// <summary>
     /// Adds the quantity of portraits to the merc's xp; a merc the player does not have yet comes
-    /// in locked (portraits found, not recruited).
+    /// in as its base record: locked (portraits found, not recruited), with its default weapon.
     /// </summary>
     class MercPortraitRewardItem : RewardItem
     {
@@ -54,7 +54,7 @@ namespace Game
             base.Claim(world, profile);
             var merc = profile.Mercs.FirstOrDefault(x => x.Id == GetMercId(profile));
             if (merc == null)
-                profile.Mercs.Add(merc = new Merc.ShortDef(GetMercId(profile)) { Locked = true });
+                profile.Mercs.Add(merc = world.GetMetaGame().GetComponent<MercsComponent>().GetBaseMerc(GetMercId(profile), profile));
             merc.Xp += Quantity;
         }
 
@@ -76,7 +76,7 @@ namespace Game
             base.Claim(world, profile);
             var merc = profile.Mercs.FirstOrDefault(x => x.Id == Subtype);
             if (merc == null)
-                profile.Mercs.Add(merc = new Merc.ShortDef(Subtype) { Locked = true });
+                profile.Mercs.Add(merc = world.GetMetaGame().GetComponent<MercsComponent>().GetBaseMerc(Subtype, profile));
             if (!merc.Skins.Contains(Subtype2))
                 merc.Skins.Add(Subtype2);
         }
@@ -94,7 +94,7 @@ namespace Game
             base.Claim(world, profile);
             var merc = profile.Mercs.FirstOrDefault(x => x.Id == Subtype);
             if (merc == null)
-                profile.Mercs.Add(merc = new Merc.ShortDef(Subtype) { Locked = true });
+                profile.Mercs.Add(merc = world.GetMetaGame().GetComponent<MercsComponent>().GetBaseMerc(Subtype, profile));
             if (!merc.Camos.Contains(Subtype2))
                 merc.Camos.Add(Subtype2);
         }

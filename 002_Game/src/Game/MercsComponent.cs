@@ -45,13 +45,15 @@ namespace Game
         }
 
         /// <summary>
-        /// A new, locked record of a merc the player does not have; null for an unknown merc.
+        /// A new, locked record of a merc the player does not have, carrying its default weapon;
+        /// null for an unknown merc.
         /// </summary>
         public Merc.ShortDef GetBaseMerc(string mercId, PlayerProfileComponent profile)
         {
             if (mercsSpecs?[mercId] == null)
                 return null;
-            return new Merc.ShortDef(mercId) { Locked = true };
+            var weapon = World.GetMetaGame()?.GetComponent<MercWeaponComponent>()?.GetMercWeaponsSpecs(mercId, profile).FirstOrDefault(x => x.IsDefault == "YES");
+            return new Merc.ShortDef(mercId) { Locked = true, EquippedWeapon = weapon?.Id ?? "" };
         }
 
         /// <summary>
