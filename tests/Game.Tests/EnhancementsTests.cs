@@ -281,6 +281,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "tagged Soldier1", "tagged Soldier2", "untagged Soldier1", "untagged Soldier2" }, events);
             Tick(2);
             Assert.Contains("info: material: Body EmissiveIntensity=0", log);
+            // The SMG, swapped out for the buffer pistol meanwhile, loses its glow too.
+            Assert.Contains("info: material: SMG EmissiveIntensity=0", log);
             Assert.Empty(soldier.GameObject.AllComponents.OfType<CharacterStatusEffectComponent>());
             Assert.Contains("info: vfx: Overlay off Body, SMG", log);
         }

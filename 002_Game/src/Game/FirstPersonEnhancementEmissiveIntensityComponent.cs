@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Ixtarex.Engine;
 
@@ -13,6 +14,7 @@ namespace Game
 		private CharacterEnhancement enhancement;
 		private bool wasInUse;
 		private Time? glowEndTime;
+		private List<MeshComponent> litMeshes = new List<MeshComponent>();
 
 		public float EmissiveIntensity { get; set; } = 1f;
 
@@ -58,7 +60,10 @@ namespace Game
 
 		private void SetEmissiveIntensity(float intensity)
 		{
-			foreach (var material in EnhancedCharacter.MeshHelper.ActiveCharacterAndWeaponMeshes.SelectMany(x => x.Materials))
+			// The glow ends on the meshes it lit, though the weapon may have been swapped since.
+			if (intensity > 0f)
+				litMeshes = EnhancedCharacter.MeshHelper.ActiveCharacterAndWeaponMeshes.ToList();
+			foreach (var material in litMeshes.SelectMany(x => x.Materials))
 				material.GetParameter("EmissiveIntensity").SetValue(intensity);
 		}
 	}
