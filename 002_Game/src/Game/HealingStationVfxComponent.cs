@@ -339,7 +339,9 @@ namespace Game
                 ownedByAbilityComponent.Ability = null;
             }
 
-            // The smoke instance is kept, so the next activation displays it again.
+            // After this, OnPostUpdate stops moving the smoke and DisplaySmokeVfxAsync would find
+            // no smoke instance.
+            this.smokeVfx = null;
             this.smokeVfxTriggerEnded = false;
         }
 
