@@ -17,7 +17,7 @@ namespace Game.Host
         public static int Main(string[] args)
         {
             var world = Start();
-            Console.WriteLine("ready: tick [n] | key <key> down|up | call <native> [args...] | quit");
+            Console.WriteLine("ready: tick [n] | key <key> down|up | call <native> [args...] | popup close | quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -67,6 +67,9 @@ namespace Game.Host
                 case "call":
                     Call(world, words, output);
                     break;
+                case "popup":
+                    Popup(world, words, output);
+                    break;
                 default:
                     output.WriteLine("unknown line: " + line);
                     break;
@@ -87,6 +90,15 @@ namespace Game.Host
             {
                 output.WriteLine(words.Length < 2 ? "usage: call <native> [args...]" : e.Message);
             }
+        }
+
+        /// <summary>popup close: the player taps the close button of the CRM popup on screen (none: nothing).</summary>
+        private static void Popup(World world, string[] words, TextWriter output)
+        {
+            if (words.Length != 2 || words[1] != "close")
+                output.WriteLine("usage: popup close");
+            else
+                world.CRM?.GetUserComponent<PopUpsComponent>()?.ClosePopUp();
         }
 
         /// <summary>key &lt;key&gt; down|up: a keyboard key, or a gamepad button.</summary>

@@ -26,6 +26,7 @@ typedef struct popups {
     will_not_show_cb will_not_show;
     char language[16];
     int showing;
+    int on_screen;
     int destroyed;
 } popups;
 
@@ -73,6 +74,7 @@ static void *load_popup(void *arg)
     if (request->self->destroyed) {
         /* the view closed before its answer */
     } else if (request->show) {
+        request->self->on_screen = 1;
         printf("popup: show %s (%s)\n", request->popup_id, request->self->language);
         fflush(stdout);
         request->self->shown(request->self->instance, 1);
@@ -99,9 +101,14 @@ void PopUpsComponent_ShowPopup_private(popups *self, const char *popup_id, const
 
 void PopUpsComponent_HidePopup(popups *self)
 {
-    if (!self->showing)
+    int on_screen;
+    pthread_mutex_lock(&views_lock);
+    on_screen = self->on_screen;
+    if (on_screen)
+        self->showing = self->on_screen = 0;
+    pthread_mutex_unlock(&views_lock);
+    if (!on_screen)
         return;
-    self->showing = 0;
     printf("popup: hide\n");
     fflush(stdout);
     self->closed(self->instance, 1);

@@ -45,8 +45,11 @@ namespace Game.Tests
             StartWatchingPopups();
             Assert.True(popups.isWelcomeScreenShow);
             PopUpsComponent_Redirect_stub(((INativeReference)popups).Self, "store");
-            popups.ClosePopUp();
-            // The shown callback named the popup on screen, which the CRM hears closed.
+            // The player taps its close button; the shown callback named the popup on screen,
+            // which the CRM hears closed. With none on screen, the line does nothing.
+            Call("popup close");
+            Call("popup close");
+            Assert.Single(log, x => x.Contains("crm: popup closed"));
             Assert.Contains(log, x => x.EndsWith("crm: popup closed welcome"));
 
             // Once it is closed, the next campaign's popup shows; one at a time.
