@@ -110,16 +110,21 @@ namespace Game.Tests
         public void TheSoldiersFireAtThePlayerWhileItKeepsHalfItsHealth()
         {
             Func<int> hits = () => log.Count(x => x.StartsWith("info: [HealthComponent] render: hit Character "));
+            Call("call StartMatch op_depot_pvp Depot_2");
             Tick(30);
             var fired = hits();
             Assert.True(fired >= 5);
             Assert.InRange(Player.HealthAmount, 1, 49);
             Assert.False(Soldier().GetComponent<CharacterComponent>().WantToFire);
-            // The health comes back 5 s after the last hit; above half, they fire again.
-            Tick(150);
+            // 1 m to the side, the health comes back 5 s after the last hit; above half, both fire
+            // again and hit it there, not the turret behind it.
+            foreach (var line in new[] { "key D down", "tick 8", "key D up", "tick 142" })
+                Call(line);
+            Assert.InRange(Player.GameObject.WorldPosition.X, 0.9f, 1.1f);
             Assert.Equal(fired, hits());
             Tick(60);
-            Assert.True(hits() > fired);
+            Assert.Equal(fired + 2, hits());
+            Assert.DoesNotContain(log, x => x.Contains("render: hit Turret"));
         }
 
         [Fact]
@@ -131,13 +136,30 @@ namespace Game.Tests
             Call("key W down");
             Call("tick 50");
             Call("key W up");
+            var grunts = world.EnumerateActiveComponents<CharacterComponent>().Where(x => x.GameObject.Name == "Grunt").ToList();
             var most = 0;
             for (var i = 0; i < 200; i++)
             {
                 Tick(1);
-                most = Math.Max(most, world.EnumerateActiveComponents<CharacterComponent>().Count(x => x.GameObject.Name == "Grunt" && x.WantToFire));
+                most = Math.Max(most, grunts.Count(x => x.WantToFire));
             }
             Assert.Equal(2, most);
+            // Their shots (half damage in wave 1) reach the player, not the grunts that fire them.
+            Assert.Contains("info: [HealthComponent] render: hit Character Body 5", log);
+            var holders = grunts.Where(x => x.CurrentWeapon.ShotCount > 0).ToList();
+            var other = grunts.Single(x => !holders.Contains(x));
+
+            // The player turns (6° a frame) to a token holder that the other grunt doesn't hide and
+            // shoots it dead; the other takes its token and fires once the health is above half.
+            var p = Player.GameObject.WorldPosition;
+            Func<CharacterComponent, double> bearing = x => Math.Atan2(x.GameObject.WorldPosition.X - p.X, x.GameObject.WorldPosition.Z - p.Z) * 180 / Math.PI;
+            var target = holders.First(x => Math.Abs(bearing(x) - bearing(other)) > 10 || x.GameObject.WorldPosition.Distance(p) < other.GameObject.WorldPosition.Distance(p));
+            var turn = bearing(target) > 0 ? "Right" : "Left";
+            foreach (var line in new[] { "key " + turn + " down", "tick " + Math.Round(Math.Abs(bearing(target)) / 6), "key " + turn + " up", "key Space down", "tick 40", "key Space up" })
+                Call(line);
+            Assert.True(target.IsDead);
+            Tick(300);
+            Assert.True(other.CurrentWeapon.ShotCount > 0);
         }
 
         [Fact]
@@ -189,6 +211,7 @@ namespace Game.Tests
             Assert.Equal(Failure, Run(Block("Compare Distance Between Points", "A_Location", "A", "B_Location", "B", "Value", "4.9")));
             Assert.Equal(Success, Run(Block("Compare Distance Between Points", "A_Location", "A", "B_Location", "B", "Value", "4.9", "Comparator", "Greater")));
 
+            Player.Health.Amount = 100;
             Assert.Equal(Success, Run(Block("Check player health")));
             Player.Health.Amount = 30;
             Assert.Equal(Failure, Run(Block("Check player health")));

@@ -103,7 +103,7 @@ namespace Game.Tests
             Assert.Equal(Team.TeamB, Zone("B").CapturingTeam);
             Assert.Equal(progress, Zone("B").CapturedTime);
 
-            foreach (var line in new[] { "key S down", "tick 30", "key S up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+            foreach (var line in new[] { "key S down", "tick 30", "key S up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 20", "key Space up" })
                 Call(line);
             Assert.Contains("ui: MATCH_REWARD {\"name\":\"ZoneKill\",\"elixir\":1.0,\"score\":150}", log);
             Assert.Equal(1, ((PlayerZoneControlMatchStatsComponent)player.PlayerMatchStats).NbZoneKills);
@@ -194,7 +194,7 @@ namespace Game.Tests
         /// </summary>
         private void KillTheFirstSoldierWithKeys()
         {
-            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key S down", "tick 4", "key S up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 30", "key Space up" })
+            foreach (var line in new[] { "key W down", "tick 4", "key W up", "key S down", "tick 4", "key S up", "key Right down", "tick 30", "key Right up", "key Down down", "tick", "key Down up", "key Space down", "tick 10", "key Up down", "tick", "key Up up", "tick 20", "key Space up" })
                 Call(line);
         }
 

@@ -134,7 +134,10 @@ namespace Game.Tests
             Call("key Up down");
             Tick(1);
             Call("key Up up");
-            Tick(60);
+            // 30 frames of held fire: the SMG's 10 shots a second.
+            Tick(19);
+            Assert.Equal(10, log.Count(x => x.StartsWith("info: [HealthComponent] render: hit Soldier1 ")));
+            Tick(41);
             Assert.Contains("info: [HealthComponent] render: hit Soldier1 Head 10", log);
             Assert.True(soldier.IsDead);
             Assert.Equal(105, cash.CashAmount);

@@ -585,7 +585,7 @@ namespace Game
 				return null;
 			}
 			weapon.Owner = player;
-			weapon.WeaponAim = aim;
+			weapon.WeaponAim = aim ?? (aim = GetComponent<IWeaponAim>());
 			weapon.DamageSource = GetComponent<DamageSourceComponent>();
 			if (equip)
 			{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Ixtarex.Engine;
 
 namespace Game
@@ -33,11 +34,14 @@ namespace Game
 		public BlackBoardComponent BB => GetComponent<BlackBoardComponent>();
 
 		/// <summary>
-		/// Gives the requester a token while one is free; a member that holds one keeps it.
+		/// Gives the requester a token while one is free; a member that holds one keeps it; a dead
+		/// member gets none, and hands back the one it held.
 		/// </summary>
 		public bool RequestAttackToken(AttackTokenContext context)
 		{
-			if (!attackTokenHolders.ContainsKey(context.requester) && attackTokenHolders.Count >= AttackTokenCount)
+			foreach (var dead in attackTokenHolders.Keys.Where(x => x.IsDead).ToList())
+				attackTokenHolders.Remove(dead);
+			if (context.requester.IsDead || !attackTokenHolders.ContainsKey(context.requester) && attackTokenHolders.Count >= AttackTokenCount)
 				return false;
 			attackTokenHolders[context.requester] = context;
 			return true;

@@ -156,7 +156,7 @@ namespace Game
 				weaponAnimator.WeaponTriggered = TriggerPulled && CanShoot;
 				weaponAnimator.WeaponFireRate = FireRateHeld;
 			}
-			else if (TriggerPulled && CanShoot && (!hasShot || World.TotalTime - lastShotTime >= Time.FromSeconds(1f / FireRateHeld)))
+			else if (TriggerPulled && CanShoot && (!hasShot || Math.Round((World.TotalTime - lastShotTime).Milliseconds) >= 1000f / FireRateHeld))
 			{
 				Shoot();
 			}
@@ -176,8 +176,8 @@ namespace Game
 		}
 
 		/// <summary>
-		/// One shot along the aim: the first collider within Range that the level's weapon
-		/// collision protections let this weapon hit takes the damage when it belongs to a health.
+		/// One shot along the aim: the first collider within Range, not its holder's, that the level's
+		/// weapon collision protections let this weapon hit takes the damage when it belongs to a health.
 		/// </summary>
 		private void Shoot()
 		{
@@ -199,7 +199,7 @@ namespace Game
 				? WeaponAim.GetAimCone()
 				: holder != null ? new AimCone(holder.EyesPosition + holder.LookDirection * 0.5f, holder.LookDirection, Angle.Zero) : new AimCone(Firepoint.WorldPosition, Firepoint.Front, Angle.Zero);
 			var protections = World.LevelComponents.GetComponent<WeaponCollisionsProtectionCache>();
-			var hit = World.CollideClosestWithLine(new Line3(cone.Origin, cone.Origin + cone.Direction * Range), CollisionMask.All, x => protections == null || protections.CanCollideWith(x, this));
+			var hit = World.CollideClosestWithLine(new Line3(cone.Origin, cone.Origin + cone.Direction * Range), CollisionMask.All, x => !x.GameObject.ParentsAndSelf.Contains(holder?.GameObject) && (protections == null || protections.CanCollideWith(x, this)));
 			var target = hit.Collided ? hit.Collider.GameObject.ParentsAndSelf.Select(x => x.GetComponent<HealthComponent>()).FirstOrDefault(x => x != null) : null;
 			if (target == null)
 				return;
