@@ -257,6 +257,7 @@ namespace Game
 			// unhooked.
 			if (closestSpawnPoint == null)
 			{
+				State = ExecutionState.CoolingDown;
 				return;
 			}
 			// The patrol height is relative to the chosen spawn point, not to the ground under the
