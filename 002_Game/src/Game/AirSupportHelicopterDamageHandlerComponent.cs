@@ -111,10 +111,8 @@ namespace Game
 				heavyDamageVFXGo = null;
 			}
 
-			if (IsServer)
-			{
-				healthComponent.DeathEvent -= OnDeathEvent;
-			}
+			healthComponent.HealthChangedEvent -= OnHealthChangedEvent;
+			healthComponent.DeathEvent -= OnDeathEvent;
 
 			deathTimer = null;
 
