@@ -252,6 +252,9 @@ namespace Game.Tests
             var enemy = Soldier("Soldier1");
             foreach (var line in new[] { "key Right down", "tick 30", "key Right up" })
                 Call(line);
+            // A press on an empty HUD slot (three cards, slot 3) leaves the buttons usable.
+            Call("call CardPress 3");
+            Call("call CardRelease 3");
 
             Call("call CardPress 0");
             Assert.Equal(CardComponent.ExecutionState.Executing, card.State);

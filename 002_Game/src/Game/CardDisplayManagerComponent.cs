@@ -97,7 +97,12 @@ namespace Game
                 buttonCardState = ButtonCardState.PressNativeExecuting;
                 cardPressed = await StartCardExecutionAsync(index, World.LevelCancellationToken);
                 // StartCardExecutionAsync returns null for an index past the end of the list, so
-                // this line needs a valid index.
+                // the button is made available again and nothing else is done.
+                if (cardPressed == null)
+                {
+                    buttonCardState = ButtonCardState.Available;
+                    return;
+                }
                 if (cardPressed.State == ExecutionState.NotReady)  // Not enough money to start the card
                 {
                     DisplayCardActivationFailureMessage(CardActivationResult.NotEnoughMoney);
