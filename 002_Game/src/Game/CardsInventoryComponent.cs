@@ -131,7 +131,7 @@ namespace Game
             card.Locked = !card.Found;
             card.Specs = cardsSpecs[cardId];	
             card.Upgrade = FindUpgrade(cardId, card.Level);
-            card.NextUpgrade = FindUpgrade(cardId, card.Upgrade.Level+1);
+            card.NextUpgrade = FindUpgrade(cardId, (card.Upgrade?.Level ?? card.Level)+1);
             card.Stats = GetBuiltStats(card.Specs, card.Upgrade);
             card.IsEquipped = IsEquipped(cardId, profile);
             return card;
