@@ -74,7 +74,7 @@ namespace Game
         private bool CanUpdateCash { get { return World.Synchronization.IsServer || !World.Synchronization.IsServerSlave; } }
 
         /// <summary>
-        /// Returns false when there is no target, or when a debit exceeds the available cash. On
+        /// Returns false when there is no target or cash component, or when a debit exceeds the available cash. On
         /// peers that may not update cash, the amount is left alone, but the event still fires and
         /// the call returns true.
         /// </summary>
@@ -85,14 +85,16 @@ namespace Game
             {
                 if(CanUpdateCash)
                 {
+                    CashComponent cash = cashEvent.target.GetComponent<CashComponent>();
+                    if (cash == null)
+                        return false;
                     // A negative cashAmount is a spend, so it is checked against the balance as a
                     // positive amount. For example, -30 needs at least 30.
                     if (( cashEvent.cashAmount < 0 ) &&
-                        ( IsMoneyAmountAvailable(cashEvent.target.GetComponent<CashComponent>(), -cashEvent.cashAmount) == false ) )
+                        ( IsMoneyAmountAvailable(cash, -cashEvent.cashAmount) == false ) )
                     {
                         return false;
                     }
-                    CashComponent cash = cashEvent.target.GetComponent<CashComponent>();
                     cash.CashAmount += cashEvent.cashAmount;
                 }
 
