@@ -49,7 +49,8 @@ namespace Game
 				// damage-over-time behaviour.
 				if ((component != null) && component.SquadMember.SameSquad(parameters.Inflictor.SquadMember)) {
 					this.character = component;
-					this.DamageMultiplierHandle = component.CurrentWeapon.DamageMultiplier.Add(this.DamageMultiplier);
+					this.buffedWeaponDamageMultiplier = component.CurrentWeapon.DamageMultiplier;
+					this.DamageMultiplierHandle = this.buffedWeaponDamageMultiplier.Add(this.DamageMultiplier);
 					this.locoSpeedMultiplierHandle = component.LocoSpeedMultiplier.Add(this.MovementSpeedMultiplier);
 					this.rotateSpeedMultiplierHandle = component.RotateSpeedMultiplier.Add(this.RotationSpeedMultiplier);
 				}
@@ -58,18 +59,19 @@ namespace Game
 
 		public override void OnStop() {
 			base.OnStop();
-			// The damage handle is removed from CurrentWeapon at stop time, so a weapon swap
-			// during the buff leaves the handle on the old weapon.
+			// The damage handle is removed from the weapon it was added to, even if the
+			// character has switched weapons during the buff.
 			if (Authority.IsMaster(base.World) && (this.character != null)) {
 				this.character.LocoSpeedMultiplier.Remove(this.locoSpeedMultiplierHandle);
 				this.character.RotateSpeedMultiplier.Remove(this.rotateSpeedMultiplierHandle);
-				this.character.CurrentWeapon.DamageMultiplier.Remove(this.DamageMultiplierHandle);
+				this.buffedWeaponDamageMultiplier.Remove(this.DamageMultiplierHandle);
 				// Clearing character makes a second OnStop skip the removals.
 				this.character = null;
 			}
 		}
 
 		private MathCombo.Handle DamageMultiplierHandle = MathCombo.Handle.InvalidHandle;
+		private MathCombo buffedWeaponDamageMultiplier;
 
 		// Properties
 		public float DamageMultiplier { get; set; } = 100f;
