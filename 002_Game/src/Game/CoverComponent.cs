@@ -202,6 +202,8 @@ namespace Game
 
         void OnEnhancementAdded(CharacterEnhancement enhancement)
         {
+            if (ShieldComp != null)
+                ShieldComp.ActiveWeaponChangedEvent -= OnWeaponActiveChangedEvent;
             ShieldComp = GameObject.GetComponent<EnhancementManagerComponent>().ActiveEnhancements.OfType<EnergyShieldComponent>().FirstOrDefault();
             if (ShieldComp != null)
             {
