@@ -246,12 +246,12 @@ namespace Game
 
             // These lists are copies, and picks remove entries from them. The same portrait
             // therefore cannot appear twice in one crate.
-            var mercs = GetTable<CrateWeightedItemCollection>(specs.PortraitsTableName).ToList();
+            var mercs = GetTable<CrateWeightedItemCollection>(mercsTableName ?? specs.PortraitsTableName).ToList();
             var ownedMercs = profile.Mercs.Where(x => !x.Locked).Select(y => y.Id).ToList();
             var lockedMercs = profile.Mercs.Where(x => x.Locked).Select(y => y.Id).ToList();
 
-            var mercSkins = string.IsNullOrEmpty(specs.SkinsTableName) ? null : GetTable<CrateWeightedItemCollection>(specs.SkinsTableName).ToList();
-            var agentClass = string.IsNullOrEmpty(specs.KllSignaturesTableName) ? null : GetTable<CrateWeightedItemCollection>(specs.KllSignaturesTableName).ToList();
+            var mercSkins = string.IsNullOrEmpty(skinsTableName ?? specs.SkinsTableName) ? null : GetTable<CrateWeightedItemCollection>(skinsTableName ?? specs.SkinsTableName).ToList();
+            var agentClass = string.IsNullOrEmpty(camosTableName ?? specs.KllSignaturesTableName) ? null : GetTable<CrateWeightedItemCollection>(camosTableName ?? specs.KllSignaturesTableName).ToList();
 
             foreach (var reward in commonTable)
             {
