@@ -52,12 +52,12 @@ namespace Game
         }
 
         /// <summary>
-        /// Until the follow event has fired, character is null and this dereference throws.
+        /// Until the follow event has fired, character is null and the card is ignored.
         /// </summary>
         private void OnCardReleased(CardComponent card)
         {
             // Cards of other players are ignored so only the followed character throws.
-            if (card.PlayerOwner != character.Player)
+            if (character == null || card.PlayerOwner != character.Player)
             {
                 return;
             }
@@ -66,7 +66,7 @@ namespace Game
 
         private void OnGrenadeCardExecutionStarted(GrenadeCardComponent card)
         {
-            if (card.PlayerOwner != character.Player)
+            if (character == null || card.PlayerOwner != character.Player)
             {
                 return;
             }
@@ -78,7 +78,7 @@ namespace Game
 
         private void OnGrenadeCardExecutionEnded(GrenadeCardComponent card)
         {
-            if (card.PlayerOwner != character.Player)
+            if (character == null || card.PlayerOwner != character.Player)
             {
                 return;
             }
