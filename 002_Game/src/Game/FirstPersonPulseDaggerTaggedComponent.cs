@@ -40,6 +40,14 @@ namespace Game
             characterCache.CharacterSpawnedEvent += OnCharacterSpawnedEvent;
             characterCache.CharacterDeathEvent += OnCharacterDeathEvent;
             characterCache.CharacterStoppedEvent += OnCharacterStoppedEvent;
+
+            if (characterFollowed != null)
+            {
+                foreach (var character in characterCache.Characters.Where(x => IsValidCharacter(x.Character)))
+                {
+                    AddTaggleCharacter(character.Character);
+                }
+            }
         }
 
         public override void OnStop()
@@ -51,6 +59,11 @@ namespace Game
             characterCache.CharacterSpawnedEvent -= OnCharacterSpawnedEvent;
             characterCache.CharacterDeathEvent -= OnCharacterDeathEvent;
             characterCache.CharacterStoppedEvent -= OnCharacterStoppedEvent;
+
+            foreach (var character in taggableCharacters.ToArray())
+            {
+                RemoveTaggableCharacter(character.Key);
+            }
         }
 
         /// <summary>
