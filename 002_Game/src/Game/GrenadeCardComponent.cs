@@ -99,6 +99,12 @@ namespace Game
 
         private void OnCharacterUnregistered(object sender, CharacterComponent character)
         {
+            if (grenadeThrow != null)
+            {
+                grenadeThrow.WeaponThrownEvent -= OnGrenadeThrown;
+                grenadeThrow.SwitchBackToWeaponEndedEvent -= OnSwitchBackToWeaponEnded;
+                grenadeThrow = null;
+            }
             character.GameObject.RemoveComponent<WeaponThrowComponent>();
         }
 
