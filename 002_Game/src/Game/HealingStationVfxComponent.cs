@@ -203,10 +203,26 @@ namespace Game
             // Cancelled either by station destruction or by this component's own token.
             using (var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, this.CancellationToken))
             {
-                // Smoke and destruction effects may still be loading; awaiting guarantees smokeVfx
-                // is assigned.
+                // Smoke and destruction effects may still be loading; awaiting lets the initial
+                // spawn assign smokeVfx.
                 await this.vfxSpawningTask;
                 cts.Token.ThrowIfCancellationRequested();
+
+                // The smoke instance is released when it stops, so a new one is spawned for reuse.
+                if (this.smokeVfx == null)
+                {
+                    var newSmokeVfx = await this.SpawnSpecificVfxAsync(this.SmokeVfx, cts.Token);
+                    if (cts.Token.IsCancellationRequested || this.smokeVfx != null)
+                    {
+                        newSmokeVfx.GameObject.Destroy();
+                        cts.Token.ThrowIfCancellationRequested();
+                    }
+                    else
+                    {
+                        this.smokeVfx = newSmokeVfx;
+                        this.smokeVfx.StoppedEvent += this.OnStoppingSmokeVfx;
+                    }
+                }
 
                 this.smokeVfx.GameObject.WorldPosition = this.GameObject.WorldPosition;
                 this.smokeVfx.GameObject.WorldRotation = this.GameObject.WorldRotation;
