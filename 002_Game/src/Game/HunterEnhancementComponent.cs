@@ -266,7 +266,8 @@ namespace Game
 
             if (huntingRequested)
             {
-                StartHunting();
+                if (State == HunterState.WaitingForHunter)
+                    StartHunting();
                 // Cleared after use, so one request starts one hunt.
                 huntingRequested = false;
             }
