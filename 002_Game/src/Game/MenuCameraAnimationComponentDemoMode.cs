@@ -1381,10 +1381,10 @@ namespace Game
             //Set crate opening anim time
             CrateAnimatorComponent crateAnimator = crate.AllComponents.OfType<CrateAnimatorComponent>().FirstOrDefault();
             float timeBeforeOpen = 0f;
-            // animator is dereferenced here without a null check. This reads the time scale before
+            // A missing animator leaves the open time at zero. This reads the time scale before
             // the queued clip entry runs, so it reflects whatever scale the animator held last,
             // not the scale the queued entry will set.
-            if (animator.TimeScale != 0f)
+            if (animator != null && animator.TimeScale != 0f)
                 timeBeforeOpen = (animator.CurrentClipLength / 1000f / animator.TimeScale) * CrateOpenAtTimer;
 
             Dictionary<string, object> animCrateOpenParam = new Dictionary<string, object>();
