@@ -203,6 +203,8 @@ namespace Game
 			if (Created && character != null)
 			{
 				InitMinimap();
+				mc_mapImageWidth = minimapSource.TextureWidth * minimapSource.Zoom;
+				mc_mapImageHeight = mc_mapImageWidth;
 			}
 		}
 
