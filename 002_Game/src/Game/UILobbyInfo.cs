@@ -125,13 +125,13 @@ namespace Game
         public int Count => multiplayer?.ConnectedPlayers?.Count() ?? 0;
         public int MinPlayers => matchmaking?.MinPlayers ?? 0;
         /// <summary>
-        /// Ready only at exactly MinPlayers, so a count above the minimum reports not ready.
+        /// Ready once the connected count reaches MinPlayers.
         /// </summary>
-        public bool IsReady => Count == MinPlayers;
+        public bool IsReady => Count >= MinPlayers;
         /// <summary>
         /// Rebuilt on every read, so each access creates new row objects and clan caches.
         /// </summary>
-        public List<List<UILobbyUserInfo>> Teams => TeamMembers.Select(l => l.Select(x => new UILobbyUserInfo(x, world, x == multiplayer?.MyPlayer)).ToList()).ToList();
+        public List<List<UILobbyUserInfo>> Teams => TeamMembers.Select(l => (l ?? new List<PlayerComponent>()).Select(x => new UILobbyUserInfo(x, world, x == multiplayer?.MyPlayer)).ToList()).ToList();
         /// <summary>
         /// One entry per team name, in TeamNames order; a team that cannot be resolved gives a null
         /// entry.
