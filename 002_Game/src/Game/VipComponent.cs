@@ -161,12 +161,12 @@ namespace Game
 		}	
 
 		/// <summary>
-		/// Returns null when there is no reward component or the tier has no reward table; callers
-		/// treat null as failure.
+		/// Returns null when there is no reward component, no tier table, or the tier has no reward
+		/// table; callers treat null as failure.
 		/// </summary>
 		private List<RewardItem> generateOneTimeRewards(PlayerProfileComponent profile)
 		{
-			if (rewardComp == null)
+			if (rewardComp == null || vipLevelsInfos == null)
 				return null;
 			
 			var vipLevel = profile.VipLevel;
