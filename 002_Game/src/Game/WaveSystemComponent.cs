@@ -824,7 +824,7 @@ namespace Game
                     keyList.Shuffle(rnd, -1);
                     String templateWeap = keyList.First();
                     res = new WeaponConfig();
-                    res.WeaponTemplate = templateWeap;
+                    res.WeaponTemplate = this.dico_IdWeapon_Template[templateWeap];
                 }
             }
             else
@@ -847,8 +847,8 @@ namespace Game
 
 		/// <summary>
 		/// Spawns at most one bot per call. It does nothing while the current wave already has
-		/// maxSimultaneousBots alive or no hidden spot qualifies, and a later update retries. Empty
-		/// rounds or a finished schedule disable the component.
+		/// maxSimultaneousBots alive or no hidden spot qualifies, and a later update retries. An empty
+		/// round is skipped, and a finished schedule disables the component.
 		/// </summary>
 		private async Task manageSpawning(CancellationToken ct)
 		{
@@ -881,10 +881,13 @@ namespace Game
 								CharacterComponent tplChar = tpl.GetComponent<CharacterComponent>();
 								CharacterWeaponInventoryComponent inventory = tpl.GetComponent<CharacterWeaponInventoryComponent>();
 								WeaponComponent defaultWeapon = inventory.DefaultWeapon;
-								String weapon = this.dico_IdWeapon_Template[spawnInfo.WeaponID];
-								WeaponConfig wConfig = resolveWeaponFromID(weapon);
-								tplChar.AddWeapon(wConfig, true, true);
-								tplChar.RemoveWeapon(defaultWeapon);
+								if (!String.IsNullOrEmpty(spawnInfo.WeaponID))
+								{
+									String weapon = this.dico_IdWeapon_Template[spawnInfo.WeaponID];
+									WeaponConfig wConfig = resolveWeaponFromID(weapon);
+									tplChar.AddWeapon(wConfig, true, true);
+									tplChar.RemoveWeapon(defaultWeapon);
+								}
 
 								tpl.GetComponent<CharacterComponent>().CurrentWeapon.UpdateDamageMultiplier();
 								if (tpl != null)
@@ -912,7 +915,11 @@ namespace Game
 					}
 				}
                 else
-					Enabled = false;
+				{
+					// A round left without waves is skipped.
+					iWave_toSpawn = 0;
+					iRound_toSpawn++;
+				}
             }
 			else
 				Enabled = false;
