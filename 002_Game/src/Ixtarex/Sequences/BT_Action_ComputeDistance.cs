@@ -49,13 +49,18 @@ namespace Ixtarex.Sequences
         {
             SetResult(result, BehaviorTreeFlowResult.Failure);
 
-            // Extraction results are not checked. Both knowledges must exist and implement
-            // ILocalizable, since the as-casts below are dereferenced directly.
+            // Both knowledges must exist and implement ILocalizable; otherwise the result
+            // stays Failure.
             this.BB.TryToExtractKnowledge<Game.BlackBoardComponent.DatedKnowledge>(this.A, ref this.A_kn);
             this.BB.TryToExtractKnowledge<Game.BlackBoardComponent.DatedKnowledge>(this.B, ref this.B_kn);
 
-            Vector3 a = (this.A_kn as Game.BlackBoardComponent.ILocalizable).FirstLocation;
-            Vector3 b = (this.B_kn as Game.BlackBoardComponent.ILocalizable).FirstLocation;
+            Game.BlackBoardComponent.ILocalizable locA = this.A_kn as Game.BlackBoardComponent.ILocalizable;
+            Game.BlackBoardComponent.ILocalizable locB = this.B_kn as Game.BlackBoardComponent.ILocalizable;
+            if (locA == null || locB == null)
+                return;
+
+            Vector3 a = locA.FirstLocation;
+            Vector3 b = locB.FirstLocation;
 
             this.BB.AddKnowledge(this.Result, ref this.Result_kn, a.Distance(b), -1f);
 
