@@ -162,7 +162,11 @@ namespace Ixtarex.Sequences
 				var pathDest = k_path.LastLocation;
 				targetInCover = coverEnvComp.NearestCover(pathDest, coverEnvComp.RadiusTouchCoverSpot, out listClosestCovers, out closestCoversIndices);
 
-				if (!targetInCover) return;
+				if (!targetInCover)
+				{
+					unsetCoverState(result);
+					return;
+				}
 
 				float remDist = k_path.PathRemainingDistance(currentPos);
 				if (remDist < coverEnvComp.RadiusSlowDownToCoverSpot)
