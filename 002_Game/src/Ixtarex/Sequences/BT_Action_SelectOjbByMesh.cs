@@ -84,7 +84,7 @@ namespace Ixtarex.Sequences
             {
                 // Matches only names that start with NameBeginWith; an empty prefix matches every
                 // object.
-                if (go.Name.IndexOf(NameBeginWith) == 0)
+                if (go.Name.IndexOf(NameBeginWith ?? string.Empty) == 0)
                 {
                     // Squared distance avoids a square root, so MinDistance is compared against a
                     // squared value too: a MinDistance of 4 excludes objects within 2 units.
