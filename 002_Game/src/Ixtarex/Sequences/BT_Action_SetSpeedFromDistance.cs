@@ -214,8 +214,8 @@ namespace Ixtarex.Sequences
 
             if (slope < 0) // ralentit à l'approche
             {
-                // With a negative slope the speed starts at 0 and is raised only in the speedOut <
-                // 1 branch.
+                // With a negative slope the speed starts at 0. It is raised in the speedOut < 1
+                // branch, or set to 1.0 while still far away and moving.
                 finalSpeed = 0.0f;
 
                 inputForward_f = charInput.Writer.Forward;
