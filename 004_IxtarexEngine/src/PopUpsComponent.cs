@@ -257,8 +257,8 @@ namespace Ixtarex.Engine
 					await storeComponent.AwaitPredicate<IapStoreComponent.StoreData>(nameof(IapStoreComponent.Data), x => x != null, ct);
 				}
 				
-				// Token failures and cancellation silently drop the popup. No will-not-show
-				// callback fires then, so canShowFullscreen stays false.
+				// Token failures and cancellation drop the popup and report it as will-not-show,
+				// so canShowFullscreen is set again.
 				var accessToken = await World.Authentication.Session.GetAccessToken(new[] { "auth" }, false, null, ct);
 				ct.ThrowIfCancellationRequested();
 				
@@ -267,9 +267,11 @@ namespace Ixtarex.Engine
 			}
 			catch (OperationCanceledException)
 			{
+				OnPopupWillNotShow();
 			}
 			catch (OnlineRequestFailedException)
 			{
+				OnPopupWillNotShow();
 			}
 		}
 		
