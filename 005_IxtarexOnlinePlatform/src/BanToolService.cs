@@ -81,12 +81,12 @@ namespace Ixtarex.OnlinePlatform
                 {
                     var resp = await Session.JsonRequest(request, ct);
                     var res = resp.Token as Newtonsoft.Json.Linq.JArray;
-                    res?.ToString(Formatting.Indented);
+                    return res?.ToString(Formatting.Indented) ?? "";
                 }
                 catch (Exception ex)
                 {
                     Log.Error($"BanToolService.RetrieveActions()", exception: ex);
-                    // Failure is reported as null while success returns an empty string, so
+                    // Failure is reported as null while success returns a string (possibly empty), so
                     // callers can only tell the two apart by checking for null; the exception
                     // itself is only logged, never rethrown.
                     return null;
@@ -105,7 +105,7 @@ namespace Ixtarex.OnlinePlatform
                 {
                     var resp = await Session.JsonRequest(request, ct);
                     var res = resp.Token as Newtonsoft.Json.Linq.JArray;
-                    res?.ToString(Formatting.Indented);
+                    return res?.ToString(Formatting.Indented) ?? "";
                 }
                 catch (Exception ex)
                 {
@@ -126,7 +126,7 @@ namespace Ixtarex.OnlinePlatform
                 {
                     var resp = await Session.JsonRequest(request, ct);
                     var res = resp.Token as Newtonsoft.Json.Linq.JArray;
-                    res?.ToString(Formatting.Indented);
+                    return res?.ToString(Formatting.Indented) ?? "";
                 }
                 catch (Exception ex)
                 {
