@@ -48,6 +48,7 @@ namespace Ixtarex.OnlinePlatform
 				catch (Exception e)
 				{
 					Log.Error($"{nameof(SocialProfileService)}.UpdateSocialProfile(name:{name}, language:{language}, country:{country})", nameof(SocialProfileService), null, e);
+					throw;
 				}
 			}
 		}
@@ -64,6 +65,7 @@ namespace Ixtarex.OnlinePlatform
 				catch (Exception e)
 				{
 					Log.Error($"{nameof(SocialProfileService)}.UpdateStatusLine(statusLine:{statusLine})", nameof(SocialProfileService), null, e);
+					throw;
 				}
 			}
 		}
