@@ -18,8 +18,8 @@ namespace Ixtarex.Util
     public class PropertyReference
     {
         /// <summary>
-        /// Shared by every static lookup and never locked, so concurrent first use from several
-        /// threads can corrupt it; entries are never removed.
+        /// Shared by every static lookup and accessed under a lock on itself; entries are never
+        /// removed.
         /// </summary>
         private static Dictionary<Type, Dictionary<string, PropertyReference>> cache = new Dictionary<Type, Dictionary<string, PropertyReference>>();
 
@@ -484,10 +484,10 @@ namespace Ixtarex.Util
         {
             get
             {
-                // Value types never accept null; reference types accept it unless an AllowNull
-                // attribute says otherwise. PropertyType being null, as for an unresolved
-                // reference, throws here.
-                if(PropertyType.IsClass)
+                // Non-nullable value types never accept null; reference types and nullable value
+                // types accept it unless an AllowNull attribute says otherwise. PropertyType being
+                // null, as for an unresolved reference, throws here.
+                if(!PropertyType.IsValueType || Nullable.GetUnderlyingType(PropertyType) != null)
                 {
                     var attribute = this.GetAttributes<AllowNullAttribute>(/* inherit: */ true).FirstOrDefault();
                     return (attribute != null) ? attribute.Allow : true;
@@ -528,21 +528,24 @@ namespace Ixtarex.Util
 
         static PropertyReference GetCachedReference(Type type, string name)
         {
-            Dictionary<string, PropertyReference> references;
-            if(!cache.TryGetValue(type, out references))
+            lock(cache)
             {
-                references = new Dictionary<string, PropertyReference>();
-                cache[type] = references;
-            }
+                Dictionary<string, PropertyReference> references;
+                if(!cache.TryGetValue(type, out references))
+                {
+                    references = new Dictionary<string, PropertyReference>();
+                    cache[type] = references;
+                }
 
-            PropertyReference property;
-            if(!references.TryGetValue(name, out property))
-            {
-                property = new PropertyReference(type, name, null, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                references[name] = property;
-            }
+                PropertyReference property;
+                if(!references.TryGetValue(name, out property))
+                {
+                    property = new PropertyReference(type, name, null, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    references[name] = property;
+                }
 
-            return property;
+                return property;
+            }
         }
 
         #endregion
