@@ -159,8 +159,8 @@ namespace Ixtarex.NicePlaySDK {
             }
         }
         public delegate void initializeWith_CompletionCallback(/* const int64_t */long iid, /* const std::string & */string skProducts);
-        public delegate void initializeWith_FailureCallback(/* const int64_t */long iid, /* const int64_t */int errorCode, /* const std::string & */string errorDescription);
+        public delegate void initializeWith_FailureCallback(/* const int64_t */long iid, /* const int64_t */long errorCode, /* const std::string & */string errorDescription);
         public delegate void buyProduct_CompletionCallback(/* const int64_t */long iid, /* const int64_t */long reqId, /* const Ixtarex::NativeIAP::TransactionState */NativeIAP.TransactionState state, /* const std::string & */string tradeId, /* const std::string & */string createOnOrderInfo);
-        public delegate void buyProduct_FailureCallback(/* const int64_t */long iid, /* const int64_t */long reqId, /* const int64_t */int errorCode, /* const std::string & */string errorDescription);
+        public delegate void buyProduct_FailureCallback(/* const int64_t */long iid, /* const int64_t */long reqId, /* const int64_t */long errorCode, /* const std::string & */string errorDescription);
     }
 }

@@ -429,7 +429,7 @@ namespace Ixtarex.NicePlaySDK
         }
 
         [MonoPInvokeCallback(typeof(NativeIAP.initializeWith_FailureCallback))]
-        private static void OnIAPInitializationFailed(long iid, int error, string msg)
+        private static void OnIAPInitializationFailed(long iid, long error, string msg)
         {
             Ixtarex.Log.Warning($"Attempt Notify OnIAPInitializationFailed with iid={iid}, error={error}, msg={msg}");
 
@@ -483,7 +483,7 @@ namespace Ixtarex.NicePlaySDK
         }
 
         [MonoPInvokeCallback(typeof(NativeIAP.buyProduct_FailureCallback))]
-        private static void OnIAPBuyProductFailed(long iid, long reqId, int error, string msg)
+        private static void OnIAPBuyProductFailed(long iid, long reqId, long error, string msg)
         {
             if (instances.TryGetValue(iid, out NicePlayComponent instance))
             {
@@ -492,7 +492,7 @@ namespace Ixtarex.NicePlaySDK
                 var args = new Dictionary<string, object>();
 
                 args["reqID"] = reqId;
-                args["error"] = error;
+                args["error"] = (int)error;
                 args["msg"] = msg;
 
                 instance.InvokeIAPRequestCompleted(args);

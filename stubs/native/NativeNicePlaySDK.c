@@ -23,9 +23,9 @@
 typedef void (*login_ok_cb)(int64_t iid, const char *json);
 typedef void (*login_error_cb)(int64_t iid, int32_t code, const char *description);
 typedef void (*products_cb)(int64_t iid, const char *products);
-typedef void (*products_error_cb)(int64_t iid, int32_t code, const char *description);
+typedef void (*products_error_cb)(int64_t iid, int64_t code, const char *description);
 typedef void (*buy_cb)(int64_t iid, int64_t req_id, int32_t state, const char *trade_id, const char *order_info);
-typedef void (*buy_error_cb)(int64_t iid, int64_t req_id, int32_t code, const char *description);
+typedef void (*buy_error_cb)(int64_t iid, int64_t req_id, int64_t code, const char *description);
 typedef void (*migrate_cb)(const char *json);
 typedef void (*dialog_cb)(int64_t iid, const char *result);
 
