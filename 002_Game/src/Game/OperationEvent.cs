@@ -64,27 +64,27 @@ namespace Game
         public override bool Initialize(Ixtarex.OnlinePlatform.SocialEvent e, int priority, JObject template)
         {
             bool flag = base.Initialize(e, priority, template);
-            this.ShortTitle = template.Value<string>((object)"short_title");
-            this.LevelPath = template.Value<string>((object)"scene_to_load");
-            this.ShortDescription = template.Value<string>((object)"short_desc");
-            this.BannerOperation = template.Value<string>((object)"banner_operation");
-            this.LobbyBackground = template.Value<string>((object)"banner_lobby");
+            this.ShortTitle = template.Value<string>("short_title");
+            this.LevelPath = template.Value<string>("scene_to_load");
+            this.ShortDescription = template.Value<string>("short_desc");
+            this.BannerOperation = template.Value<string>("banner_operation");
+            this.LobbyBackground = template.Value<string>("banner_lobby");
             // This uses DownloadableAsset's conversion from string; a missing key passes null to
             // it.
-            this.MenuBanner = (DownloadableAsset)template.Value<string>((object)"banner_menu");
-            this.FatigueCost = template.Value<int>((object)"fatigue_cost");
+            this.MenuBanner = (DownloadableAsset)template.Value<string>("banner_menu");
+            this.FatigueCost = template.Value<int>("fatigue_cost");
             this.ShowcasedPrizes = TimeLimitedEvent.ParseRewardList(template, "top_prizes");
             // A missing "weapons_types" gives an empty list, not null.
-            this.AuthorizedWeapons = (template.Value<JArray>((object)"weapons_types") ?? new JArray()).Select<JToken, string>((Func<JToken, string>)(x => x.Value<string>())).ToList<string>();
-            this.GameMode = this.GetGameMode(template.Value<string>((object)"game_mode"));
-            this.MatchType = this.GetMatchType(template.Value<string>((object)"match_type"));
-            this.Rounds = ((template.Value<JArray>((object)"rounds") ?? new JArray()).Select((JToken x) =>
+            this.AuthorizedWeapons = (template.Value<JArray>("weapons_types") ?? new JArray()).Select<JToken, string>(x => x.Value<string>()).ToList<string>();
+            this.GameMode = this.GetGameMode(template.Value<string>("game_mode"));
+            this.MatchType = this.GetMatchType(template.Value<string>("match_type"));
+            this.Rounds = ((template.Value<JArray>("rounds") ?? new JArray()).Select((JToken x) =>
             {
                 OperationEvent.RoundTier roundTier_1 = new OperationEvent.RoundTier();
-                roundTier_1.Title = x.Value<string>((object)"title");
-                roundTier_1.NumberOfRounds = x.Value<int>((object)"count");
-                roundTier_1.RequiredPlayerLevel = x.Value<int>((object)"level");
-                roundTier_1.RewardTable = x.Value<string>((object)"drop_table");
+                roundTier_1.Title = x.Value<string>("title");
+                roundTier_1.NumberOfRounds = x.Value<int>("count");
+                roundTier_1.RequiredPlayerLevel = x.Value<int>("level");
+                roundTier_1.RewardTable = x.Value<string>("drop_table");
                 // If the round entry is not a JSON object, x as JObject is null and goes to
                 // ParseRewardList as null.
                 roundTier_1.Rewards = TimeLimitedEvent.ParseRewardList(x as JObject, "rewards");

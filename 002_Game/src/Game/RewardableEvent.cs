@@ -61,20 +61,20 @@ namespace Game
         {
             bool flag = base.Initialize(e, priority, template);
            
-            this.PointsType = GetTrackedValue(template.Value<string>((object)"milestones_type"));
-            this.LeaderboardHeader = template.Value<string>((object)"ranks_header");
+            this.PointsType = GetTrackedValue(template.Value<string>("milestones_type"));
+            this.LeaderboardHeader = template.Value<string>("ranks_header");
 
             // A missing "milestones" block becomes an empty object, so Milestones ends up empty
             // rather than null.
-            JObject jobject1 = template.Value<JObject>((object)"milestones") ?? new JObject();
+            JObject jobject1 = template.Value<JObject>("milestones") ?? new JObject();
 
-            this.Milestones = ((jobject1.Value<JArray>((object)"milestones") ?? new JArray()).Select((JToken milestone) => { return new RewardableEvent.Milestone(milestone as JObject); })).ToList<RewardableEvent.Milestone>();
+            this.Milestones = ((jobject1.Value<JArray>("milestones") ?? new JArray()).Select((JToken milestone) => { return new RewardableEvent.Milestone(milestone as JObject); })).ToList<RewardableEvent.Milestone>();
            
             // GetMilestone and GetNextMilestone both rely on this ascending order by
             // PointsRequired.
-            this.Milestones = this.Milestones.OrderBy<RewardableEvent.Milestone, int>((Func<RewardableEvent.Milestone, int>)(x => x.PointsRequired)).ToList<RewardableEvent.Milestone>();
+            this.Milestones = this.Milestones.OrderBy<RewardableEvent.Milestone, int>(x => x.PointsRequired).ToList<RewardableEvent.Milestone>();
             
-            this.MilestonesHeader = jobject1.Value<string>((object)"milestones_header");
+            this.MilestonesHeader = jobject1.Value<string>("milestones_header");
             
             return flag;
         }
@@ -83,7 +83,7 @@ namespace Game
         {
             // Returns the highest milestone reached. Example: thresholds 100, 250, 500 with 300
             // points gives 250; with 50 points it gives null.
-            return this.Milestones.LastOrDefault<Milestone>((Func<RewardableEvent.Milestone, bool>)(x => points >= x.PointsRequired));
+            return this.Milestones.LastOrDefault<Milestone>(x => points >= x.PointsRequired);
         }
 
         public RewardableEvent.Milestone GetNextMilestone(int points)
@@ -104,22 +104,22 @@ namespace Game
         {
             // When rank intervals overlap, the tier that comes last wins. RankInterval holds
             // inclusive bounds [low, high].
-            return this.LeaderboardRewards.Cast<SocialEvent.RankedRewards>().LastOrDefault<SocialEvent.RankedRewards>((Func<SocialEvent.RankedRewards, bool>)(x =>
+            return this.LeaderboardRewards.Cast<SocialEvent.RankedRewards>().LastOrDefault<SocialEvent.RankedRewards>(x =>
             {
                 if (position >= x.RankInterval[0])
                     return position <= x.RankInterval[1];
                 return false;
-            }));
+            });
         }
 
         public SocialEvent.PercentileRewards GetLeaderboardPercentileTier(int position, int total)
         {
             // Example: position 5 of 200 gives 2.5. With total 0 the division gives infinity or
             // NaN, and then no tier matches.
-            float percentile = (float)position / (float)total * 100f;
+            float percentile = (float)position / total * 100f;
             // Takes the first tier whose Percentile is at least the player's, so the tiers are
             // expected in ascending percentile order.
-            return this.LeaderboardRewards.Cast<SocialEvent.PercentileRewards>().FirstOrDefault<SocialEvent.PercentileRewards>((Func<SocialEvent.PercentileRewards, bool>)(x => (double)percentile <= (double)x.Percentile));
+            return this.LeaderboardRewards.Cast<SocialEvent.PercentileRewards>().FirstOrDefault<SocialEvent.PercentileRewards>(x => percentile <= x.Percentile);
         }
     }
 }
