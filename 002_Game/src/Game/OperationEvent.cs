@@ -63,7 +63,7 @@ namespace Game
 
         public override bool Initialize(Ixtarex.OnlinePlatform.SocialEvent e, int priority, JObject template)
         {
-            bool flag = base.Initialize(e, priority, template);
+            bool initialized = base.Initialize(e, priority, template);
             this.ShortTitle = template.Value<string>("short_title");
             this.LevelPath = template.Value<string>("scene_to_load");
             this.ShortDescription = template.Value<string>("short_desc");
@@ -80,18 +80,18 @@ namespace Game
             this.MatchType = this.GetMatchType(template.Value<string>("match_type"));
             this.Rounds = ((template.Value<JArray>("rounds") ?? new JArray()).Select((JToken x) =>
             {
-                OperationEvent.RoundTier roundTier_1 = new OperationEvent.RoundTier();
-                roundTier_1.Title = x.Value<string>("title");
-                roundTier_1.NumberOfRounds = x.Value<int>("count");
-                roundTier_1.RequiredPlayerLevel = x.Value<int>("level");
-                roundTier_1.RewardTable = x.Value<string>("drop_table");
+                OperationEvent.RoundTier roundTier = new OperationEvent.RoundTier();
+                roundTier.Title = x.Value<string>("title");
+                roundTier.NumberOfRounds = x.Value<int>("count");
+                roundTier.RequiredPlayerLevel = x.Value<int>("level");
+                roundTier.RewardTable = x.Value<string>("drop_table");
                 // If the round entry is not a JSON object, x as JObject is null and goes to
                 // ParseRewardList as null.
-                roundTier_1.Rewards = TimeLimitedEvent.ParseRewardList(x as JObject, "rewards");
-                roundTier_1.Showcased = TimeLimitedEvent.ParseRewardList(x as JObject, "showcased_rewards");
-                return roundTier_1;
+                roundTier.Rewards = TimeLimitedEvent.ParseRewardList(x as JObject, "rewards");
+                roundTier.Showcased = TimeLimitedEvent.ParseRewardList(x as JObject, "showcased_rewards");
+                return roundTier;
             }).ToList<OperationEvent.RoundTier>());
-            return flag;
+            return initialized;
         }
 
         /// <summary>

@@ -59,24 +59,24 @@ namespace Game
 
         public override bool Initialize(Ixtarex.OnlinePlatform.SocialEvent e, int priority, JObject template)
         {
-            bool flag = base.Initialize(e, priority, template);
+            bool initialized = base.Initialize(e, priority, template);
            
             this.PointsType = GetTrackedValue(template.Value<string>("milestones_type"));
             this.LeaderboardHeader = template.Value<string>("ranks_header");
 
             // A missing "milestones" block becomes an empty object, so Milestones ends up empty
             // rather than null.
-            JObject jobject1 = template.Value<JObject>("milestones") ?? new JObject();
+            JObject milestonesBlock = template.Value<JObject>("milestones") ?? new JObject();
 
-            this.Milestones = ((jobject1.Value<JArray>("milestones") ?? new JArray()).Select((JToken milestone) => { return new RewardableEvent.Milestone(milestone as JObject); })).ToList<RewardableEvent.Milestone>();
+            this.Milestones = ((milestonesBlock.Value<JArray>("milestones") ?? new JArray()).Select((JToken milestone) => { return new RewardableEvent.Milestone(milestone as JObject); })).ToList<RewardableEvent.Milestone>();
            
             // GetMilestone and GetNextMilestone both rely on this ascending order by
             // PointsRequired.
             this.Milestones = this.Milestones.OrderBy<RewardableEvent.Milestone, int>(x => x.PointsRequired).ToList<RewardableEvent.Milestone>();
             
-            this.MilestonesHeader = jobject1.Value<string>("milestones_header");
+            this.MilestonesHeader = milestonesBlock.Value<string>("milestones_header");
             
-            return flag;
+            return initialized;
         }
 
         public RewardableEvent.Milestone GetMilestone(int points)
