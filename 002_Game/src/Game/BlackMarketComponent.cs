@@ -71,8 +71,7 @@ namespace Game
                         var val_content = this[k.ToString()];
 
                         var slot = new BlackMarketForceContent.Slot();
-                        var val_contentstr = val.ToString();
-                        slot.Content = val_contentstr;
+                        slot.Content = val.ToString();
                         // Assigning by key means a duplicate slot number overwrites the earlier
                         // slot.
                         content.Slots[k] = slot;
@@ -83,25 +82,22 @@ namespace Game
                         fieldIndex = table.GetFieldIndex("SpecialOffer_Currency.Slot" + k);
                         if (fieldIndex >= 0)
                         {
-                            var tmp = row[fieldIndex]?.ToString();
-                            slot.Currency = tmp;
+                            slot.Currency = row[fieldIndex]?.ToString();
                         }
 
                         fieldIndex = table.GetFieldIndex("SpecialOffer_Amount.Slot" + k);
                         if (fieldIndex >= 0)
                         {
-                            var tmp = row[fieldIndex]?.ToString();
                             // A present amount column with a null or non-numeric cell throws here
                             // and stops the whole load; invariant culture keeps parsing
                             // independent of the machine locale.
-                            slot.Amount = int.Parse(tmp, CultureInfo.InvariantCulture);
+                            slot.Amount = int.Parse(row[fieldIndex]?.ToString(), CultureInfo.InvariantCulture);
                         }
 
                         fieldIndex = table.GetFieldIndex("SpecialOffer_Price.Slot" + k);
                         if (fieldIndex >= 0)
                         {
-                            var tmp = row[fieldIndex]?.ToString();
-                            slot.Price = int.Parse(tmp, CultureInfo.InvariantCulture);
+                            slot.Price = int.Parse(row[fieldIndex]?.ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                 }
