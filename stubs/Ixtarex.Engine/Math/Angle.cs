@@ -15,10 +15,10 @@ namespace Ixtarex.Engine
         public static readonly Angle Zero = new Angle(0);
 
         public static Angle FromRadians(float radians) { return new Angle(radians); }
-        public static Angle FromDegrees(float degrees) { return new Angle(degrees * (float)System.Math.PI / 180f); }
+        public static Angle FromDegrees(float degrees) { return new Angle(degrees * GameMath.Pi / 180f); }
 
         public float Radians { get { return radians; } }
-        public float Degrees { get { return radians * 180f / (float)System.Math.PI; } }
+        public float Degrees { get { return radians * 180f / GameMath.Pi; } }
 
         public static Angle operator +(Angle a, Angle b) { return new Angle(a.radians + b.radians); }
         public static Angle operator -(Angle a, Angle b) { return new Angle(a.radians - b.radians); }
