@@ -1,5 +1,5 @@
 // Stand-in for the Ixtarex engine's Database (not the engine's source): the game's tables, read
-// from the CSV files of 002_Game/data (copied next to the program as data/). One file is one
+// from the CSV files of Game/data (copied next to the program as data/). One file is one
 // table: its name is the file name, its first line the field names, an empty cell reads null.
 // As in a spreadsheet, a cell holding a whole number reads as an int, another number as a double.
 using System;
