@@ -258,7 +258,6 @@ namespace Game
 		/// </summary>
 		public VipLevel FindVipLevelByPlayerPoints(int points)
 		{
-			var tmpPoints = 0;
 			VipLevel result = null;
 		
 			foreach (VipLevel level in Table.Values)
@@ -266,7 +265,6 @@ namespace Game
 				if (level.VipPointsRequired <= points)
 				{
 					result = level;
-					tmpPoints = level.VipPointsRequired;
 				}
 			}
 			return result;
