@@ -47,7 +47,7 @@ namespace Ixtarex.OnlinePlatform
         /// Only page is required. Every null filter is passed through to
         /// BanToolApi.RetrieveCampaigns unchanged.
         /// </summary>
-        public async Task RetrieveCampaigns(CancellationToken ct, int page, string id = null, string creatorEmailAddress = null, string action = null, DateTime? startDate = null, DateTime? endDate = null, int? pageLimit = null, List<string> campaignAccountsType = null)
+        public async Task<String> RetrieveCampaigns(CancellationToken ct, int page, string id = null, string creatorEmailAddress = null, string action = null, DateTime? startDate = null, DateTime? endDate = null, int? pageLimit = null, List<string> campaignAccountsType = null)
         {
             Log.Debug($"BanToolService.RetrieveCampaigns(page:{page}, id:{id}, creatorEmailAddress:{creatorEmailAddress}, action:{action}, startDate:{startDate}, endDate:{endDate}, pageLimit:{pageLimit}, campaignAccountsType:{campaignAccountsType})");
             // The using covers the whole try, so the request stays alive until the awaited
@@ -57,7 +57,7 @@ namespace Ixtarex.OnlinePlatform
             {
                 var resp = await Session.JsonRequest(request, ct);
                 var res = resp.Token as Newtonsoft.Json.Linq.JObject;
-                res?.ToString(Formatting.Indented);
+                return res?.ToString(Formatting.Indented) ?? "";
             }
             catch (Exception ex)
             {

@@ -100,6 +100,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoContractsEndingInTurnKeepTheUnclaimedRewardsOfBoth()
+        {
+            profile.TLContractData.TLE.EndDate = DateTime.UtcNow.AddSeconds(-1);
+            Call("tick");
+            profile.GameObject.RaiseEvent(ProfileComponent.ProfileLoaded, new ProfileComponent.ProfileEventArgs { Profile = profile });
+            profile.TLContractData.TLE.EndDate = DateTime.UtcNow.AddSeconds(-1);
+            Call("tick");
+
+            Call("call GetTLCOldRewards old");
+            Assert.Equal(new[] { "Card_1_1", "CardSpecific_3" }, LastEvent("old")["rewards"].Select(x => (string)x["id"]).OrderBy(x => x));
+        }
+
+        [Fact]
         public void EventTemplatesAnswerTheirLookups()
         {
             var events = world.CRM.GetUserComponent<GameTimeLimitedEventsComponent>(profile.FedId.ToString());

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Collections.Generic;
+using System.Linq;
 using Ixtarex.Engine;
 using Ixtarex.Sequences;
 using Ixtarex.Util;
@@ -21,7 +22,7 @@ namespace Game
         public override string GetImage(World world, PlayerProfileComponent profile)
         {
             var cardInventory = world.GetMetaGame().GetComponent<CardsInventoryComponent>();
-            var spec = cardInventory.Specs[Subtype];
+            var spec = cardInventory.Specs.FirstOrDefault(x => x.Rarity == int.Parse(Subtype, CultureInfo.InvariantCulture));
             return spec.Image;
         }
 

@@ -260,7 +260,7 @@ namespace Game
 
         #region TLE-TLC
         /// <summary>
-        /// Moves the rewards of reached but unclaimed milestones into OldRewards, then clears the
+        /// Adds the rewards of reached but unclaimed milestones to OldRewards, then clears the
         /// event and its milestones. Claimed milestones and milestones missing from the spec add
         /// nothing. It does nothing when no event is set.
         /// </summary>
@@ -273,7 +273,7 @@ namespace Game
 
             var specMSes = profile.TLContractData.TLE.GetMilestonesForLeague(profile.TLContractData.LeagueId);
 
-            var oldRewards = new List<RewardItem>();
+            var oldRewards = new List<RewardItem>(profile.TLContractData.OldRewards);
             foreach (var profileMs in profileMSes)
             {
                 if (profileMs.Claimed)
